@@ -1,0 +1,178 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using AddressRanges;
+
+namespace PackageArchive
+{
+	internal class ArchiveIndex
+	{
+		public struct Segment
+		{
+			public bool IsCompressed;
+
+			public uint Offset;
+
+			public uint Length;
+
+			public uint Checksum;
+
+			public bool IsEncrypted;
+		}
+
+		public struct PackageEntry
+		{
+			public string Name;
+
+			public string Label;
+
+			public bool IsDeleted;
+
+			public bool IsLocked;
+
+			public Dictionary<string, Segment> Segments;
+
+			public string SourcePath;
+
+			public string OutputPath;
+
+			public string Extension;
+		}
+
+		private Dictionary<string, PackageEntry> entries;
+
+		private uint version;
+
+		private uint revision;
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static object ChangeExtension(object e, object o)
+		{
+			string path = (string)e;
+			string extension = (string)o;
+			return Path.ChangeExtension(path, extension);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void WriteSegment(object e, uint o, uint length, uint address, bool encrypted)
+		{
+			((RangeMerger)e).InsertRange(o, length, address, encrypted);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public Dictionary<string, PackageEntry> GetEntries()
+		{
+			return entries;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private void SetEntries(Dictionary<string, PackageEntry> value)
+		{
+			entries = value;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public uint GetVersion()
+		{
+			return version;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private void SetVersion(uint e)
+		{
+			version = e;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public uint GetRevision()
+		{
+			return revision;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private void SetRevision(uint e)
+		{
+			revision = e;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public ArchiveIndex()
+		{
+			SetEntries(new Dictionary<string, PackageEntry>());
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public void AddEntry(string name, string label, bool isDeleted, bool isLocked, string extension)
+		{
+			if (GetEntries().ContainsKey(name))
+			{
+				throw new Exception();
+			}
+			PackageEntry entry = default(PackageEntry);
+			entry.Name = name;
+			entry.Label = label;
+			entry.IsDeleted = isDeleted;
+			entry.IsLocked = isLocked;
+			entry.Segments = new Dictionary<string, Segment>();
+			entry.SourcePath = null;
+			entry.OutputPath = null;
+			entry.Extension = extension;
+			GetEntries().Add(name, entry);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public bool AddSegment(string entryName, string segmentName, uint offset, uint length, uint checksum, bool isCompressed, bool isEncrypted)
+		{
+			if (!GetEntries().ContainsKey(entryName))
+			{
+				return false;
+			}
+			if (GetEntries()[entryName].Segments.ContainsKey(segmentName))
+			{
+				return false;
+			}
+			Segment segment = default(Segment);
+			segment.Offset = offset;
+			segment.Length = length;
+			segment.Checksum = checksum;
+			segment.IsCompressed = isCompressed;
+			segment.IsEncrypted = isEncrypted;
+			GetEntries()[entryName].Segments.Add(segmentName, segment);
+			return true;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public void WriteSegments(string path, out RangeMerger ranges, out List<PackageEntry> selected)
+		{
+			ranges = new RangeMerger();
+			selected = new List<PackageEntry>();
+			PackageEntry[] all = GetEntries().Values.ToArray();
+			for (int i = 0; i < all.Length; i++)
+			{
+				if (all[i].IsLocked && !all[i].IsDeleted)
+				{
+					throw new Exception();
+				}
+				if (!all[i].IsLocked)
+				{
+					continue;
+				}
+				PackageEntry entry = all[i];
+				entry.SourcePath = path;
+				entry.OutputPath = (string)ChangeExtension(path, entry.Extension);
+				Segment[] segments = entry.Segments.Values.ToArray();
+				for (int j = 0; j < segments.Length; j++)
+				{
+					Segment segment = segments[j];
+					if (segment.IsCompressed)
+					{
+						WriteSegment(ranges, segment.Offset, segment.Length, segment.Offset, segment.IsEncrypted);
+					}
+				}
+				selected.Add(entry);
+			}
+		}
+	}
+}

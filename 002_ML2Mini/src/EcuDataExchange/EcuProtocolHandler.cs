@@ -1,0 +1,383 @@
+namespace EcuDataExchange;
+
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Forms;
+using AddressRanges;
+using App.Caching;
+using CarExchangeStorageLib;
+using ML2Mini;
+using PackageArchive;
+using ScriptAPILib;
+using ScriptEvents;
+using StringTable = ResourceStrings.StringTable;
+
+internal class EcuProtocolHandler : ECUHelper
+{
+    private object storageChecker;
+
+    private object pageCache;
+
+    private uint fullImageAddress;
+
+    private uint fullImageSize;
+
+    private uint firstAreaAddress;
+
+    private uint firstAreaSize;
+
+    private uint secondAreaAddress;
+
+    private uint secondAreaSize;
+
+    public override ECUFunctions[] ecuFunctions => new ECUFunctions[2]
+    {
+        ECUFunctions.Read,
+        ECUFunctions.Write
+    };
+
+    public override string GetProtocolData()
+    {
+        return (string)GetProtocolResource();
+    }
+
+    public override bool OnECUConnected(out string error)
+    {
+        error = null;
+        if (api == null)
+        {
+            return false;
+        }
+        if (pageCache != null)
+        {
+            return true;
+        }
+        pageCache = new PageCache();
+        SetMessage(pageCache, StringTable.JgXpkBBDV0(64));
+        ConfigureRequest(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(78), true, true, StringTable.JgXpkBBDV0(92));
+        SendRequest(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(104), fullImageAddress, fullImageSize, 0u);
+        ConfigureRequest(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(116), StringTable.JgXpkBBDV0(144), true, true, StringTable.JgXpkBBDV0(170));
+        SendRequest(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(116), StringTable.JgXpkBBDV0(194), firstAreaAddress, firstAreaSize, 0u);
+        SendRequest(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(116), StringTable.JgXpkBBDV0(208), secondAreaAddress, secondAreaSize, 16384u);
+        return true;
+    }
+
+    public override bool GenerateReadSequence(ref List<IExchangeStorage> ioFiles, object fileToSave)
+    {
+        if (ioFiles == null)
+        {
+            return false;
+        }
+        SetFlags(pageCache, true, true);
+        bool hasDetails = false;
+        uint[] selection = null;
+        string[] names = ((PageCache)pageCache).ListNames(ref hasDetails, ref selection);
+        uint[] columnWidths = new uint[1] { 100u };
+        if (hasDetails)
+        {
+            columnWidths = new uint[2] { 70u, 30u };
+        }
+        CoScriptUtilities utilities = new CoScriptUtilitiesClass();
+        string selected = (string)ShowSelectionList(utilities, StringTable.JgXpkBBDV0(222), StringTable.JgXpkBBDV0(268), columnWidths, names, selection, true, StringTable.JgXpkBBDV0(348));
+        if (IsEmptyString(selected))
+        {
+            return true;
+        }
+        AddLines(pageCache, SplitString(selected, new char[] { '|' }));
+        return AppendReadRequests(ref ioFiles, (PageCache)pageCache, (string)fileToSave, StringTable.JgXpkBBDV0(64), 4096u);
+    }
+
+    private bool AppendReadRequests(ref List<IExchangeStorage> ioFiles, PageCache cache, string fileName, string pageName, uint blockSize)
+    {
+        RangeMerger ranges = null;
+        List<ArchiveIndex.PackageEntry> entries = null;
+        cache.GetPageDetails(pageName, fileName, out ranges, out entries);
+        if (GetReadBlockCount(ranges.Ranges) <= 0 && GetWriteBlockCount(entries) <= 0)
+        {
+            return true;
+        }
+        IExchangeStorage storage = new CoExchangeStorageClass();
+        ioFiles.Add(storage);
+        if (!ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(354)))
+        {
+            return false;
+        }
+        if (GetReadBlockCount(ranges.Ranges) > 0)
+        {
+            if (!ValidateStorage(storageChecker, storage, ConcatPath(StringTable.JgXpkBBDV0(414), pageName, StringTable.JgXpkBBDV0(450))))
+            {
+                return false;
+            }
+            foreach (RangeMerger.RangeSegment segment in ranges.Ranges)
+            {
+                uint offset = 0u;
+                while (offset < segment.Length)
+                {
+                    uint address = segment.Start + offset;
+                    uint length = (segment.Length - offset >= blockSize) ? blockSize : (segment.Length - offset);
+                    if (!ValidateStorage(storageChecker, storage, FormatString(ConcatPath(StringTable.JgXpkBBDV0(476), pageName, StringTable.JgXpkBBDV0(508)), address, length)))
+                    {
+                        return false;
+                    }
+                    offset += length;
+                }
+            }
+        }
+        if (GetWriteBlockCount(entries) > 0)
+        {
+            foreach (ArchiveIndex.PackageEntry entry in entries)
+            {
+                string segmentList = StringTable.JgXpkBBDV0(598);
+                int index = 0;
+                foreach (ArchiveIndex.Segment segment in entry.Segments.Values)
+                {
+                    segmentList = (string)ConcatStrings(segmentList, FormatWithArgs(StringTable.JgXpkBBDV0(976), new object[] { index, segment.Offset, segment.Length, segment.Checksum }));
+                    index++;
+                }
+                if (!ValidateStorage(storageChecker, storage, JoinStrings(segmentList, FormatWithArgs(ConcatPath(StringTable.JgXpkBBDV0(414), pageName, StringTable.JgXpkBBDV0(1182)), new object[0]), ReplaceText(entry.OutputPath, StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)), StringTable.JgXpkBBDV0(1526))))
+                {
+                    return false;
+                }
+            }
+        }
+        return ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(1580));
+    }
+
+    public override bool GenerateWriteSequence(ref List<IExchangeStorage> ioFiles, byte[] currentContents, object fileToProgram)
+    {
+        if (ioFiles == null)
+        {
+            return false;
+        }
+        long fileLength = GetFileLength(new FileInfo((string)fileToProgram));
+        SetFlags(pageCache, false, false);
+        if (fileLength == fullImageSize)
+        {
+            SetDataMode(pageCache, StringTable.JgXpkBBDV0(64), true, true);
+        }
+        else if (fileLength == firstAreaSize + secondAreaSize)
+        {
+            SetDataMode(pageCache, StringTable.JgXpkBBDV0(116), true, true);
+        }
+        else
+        {
+            ShowMessage(FormatString(StringTable.JgXpkBBDV0(1664), fullImageSize, firstAreaSize + secondAreaSize));
+            return false;
+        }
+        bool hasDetails = false;
+        uint[] selection = null;
+        string[] names = ((PageCache)pageCache).ListNames(ref hasDetails, ref selection);
+        uint[] columnWidths = new uint[1] { 100u };
+        if (hasDetails)
+        {
+            columnWidths = new uint[2] { 70u, 30u };
+        }
+        CoScriptUtilities utilities = new CoScriptUtilitiesClass();
+        string selected = (string)ShowSelectionList(utilities, StringTable.JgXpkBBDV0(1832), StringTable.JgXpkBBDV0(1878), columnWidths, names, selection, true, StringTable.JgXpkBBDV0(348));
+        if (IsEmptyString(selected))
+        {
+            return true;
+        }
+        AddLines(pageCache, SplitString(selected, new char[] { '|' }));
+        return AppendWriteRequests(ref ioFiles, (PageCache)pageCache, (string)fileToProgram, StringTable.JgXpkBBDV0(64), 32768u, 4096u);
+    }
+
+    private bool AppendWriteRequests(ref List<IExchangeStorage> ioFiles, PageCache cache, string fileName, string pageName, uint prepareBlockSize, uint dataBlockSize)
+    {
+        RangeMerger ranges = null;
+        List<ArchiveIndex.PackageEntry> entries = null;
+        cache.GetPageDetails(pageName, fileName, out ranges, out entries);
+        if (GetReadBlockCount(ranges.Ranges) <= 0 && GetWriteBlockCount(entries) <= 0)
+        {
+            return true;
+        }
+        IExchangeStorage storage = new CoExchangeStorageClass();
+        ioFiles.Add(storage);
+        if (!ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(354)))
+        {
+            return false;
+        }
+        if (GetWriteBlockCount(entries) > 0)
+        {
+            if (!ValidateStorage(storageChecker, storage, ConcatPath(StringTable.JgXpkBBDV0(414), pageName, StringTable.JgXpkBBDV0(450))))
+            {
+                return false;
+            }
+            foreach (ArchiveIndex.PackageEntry entry in entries)
+            {
+                foreach (ArchiveIndex.Segment segment in entry.Segments.Values)
+                {
+                    if (!ValidateStorage(storageChecker, storage, FormatWithArgs(ConcatPath(StringTable.JgXpkBBDV0(414), pageName, StringTable.JgXpkBBDV0(1960)), new object[] { ReplaceText(entry.SourcePath, StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)), segment.Checksum, segment.Length, segment.Offset })))
+                    {
+                        return false;
+                    }
+                }
+            }
+        }
+        if (GetReadBlockCount(ranges.Ranges) > 0)
+        {
+            foreach (RangeMerger.RangeSegment segment in ranges.Ranges)
+            {
+                if (segment.Start == 2684354560u && segment.Length == 1540096u)
+                {
+                    if (!AppendFixedAreaRequests(storage))
+                    {
+                        return false;
+                    }
+                }
+                else if (prepareBlockSize > 0u)
+                {
+                    uint prepareOffset = 0u;
+                    while (prepareOffset < segment.Length)
+                    {
+                        uint address = segment.Start + prepareOffset;
+                        uint length = (segment.Length - prepareOffset >= prepareBlockSize) ? prepareBlockSize : (segment.Length - prepareOffset);
+                        if (!ValidateStorage(storageChecker, storage, FormatString(ConcatPath(StringTable.JgXpkBBDV0(2300), pageName, StringTable.JgXpkBBDV0(508)), address, length)))
+                        {
+                            return false;
+                        }
+                        prepareOffset += length;
+                    }
+                }
+                uint dataOffset = 0u;
+                while (dataOffset < segment.Length)
+                {
+                    uint address = segment.Start + dataOffset;
+                    uint length = (segment.Length - dataOffset >= dataBlockSize) ? dataBlockSize : (segment.Length - dataOffset);
+                    if (!ValidateStorage(storageChecker, storage, FormatString(ConcatPath(StringTable.JgXpkBBDV0(2334), pageName, StringTable.JgXpkBBDV0(508)), address, length)))
+                    {
+                        return false;
+                    }
+                    dataOffset += length;
+                }
+            }
+        }
+        return ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(1580));
+    }
+
+    private bool AppendFixedAreaRequests(IExchangeStorage storage)
+    {
+        if (!ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(22698)))
+        {
+            return false;
+        }
+        if (!ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(2644)))
+        {
+            return false;
+        }
+        if (!ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(2782)))
+        {
+            return false;
+        }
+        if (!ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(22836)))
+        {
+            return false;
+        }
+        return ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(22974));
+    }
+
+    internal static object GetProtocolResource()
+    {
+        return ML2Mini.Properties.Resources.fsHqwQ80b();
+    }
+
+    internal static void SetMessage(object cache, object name)
+    {
+        ((PageCache)cache).AddPage((string)name);
+    }
+
+    internal static void ConfigureRequest(object cache, object group, object page, object title, bool first, bool second, object description)
+    {
+        ((PageCache)cache).Configure((string)group, (string)page, (string)title, first, second, (string)description);
+    }
+
+    internal static void SendRequest(object cache, object group, object page, object title, uint address, uint length, uint reserve)
+    {
+        ((PageCache)cache).ReserveAppend((string)group, (string)page, (string)title, address, length, reserve);
+    }
+
+    internal static void SetFlags(object cache, bool first, bool second)
+    {
+        ((PageCache)cache).SetFlagsForAll(first, second);
+    }
+
+    internal static object ShowSelectionList(object utilities, object title, object prompt, object columnWidths, object items, object selection, bool multiSelect, object separator)
+    {
+        return ((IScriptUtilities)utilities).ShowCheckList((string)title, (string)prompt, columnWidths, items, selection, multiSelect, (string)separator);
+    }
+
+    internal static bool IsEmptyString(object text)
+    {
+        return string.IsNullOrEmpty((string)text);
+    }
+
+    internal static object SplitString(object text, object separators)
+    {
+        return ((string)text).Split((char[])separators);
+    }
+
+    internal static void AddLines(object cache, object keys)
+    {
+        ((PageCache)cache).RetainKeys((string[])keys);
+    }
+
+    internal static int GetReadBlockCount(object segments)
+    {
+        return ((List<RangeMerger.RangeSegment>)segments).Count;
+    }
+
+    internal static int GetWriteBlockCount(object entries)
+    {
+        return ((List<ArchiveIndex.PackageEntry>)entries).Count;
+    }
+
+    internal static bool ValidateStorage(object checker, object storage, object command)
+    {
+        return ((StorageChecker)checker).JnqVQ3ffVE((IExchangeStorage)storage, (string)command);
+    }
+
+    internal static object ConcatPath(object first, object second, object third)
+    {
+        return string.Concat((string)first, (string)second, (string)third);
+    }
+
+    internal static object FormatString(object format, object first, object second)
+    {
+        return string.Format((string)format, first, second);
+    }
+
+    internal static object FormatWithArgs(object format, object args)
+    {
+        return string.Format((string)format, (object[])args);
+    }
+
+    internal static object ConcatStrings(object first, object second)
+    {
+        return string.Concat((string)first, (string)second);
+    }
+
+    internal static object ReplaceText(object text, object oldValue, object newValue)
+    {
+        return ((string)text).Replace((string)oldValue, (string)newValue);
+    }
+
+    internal static object JoinStrings(object first, object second, object third, object fourth)
+    {
+        return string.Concat((string)first, (string)second, (string)third, (string)fourth);
+    }
+
+    internal static long GetFileLength(object file)
+    {
+        return ((FileInfo)file).Length;
+    }
+
+    internal static void SetDataMode(object cache, object name, bool first, bool second)
+    {
+        ((PageCache)cache).SetFlags((string)name, first, second);
+    }
+
+    internal static DialogResult ShowMessage(object text)
+    {
+        return MessageBox.Show((string)text);
+    }
+}

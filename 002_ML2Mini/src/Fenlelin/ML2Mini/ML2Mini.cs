@@ -1,0 +1,325 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Windows.Forms;
+using ECUConfiguratorLib;
+using CarExchangeStorageLib;
+using System.IO;
+using System.Drawing;
+using ServiceAPILib;
+using CarAPIUtilities;
+using CarAPILib;
+using MSXML2;
+
+namespace ML2Mini
+{
+    public partial class ML2Mini : Form
+    {
+		private void HandleReadClick(object e, EventArgs o)
+		{
+			List<IExchangeStorage> list = null;
+
+			if (ecuHelper == null)
+			{
+				MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(17788), ResourceStrings.StringTable.JgXpkBBDV0(6652));
+				return;
+			}
+
+			this.SaveDialog.FileName = this.xiMuW1EMOX.Text + ResourceStrings.StringTable.JgXpkBBDV0(17868) + DateTime.Now.ToString(ResourceStrings.StringTable.JgXpkBBDV0(17874));
+
+			if (this.SaveDialog.ShowDialog() != DialogResult.OK)
+			{
+				return;
+			}
+
+			this.Logger.Log(ServiceAPILib.LogStringType.lstSeparator, this.xiMuW1EMOX.SelectedItem.ToString() + ResourceStrings.StringTable.JgXpkBBDV0(17908) + this.SaveDialog.FileName);
+
+			list = new List<IExchangeStorage>();
+
+			if (ecuHelper.GenerateReadSequence(ref list, this.SaveDialog.FileName))
+			{
+				StepIndex = 0;
+				IsBusy = false;
+				exchangeStorages = list;
+				return;
+			}
+
+			MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(17930));
+		}
+
+		private void HandleWriteClick(object e, EventArgs o)
+		{
+			List<IExchangeStorage> list = null;
+			byte [] array = null;
+
+			if (ecuHelper == null)
+			{
+				MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(17788), ResourceStrings.StringTable.JgXpkBBDV0(6652));
+				return;
+			}
+
+			if (this.aPouREG6oB.ShowDialog() != DialogResult.OK)
+			{
+				return;
+			}
+
+			this.Logger.Log(ServiceAPILib.LogStringType.lstSeparator, this.xiMuW1EMOX.SelectedItem.ToString() + ResourceStrings.StringTable.JgXpkBBDV0(17978) + this.aPouREG6oB.FileName);
+
+			BinaryReader binaryReader = new BinaryReader(new FileStream(this.aPouREG6oB.FileName, FileMode.Open, FileAccess.Read), Encoding.Default);
+			array = binaryReader.ReadBytes(Convert.ToInt32(binaryReader.BaseStream.Length));
+			binaryReader.Close();
+
+			list = new List<IExchangeStorage>();
+
+			try
+			{
+				if (!ecuHelper.GenerateWriteSequence(ref list, array, this.aPouREG6oB.FileName))
+				{
+					MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(17930));
+					return;
+				}
+			}
+			catch (Exception ex)
+			{
+				this.Logger.Log(ServiceAPILib.LogStringType.lstError, ResourceStrings.StringTable.JgXpkBBDV0(18006) + ex.Message);
+
+				this.Logger.LogFile(this.aPouREG6oB.FileName, array);
+			}
+
+			StepIndex = 0;
+			IsBusy = false;
+			exchangeStorages = list;
+		}
+
+		private void HandleUtilitiesClick(object e, EventArgs o)
+		{
+			List<IExchangeStorage> list = null;
+
+			if (ecuHelper == null)
+			{
+				MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(17788), ResourceStrings.StringTable.JgXpkBBDV0(6652));
+				return;
+			}
+
+			this.Logger.Log(ServiceAPILib.LogStringType.lstSeparator, this.xiMuW1EMOX.SelectedItem.ToString() + ResourceStrings.StringTable.JgXpkBBDV0(18072));
+
+			list = new List<IExchangeStorage>();
+
+			if (ecuHelper.GenerateUtilitiesSequence(ref list, null))
+			{
+				StepIndex = 0;
+				IsBusy = false;
+				exchangeStorages = list;
+			}
+			else
+			{
+				MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(17930));
+			}
+		}
+
+		private void SaveExchangeXml(ref List<IExchangeStorage> storages, string fileName)
+		{
+			MSXML2.IXMLDOMDocument doMDocument;
+			MSXML2.IXMLDOMNode rootNode;
+
+			doMDocument = new DOMDocumentClass();
+
+			if (!doMDocument.loadXML(ResourceStrings.StringTable.JgXpkBBDV0(18096)))
+			{
+				return;
+			}
+
+			rootNode = doMDocument.documentElement;
+
+			foreach (IExchangeStorage exchangeStorage in storages)
+			{
+				CarExchangeStorageLib.IXMLDOMNode xMLDOMNode = exchangeStorage.GetXMLNode();
+				rootNode.appendChild((MSXML2.IXMLDOMNode)(object)xMLDOMNode);
+			}
+
+			doMDocument.save(fileName);
+		}
+
+		private void HandleCheckChanged(object e, EventArgs o)
+		{
+			this.TopMost = ((CheckBox)e).Checked;
+		}
+
+		private void HandleLinkClicked(object e, LinkLabelLinkClickedEventArgs o)
+		{
+			bool flag;
+			Service service;
+
+			if (o.Button == MouseButtons.Right)
+			{
+				service = new Service(true, ML2Mini.connectionControl);
+				service.ShowDialog();
+				return;
+			}
+
+			flag = ML2Mini.pHGumrMVac.IsConnected;
+
+			service = new Service(flag, ML2Mini.connectionControl);
+
+			service.ShowDialog();
+
+			if (!flag)
+			{
+				PopulateEcuList();
+				fSVZHPVFi0();
+			}
+		}
+
+		private void HandleDrawItem(object e, DrawItemEventArgs o)
+		{
+			ComboBoxItem comboBoxItem;
+			ComboBoxItem parentItem;
+			Font font;
+			Font font2;
+			Brush brush;
+			float num;
+
+			if (0 > o.Index)
+			{
+				return;
+			}
+
+			comboBoxItem = (ComboBoxItem)((ComboBox)e).Items[o.Index];
+
+			font = ((ComboBox)e).Font;
+
+			if (comboBoxItem.IsEcu)
+			{
+				brush = SystemBrushes.ControlText;
+				font2 = new Font(font, FontStyle.Regular);
+			}
+			else if (comboBoxItem.IsSeparator)
+			{
+				brush = SystemBrushes.ControlText;
+				font2 = new Font(font, FontStyle.Bold);
+			}
+			else
+			{
+				brush = SystemBrushes.GrayText;
+				font2 = new Font(font, FontStyle.Regular);
+			}
+
+			o.DrawBackground();
+
+			num = 0f;
+
+			parentItem = comboBoxItem.Parent;
+
+			while (parentItem != null)
+			{
+				num += 15f;
+				parentItem = parentItem.Parent;
+			}
+
+			o.Graphics.DrawString(comboBoxItem.ToString(), font2, brush, new RectangleF(o.Bounds.X + num, o.Bounds.Y, o.Bounds.Width - num, (float)o.Bounds.Height));
+
+			o.DrawFocusRectangle();
+		}
+
+		private void HandleFunctionChanged(object e, EventArgs o)
+		{
+			ComboBoxItem comboBoxItem;
+			ECUHelper eCUHelper;
+			ECUHelper.ECUFunctions[] array;
+			int num;
+
+			ECUHelper.ECUFunctions eCUFunctions;
+
+			comboBoxItem = ((ComboBoxItem)((ComboBox)e).SelectedItem);
+
+			if (comboBoxItem != null && comboBoxItem.IsEcu)
+			{
+				BrowseButton.Enabled = true;
+
+				eCUHelper = CreateEcuHelper((ECUHelper.ECUType)comboBoxItem.Value);
+
+				if (eCUHelper != null)
+				{
+					WriteButton.Enabled = false;
+					ReadButton.Enabled = false;
+					UtilitiesButton.Enabled = false;
+
+					array = eCUHelper.AllowedECUFunctions;
+					num = 0;
+
+					while (num < array.Length)
+					{
+						eCUFunctions = array[num];
+
+						switch (eCUFunctions)
+						{
+							case ECUHelper.ECUFunctions.Read:
+								ReadButton.Enabled = true;
+								break;
+							case ECUHelper.ECUFunctions.Write:
+								WriteButton.Enabled = true;
+								break;
+							case ECUHelper.ECUFunctions.Utilities:
+								UtilitiesButton.Enabled = true;
+								break;
+						}
+
+						num++;
+					}
+				}
+			}
+			else
+			{
+				BrowseButton.Enabled = false;
+				WriteButton.Enabled = false;
+				ReadButton.Enabled = false;
+				UtilitiesButton.Enabled = false;
+			}
+
+			NavigateToItem(comboBoxItem);
+			OnPageChosen(comboBoxItem);
+		}
+
+		private void HandleInvokeAction(object e, EventArgs o)
+		{
+			ComboSelectionHandler handler = new ComboSelectionHandler();
+			handler.sender = e;
+			Invoke(new Action(handler.ApplySelection));
+		}
+
+		private void HandleKeyPress(object e, KeyPressEventArgs o)
+		{
+			char keyChar;
+
+			if (this.xiMuW1EMOX.SelectedItem == null)
+			{
+				return;
+			}
+
+			keyChar = o.KeyChar;
+
+			switch (keyChar)
+			{
+				case '\r':
+					if (!ML2Mini.pHGumrMVac.IsConnected)
+					{
+						ConnectEcu((ECUHelper.ECUType)((ComboBoxItem)this.xiMuW1EMOX.SelectedItem).Value);
+					}
+					this.BrowseButton.Focus();
+					break;
+				case '\u001b':
+					if (ML2Mini.pHGumrMVac.IsConnected)
+					{
+						Disconnect();
+					}
+					this.BrowseButton.Focus();
+					break;
+			}
+		}
+
+		private void HandleHelpLinkClicked(object e, LinkLabelLinkClickedEventArgs o)
+		{
+			RefreshView(!this.HelpBrowser.Visible);
+		}
+    }
+}

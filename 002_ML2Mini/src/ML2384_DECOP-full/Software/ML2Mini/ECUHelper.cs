@@ -1,0 +1,570 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using PackageArchive;
+using CarAPILib;
+using ECUConfiguratorLib;
+using ML2Mini.Properties;
+using App.Caching;
+using AddressRanges;
+using ScriptAPILib;
+using ScriptEvents;
+
+namespace ProtocolSequences
+{
+    internal class ProtocolSequenceHelper : ML2Mini.ECUHelper
+    {
+        private object storageChecker;
+        private object pageCache;
+        private object extraState;
+        private UInt32 fullImageSize;
+        private UInt32 progressStart;
+        private UInt32 blockSize;
+        private UInt32 currentOffset;
+        private UInt32 parameterA;
+        private UInt32 parameterB;
+        private UInt32 extensionSize;
+        private UInt32 progressEnd;
+        private UInt32 partialImageSize;
+
+        public override ML2Mini.ECUHelper.ECUFunctions[] ecuFunctions
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get
+            {
+                return new ML2Mini.ECUHelper.ECUFunctions[]
+		        {
+			        ML2Mini.ECUHelper.ECUFunctions.Read,
+			        ML2Mini.ECUHelper.ECUFunctions.Write
+                };
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public override string GetProtocolData()
+        {
+            switch (base.ecuType)
+            {
+                case ML2Mini.ECUHelper.ECUType.M74_5:
+                    return (string)GetStandardProtocolData();
+                case ML2Mini.ECUHelper.ECUType.M74_5_CAN:
+                    return (string)GetCanProtocolData();
+                case ML2Mini.ECUHelper.ECUType.M74_5_Repair:
+                    return (string)GetRepairProtocolData();
+                case ML2Mini.ECUHelper.ECUType.M75:
+                    return (string)GetStandardProtocolData();
+                case ML2Mini.ECUHelper.ECUType.M75_Repair:
+                    return (string)GetRepairProtocolData();
+                case ML2Mini.ECUHelper.ECUType.Mikas12:
+                    return (string)GetStandardProtocolData();
+                case ML2Mini.ECUHelper.ECUType.Mikas12_Repair:
+                    return (string)GetRepairProtocolData();
+                case ML2Mini.ECUHelper.ECUType.M86_Protect:
+                    return (string)GetCanProtocolData();
+                case ML2Mini.ECUHelper.ECUType.M86_Protect_Repair:
+                    return (string)GetRepairProtocolData();
+                default:
+                    return null;
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public override bool GenerateReadSequence(ref List<CarExchangeStorageLib.IExchangeStorage> sequences, object filePath)
+        {
+            if (sequences == null)
+            {
+                return false;
+            }
+            SetFlag(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
+            SetFlag(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
+            SetValue(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), ((UInt32)0));
+            SetOptions(this.pageCache, true, true);
+            SetMode(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), true, false);
+            bool hasDetails = false;
+            UInt32[] pageIds = null;
+            String[] pageNames = ((PageCache)this.pageCache).ListNames(ref hasDetails, ref pageIds);
+            UInt32[] columnWidths = new UInt32[1];
+            columnWidths[0] = ((UInt32)100);
+            if (hasDetails)
+            {
+                columnWidths = new UInt32[2];
+                columnWidths[0] = ((UInt32)70);
+                columnWidths[1] = ((UInt32)30);
+            }
+            ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
+            String selection = (String)ShowCheckListDialog(utilities, ResourceStrings.StringTable.JgXpkBBDV0(222), ResourceStrings.StringTable.JgXpkBBDV0(268), columnWidths, pageNames, pageIds, true, ResourceStrings.StringTable.JgXpkBBDV0(348));
+            AddLines(this.pageCache, SplitString(selection, new char[]
+                {
+                    '|'
+                }));
+            if (!this.BuildReadSequence(ref sequences, (PageCache)this.pageCache, (string)filePath, ResourceStrings.StringTable.JgXpkBBDV0(64), ((UInt32)4096)))
+            {
+                return false;
+            }
+            return true;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private bool BuildReadSequence(ref List<CarExchangeStorageLib.IExchangeStorage> sequences, PageCache cache, String filePath, String pageKey, UInt32 chunkSize)
+        {
+            RangeMerger ranges = null;
+            List<ArchiveIndex.PackageEntry> packages = null;
+            cache.GetPageDetails(pageKey, filePath, out ranges, out packages);
+            if (0 >= GetBlockCount(ranges.Ranges) && 0 >= GetEntryCount(packages))
+            {
+                return true;
+            }
+            CarExchangeStorageLib.IExchangeStorage storage = new CarExchangeStorageLib.CoExchangeStorageClass();
+            sequences.Add(storage);
+            if (!TryWriteStorage(this.storageChecker, storage, ResourceStrings.StringTable.JgXpkBBDV0(354)))
+            {
+                return false;
+            }
+            if (0 < GetBlockCount(ranges.Ranges))
+            {
+                if (!TryWriteStorage(this.storageChecker, storage, ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(450))))
+                {
+                    return false;
+                }
+                foreach (RangeMerger.RangeSegment segment in ranges.Ranges)
+                {
+                    UInt32 offset = 0;
+                    while (offset < segment.Length)
+                    {
+                        UInt32 address = segment.Start + offset;
+                        UInt32 size = ((segment.Length - offset >= chunkSize) ? (chunkSize) : (segment.Length - offset));
+                        if (!TryWriteStorage(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(476), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(508)), address, size)))
+                        {
+                            return false;
+                        }
+                        offset += size;
+                    }
+                }
+            }
+            if (0 < GetEntryCount(packages))
+            {
+                foreach (ArchiveIndex.PackageEntry package in packages)
+                {
+                    String segmentList = ResourceStrings.StringTable.JgXpkBBDV0(598);
+                    int index = 0;
+                    foreach (ArchiveIndex.Segment segment in package.Segments.Values)
+                    {
+                        segmentList = (String)ConcatPair(segmentList, FormatWithArray(ResourceStrings.StringTable.JgXpkBBDV0(7648), new object[] { index, segment.Offset, segment.Length, segment.Checksum }));
+                        index++;
+                    }
+                    if (!TryWriteStorage(this.storageChecker, storage, ConcatFour(segmentList, FormatWithArray(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(1182)), new object[0]), ReplaceText(package.OutputPath, ResourceStrings.StringTable.JgXpkBBDV0(1512), ResourceStrings.StringTable.JgXpkBBDV0(1518)), ResourceStrings.StringTable.JgXpkBBDV0(1526))))
+                    {
+                        return false;
+                    }
+                }
+            }
+            if (!TryWriteStorage(this.storageChecker, storage, ResourceStrings.StringTable.JgXpkBBDV0(1580)))
+            {
+                return false;
+            }
+            return true;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public override bool GenerateWriteSequence(ref List<CarExchangeStorageLib.IExchangeStorage> sequences, byte[] data, object filePath)
+        {
+            if (sequences == null)
+            {
+                return false;
+            }
+            switch (this.ecuType)
+            {
+                case ML2Mini.ECUHelper.ECUType.M74_5:
+                case ML2Mini.ECUHelper.ECUType.M74_5_CAN:
+                case ML2Mini.ECUHelper.ECUType.M75:
+                case ML2Mini.ECUHelper.ECUType.Mikas12:
+                case ML2Mini.ECUHelper.ECUType.M86_Protect:
+                    SetFlag(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), false);
+                    SetFlag(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), false);
+                    break;
+                case ML2Mini.ECUHelper.ECUType.M74_5_Repair:
+                case ML2Mini.ECUHelper.ECUType.M75_Repair:
+                case ML2Mini.ECUHelper.ECUType.Mikas12_Repair:
+                case ML2Mini.ECUHelper.ECUType.M86_Protect_Repair:
+                    SetFlag(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
+                    SetFlag(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
+                    break;
+                default:
+                    return false;
+            }
+            long fileLength = GetFileLength(new System.IO.FileInfo((String)filePath));
+            switch (this.ecuType)
+            {
+                case ML2Mini.ECUHelper.ECUType.M74_5:
+                case ML2Mini.ECUHelper.ECUType.M74_5_CAN:
+                case ML2Mini.ECUHelper.ECUType.M74_5_Repair:
+                    if (fileLength > this.fullImageSize)
+                    {
+                        ShowMessage(FormatString(ResourceStrings.StringTable.JgXpkBBDV0(13060), fileLength, this.fullImageSize));
+                        fileLength = this.fullImageSize;
+                    }
+                    if (fileLength == this.partialImageSize + this.extensionSize)
+                    {
+                        ShowMessage(FormatString(ResourceStrings.StringTable.JgXpkBBDV0(13060), fileLength, this.partialImageSize));
+                        fileLength = this.partialImageSize;
+                    }
+                    break;
+            }
+            SetOptions(this.pageCache, false, false);
+            UInt32 cacheLength = ReadLength(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64));
+            if (fileLength == this.fullImageSize)
+            {
+                SetMode(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), true, true);
+                SetMode(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), true, false);
+                SetValue(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), this.progressEnd - this.progressStart);
+            }
+            else if (fileLength == cacheLength)
+            {
+                SetMode(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), true, true);
+            }
+            else if (fileLength == this.partialImageSize)
+            {
+                SetMode(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), true, true);
+                SetValue(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), ((UInt32)0));
+            }
+            else
+            {
+                ShowMessage(FormatMessage(ResourceStrings.StringTable.JgXpkBBDV0(13154), this.fullImageSize, cacheLength, this.partialImageSize));
+                return false;
+            }
+            bool hasDetails = false;
+            UInt32[] pageIds = null;
+            String[] pageNames = ((PageCache)this.pageCache).ListNames(ref hasDetails, ref pageIds);
+            UInt32[] columnWidths = new UInt32[1];
+            columnWidths[0] = ((UInt32)100);
+            if (hasDetails)
+            {
+                columnWidths = new UInt32[2];
+                columnWidths[0] = ((UInt32)70);
+                columnWidths[1] = ((UInt32)30);
+            }
+            ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
+            String selection = (String)ShowCheckListDialog(utilities, ResourceStrings.StringTable.JgXpkBBDV0(1832), ResourceStrings.StringTable.JgXpkBBDV0(1878), columnWidths, pageNames, pageIds, true, ResourceStrings.StringTable.JgXpkBBDV0(348));
+            AddLines(this.pageCache, SplitString(selection, new char[]
+				{
+					'|'
+				}));
+			if (!this.BuildWriteSequence(ref sequences, (PageCache)this.pageCache, (string)filePath, ResourceStrings.StringTable.JgXpkBBDV0(64), ((UInt32)32768), ((UInt32)4096)))
+			{
+				return false;
+			}
+			return true;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private bool BuildWriteSequence(ref List<CarExchangeStorageLib.IExchangeStorage> sequences, PageCache cache, String filePath, String pageKey, UInt32 firstPassChunkSize, UInt32 secondPassChunkSize)
+        {
+            RangeMerger ranges = null;
+            List<ArchiveIndex.PackageEntry> packages = null;
+            cache.GetPageDetails(pageKey, filePath, out ranges, out packages);
+            if (0 >= GetBlockCount(ranges.Ranges) && 0 >= GetEntryCount(packages))
+            {
+                return true;
+            }
+            CarExchangeStorageLib.IExchangeStorage storage = new CarExchangeStorageLib.CoExchangeStorageClass();
+            sequences.Add(storage);
+            if (!TryWriteStorage(this.storageChecker, storage, ResourceStrings.StringTable.JgXpkBBDV0(354)))
+            {
+                return false;
+            }
+			if (0 < GetEntryCount(packages))
+			{
+				if (!TryWriteStorage(this.storageChecker, storage, ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(450))))
+				{
+					return false;
+				}
+				foreach (ArchiveIndex.PackageEntry package in packages)
+				{
+					foreach (ArchiveIndex.Segment segment in package.Segments.Values)
+					{
+						if (!TryWriteStorage(this.storageChecker, storage, FormatWithArray(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(1960)), new object[] { ReplaceText(package.SourcePath, ResourceStrings.StringTable.JgXpkBBDV0(1512), ResourceStrings.StringTable.JgXpkBBDV0(1518)), segment.Checksum, segment.Length, segment.Offset })))
+						{
+							return false;
+						}
+					}
+				}
+			}
+			if (0 < GetBlockCount(ranges.Ranges))
+			{
+				if (!TryWriteStorage(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(2300), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(508)), 0xC00F00, 128)))
+				{
+					return false;
+				}
+				foreach (RangeMerger.RangeSegment segment in ranges.Ranges)
+				{
+					if (0u < firstPassChunkSize)
+					{
+						UInt32 offset = 0;
+						while (offset < segment.Length)
+						{
+							UInt32 address = segment.Start + offset;
+							UInt32 size = ((segment.Length - offset >= firstPassChunkSize) ? (firstPassChunkSize) : (segment.Length - offset));
+							if (!TryWriteStorage(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(2300), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(508)), address, size)))
+							{
+								return false;
+							}
+							offset += size;
+						}
+					}
+					UInt32 position = 0;
+					while (position < segment.Length)
+					{
+						UInt32 address = segment.Start + position;
+						UInt32 size = ((segment.Length - position >= secondPassChunkSize) ? (secondPassChunkSize) : (segment.Length - position));
+						if (!TryWriteStorage(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(2334), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(508)), address, size)))
+						{
+							return false;
+						}
+						position += size;
+					}
+				}
+			}
+			if (!TryWriteStorage(this.storageChecker, storage, ResourceStrings.StringTable.JgXpkBBDV0(1580)))
+			{
+				return false;
+			}
+			return true;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static void RunStartupInitialization()
+        {
+            Bootstrap.DiagnosticLog.Fr6PE1qz4WEm0();
+		}
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static void RaiseError(object e, object o)
+        {
+            ((ML2Mini.ECUHelper)(e)).FireOnError(((ML2Mini.ErrorEventArgs)(o)));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object GetStandardProtocolData()
+        {
+            return ML2Mini.Properties.Resources.D7A55AXWu();
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object GetCanProtocolData()
+        {
+            return ML2Mini.Properties.Resources.tNqdN8RLy();
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object GetRepairProtocolData()
+        {
+            return ML2Mini.Properties.Resources.oZaLBtfNs();
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object GetManagerProtocol(object e)
+        {
+            return ((CarAPILib.IProtocolManager)(e)).Protocol;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object GetProtocolScript(object e)
+        {
+            return ((ECUConfiguratorLib.IProtocol)(e)).Script;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object GetScriptHost(object e)
+        {
+            return ((ECUConfiguratorLib.IScript)(e)).ScriptHost;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object ConcatStrings(object e, object o, object @as)
+        {
+            return ((string)(e)) + ((string)(o)) + ((string)(@as));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object EvaluateScript(object e, object o, double @as)
+        {
+            return ((ScriptAPILib.IScriptHost)(e)).Evaluate(((string)(o)), @as);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object ParseXml(object e)
+        {
+            return System.Xml.Linq.XDocument.Parse(((string)(e)));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object GetXmlRoot(object e)
+        {
+            return ((System.Xml.Linq.XDocument)(e)).Root;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object ToXName(object e)
+        {
+            return (System.Xml.Linq.XName)((string)(e));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object GetXmlAttribute(object e, object o)
+        {
+            return ((System.Xml.Linq.XElement)(e)).Attribute(((System.Xml.Linq.XName)(o)));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object GetAttributeValue(object e)
+        {
+            return ((System.Xml.Linq.XAttribute)(e)).Value;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static uint ParseUnsignedInt(object e, int o)
+        {
+            return System.Convert.ToUInt32(((string)(e)), o);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static bool AreStringsEqual(object e, object o)
+        {
+            return ((string)(e)) == ((string)(o));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static void ExecuteCommand(object e, object o)
+        {
+            ((PageCache)(e)).AddPage(((string)(o)));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static void ExecuteWithOptions(object e, object o, object @as, object bb, bool bc, bool bd, object be)
+        {
+            ((PageCache)(e)).Configure(((string)(o)), ((string)(@as)), ((string)(bb)), bc, bd, ((string)(be)));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static void ExecuteWithRanges(object e, object o, object @as, object bb, uint bc, uint bd, uint be)
+        {
+            ((PageCache)(e)).ReserveAppend(((string)(o)), ((string)(@as)), ((string)(bb)), bc, bd, be);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static void SetFlag(object e, object o, object @as, bool bb)
+        {
+            ((PageCache)(e)).SetLocked(((string)(o)), ((string)(@as)), bb);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static void SetValue(object e, object o, object @as, uint bb)
+        {
+            ((PageCache)(e)).SetOffset(((string)(o)), ((string)(@as)), bb);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static void SetOptions(object e, bool o, bool @as)
+        {
+            ((PageCache)(e)).SetFlagsForAll(o, @as);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static void SetMode(object e, object o, bool @as, bool bb)
+        {
+            ((PageCache)(e)).SetFlags(((string)(o)), @as, bb);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object ShowCheckListDialog(object e, object o, object @as, object bb, object bc, object bd, bool be, object bf)
+        {
+            return ((ScriptAPILib.IScriptUtilities)(e)).ShowCheckList(((string)(o)), ((string)(@as)), bb, bc, bd, be, ((string)(bf)));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object SplitString(object e, object o)
+        {
+            return ((string)(e)).Split(((char[])(o)));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static void AddLines(object e, object o)
+        {
+            ((PageCache)(e)).RetainKeys(((string[])(o)));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static int GetBlockCount(object e)
+        {
+            return ((System.Collections.Generic.List<RangeMerger.RangeSegment>)(e)).Count;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static int GetEntryCount(object e)
+        {
+            return ((System.Collections.Generic.List<ArchiveIndex.PackageEntry>)(e)).Count;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static bool TryWriteStorage(object e, object o, object @as)
+        {
+            return ((StorageChecker)(e)).JnqVQ3ffVE(((CarExchangeStorageLib.IExchangeStorage)(o)), ((string)(@as)));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object FormatString(object e, object o, object @as)
+        {
+            return string.Format((string)e, (object)o, (object)@as);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object FormatWithArray(object e, object o)
+        {
+            return string.Format((string)e, (object[])o);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object ConcatPair(object e, object o)
+        {
+            return ((string)(e)) + ((string)(o));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object ReplaceText(object e, object o, object @as)
+        {
+            return ((string)(e)).Replace(((string)(o)), ((string)(@as)));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object ConcatFour(object e, object o, object @as, object bb)
+        {
+            return ((string)(e)) + ((string)(o)) + ((string)(@as)) + ((string)(bb));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static long GetFileLength(object e)
+        {
+            return ((System.IO.FileInfo)(e)).Length;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static System.Windows.Forms.DialogResult ShowMessage(object e)
+        {
+            return System.Windows.Forms.MessageBox.Show(((string)(e)));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static uint ReadLength(object e, object o)
+        {
+            return ((PageCache)(e)).GetFreeLength(((string)(o)));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object FormatMessage(object e, object o, object @as, object bb)
+        {
+            return string.Format((string)e, (object)o, (object)@as, (object)bb);
+        }
+    }
+}

@@ -1,0 +1,439 @@
+using System;
+using System.Collections.Generic;
+
+using CarExchangeStorageLib;
+using System.Xml.Linq;
+using System.Linq;
+using PackageArchive;
+using App.Caching;
+using AddressRanges;
+using ML2Mini;
+using ML2Mini.Properties;
+
+
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+using ScriptEvents;
+using StringTable = ResourceStrings.StringTable;
+
+namespace EcuScriptBridge
+{
+    internal class EcuReadSequenceHelper : ECUHelper
+    {
+        private object storageChecker;
+        private object scriptState;
+        private object pageCache;
+        private uint reservedValue1;
+        private uint reservedValue2;
+        private uint reservedValue3;
+        private uint reservedValue4;
+        private uint reservedValue5;
+        private uint reservedValue6;
+        private uint reservedValue7;
+
+        public override ECUFunctions[] ecuFunctions
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                ECUFunctions[] functions = new ECUFunctions[2];
+                functions[0] = ECUFunctions.Write;
+                return functions;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override string GetProtocolData()
+        {
+            return (string)GetProtocolResource();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override bool GenerateReadSequence(ref List<IExchangeStorage> storages, object target)
+        {
+            if (storages == null)
+                return false;
+
+            SetStorageValue(pageCache, StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), 0u);
+            SetStorageFlag(pageCache, StringTable.JgXpkBBDV0(7504), StringTable.JgXpkBBDV0(8276), true);
+            SetStorageOptions(pageCache, true, true);
+
+            bool hasDetails = false;
+            uint[] itemValues = null;
+            string[] items = ((PageCache)pageCache).ListNames(ref hasDetails, ref itemValues);
+
+            uint[] columnWidths;
+            if (hasDetails)
+                columnWidths = new uint[] { 70u, 30u };
+            else
+                columnWidths = new uint[] { 100u };
+
+            ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
+            string selection = (string)ShowScriptChecklist(utilities, StringTable.JgXpkBBDV0(222), StringTable.JgXpkBBDV0(268), columnWidths, items, itemValues, true, StringTable.JgXpkBBDV0(348));
+            if (IsNullOrEmptyString(selection))
+                return true;
+
+            AddStorageKeys(pageCache, SplitString(selection, new char[] { '|' }));
+            return AppendReadStorage(ref storages, (PageCache)pageCache, (string)target, StringTable.JgXpkBBDV0(64), 512u);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private bool AppendReadStorage(ref List<IExchangeStorage> storages, PageCache cache, string target, string sequenceName, uint chunkSize)
+        {
+            RangeMerger addressRanges;
+            List<ArchiveIndex.PackageEntry> packages;
+            cache.GetPageDetails(sequenceName, target, out addressRanges, out packages);
+
+            if (GetSegmentCount(addressRanges.Ranges) <= 0 && GetRecordCount(packages) <= 0)
+                return true;
+
+            IExchangeStorage storage = new CoExchangeStorageClass();
+            storages.Add(storage);
+            SetStorageEvent(storage, StringTable.JgXpkBBDV0(8386), StringTable.JgXpkBBDV0(8422));
+            if (!CheckStorageItem(storageChecker, storage, StringTable.JgXpkBBDV0(8580)))
+                return false;
+
+            if (GetSegmentCount(addressRanges.Ranges) > 0)
+            {
+                if (!CheckStorageItem(storageChecker, storage, ConcatThreeStrings(StringTable.JgXpkBBDV0(414), sequenceName, StringTable.JgXpkBBDV0(450))))
+                    return false;
+
+                foreach (RangeMerger.RangeSegment range in addressRanges.Ranges)
+                {
+                    string[] header = new string[]
+                    {
+                        StringTable.JgXpkBBDV0(8638),
+                        sequenceName,
+                        StringTable.JgXpkBBDV0(8684),
+                        (string)FormatWithArgs(StringTable.JgXpkBBDV0(8732), range.Start, range.Length),
+                        StringTable.JgXpkBBDV0(8768),
+                        sequenceName,
+                        StringTable.JgXpkBBDV0(8958),
+                        (string)FormatWithArgs(StringTable.JgXpkBBDV0(8990), range.Start, range.Length - 1u),
+                        StringTable.JgXpkBBDV0(9120)
+                    };
+                    if (!CheckStorageItem(storageChecker, storage, ConcatStringArray(header)))
+                        return false;
+
+                    uint offset = 0u;
+                    while (offset < range.Length)
+                    {
+                        uint address = range.Start + offset;
+                        uint length = range.Length - offset >= chunkSize ? chunkSize : range.Length - offset;
+                        if (!CheckStorageItem(storageChecker, storage, FormatWithArgs(ConcatThreeStrings(StringTable.JgXpkBBDV0(476), sequenceName, StringTable.JgXpkBBDV0(508)), address, length)))
+                            return false;
+                        offset += length;
+                    }
+                }
+            }
+
+            foreach (ArchiveIndex.PackageEntry package in packages)
+            {
+                string segmentList = StringTable.JgXpkBBDV0(598);
+                int index = 0;
+                foreach (ArchiveIndex.Segment segment in package.Segments.Values)
+                {
+                    segmentList = (string)ConcatStrings(segmentList, FormatWithArray(StringTable.JgXpkBBDV0(7648), new object[] { index, segment.Offset, segment.Length, segment.Checksum }));
+                    index++;
+                }
+
+                if (!CheckStorageItem(storageChecker, storage, ConcatFourStrings(segmentList, FormatWithArray(ConcatThreeStrings(StringTable.JgXpkBBDV0(414), sequenceName, StringTable.JgXpkBBDV0(1182)), new object[0]), ReplaceText(package.OutputPath, StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)), StringTable.JgXpkBBDV0(1526))))
+                    return false;
+            }
+
+            return CheckStorageItem(storageChecker, storage, StringTable.JgXpkBBDV0(1580));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private bool AppendWriteStorage(ref List<IExchangeStorage> storages, PageCache cache, string target, string sequenceName, uint chunkSize)
+        {
+            RangeMerger addressRanges;
+            List<ArchiveIndex.PackageEntry> packages;
+            cache.GetPageDetails(sequenceName, target, out addressRanges, out packages);
+
+            if (GetSegmentCount(addressRanges.Ranges) <= 0 && GetRecordCount(packages) <= 0)
+                return true;
+
+            IExchangeStorage storage = new CoExchangeStorageClass();
+            storages.Add(storage);
+            SetStorageEvent(storage, StringTable.JgXpkBBDV0(8386), StringTable.JgXpkBBDV0(8422));
+            if (!CheckStorageItem(storageChecker, storage, StringTable.JgXpkBBDV0(9474)))
+                return false;
+
+            if (GetRecordCount(packages) > 0)
+            {
+                if (!CheckStorageItem(storageChecker, storage, ConcatThreeStrings(StringTable.JgXpkBBDV0(414), sequenceName, StringTable.JgXpkBBDV0(450))))
+                    return false;
+
+                foreach (ArchiveIndex.PackageEntry package in packages)
+                {
+                    foreach (ArchiveIndex.Segment segment in package.Segments.Values)
+                    {
+                        object[] arguments = new object[] { ReplaceText(package.SourcePath, StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)), segment.Checksum, segment.Length, segment.Offset };
+                        if (!CheckStorageItem(storageChecker, storage, FormatWithArray(ConcatThreeStrings(StringTable.JgXpkBBDV0(414), sequenceName, StringTable.JgXpkBBDV0(9638)), arguments)))
+                            return false;
+                    }
+                }
+            }
+
+            foreach (RangeMerger.RangeSegment range in addressRanges.Ranges)
+            {
+                if (!CheckStorageItem(storageChecker, storage, FormatWithArgs(ConcatThreeStrings(StringTable.JgXpkBBDV0(2300), sequenceName, StringTable.JgXpkBBDV0(508)), range.Start, range.Length)))
+                    return false;
+
+                uint offset = 0u;
+                while (offset < range.Length)
+                {
+                    uint address = range.Start + offset;
+                    uint length = range.Length - offset >= chunkSize ? chunkSize : range.Length - offset;
+                    if (!CheckStorageItem(storageChecker, storage, FormatWithArgs(ConcatThreeStrings(StringTable.JgXpkBBDV0(2334), sequenceName, StringTable.JgXpkBBDV0(508)), address, length)))
+                        return false;
+                    offset += length;
+                }
+            }
+
+            return CheckStorageItem(storageChecker, storage, StringTable.JgXpkBBDV0(9812));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void InitializeLibraries()
+        {
+            Bootstrap.DiagnosticLog.Fr6PE1qz4WEm0();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void RaiseError(object helper, object args)
+        {
+            ((ECUHelper)helper).FireOnError((ML2Mini.ErrorEventArgs)args);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool AlwaysTrue()
+        {
+            return true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool AlwaysFalse()
+        {
+            return false;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetProtocolResource()
+        {
+            return Resources.sN7STuXSo();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetProtocol(object manager)
+        {
+            return ((CarAPILib.IProtocolManager)manager).Protocol;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetScript(object protocol)
+        {
+            return ((ECUConfiguratorLib.IProtocol)protocol).Script;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetScriptHost(object script)
+        {
+            return ((ECUConfiguratorLib.IScript)script).ScriptHost;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object EvaluateScript(object host, object expression, double value)
+        {
+            return ((ScriptAPILib.IScriptHost)host).Evaluate((string)expression, value);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object ParseXml(object text)
+        {
+            return XDocument.Parse((string)text);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetXmlRoot(object document)
+        {
+            return ((XDocument)document).Root;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object ToXName(object name)
+        {
+            return (XName)(string)name;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetXmlAttribute(object element, object name)
+        {
+            return ((XElement)element).Attribute((XName)name);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetAttributeValue(object attribute)
+        {
+            return ((XAttribute)attribute).Value;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static uint ParseUInt32(object text, int fromBase)
+        {
+            return Convert.ToUInt32((string)text, fromBase);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object FormatString(object format, object arg)
+        {
+            return string.Format((string)format, arg);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object ConcatStrings(object first, object second)
+        {
+            return string.Concat((string)first, (string)second);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void NotifyStorageMessage(object cache, object name)
+        {
+            ((PageCache)cache).AddPage((string)name);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void WriteDataRecord(object cache, object first, object second, object third, bool flag1, bool flag2, object fourth)
+        {
+            ((PageCache)cache).Configure((string)first, (string)second, (string)third, flag1, flag2, (string)fourth);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void WriteDataRange(object cache, object first, object second, object third, uint value1, uint value2, uint value3)
+        {
+            ((PageCache)cache).ReserveAppend((string)first, (string)second, (string)third, value1, value2, value3);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetStorageValue(object cache, object first, object second, uint value)
+        {
+            ((PageCache)cache).SetOffset((string)first, (string)second, value);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetStorageFlag(object cache, object first, object second, bool value)
+        {
+            ((PageCache)cache).SetLocked((string)first, (string)second, value);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetStorageOptions(object cache, bool first, bool second)
+        {
+            ((PageCache)cache).SetFlagsForAll(first, second);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object ShowScriptChecklist(object utilities, object title, object caption, object widths, object items, object values, bool flag, object heading)
+        {
+            return ((ScriptAPILib.IScriptUtilities)utilities).ShowCheckList((string)title, (string)caption, widths, items, values, flag, (string)heading);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool IsNullOrEmptyString(object text)
+        {
+            return string.IsNullOrEmpty((string)text);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object SplitString(object text, object separators)
+        {
+            return ((string)text).Split((char[])separators);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void AddStorageKeys(object cache, object keys)
+        {
+            ((PageCache)cache).RetainKeys((string[])keys);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static int GetSegmentCount(object ranges)
+        {
+            return ((List<RangeMerger.RangeSegment>)ranges).Count;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static int GetRecordCount(object packages)
+        {
+            return ((List<ArchiveIndex.PackageEntry>)packages).Count;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetStorageEvent(object storage, object name, object handler)
+        {
+            ((IExchangeStorage)storage).SetScriptEventByName((string)name, (string)handler);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool CheckStorageItem(object checker, object storage, object item)
+        {
+            return ((StorageChecker)checker).JnqVQ3ffVE((IExchangeStorage)storage, (string)item);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object ConcatThreeStrings(object first, object second, object third)
+        {
+            return string.Concat((string)first, (string)second, (string)third);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object FormatWithArgs(object format, object arg0, object arg1)
+        {
+            return string.Format((string)format, arg0, arg1);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object ConcatStringArray(object parts)
+        {
+            return string.Concat((string[])parts);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object FormatWithArray(object format, object args)
+        {
+            return string.Format((string)format, (object[])args);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object ReplaceText(object text, object oldValue, object newValue)
+        {
+            return ((string)text).Replace((string)oldValue, (string)newValue);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object ConcatFourStrings(object first, object second, object third, object fourth)
+        {
+            return string.Concat((string)first, (string)second, (string)third, (string)fourth);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static long GetFileLength(object file)
+        {
+            return ((FileInfo)file).Length;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetStorageMode(object cache, object name, bool first, bool second)
+        {
+            ((PageCache)cache).SetFlags((string)name, first, second);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static DialogResult ShowMessage(object text)
+        {
+            return MessageBox.Show((string)text);
+        }
+    }
+}

@@ -1,0 +1,517 @@
+#region used namespaces
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.IO;
+
+using CarExchangeStorageLib;
+using System.Runtime.CompilerServices;
+#endregion
+
+namespace EcuWriteSequences
+{
+    internal partial class EcuWriteSequenceHelper : ML2Mini.ECUHelper
+    {
+        public override ML2Mini.ECUHelper.ECUFunctions[] ecuFunctions
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                return new ML2Mini.ECUHelper.ECUFunctions[] { ML2Mini.ECUHelper.ECUFunctions.Write };
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override string GetProtocolData()
+        {
+            return (string)GetProtocolResource();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override bool GenerateWriteSequence(ref List<CarExchangeStorageLib.IExchangeStorage> exchange, byte[] flash, object _)
+        {
+            bool success = false;
+
+            if (exchange == null)
+                return false;
+
+            ML2Mini.ECUHelper.ECUType type = ecuType;
+
+            switch (type)
+            {
+                case ML2Mini.ECUHelper.ECUType.ME17_9_7_UAZ_M_ME_E4:
+                    success = GenerateWriteSequence_UAZ_M_ME_E4(ref exchange, flash);
+                    break;
+                case ML2Mini.ECUHelper.ECUType.ME17_9_7_VAZ:
+                    success = GenerateWriteSequence_ME_VAZ(ref exchange, flash);
+                    break;
+                case ML2Mini.ECUHelper.ECUType.ME17_9_7_UAZ_M_E3:
+                    success = GenerateWriteSequence_UAZ_M_E3(ref exchange, flash);
+                    break;
+                case ML2Mini.ECUHelper.ECUType.ME17_9_7_UAZ_ME_E3:
+                    success = GenerateWriteSequence_UAZ_ME_E3(ref exchange, flash);
+                    break;
+            }
+            return success;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private bool GenerateWriteSequence_ME_VAZ(ref List<CarExchangeStorageLib.IExchangeStorage> exchange, byte[] flash)
+        {
+            exchange.Add(new CoExchangeStorage());
+
+            CarExchangeStorageLib.IExchangeStorage storage = exchange[0];
+
+            if (!WriteBlock(storage, flash, 0xA0000000, 0xA0007FFF, 0xA0007FFF, flash, 0x00000000, 0xF0, true, false, 15000, 15000))
+                return false;
+
+            if (!WriteBlock(storage, flash, 0xA0040000, 0xA00FFFFF, 0xA00FFFFF, flash, 0x00040000, 0xF0, true, false, 15000, 15000))
+                return false;
+
+            if (!WriteBlock(storage, flash, 0xA0020000, 0xA003FFFF, 0xA003FFFF, flash, 0x00020000, 0xF0, true, false, 15000, 15000))
+                return false;
+
+            return true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private bool GenerateWriteSequence_UAZ_M_E3(ref List<CarExchangeStorageLib.IExchangeStorage> exchange, byte[] flash)
+        {
+            exchange.Add(new CoExchangeStorage());
+
+            CarExchangeStorageLib.IExchangeStorage storage = exchange[0];
+
+            if (!WriteBlock(storage, flash, 0xA0000000, 0xA0007FFF, 0xA0007FFF, flash, 0x00000000, 0xF0, true, false, 15000, 15000))
+                return false;
+
+            if (!WriteBlock(storage, flash, 0xA0040000, 0xA00FFFFF, 0xA00FFFFF, flash, 0x00040000, 0xF0, true, false, 15000, 15000))
+                return false;
+
+            if (!WriteBlock(storage, flash, 0xA0020000, 0xA003FFFF, 0xA003FFFF, flash, 0x00020000, 0xF0, true, false, 15000, 15000))
+                return false;
+
+            return true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private bool GenerateWriteSequence_UAZ_ME_E3(ref List<CarExchangeStorageLib.IExchangeStorage> exchange, byte[] flash)
+        {
+            exchange.Add(new CoExchangeStorage());
+
+            CarExchangeStorageLib.IExchangeStorage storage = exchange[0];
+
+            if (!WriteBlock(storage, flash, 0xA0008000, 0xA0013FFF, 0xA0012FFF, flash, 0x00008000, 0xF0, true, true, 15000, 15000))
+                return false;
+
+            if (!WriteBlock(storage, flash, 0xA0040000, 0xA00FFFFF, 0xA00FFFFF, flash, 0x00040000, 0xF0, true, true, 15000, 15000))
+                return false;
+
+            if (!WriteBlock(storage, flash, 0xA0000000, 0xA0007FFF, 0xA0007FFF, flash, 0x00000000, 0xF0, true, true, 15000, 15000))
+                return false;
+
+            if (!WriteBlock(storage, flash, 0xA0020000, 0xA003FFFF, 0xA003FFFF, flash, 0x00020000, 0xF0, true, true, 15000, 15000))
+                return false;
+
+            return true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private bool GenerateWriteSequence_UAZ_M_ME_E4(ref List<CarExchangeStorageLib.IExchangeStorage> exchange, byte[] flash)
+        {
+            exchange.Add(new CoExchangeStorage());
+            if (!WriteBlock(exchange[0], flash, 0xA0008000, 0xA0013FFF, 0xA0013FFF, flash, 0x00008000, 0xF0, true, false, 15000, 3000))
+                return false;
+
+            exchange.Add(new CoExchangeStorage());
+            if (!WriteBlock(exchange[1], flash, 0xA0000000, 0xA0007FFF, 0xA0007FFF, flash, 0x00000000, 0xF0, true, false, 15000, 3000))
+                return false;
+
+            exchange.Add(new CoExchangeStorage());
+            if (!WriteBlock(exchange[2], flash, 0xA0040000, 0xA00FFFFF, 0xA00FFFFF, flash, 0x00040000, 0xF0, true, false, 15000, 3000))
+                return false;
+
+            exchange.Add(new CoExchangeStorage());
+            if (!WriteBlock(exchange[3], flash, 0xA0020000, 0xA003FFFF, 0xA003FFFF, flash, 0x00020000, 0xF0, true, false, 15000, 3000))
+                return false;
+
+            return true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private bool WriteBlock(CarExchangeStorageLib.IExchangeStorage storage, byte[] flash, uint startAddress, uint endAddress, uint dataEndAddress, byte[] data, uint writeStartOffset, uint maxPacketSize, bool waitForECUToRespond, bool RequestDownload, double timeout1, double timeout2)
+        {
+            if (!EraseBlock(storage, startAddress, endAddress, timeout1))
+                return false;
+
+            if (!TransferBlock(storage, startAddress, dataEndAddress, flash, writeStartOffset, maxPacketSize))
+                return false;
+
+            if (waitForECUToRespond && !VerifyWrittenBlock(storage, startAddress, dataEndAddress, flash, writeStartOffset, RequestDownload, timeout2))
+                return false;
+
+            return true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private bool EraseBlock(CarExchangeStorageLib.IExchangeStorage storage, uint startAddress, uint endAddress, double timeout)
+        {
+            if (!IsInFlashRange(startAddress, endAddress))
+                return false;
+
+            byte[] eraseRequest = { 2, GetByte(startAddress, 2), GetByte(startAddress, 1), GetByte(startAddress, 0),
+                                       GetByte(endAddress, 2), GetByte(endAddress, 1), GetByte(endAddress, 0) };
+            if (!AddExchange(storage, 49, eraseRequest, new byte[] { 2 }, true))
+                return false;
+
+            CarExchangeStorageLib.IScriptableExchangeData eraseItem = (CarExchangeStorageLib.IScriptableExchangeData)GetExchangeItem(storage, GetItemCount(storage) - 1);
+            SetScriptEvent(eraseItem, ResourceStrings.StringTable.Get(4774), ConcatStrings(ResourceStrings.StringTable.Get(6864), (object)timeout, ResourceStrings.StringTable.Get(5480)));
+            SetScriptEvent(eraseItem, ResourceStrings.StringTable.Get(4426), ResourceStrings.StringTable.Get(12192));
+
+            if (!AddExchange(storage, 51, new byte[] { 2 }, new byte[] { 2 }, true))
+                return false;
+
+            CarExchangeStorageLib.IScriptableExchangeData resultItem = (CarExchangeStorageLib.IScriptableExchangeData)GetExchangeItem(storage, GetItemCount(storage) - 1);
+            SetScriptEvent(resultItem, ResourceStrings.StringTable.Get(4508), ResourceStrings.StringTable.Get(12226));
+
+            return true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private bool TransferBlock(CarExchangeStorageLib.IExchangeStorage storage, uint startAddress, uint dataEndAddress, byte[] flash, uint writeStartOffset, uint maxPacketSize)
+        {
+            uint sizeToWrite = dataEndAddress - startAddress + 1;
+
+            if (!IsInFlashRange(startAddress, startAddress + sizeToWrite))
+                return false;
+
+            if (maxPacketSize == 0)
+                return false;
+
+            if (maxPacketSize > 254)
+                return false;
+
+            byte[] header = new byte[7];
+            header[0] = GetByte(startAddress, 2);
+            header[1] = GetByte(startAddress, 1);
+            header[2] = GetByte(startAddress, 0);
+            header[4] = GetByte(sizeToWrite, 2);
+            header[5] = GetByte(sizeToWrite, 1);
+            header[6] = GetByte(sizeToWrite, 0);
+
+            if (!AddExchange(storage, 52, header, new byte[] { 254 }, false))
+                return false;
+
+            int written = 0;
+            while (written < sizeToWrite)
+            {
+                uint packetSize = (uint)(sizeToWrite - written);
+                if (packetSize > maxPacketSize)
+                    packetSize = maxPacketSize;
+
+                byte[] fileToSend = new byte[packetSize];
+                System.Array.Copy(flash, written + writeStartOffset, fileToSend, 0L, packetSize);
+
+                if (!AddExchange(storage, 54, fileToSend, new byte[0], false))
+                    return false;
+
+                written += (int)packetSize;
+            }
+
+            if (!AddExchange(storage, 55, new byte[0], new byte[0], false))
+                return false;
+
+            return true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private bool ResetEcu(CarExchangeStorageLib.IExchangeStorage storage)
+        {
+            byte[] FinishedMessage = { 1 };
+            byte[] FinishedResponse = { 1 };
+
+            if (!AddExchange(storage, 17, FinishedMessage, FinishedResponse, false))
+                return false;
+
+            if (!AddExchange(storage, 130, new byte[0], null, false))
+                return false;
+
+            return true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private bool AddExchange(CarExchangeStorageLib.IExchangeStorage storage, byte messageID, byte[] Data, byte[] Data2, bool addScriptable)
+        {
+            if (addScriptable)
+            {
+                CarExchangeStorageLib.CoScriptableExchangeData csed = new CarExchangeStorageLib.CoScriptableExchangeData();
+                SetExchangeData(csed, DataFormatter(messageID, Data, Data2));
+                AddExchangeItem(storage, csed);
+            }
+            else
+            {
+                AddExchangeItem(storage, DataFormatter(messageID, Data, Data2));
+            }
+
+            return true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private CarExchangeStorageLib.IExchangeData DataFormatter(byte messageID, byte[] Data, byte[] Data2)
+        {
+            CarExchangeStorageLib.CoExchangeData exchangeData = new CarExchangeStorageLib.CoExchangeData();
+
+            CarExchangeStorageLib.CoKWP2000Packet request = new CarExchangeStorageLib.CoKWP2000Packet();
+            
+            request.KWP2000Type = CarExchangeStorageLib.KWP2000Packet_PacketType.KWP2000Packet_PacketType_Request;
+            request.SID = messageID;
+            
+            if (Data != null)
+            {
+                request.data = Data;
+                exchangeData.Request = request;
+            }
+
+            if (Data2 != null)
+            {
+                CarExchangeStorageLib.CoKWP2000Packet response = (CarExchangeStorageLib.CoKWP2000Packet)request.CreateEmptyPositiveResponse();
+
+                response.data = Data2;
+
+                exchangeData.Response = response;
+            }
+            
+            return exchangeData;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private bool IsInFlashRange(uint startAddress, uint endAddress)
+        {
+            if (startAddress <= endAddress
+                && startAddress >= 0xA0000000
+                && endAddress >= 0xA0000000
+                && startAddress <= 0xA0FFFFFF
+                && endAddress <= 0xA0FFFFFF)
+            {
+                return true;
+            }
+
+            WriteTrace(ResourceStrings.StringTable.Get(7344));
+            return false;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void InitializeBootstrap()
+        {
+            Bootstrap.DiagnosticLog.Initialize();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void RaiseErrorEvent(
+            Object e,
+            Object o)
+        {
+            ((ML2Mini.ECUHelper)e).FireOnError(
+                (ML2Mini.ErrorEventArgs)o);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool AlwaysFalse()
+        {
+            return false;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static /*System.Resources.ResourceManager*/object GetProtocolResource()
+        {
+            return ML2Mini.Properties.Resources.GetProtocolDefinition();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static /*CarAPILib.IPrioritySender*/object GetPrioritySender(
+            object e)
+        {
+            return ((CarAPILib.IProtocolManager)e).PrioritySender;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static /*CarAPILib.IConnectionControl*/object GetConnectionControl(
+            object e)
+        {
+            return ((CarAPILib.IPrioritySender)e).ConnectionControl;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static /*CarAPILib.IExchange*/object GetExchange(
+            object e)
+        {
+            return ((CarAPILib.IConnectionControl)e).Exchange;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static /*CarAPILib.ISequenceExecutor*/object GetSequenceExecutor(
+            object e)
+        {
+            return ((CarAPILib.IExchange)e).SequenceExecutor;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static /*ScriptAPILib.IScriptHost*/object GetScriptHost(
+            object e)
+        {
+            return ((CarAPILib.ISequenceExecutor)e).ScriptHost;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static /*System.Object*/object EvaluateScript(
+            /*ScriptAPILib.IScriptHost*/object e,
+            /*System.String*/object o,
+            /*System.Double*/double @as)
+        {
+            return ((ScriptAPILib.IScriptHost)e).Evaluate((string)o, @as);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static /*System.UInt32*/uint GetItemCount(
+            /*CarExchangeStorageLib.IExchangeStorage*/object e)
+        {
+            return ((CarExchangeStorageLib.IExchangeStorage)e).count;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static /*CarExchangeStorageLib.IExchangeData*/object GetExchangeItem(
+            /*CarExchangeStorageLib.IExchangeStorage*/object e,
+            /*System.UInt32*/uint o)
+        {
+            return ((CarExchangeStorageLib.IExchangeStorage)e).get_Items(o);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static /*System.String*/object ConcatStrings(
+            /*System.Object*/object e,
+            /*System.Object*/object o,
+            /*System.Object*/object @as)
+        {
+            return string.Concat(e, o, @as);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetScriptEvent(
+            /*CarExchangeStorageLib.IScriptableExchangeData*/object e,
+            /*System.String*/object o,
+            /*System.String*/object @as)
+        {
+            ((CarExchangeStorageLib.IScriptableExchangeData)e).SetScriptEventByName((string)o, (string)@as);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void CopyArrayData(
+            /*System.Array*/object e,
+            /*System.Int64*/long o,
+            /*System.Array*/object @as,
+            /*System.Int64*/long bb,
+            /*System.Int64*/long bc)
+        {
+            System.Array.Copy(
+                (System.Array)e,
+                o,
+                (System.Array)@as,
+                bb,
+                bc);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static /*System.Object*/object GetExchangeData(
+            /*CarExchangeStorageLib.IScriptableExchangeData*/object e)
+        {
+            return ((CarExchangeStorageLib.IScriptableExchangeData)e).exchangeData;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static /*CarExchangeStorageLib.IPacket*/object GetResponse(
+            /*CarExchangeStorageLib.IExchangeData*/object e)
+        {
+            return ((CarAPILib.IGeneralExchangeData)e).response;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetDataVerificationMask(
+            /*CarExchangeStorageLib.IKWP2000Packet*/object e,
+            /*CarExchangeStorageLib.IOption*/object o)
+        {
+            ((CarAPILib.IKWP2000Packet)e).IsEqualOption_DataVerificationMask = o;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void AddExchangeItem(
+            /*CarExchangeStorageLib.IExchangeStorage*/object e,
+            /*CarExchangeStorageLib.IExchangeData*/object o)
+        {
+            ((CarExchangeStorageLib.IExchangeStorage)e).AddItem(
+                (CarExchangeStorageLib.IExchangeData)o);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetExchangeData(
+            /*CarExchangeStorageLib.CoScriptableExchangeData*/object e,
+            /*CarExchangeStorageLib.IExchangeData*/object o)
+        {
+            ((CarExchangeStorageLib.IScriptableExchangeData)e).exchangeData =
+                (CarExchangeStorageLib.IExchangeData)o;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetPacketType(
+            /*CarExchangeStorageLib.IKWP2000Packet*/object e,
+            CarExchangeStorageLib.KWP2000Packet_PacketType o)
+        {
+            ((CarExchangeStorageLib.IKWP2000Packet)e).KWP2000Type = o;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetServiceId(
+            /*CarExchangeStorageLib.IKWP2000Packet*/object e,
+            /*System.Byte*/byte o)
+        {
+            ((CarExchangeStorageLib.IKWP2000Packet)e).SID = o;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetPacketData(
+            /*CarExchangeStorageLib.IKWP2000Packet*/object e,
+            /*System.Object*/object o)
+        {
+            ((CarExchangeStorageLib.IKWP2000Packet)e).data = o;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetRequest(
+            /*CarExchangeStorageLib.IGeneralExchangeData*/object e,
+            /*CarExchangeStorageLib.IPacket*/object o)
+        {
+            ((CarExchangeStorageLib.IGeneralExchangeData)e).Request = (CarExchangeStorageLib.IPacket)o;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static /*CarExchangeStorageLib.IPacket*/object CreateEmptyPositiveResponse2(
+            /*CarExchangeStorageLib.IKWP2000Packet*/object e)
+        {
+            return ((CarExchangeStorageLib.IKWP2000Packet)e).CreateEmptyPositiveResponse();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetResponse(
+            /*CarExchangeStorageLib.IGeneralExchangeData*/object e,
+            /*CarExchangeStorageLib.IPacket*/object o)
+        {
+            ((CarExchangeStorageLib.IGeneralExchangeData)e).Response = (CarExchangeStorageLib.IPacket)o;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void WriteTrace(
+            object e)
+        {
+            System.Diagnostics.Trace.WriteLine((string)e);
+        }
+    }
+}

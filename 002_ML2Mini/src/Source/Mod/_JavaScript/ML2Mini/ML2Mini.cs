@@ -1,0 +1,84 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+
+namespace ML2Mini {
+    public partial class ML2Mini : Form {
+
+        private void RefreshView(bool show) {
+            if (!show)
+            {
+                HelpBrowser.Visible = false;
+                Size = new Size(300, 165);
+                siteLinkLabel.Text = ResourceStrings.StringTable.Get(18154);
+                return;
+            }
+            HelpBrowser.Visible = true;
+
+            var screen = SystemInformation.WorkingArea;
+            var height = screen.Height - 50;
+            Size = new System.Drawing
+                .Size(700, 800 < height ? 800 : height);
+            if (webSelector.SelectedItem != null)
+                NavigateToItem((ComboBoxItem)webSelector.SelectedItem);
+            ExportEntries();
+            siteLinkLabel.Text = ResourceStrings.StringTable.Get(18116);
+        }
+
+        private void NavigateToItem(ComboBoxItem item) {
+            if (!HelpBrowser.Visible) return;
+
+            var path = string.Format(
+                ResourceStrings.StringTable.Get(18178),
+                Path.Combine(
+                    Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),
+                    ResourceStrings.StringTable.Get(18210)),
+                item.Text
+            );
+            if (HelpBrowser.Url == null || HelpBrowser.Url.ToString() != path) {
+                HelpBrowser.Navigate(path);
+                while (HelpBrowser.ReadyState != WebBrowserReadyState.Complete)
+                    Application.DoEvents();
+            }
+        }
+
+        private void SetFormField(string value) {
+            if (HelpBrowser.Document == null) return;
+            var element = HelpBrowser.Document.GetElementById(
+                ResourceStrings.StringTable.Get(18308));
+            if (element != null) {
+                element.InnerText = value;
+            }
+        }
+
+        private void OnPageChosen(object s) {
+            Properties.Settings.Default.Web = (int)((ComboBoxItem)s).Id;
+            Properties.Settings.Default.Save();
+        }
+
+        private void SyncSelectedItem() {
+            int index = Properties.Settings.Default.Web;
+            foreach (ComboBoxItem item in webSelector.Items) {
+                if ((int)item.Id == index) {
+                    webSelector.SelectedItem = item;
+                    break;
+                }
+            }
+        }
+
+        private void UpdateApplyTime(object s,EventArgs e) {
+            TimeSpan ts = loadStopwatch.Elapsed;
+            elapsedLabel.Text = string.Format("{0:00}:{1:00}:{2:00}",
+                ts.Hours, ts.Minutes, ts.Seconds);
+        }
+
+        protected override void Dispose(bool disposing) {
+            if (disposing && components != null) {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+    }
+}

@@ -1,0 +1,225 @@
+namespace ML2Mini
+{
+	using System;
+	using System.Drawing;
+	using System.Threading;
+	using System.Windows.Forms;
+	using System.Collections.Generic;
+    using System.Runtime.CompilerServices;
+
+	public partial class ML2Mini : System.Windows.Forms.Form
+	{
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void InitializeComponent()
+        {
+            this.components = new System.ComponentModel.Container();
+            this.BrowseButton = new System.Windows.Forms.Button();
+            this.statusLabel = new System.Windows.Forms.Label();
+            this.progressBar = new System.Windows.Forms.ProgressBar();
+            this.WriteButton = new System.Windows.Forms.Button();
+            this.OpenDialog = new System.Windows.Forms.OpenFileDialog();
+            this.FunctionComboBox = new System.Windows.Forms.ComboBox();
+            this.titleLabel = new System.Windows.Forms.Label();
+            this.detailLabel = new System.Windows.Forms.Label();
+            this.autoDetectCheckBox = new System.Windows.Forms.CheckBox();
+            this.helpLinkLabel = new System.Windows.Forms.LinkLabel();
+            this.HelpBrowser = new System.Windows.Forms.WebBrowser();
+            this.siteLinkLabel = new System.Windows.Forms.LinkLabel();
+            this.ReadButton = new System.Windows.Forms.Button();
+            this.SaveDialog = new System.Windows.Forms.SaveFileDialog();
+            this.elapsedLabel = new System.Windows.Forms.Label();
+            this.pollTimer = new System.Windows.Forms.Timer(this.components);
+            this.UtilitiesButton = new System.Windows.Forms.Button();
+            this.SuspendLayout();
+            // 
+            // BrowseButton
+            // 
+            this.BrowseButton.Location = new System.Drawing.Point(12, 46);
+            this.BrowseButton.Name = ResourceStrings.StringTable.JgXpkBBDV0(18366);
+            this.BrowseButton.Size = new System.Drawing.Size(78, 23);
+            this.BrowseButton.TabIndex = 1;
+            this.BrowseButton.Text = ResourceStrings.StringTable.JgXpkBBDV0(18402);
+            this.BrowseButton.UseVisualStyleBackColor = true;
+            this.BrowseButton.Click += new System.EventHandler(this.OnConnectClick);
+            // 
+            // statusLabel
+            // 
+            this.statusLabel.AutoSize = true;
+            this.statusLabel.Location = new System.Drawing.Point(202, 51);
+            this.statusLabel.Name = ResourceStrings.StringTable.JgXpkBBDV0(18430);
+            this.statusLabel.Size = new System.Drawing.Size(63, 13);
+            this.statusLabel.TabIndex = 4;
+            this.statusLabel.Text = ResourceStrings.StringTable.JgXpkBBDV0(17460);
+            // 
+            // progressBar
+            // 
+            this.progressBar.Location = new System.Drawing.Point(96, 46);
+            this.progressBar.Name = ResourceStrings.StringTable.JgXpkBBDV0(18470);
+            this.progressBar.Size = new System.Drawing.Size(100, 23);
+            this.progressBar.TabIndex = 3;
+            // 
+            // WriteButton
+            // 
+            this.WriteButton.Location = new System.Drawing.Point(83, 80);
+            this.WriteButton.Name = ResourceStrings.StringTable.JgXpkBBDV0(18526);
+            this.WriteButton.Size = new System.Drawing.Size(65, 23);
+            this.WriteButton.TabIndex = 2;
+            this.WriteButton.Text = ResourceStrings.StringTable.JgXpkBBDV0(18562);
+            this.WriteButton.UseVisualStyleBackColor = true;
+            this.WriteButton.Click += new System.EventHandler(this.HandleWriteClick);
+            // 
+            // OpenDialog
+            // 
+            this.OpenDialog.DefaultExt = ResourceStrings.StringTable.JgXpkBBDV0(18578);
+            this.OpenDialog.Filter = ResourceStrings.StringTable.JgXpkBBDV0(18588);
+            // 
+            // FunctionComboBox
+            // 
+            this.FunctionComboBox.BackColor = System.Drawing.SystemColors.Window;
+            this.FunctionComboBox.DrawMode = System.Windows.Forms.DrawMode.OwnerDrawFixed;
+            this.FunctionComboBox.ForeColor = System.Drawing.SystemColors.WindowText;
+            this.FunctionComboBox.FormattingEnabled = true;
+            this.FunctionComboBox.ItemHeight = 13;
+            this.FunctionComboBox.Items.AddRange(new object[] {
+            ResourceStrings.StringTable.JgXpkBBDV0(18720),
+            ResourceStrings.StringTable.JgXpkBBDV0(18752),
+            ResourceStrings.StringTable.JgXpkBBDV0(18788),
+            ResourceStrings.StringTable.JgXpkBBDV0(18826)});
+            this.FunctionComboBox.Location = new System.Drawing.Point(96, 12);
+            this.FunctionComboBox.Name = ResourceStrings.StringTable.JgXpkBBDV0(18868);
+            this.FunctionComboBox.Size = new System.Drawing.Size(169, 19);
+            this.FunctionComboBox.TabIndex = 0;
+            this.FunctionComboBox.DrawItem += new System.Windows.Forms.DrawItemEventHandler(this.HandleDrawItem);
+            this.FunctionComboBox.SelectedIndexChanged += new System.EventHandler(this.HandleFunctionChanged);
+            this.FunctionComboBox.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.HandleKeyPress);
+            this.FunctionComboBox.SelectionChangeCommitted += new System.EventHandler(this.HandleInvokeAction);
+            // 
+            // titleLabel
+            // 
+            this.titleLabel.AutoSize = true;
+            this.titleLabel.Location = new System.Drawing.Point(36, 20);
+            this.titleLabel.Name = ResourceStrings.StringTable.JgXpkBBDV0(18902);
+            this.titleLabel.Size = new System.Drawing.Size(54, 13);
+            this.titleLabel.TabIndex = 5;
+            this.titleLabel.Text = ResourceStrings.StringTable.JgXpkBBDV0(18918);
+            // 
+            // detailLabel
+            // 
+            this.detailLabel.AutoSize = true;
+            this.detailLabel.Location = new System.Drawing.Point(203, 64);
+            this.detailLabel.Name = ResourceStrings.StringTable.JgXpkBBDV0(18938);
+            this.detailLabel.Size = new System.Drawing.Size(0, 13);
+            this.detailLabel.TabIndex = 6;
+            // 
+            // autoDetectCheckBox
+            // 
+            this.autoDetectCheckBox.AutoSize = true;
+            this.autoDetectCheckBox.Location = new System.Drawing.Point(12, 113);
+            this.autoDetectCheckBox.Name = ResourceStrings.StringTable.JgXpkBBDV0(18976);
+            this.autoDetectCheckBox.Size = new System.Drawing.Size(89, 17);
+            this.autoDetectCheckBox.TabIndex = 7;
+            this.autoDetectCheckBox.Text = ResourceStrings.StringTable.JgXpkBBDV0(19010);
+            this.autoDetectCheckBox.UseVisualStyleBackColor = true;
+            this.autoDetectCheckBox.CheckedChanged += new System.EventHandler(this.HandleCheckChanged);
+            // 
+            // helpLinkLabel
+            // 
+            this.helpLinkLabel.AutoSize = true;
+            this.helpLinkLabel.Location = new System.Drawing.Point(166, 113);
+            this.helpLinkLabel.Name = ResourceStrings.StringTable.JgXpkBBDV0(19036);
+            this.helpLinkLabel.Size = new System.Drawing.Size(44, 13);
+            this.helpLinkLabel.TabIndex = 8;
+            this.helpLinkLabel.TabStop = true;
+            this.helpLinkLabel.Text = ResourceStrings.StringTable.JgXpkBBDV0(19074);
+            this.helpLinkLabel.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.HandleLinkClicked);
+            // 
+            // HelpBrowser
+            // 
+            this.HelpBrowser.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
+            | System.Windows.Forms.AnchorStyles.Left)
+            | System.Windows.Forms.AnchorStyles.Right)));
+            this.HelpBrowser.Location = new System.Drawing.Point(12, 136);
+            this.HelpBrowser.MinimumSize = new System.Drawing.Size(20, 20);
+            this.HelpBrowser.Name = ResourceStrings.StringTable.JgXpkBBDV0(19090);
+            this.HelpBrowser.Size = new System.Drawing.Size(689, 623);
+            this.HelpBrowser.TabIndex = 9;
+            this.HelpBrowser.WebBrowserShortcutsEnabled = false;
+            // 
+            // siteLinkLabel
+            // 
+            this.siteLinkLabel.AutoSize = true;
+            this.siteLinkLabel.Location = new System.Drawing.Point(216, 113);
+            this.siteLinkLabel.Name = ResourceStrings.StringTable.JgXpkBBDV0(19122);
+            this.siteLinkLabel.Size = new System.Drawing.Size(73, 13);
+            this.siteLinkLabel.TabIndex = 10;
+            this.siteLinkLabel.TabStop = true;
+            this.siteLinkLabel.Text = ResourceStrings.StringTable.JgXpkBBDV0(18154);
+            this.siteLinkLabel.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.HandleHelpLinkClicked);
+            // 
+            // ReadButton
+            // 
+            this.ReadButton.Location = new System.Drawing.Point(12, 80);
+            this.ReadButton.Name = ResourceStrings.StringTable.JgXpkBBDV0(19152);
+            this.ReadButton.Size = new System.Drawing.Size(65, 23);
+            this.ReadButton.TabIndex = 11;
+            this.ReadButton.Text = ResourceStrings.StringTable.JgXpkBBDV0(19186);
+            this.ReadButton.UseVisualStyleBackColor = true;
+            this.ReadButton.Click += new System.EventHandler(this.HandleReadClick);
+            // 
+            // SaveDialog
+            // 
+            this.SaveDialog.DefaultExt = ResourceStrings.StringTable.JgXpkBBDV0(18578);
+            this.SaveDialog.Filter = ResourceStrings.StringTable.JgXpkBBDV0(19202);
+            // 
+            // elapsedLabel
+            // 
+            this.elapsedLabel.AutoSize = true;
+            this.elapsedLabel.Location = new System.Drawing.Point(234, 85);
+            this.elapsedLabel.Name = ResourceStrings.StringTable.JgXpkBBDV0(19296);
+            this.elapsedLabel.Size = new System.Drawing.Size(0, 13);
+            this.elapsedLabel.TabIndex = 12;
+            // 
+            // pollTimer
+            // 
+            this.pollTimer.Interval = 10;
+            this.pollTimer.Tick += new System.EventHandler(this.HandlePollTick);
+            // 
+            // UtilitiesButton
+            // 
+            this.UtilitiesButton.Location = new System.Drawing.Point(154, 80);
+            this.UtilitiesButton.Name = ResourceStrings.StringTable.JgXpkBBDV0(19328);
+            this.UtilitiesButton.Size = new System.Drawing.Size(65, 23);
+            this.UtilitiesButton.TabIndex = 13;
+            this.UtilitiesButton.Text = ResourceStrings.StringTable.JgXpkBBDV0(19362);
+            this.UtilitiesButton.UseVisualStyleBackColor = true;
+            this.UtilitiesButton.Click += new System.EventHandler(this.HandleUtilitiesClick);
+            // 
+            // ML2Mini
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6f, 13f);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(713, 771);
+            this.Controls.Add(this.UtilitiesButton);
+            this.Controls.Add(this.elapsedLabel);
+            this.Controls.Add(this.ReadButton);
+            this.Controls.Add(this.siteLinkLabel);
+            this.Controls.Add(this.HelpBrowser);
+            this.Controls.Add(this.helpLinkLabel);
+            this.Controls.Add(this.autoDetectCheckBox);
+            this.Controls.Add(this.detailLabel);
+            this.Controls.Add(this.titleLabel);
+            this.Controls.Add(this.FunctionComboBox);
+            this.Controls.Add(this.WriteButton);
+            this.Controls.Add(this.progressBar);
+            this.Controls.Add(this.statusLabel);
+            this.Controls.Add(this.BrowseButton);
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+            this.MaximizeBox = false;
+            this.MinimizeBox = false;
+            this.Name = ResourceStrings.StringTable.JgXpkBBDV0(19380);
+            this.Text = ResourceStrings.StringTable.JgXpkBBDV0(19380);
+            this.ResumeLayout(false);
+            this.PerformLayout();
+        }
+    }
+}

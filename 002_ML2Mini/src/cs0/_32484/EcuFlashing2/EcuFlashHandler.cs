@@ -1,0 +1,288 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using ML2Mini;
+using System.IO;
+using CarExchangeStorageLib;
+using PackageArchive;
+using ML2Mini.Properties;
+using App.Caching;
+using AddressRanges;
+using ScriptEvents;
+using ResourceStrings;
+using System.Runtime.CompilerServices;
+
+namespace EcuFlashing2
+{
+    class EcuFlashHandler : ECUHelper
+    {
+        StorageChecker _storageChecker;
+        PageCache _api;
+        uint _fullStart;
+        uint _fullLength;
+        uint _firstPartStart;
+        uint _firstPartLength;
+        uint _secondPartStart;
+        uint _secondPartLength;
+
+        public override ECUFunctions[] ecuFunctions
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get { return new ECUFunctions[] { ECUFunctions.Read, ECUFunctions.Write }; }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override string GetProtocolData()
+        {
+            return (string)Resources.xFJrdctvU();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override bool OnECUConnected(out string errorMsg)
+        {
+            errorMsg = null;
+            if (api == null)
+                return false;
+
+            if (_api == null)
+            {
+                _api = new PageCache();
+                _api.AddPage(StringTable.JgXpkBBDV0(64));
+                _api.Configure(StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(78), true, true, StringTable.JgXpkBBDV0(92));
+                _api.ReserveAppend(StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(104), _fullStart, _fullLength, 0);
+                _api.Configure(StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(116), StringTable.JgXpkBBDV0(144), true, true, StringTable.JgXpkBBDV0(170));
+                _api.ReserveAppend(StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(116), StringTable.JgXpkBBDV0(194), _firstPartStart, _firstPartLength, 0);
+                _api.ReserveAppend(StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(116), StringTable.JgXpkBBDV0(208), _secondPartStart, _secondPartLength, 0x8000);
+            }
+
+            return true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override bool GenerateReadSequence(ref List<IExchangeStorage> container, object param)
+        {
+            if (container == null)
+                return false;
+
+            _api.SetFlagsForAll(true, true);
+
+            bool hasUtilities = false;
+            uint[] array2Param = null;
+            string[] names = _api.ListNames(ref hasUtilities, ref array2Param);
+            uint[] utilityParam = new uint[] { 0x46, 0x1E };
+            uint[] pollingParam = new uint[] { 0x64 };
+            uint[] checkParam = hasUtilities ? utilityParam : pollingParam;
+
+            ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
+            string result = (string)utilities.ShowCheckList(StringTable.JgXpkBBDV0(222), StringTable.JgXpkBBDV0(268),
+                            checkParam, names, array2Param, true, StringTable.JgXpkBBDV0(348));
+            if (string.IsNullOrEmpty(result))
+                return true;
+
+            _api.RetainKeys(result.Split('|'));
+            return BuildReadSequence(ref container, _api, (string)param, StringTable.JgXpkBBDV0(64), 4096);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        bool BuildReadSequence(ref List<IExchangeStorage> exchangeData, PageCache cache, string filename,
+                                    string device, uint maxBlockLen)
+        {
+            RangeMerger ranges = null;
+            List<ArchiveIndex.PackageEntry> packages = null;
+            IExchangeStorage exData;
+
+            cache.GetPageDetails(device, filename, out ranges, out packages);
+            if (ranges.Ranges.Count <= 0 && packages.Count <= 0)
+                return true;
+
+            exData = new CoExchangeStorageClass();
+            exchangeData.Add(exData);
+            if (!_storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(354)))
+                return false;
+
+            if (ranges.Ranges.Count > 0)
+            {
+                if (!_storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(414) + device + StringTable.JgXpkBBDV0(450)))
+                    return false;
+
+                foreach (RangeMerger.RangeSegment range in ranges.Ranges)
+                {
+                    uint offset = 0;
+                    while (offset < range.Length)
+                    {
+                        uint address = range.Start + offset;
+                        uint blockLen = range.Length - offset >= maxBlockLen ? maxBlockLen : range.Length - offset;
+                        if (!_storageChecker.JnqVQ3ffVE(exData, string.Format(StringTable.JgXpkBBDV0(476) + device + StringTable.JgXpkBBDV0(508), address, blockLen)))
+                            return false;
+                        offset += blockLen;
+                    }
+                }
+            }
+
+            if (packages.Count > 0)
+            {
+                foreach (ArchiveIndex.PackageEntry package in packages)
+                {
+                    string segmentList = StringTable.JgXpkBBDV0(598);
+                    int index = 0;
+                    foreach (ArchiveIndex.Segment segment in package.Segments.Values)
+                    {
+                        segmentList = segmentList + string.Format(StringTable.JgXpkBBDV0(976), index, segment.Offset, segment.Length, segment.Checksum);
+                        index++;
+                    }
+
+                    if (!_storageChecker.JnqVQ3ffVE(exData, segmentList
+                            + string.Format(StringTable.JgXpkBBDV0(414) + device + StringTable.JgXpkBBDV0(1182), new object[0])
+                            + package.OutputPath.Replace(StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518))
+                            + StringTable.JgXpkBBDV0(1526)))
+                        return false;
+                }
+            }
+
+            return _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(1580));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override bool GenerateWriteSequence(ref List<IExchangeStorage> container, byte[] data, object param)
+        {
+            if (container == null)
+                return false;
+
+            long fileLength = new FileInfo((string)param).Length;
+            _api.SetFlagsForAll(false, false);
+            if (fileLength == _fullLength)
+            {
+                _api.SetFlags(StringTable.JgXpkBBDV0(64), true, true);
+            }
+            else if (fileLength == _firstPartLength + _secondPartLength)
+            {
+                _api.SetFlags(StringTable.JgXpkBBDV0(116), true, true);
+            }
+            else
+            {
+                MessageBox.Show(string.Format(StringTable.JgXpkBBDV0(1664), _fullLength, _firstPartLength + _secondPartLength));
+                return false;
+            }
+
+            bool hasUtilities = false;
+            uint[] array2Param = null;
+            string[] names = _api.ListNames(ref hasUtilities, ref array2Param);
+            uint[] utilityParam = new uint[] { 0x46, 0x1E };
+            uint[] pollingParam = new uint[] { 0x64 };
+            uint[] checkParam = hasUtilities ? utilityParam : pollingParam;
+
+            ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
+            string result = (string)utilities.ShowCheckList(StringTable.JgXpkBBDV0(1832), StringTable.JgXpkBBDV0(1878),
+                            checkParam, names, array2Param, true, StringTable.JgXpkBBDV0(348));
+            if (string.IsNullOrEmpty(result))
+                return true;
+
+            _api.RetainKeys(result.Split('|'));
+            return BuildWriteSequence(ref container, _api, (string)param, StringTable.JgXpkBBDV0(64), 0x8000, 4096);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        bool BuildWriteSequence(ref List<IExchangeStorage> exchangeData, PageCache cache, string filename,
+                                    string device, uint primaryBlockLen, uint secondaryBlockLen)
+        {
+            RangeMerger ranges = null;
+            List<ArchiveIndex.PackageEntry> packages = null;
+            IExchangeStorage exData;
+
+            cache.GetPageDetails(device, filename, out ranges, out packages);
+            if (ranges.Ranges.Count <= 0 && packages.Count <= 0)
+                return true;
+
+            exData = new CoExchangeStorageClass();
+            exchangeData.Add(exData);
+            if (!_storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(354)))
+                return false;
+
+            if (packages.Count > 0)
+            {
+                if (!_storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(414) + device + StringTable.JgXpkBBDV0(450)))
+                    return false;
+
+                foreach (ArchiveIndex.PackageEntry package in packages)
+                {
+                    foreach (ArchiveIndex.Segment segment in package.Segments.Values)
+                    {
+                        if (!_storageChecker.JnqVQ3ffVE(exData, string.Format(StringTable.JgXpkBBDV0(414) + device + StringTable.JgXpkBBDV0(1960),
+                                package.SourcePath.Replace(StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)),
+                                segment.Checksum, segment.Length, segment.Offset)))
+                            return false;
+                    }
+                }
+            }
+
+            if (!_storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(2136)))
+                return false;
+
+            if (ranges.Ranges.Count > 0)
+            {
+                foreach (RangeMerger.RangeSegment range in ranges.Ranges)
+                {
+                    if (range.Start == 0xA0000000 && range.Length == 0x180000)
+                    {
+                        if (!AppendProtectedRegionSteps(exData))
+                            return false;
+                    }
+                    else if (primaryBlockLen > 0)
+                    {
+                        uint offset = 0;
+                        while (offset < range.Length)
+                        {
+                            uint address = range.Start + offset;
+                            uint blockLen = range.Length - offset >= primaryBlockLen ? primaryBlockLen : range.Length - offset;
+                            if (!_storageChecker.JnqVQ3ffVE(exData, string.Format(StringTable.JgXpkBBDV0(2300) + device + StringTable.JgXpkBBDV0(508), address, blockLen)))
+                                return false;
+                            offset += blockLen;
+                        }
+                    }
+
+                    uint secondaryOffset = 0;
+                    while (secondaryOffset < range.Length)
+                    {
+                        uint address = range.Start + secondaryOffset;
+                        uint blockLen = range.Length - secondaryOffset >= secondaryBlockLen ? secondaryBlockLen : range.Length - secondaryOffset;
+                        if (!_storageChecker.JnqVQ3ffVE(exData, string.Format(StringTable.JgXpkBBDV0(2334) + device + StringTable.JgXpkBBDV0(508), address, blockLen)))
+                            return false;
+                        secondaryOffset += blockLen;
+                    }
+                }
+            }
+
+            return _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(1580));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private bool AppendProtectedRegionSteps(IExchangeStorage exData)
+        {
+            return _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(2368))
+                && _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(2506))
+                && _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(2644))
+                && _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(2782))
+                && _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(2920))
+                && _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(3058))
+                && _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(3196))
+                && _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(3334));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override bool GenerateUtilitiesSequence(ref List<IExchangeStorage> container, object param)
+        {
+            if (container == null)
+                return false;
+
+            uint[] array2Param = null;
+            string[] checkItems = new string[] { StringTable.JgXpkBBDV0(3472) };
+            uint[] pollingParam = new uint[] { 0x64 };
+
+            ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
+            utilities.ShowCheckList(StringTable.JgXpkBBDV0(3546), StringTable.JgXpkBBDV0(3576),
+                            pollingParam, checkItems, array2Param, true, StringTable.JgXpkBBDV0(348));
+            return true;
+        }
+    }
+}

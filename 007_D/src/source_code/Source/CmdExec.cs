@@ -1,0 +1,877 @@
+using System;
+using System.Collections;
+using System.Linq;
+using System.Text;
+using System.Runtime.InteropServices;
+using ZenlaVio.Properties;
+using TaltaLia;
+using System.Threading;
+using PortAPILib;
+using System.Net.NetworkInformation;
+
+namespace ZenlaVio
+{
+    public class CmdExec
+    {
+        CoSiDevice m_confDevice;
+
+        public event EventHandler<EcxangeEventArgs> ExchangeEvent;
+        public event EventHandler<EcxangeReadEventArgs> EcxangeReadEvent;
+        public event EventHandler<EcxangeReadFinishedEventArgs> EcxangeReadFinishedEvent;
+
+        public class EcxangeEventArgs : EventArgs
+        {
+            public EcxangeEventArgs(IExchangeCommand cmd, byte[] response, int status)
+            {
+                Response = response;
+                Status = status;
+                CMD = cmd;
+            }
+
+            public int Status { get; set; }
+            public byte[] Response { get; set; }
+            public IExchangeCommand CMD { get; set; }
+        }
+
+        public class EcxangeReadEventArgs : EventArgs
+        {
+            public EcxangeReadEventArgs(byte[] data)
+            {
+                Data = data;
+            }
+
+            public byte[] Data { get; set; }
+        }
+
+        public class EcxangeReadFinishedEventArgs : EventArgs
+        {
+            public EcxangeReadFinishedEventArgs(byte[] data, bool status)
+            {
+                Data = data;
+                Verifyed = status;
+            }
+
+            public bool Verifyed { get; set; }
+            public byte[] Data { get; set; }
+        }
+
+        Thread m_workThread;
+
+        public void ReadAsync(string msinterface, bool verify = true)
+        {
+            m_workThread = new Thread(new ParameterizedThreadStart(m_ReadAsync));
+            m_workThread.Start(new ReadEventData(msinterface, verify));
+
+        }
+
+        public void WriteAsync(byte[] data, string msinterface)
+        {
+            m_workThread = new Thread(new ParameterizedThreadStart(m_WriteAsync));
+            m_workThread.Start(new WriteEventData(msinterface, data));
+        }
+
+        class ReadEventData
+        {
+            public ReadEventData(string o, bool r = true)
+            {
+                Interface = o;
+                Verify = r;
+            }
+
+            public object Interface;
+            public bool Verify;
+        }
+
+        void m_ReadAsync(object o)
+        {
+            ReadEventData r = o as ReadEventData;
+
+            lock (CmdExec.arrayInit)
+            {
+                if (r.Verify)
+                {
+                    byte[] arr = readArea(r.Interface as string, false);
+
+                    if (this.EcxangeReadFinishedEvent != null)
+                        this.EcxangeReadFinishedEvent(this, new EcxangeReadFinishedEventArgs(arr, VerifyReadArea(arr, r.Interface as string)));
+                }
+                else
+                {
+                    if (this.EcxangeReadEvent != null)
+                        this.EcxangeReadEvent(this, new EcxangeReadEventArgs(readArea(r.Interface as string, false)));
+                }
+            }
+        }
+
+        void m_WriteAsync(object o)
+        {
+            WriteEventData r = o as WriteEventData;
+
+            lock (CmdExec.arrayInit)
+            {
+                WriteArea(r.Data as byte[], r.Interface as string, false);
+            }
+        }
+
+        class WriteEventData
+        {
+            public WriteEventData(string o, byte[] r)
+            {
+                Interface = o;
+
+                Data = r;
+            }
+
+            public object Interface, Data;
+        }
+
+        public CoSiDevice Device { get { return m_confDevice; } set { m_confDevice = value; m_nResource = 1; } }
+
+        public EEPROM Eeprom { get { return _eeprom; } set { _eeprom = value; m_nResource = 1; } }
+
+        bool InitCoSiDevice()
+        {
+            try
+            {
+                m_confDevice.Open(Resources.Guid_MM, Resources.Guid_MM, false);
+
+                return m_confDevice.Connected;
+            }
+            catch
+            {
+                m_confDevice.Close();
+            }
+            return false;
+        }
+
+        void DeinitCoSiDevice()
+        {
+            m_confDevice.Close();
+        }
+
+        EEPROM _eeprom;
+        ushort m_nResource = 0;
+
+        public CmdExec(EEPROM eeprom)
+        {
+            m_confDevice = (CoSiDevice)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid(Resources.CLSID_CoSiDevice)));
+
+            m_nResource = 1;
+
+            _eeprom = eeprom;
+        }
+
+        void UpdateResource()
+        {
+            m_nResource++;
+        }
+
+        byte[] m_getExchangeCommand(IExchangeCommand cmd, int timeout)
+        {
+            byte[] resp = null;
+
+            var res = ExchExec.Exchange(m_confDevice, cmd, timeout, out resp);
+
+            if (ExchangeEvent != null)
+                ExchangeEvent(this, new EcxangeEventArgs(cmd, resp, res));
+
+            return resp;
+        }
+
+        public static string ParseResponse(IExchangeCommand cmd, byte[] response)
+        {
+            if (cmd == null)
+                return Resources.ermsg28;
+
+            if (response == null)
+                return Resources.ermsg29 + cmd.ToString() + Resources.ermsg30;
+
+            if (cmd.cmd() != response[0])
+                return Resources.ermsg31;
+
+            string str = string.Empty, str2 = string.Empty, str3 = string.Empty, str4 = string.Empty, str5 = string.Empty, str6 = string.Empty;
+
+            Response cmdD = new Response(response);
+
+            str = Resources.ermsg32 + cmd.ToString() + Environment.NewLine;
+
+            if (cmd.additionalCommand() != null)
+                str = str + Resources.ermsg33 + ExchExec.BTS(cmd.additionalCommand()) + Environment.NewLine;
+
+            str = str + Resources.ermsg34 + cmdD.ToString() + Environment.NewLine;
+
+            switch (cmdD.cmd)
+            {
+                case 129: str2 = Resources.ermsg69 + Environment.NewLine; break;
+                case 131: str2 = Resources.ermsg60 + Environment.NewLine; break;
+                case 132: str2 = Resources.ermsg63 + Environment.NewLine; break;
+                case 133: str2 = Resources.ermsg64 + Environment.NewLine; break;
+                case 134: str2 = Resources.ermsg65 + Environment.NewLine; break;
+                case 136: str2 = Resources.ermsg62 + Environment.NewLine; break;
+                case 137: str2 = Resources.ermsg61 + Environment.NewLine; break;
+
+                case 130:
+                    {
+                        str2 = Resources.ermsg35 + Environment.NewLine;
+
+                        byte[] value = BitConverter.GetBytes(cmd.wValue());
+                        byte high = value[1];
+                        byte low = value[0];
+
+                        if (response.Length < 9)
+                            return Resources.ermsg36;
+
+                        byte extra = response[8];
+                        BitArray flags = new BitArray(new byte[] { response[7] });
+
+                        switch (low)
+                        {
+                            case 36: str2 = str2 + Resources.ermsg43 + Environment.NewLine; break;
+                            case 61: str2 = str2 + Resources.ermsg42 + Environment.NewLine; break;
+                            case 81:
+                                str2 = string.Concat(new object[] { str2, Resources.ermsg37, Environment.NewLine,
+                                    Resources.ermsg38, high * 0.0195, Resources.ermsg39, Environment.NewLine,
+                                    Resources.ermsg40, extra * 0.02353, Resources.ermsg39, Environment.NewLine });
+                                break;
+                            case 82: str2 = str2 + Resources.ermsg41 + Environment.NewLine; break;
+                            case 84: str2 = str2 + Resources.ermsg44 + Environment.NewLine; break;
+                            case 88: str2 = str2 + Resources.ermsg45 + Environment.NewLine; break;
+                            case 97: str2 = str2 + Resources.ermsg46 + Environment.NewLine; break;
+                            case 98: str2 = str2 + Resources.ermsg48 + Environment.NewLine; break;
+                            case 100: str2 = str2 + Resources.ermsg47 + Environment.NewLine; break;
+                            case 133: str2 = str2 + Resources.ermsg49 + Environment.NewLine; break;
+                            case 138: str2 = str2 + Resources.ermsg50 + Environment.NewLine; break;
+                            default:
+                                return Resources.ermsg51 + Environment.NewLine;
+                        }
+
+                        for (int i = 0; i < 6; i++)
+                        {
+                            bool bit = flags[i];
+
+                            switch (i)
+                            {
+                                case 0:
+                                    if (bit)
+                                        str4 = str4 + Resources.ermsg52 + Environment.NewLine;
+                                    else
+                                        str4 = str4 + Resources.ermsg53 + Environment.NewLine;
+                                    break;
+                                case 1:
+                                    if (bit)
+                                        str4 = str4 + Resources.ermsg54 + Environment.NewLine;
+                                    break;
+                                case 2:
+                                    if (bit)
+                                        str4 = str4 + Resources.ermsg55 + Environment.NewLine;
+                                    break;
+                                case 3:
+                                    if (bit)
+                                        str4 = str4 + Resources.ermsg56 + Environment.NewLine;
+                                    break;
+                                case 4:
+                                    if (bit)
+                                        str4 = str4 + Resources.ermsg57 + Environment.NewLine;
+                                    break;
+                                case 5:
+                                    if (bit)
+                                        str4 = str4 + Resources.ermsg58 + Environment.NewLine;
+                                    else
+                                        str4 = str4 + Resources.ermsg59 + Environment.NewLine;
+                                    break;
+                            }
+                        }
+                        break;
+                    }
+
+                case 135:
+                    str2 = Resources.ermsg66 + Environment.NewLine;
+
+                    if (response[7] != 0 || response[8] != 0)
+                        str4 = string.Concat(new object[] { str4, Resources.ermsg67, response[8] << 8 | response[7], Resources.ermsg68, Environment.NewLine });
+                    break;
+
+                default:
+                    return Resources.ermsg51;
+            }
+
+            switch (cmdD.wValue)
+            {
+                case 0: str5 = Resources.ermsg70 + Environment.NewLine; break;
+                case 16: str5 = Resources.ermsg71 + Environment.NewLine; break;
+                case 17: str5 = Resources.ermsg72 + Environment.NewLine; break;
+                case 18: str5 = Resources.ermsg73 + Environment.NewLine; break;
+                case 48: str5 = Resources.ermsg74 + Environment.NewLine; break;
+                case 49: str5 = Resources.ermsg75 + Environment.NewLine; break;
+                case 50: str5 = Resources.ermsg76 + Environment.NewLine; break;
+                case 51: str5 = Resources.ermsg77 + Environment.NewLine; break;
+                case 52: str5 = Resources.ermsg78 + Environment.NewLine; break;
+                case 53: str5 = Resources.ermsg79 + Environment.NewLine; break;
+                case 54: str5 = Resources.ermsg80 + Environment.NewLine; break;
+                case 55: str5 = Resources.ermsg81 + Environment.NewLine; break;
+                case 56: str5 = Resources.ermsg82 + Environment.NewLine; break;
+                case 57: str5 = Resources.ermsg83 + Environment.NewLine; break;
+                case 58: str5 = Resources.ermsg84 + Environment.NewLine; break;
+                case 64: str5 = Resources.ermsg85 + Environment.NewLine; break;
+                case 65: str5 = Resources.ermsg86 + Environment.NewLine; break;
+                case 66: str5 = Resources.ermsg87 + Environment.NewLine; break;
+                case 67: str5 = Resources.ermsg88 + Environment.NewLine; break;
+                case 68: str5 = Resources.ermsg89 + Environment.NewLine; break;
+                case 69: str5 = Resources.ermsg90 + Environment.NewLine; break;
+                case 70: str5 = Resources.ermsg91 + Environment.NewLine; break;
+                case 71: str5 = Resources.ermsg92 + Environment.NewLine; break;
+                case 72: str5 = Resources.ermsg93 + Environment.NewLine; break;
+                case 80: str5 = Resources.ermsg94 + Environment.NewLine; break;
+                case 81: str5 = Resources.ermsg95 + Environment.NewLine; break;
+                case 82: str5 = Resources.ermsg96 + Environment.NewLine; break;
+                case 83: str5 = Resources.ermsg97 + Environment.NewLine; break;
+                case 84: str5 = Resources.ermsg98 + Environment.NewLine; break;
+                case 85: str5 = Resources.ermsg95 + Environment.NewLine; break;
+                case 86: str5 = Resources.ermsg95 + Environment.NewLine; break;
+                case 87: str5 = Resources.ermsg99 + Environment.NewLine; break;
+                case 88: str5 = Resources.ermsg100 + Environment.NewLine; break;
+                case 96: str5 = Resources.ermsg101 + Environment.NewLine; break;
+                case 97: str5 = Resources.ermsg102 + Environment.NewLine; break;
+                case 112: str5 = Resources.ermsg103 + Environment.NewLine; break;
+                case 113: str5 = Resources.ermsg104 + Environment.NewLine; break;
+                case 114: str5 = Resources.ermsg105 + Environment.NewLine; break;
+                case 115: str5 = Resources.ermsg106 + Environment.NewLine; break;
+                case 116: str5 = Resources.ermsg107 + Environment.NewLine; break;
+                case 117: str5 = Resources.ermsg108 + Environment.NewLine; break;
+                case 118: str5 = Resources.ermsg109 + Environment.NewLine; break;
+                case 119: str5 = Resources.ermsg110 + Environment.NewLine; break;
+                case 120: str5 = Resources.ermsg111 + Environment.NewLine; break;
+                case 121: str5 = Resources.ermsg112 + Environment.NewLine; break;
+                case 122: str5 = Resources.ermsg113 + Environment.NewLine; break;
+                case 128: str5 = Resources.ermsg114 + Environment.NewLine; break;
+                case 129: str5 = Resources.ermsg115 + Environment.NewLine; break;
+                case 130: str5 = Resources.ermsg116 + Environment.NewLine; break;
+                case 131: str5 = Resources.ermsg117 + Environment.NewLine; break;
+                case 132: str5 = Resources.ermsg118 + Environment.NewLine; break;
+                case 133: str5 = Resources.ermsg119 + Environment.NewLine; break;
+                case 134: str5 = Resources.ermsg120 + Environment.NewLine; break;
+                case 135: str5 = Resources.ermsg121 + Environment.NewLine; break;
+                default:
+                    return Resources.ermsg122;
+            }
+
+            str3 = Resources.ermsg123 + cmdD.wIndex + Environment.NewLine;
+
+            if (cmdD.cmd == 133 || cmdD.cmd == 134 || cmdD.cmd == 135)
+                str6 = Resources.ermsg124 + response.Length + Resources.ermsg125 + cmdD.wLength + Resources.ermsg126;
+            else
+                str6 = Resources.ermsg124 + response.Length + Resources.ermsg126;
+
+            return str + Environment.NewLine + str2 + str3 + str4 + str5 + str6;
+        }
+
+        static readonly object arrayInit = new object();
+
+        #region other
+
+        public Response businit(ushort sid)
+        {
+            EEPROMInit cmd = new EEPROMInit();
+            cmd.PrepareCommand(sid);
+            return new Response(m_getExchangeCommand(cmd, 100));
+        }
+
+        public Response deinit(ushort sid)
+        {
+            EEPROMDeinit cmd = new EEPROMDeinit();
+            cmd.PrepareCommand(sid);
+            return new Response(m_getExchangeCommand(cmd, 100));
+        }
+
+        public ushort config(string msinterface)
+        {
+            // Update resource
+            UpdateResource();
+
+            EEPROMConfig cmd = new EEPROMConfig();
+
+            cmd.PrepareCommand(m_nResource);
+
+            var g = _eeprom.GetRegion(msinterface) as BusTypeConfig;
+
+            byte[] d = g.ToBytes();
+
+            cmd.SetAdditionalCommand(d);
+            return new Response(m_getExchangeCommand(cmd, 100)).wIndex;
+        }
+
+        public Response pwron(ushort sid)
+        {
+            AdapterCtrlPWRON cmd = new AdapterCtrlPWRON();
+            cmd.PrepareCommand((_eeprom.GetRegion(_eeprom.MainInterface) as BusTypeConfig).ToBytes()[1], sid);
+
+            return new Response(m_getExchangeCommand(cmd, 100));
+        }
+
+        public Response pwroff(ushort sid)
+        {
+            AdapterCtrlPWROFF cmd = new AdapterCtrlPWROFF();
+
+            cmd.PrepareCommand(sid);
+
+            return new Response(m_getExchangeCommand(cmd, 100));
+        }
+
+        public Response pwrstatus(ushort sid)
+        {
+            AdapterCtrlSTATUS cmd = new AdapterCtrlSTATUS();
+            cmd.PrepareCommand(sid);
+
+            return new Response(m_getExchangeCommand(cmd, 100));
+        }
+
+        public Response uartex(ushort sid, byte rByte)
+        {
+            AdapterCtrlUARTEX cmd = new AdapterCtrlUARTEX();
+            cmd.PrepareCommand(rByte, sid);
+
+            return new Response(m_getExchangeCommand(cmd, 100));
+        }
+
+        public Response uartsend(ushort sid, byte rByte)
+        {
+            AdapterCtrlUARTSEND cmd = new AdapterCtrlUARTSEND();
+            cmd.PrepareCommand(rByte, sid);
+
+            return new Response(m_getExchangeCommand(cmd, 100));
+        }
+
+        public Response uartrecv(ushort sid)
+        {
+            AdapterCtrlUARTRECV cmd = new AdapterCtrlUARTRECV();
+            cmd.PrepareCommand(sid);
+
+            return new Response(m_getExchangeCommand(cmd, 100));
+        }
+
+        public Response pwrver()
+        {
+            AdapterCtrlVERSION cmd = new AdapterCtrlVERSION();
+            cmd.PrepareCommand(0);
+
+            return new Response(m_getExchangeCommand(cmd, 100));
+        }
+
+        public Response prodate()
+        {
+            AdapterCtrlPRODDATE cmd = new AdapterCtrlPRODDATE();
+            cmd.PrepareCommand(0);
+
+            return new Response(m_getExchangeCommand(cmd, 100));
+        }
+
+        public Response invnum()
+        {
+            AdapterCtrlINVNUM cmd = new AdapterCtrlINVNUM();
+            cmd.PrepareCommand(0);
+
+            return new Response(m_getExchangeCommand(cmd, 100));
+        }
+
+        public Response checkse(byte[] data)
+        {
+            EEPROMCheckSE cmd = new EEPROMCheckSE();
+
+            byte[] l_add = new byte[data.Length + 2];
+            Array.Copy(data, l_add, data.Length);
+
+            ushort crc = ExchExec.CalcCRC(data);
+            l_add[l_add.Length - 2] = (byte)(crc);
+            l_add[l_add.Length - 1] = (byte)(crc >> 8);
+
+            cmd.PrepareCommand(0);
+
+            cmd.SetAdditionalCommand(l_add);
+
+            return new Response(m_getExchangeCommand(cmd, 100));
+        }
+
+        #endregion
+
+        #region write
+
+        Response m_writebytewer(byte[] o, int r, bool s)
+        {
+            if (o.Length > 64)
+                return new Response(new byte[] { 0 });
+
+            EEPROMWriteWer cmdWriteW = new EEPROMWriteWer(s);
+
+            // Ресурс
+            cmdWriteW.PrepareCommand((ushort)r, m_nResource);
+
+            cmdWriteW.SetAdditionalCommand(o);
+            
+            return new Response(m_getExchangeCommand(cmdWriteW, 3000));
+        }
+
+        Response m_writebyte(byte[] o, int r, bool s)
+        {
+            if (o.Length > 64)
+                return new Response(new byte[] { 0 });
+
+            EEPROMWrite cmdWrite = new EEPROMWrite(s);
+
+            // Ресурс
+            cmdWrite.PrepareCommand((ushort)r, m_nResource);
+
+            cmdWrite.SetAdditionalCommand(o);
+
+            return new Response(m_getExchangeCommand(cmdWrite, 3000));
+        }
+
+        public bool WriteArea(byte[] data, string msinterface, bool verifyWrite = false)
+        {
+            // Get options for device
+            int l_iTotalBytes = (_eeprom.GetRegion(msinterface) as BusTypeConfig).byteSize;
+            bool l_bWordMode = (_eeprom.GetRegion(msinterface) as BusTypeConfig).wordMode;
+
+            int l_iMaxBytesPerPacket = 62;
+            
+            // Вычисляем сколько необходимо итераций
+            int l_iIterations = l_iTotalBytes / l_iMaxBytesPerPacket;
+            //Вычисляем остаток
+            int l_iRemainingBytes = l_iTotalBytes % l_iMaxBytesPerPacket;
+            
+            for (int y = 0; y < l_iIterations; y++)
+            {
+                byte[] l_bArrayWordAdress = new byte[l_iMaxBytesPerPacket];
+                Array.Copy(data, l_iMaxBytesPerPacket * y, l_bArrayWordAdress, 0, l_iMaxBytesPerPacket);
+
+                ushort l_iWordAdress = ExchExec.CalcCRC(l_bArrayWordAdress);
+
+                byte[] bpData = new byte[l_iMaxBytesPerPacket + 2];
+
+                Array.Copy(l_bArrayWordAdress, 0, bpData, 0, l_bArrayWordAdress.Length);
+
+                bpData[bpData.Length - 2] = (byte)l_iWordAdress;
+                bpData[bpData.Length - 1] = (byte)(l_iWordAdress >> 8);
+
+                if (verifyWrite)
+                {
+                    if (m_writebytewer(bpData, l_iMaxBytesPerPacket * y, l_bWordMode).hasError)
+                        return false;
+                }
+                else
+                {
+                    if (m_writebyte(bpData, l_iMaxBytesPerPacket * y, l_bWordMode).hasError)
+                        return false;
+                }
+            }
+            //Если остаток есть мы записываем его
+            if (l_iRemainingBytes != 0)
+            {
+                byte[] l_bArrayWordAdress = new byte[l_iRemainingBytes];
+
+                Array.Copy(data, l_iMaxBytesPerPacket * l_iIterations, l_bArrayWordAdress, 0, l_iRemainingBytes);
+
+                ushort l_iWordAdress = ExchExec.CalcCRC(l_bArrayWordAdress);
+
+                byte[] l_bdata = new byte[l_iRemainingBytes + 2];
+
+                Array.Copy(l_bArrayWordAdress, 0, l_bdata, 0, l_bArrayWordAdress.Length);
+
+                l_bdata[l_bdata.Length - 2] = (byte)l_iWordAdress;
+                l_bdata[l_bdata.Length - 1] = (byte)(l_iWordAdress >> 8);
+
+                if (verifyWrite)
+                {
+                    if (m_writebytewer(l_bdata, l_iMaxBytesPerPacket * l_iIterations, l_bWordMode).hasError)
+                        return false;
+                }
+                else
+                {
+                    if (m_writebyte(l_bdata, l_iMaxBytesPerPacket * l_iIterations, l_bWordMode).hasError)
+                        return false;
+                }
+            }
+            return true;
+        }
+
+        public bool Write(byte[] data, string msinterface, bool verifyWrite = false)
+        {
+            if (_eeprom.GetRegion(msinterface) == null)
+                return false;
+
+            ushort l_SID = InitDevice(msinterface);
+
+            if (l_SID != 0)
+            {
+                if (!WriteArea(data, msinterface, verifyWrite))
+                {
+                    DeinitDevice(l_SID);
+                    return false;
+                }
+            }
+            DeinitDevice(l_SID);
+            return true;
+        }
+        #endregion
+
+        private byte[] m_read(int page, int r, bool s)
+        {
+            if (r > 502)
+                r = 502;
+
+            EEPROMRead cmdRead = new EEPROMRead(s);
+
+            cmdRead.PrepareCommand((ushort)page, m_nResource);
+
+            byte[] bpData = new byte[] { (byte)r, (byte)(r >> 8) };
+            ushort crc = ExchExec.CalcCRC(bpData);
+
+            var q = new byte[] { bpData[0], bpData[1], (byte)crc, (byte)(crc >> 8) };
+            cmdRead.SetAdditionalCommand(q);
+
+            byte[] b = m_getExchangeCommand(cmdRead, 500);
+            if (b == null || b.Length == 0)
+                return null;
+
+            return b;
+        }
+
+        public byte[] readArea(string msinterface, bool hide = false)
+        {
+            // Get options for device
+            int l_iTotalBytes = (_eeprom.GetRegion(msinterface) as BusTypeConfig).byteSize;
+
+            bool mode = (_eeprom.GetRegion(msinterface) as BusTypeConfig).wordMode;
+
+            byte[] result = new byte[l_iTotalBytes];
+
+            int l_iMaxBytesPerPacket = 502;
+
+            // Вычисляем сколько необходимо итераций
+            int l_iIterations = l_iTotalBytes / l_iMaxBytesPerPacket;
+            //Вычисляем остаток
+            int l_iRemainingBytes = l_iTotalBytes % l_iMaxBytesPerPacket;
+
+            for (int y = 0; y < l_iIterations; y++)
+            {
+
+                var resp = m_read(l_iMaxBytesPerPacket * y, l_iMaxBytesPerPacket, mode);
+                if (resp == null)
+                {
+                    return null;
+                }
+
+                Array.Copy(resp, 7, result, l_iMaxBytesPerPacket * y, l_iMaxBytesPerPacket);
+            }
+            //Если остаток есть мы записываем его
+            if (l_iRemainingBytes != 0)
+            {
+                var resp = m_read(l_iMaxBytesPerPacket * l_iIterations, l_iRemainingBytes, mode);
+                if (resp == null)
+                {
+                    return null;
+                }
+
+                Array.Copy(resp, 7, result, l_iMaxBytesPerPacket * l_iIterations, l_iRemainingBytes);
+            }
+            if (hide)
+                return result;
+
+            if (EcxangeReadEvent != null)
+                EcxangeReadEvent(this, new EcxangeReadEventArgs(result));
+
+            return result;
+        }
+
+        public byte[] Read(string msinterface, bool hide = false)
+        {
+            byte[] data = null;
+
+            if (_eeprom.GetRegion(msinterface) == null)
+                return data;
+
+            ushort l_SID = InitDevice(msinterface);
+
+            if (l_SID != 0)
+            {
+                data = readArea(msinterface, hide);
+
+                DeinitDevice(l_SID);
+
+                return data;
+            }
+            else
+            {
+                DeinitDevice(l_SID);
+                return data;
+            }
+        }
+
+        public bool VerifyReadArea(byte[] data, string msinterface)
+        {
+            if (!ExchExec.ByteArrayCompare(data, Read(msinterface, true)))
+                return false;
+            if (!ExchExec.ByteArrayCompare(data, Read(msinterface, true)))
+                return false;
+            return true;
+        }
+
+        #region Uart API
+
+        public bool SendUart(byte sByte)
+        {
+            ushort l_SID = InitDevice(Resources.BMULAdapter);
+            if (l_SID != 0 && uartsend(l_SID, sByte).hasError)
+            {
+                DeinitDevice(l_SID);
+                return false;
+            }
+
+            DeinitDevice(l_SID);
+
+            return true;
+        }
+
+        public byte ReciveUart()
+        {
+            ushort l_SID = InitDevice(Resources.BMULAdapter);
+            Response t = default(Response);
+
+            if (l_SID != 0)
+            {
+                t = uartrecv(l_SID);
+
+                if (t.hasError)
+                    DeinitDevice(l_SID);
+            }
+
+            DeinitDevice(l_SID);
+
+            return t.SerialRecv();
+        }
+
+        public byte ExchangeUart(byte sByte)
+        {
+            ushort l_SID = InitDevice(Resources.BMULAdapter);
+            Response o = default(Response);
+            if (l_SID != 0)
+            {
+                o = uartex(l_SID, sByte);
+                if (o.hasError)
+                    DeinitDevice(l_SID);
+            }
+            DeinitDevice(l_SID);
+            return o.SerialRecv();
+        }
+
+        #endregion
+
+        #region Device API
+
+        public string ProdDate()
+        {
+            Response resp;
+
+            if (m_confDevice.Opened)
+                resp = prodate();
+            else
+            {
+                InitCoSiDevice();
+                resp = prodate();
+            }
+            DeinitCoSiDevice();
+            return resp.date();
+        }
+
+        public UInt16 InvNum()
+        {
+            Response resp;
+            if (m_confDevice.Opened)
+                resp = invnum();
+            else
+            {
+                InitCoSiDevice();
+                resp = invnum();
+            }
+            DeinitCoSiDevice();
+            return resp.invnum();
+        }
+
+        public byte Ver()
+        {
+            Response resp;
+            if (m_confDevice.Opened)
+            {
+                resp = pwrver();
+            }
+            else
+            {
+                InitCoSiDevice();
+                resp = pwrver();
+            }
+            DeinitCoSiDevice();
+            return resp.pwrVerVal();
+        }
+
+        #endregion
+
+        #region Init/Deinit
+
+        public ushort InitDevice(string msinterface)
+        {
+            Response resp;
+
+            if (InitCoSiDevice() != true)
+            {
+                return 0;
+            }
+
+            resp = pwrver();
+
+            if (resp.hasError)
+                return 0;
+
+            if (resp.pwrVer() == false)
+                return 0;
+
+            if (resp.wIndex != 0 || resp.pwr() == true)
+            {
+                DeinitDevice(resp.wIndex);
+                return 0;
+            }
+
+            var wIndex = config(msinterface);
+
+            if (m_nResource != wIndex)
+                return 0;
+
+            if (businit(wIndex).hasError)
+                return 0;
+
+            Response prs = pwron(wIndex);
+
+            if (prs.hasError)
+                return 0;
+
+            if (prs.pwrErr())
+                return 0;
+
+            return wIndex;
+        }
+
+        public void DeinitDevice(ushort sid)
+        {
+            Response pwrs = pwroff(sid);
+
+            if (pwrs.hasError)
+            {
+                pwroff(pwrs.wIndex);
+            }
+
+            deinit(pwrs.wIndex);
+
+            DeinitCoSiDevice();
+        }
+
+        #endregion
+    }
+}

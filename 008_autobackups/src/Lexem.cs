@@ -1,0 +1,10 @@
+using System;
+
+namespace ScriptParser
+{
+    class Lexem : LocationEntity
+    {
+        internal LexemType Type;
+        internal string Value;
+    }
+}
