@@ -58,7 +58,7 @@ namespace ScriptParser
             comboBox.Width = node.Width;
             foreach (string v in node.Cases)
             {
-                comboBox.Items.Add(v);
+                comboBox.Items.Add(v.Trim('"'));
             }
 
             owner.Controls.Add(comboBox);

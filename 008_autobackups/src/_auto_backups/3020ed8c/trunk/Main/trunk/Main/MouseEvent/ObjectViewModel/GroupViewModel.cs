@@ -33,6 +33,7 @@ namespace ScriptParser
             SetFields();
             foreach (Node n in node.Nodes)
             {
+                ViewModelBuilder.Build(n, this);
             }
 
             owner.Controls.Add(groupBox);
