@@ -184,7 +184,7 @@ namespace MMHexCL
                     data = new byte[2];
                     data[0] = (byte)(upperAddress >> 8);
                     data[1] = (byte)(upperAddress);
-                    r = new Record((byte)types.SOFFSET, 0, data);
+                    r = new Record((byte)types.LOFFSET, 0, data);
                     ihex.Add(r);
                 }
                 data = new byte[strLen];
@@ -267,7 +267,7 @@ namespace MMHexCL
                         currentBlock = new DataBlock();
 
                         currentBlock.id = r.Address();
-                        currentBlock.startAddress = currentAddress;
+                        currentBlock.startAddress = BitConverter.ToInt32(r.Data, 0);
                         break;
                     default:
                         throw new IntelHexParserException(IntelHexParserException.Kind.UNSUPPORTED_RECORD_TYPE);
