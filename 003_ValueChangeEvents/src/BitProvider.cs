@@ -121,7 +121,7 @@ namespace MMBinaryViewer
                 BitFunc.OnlyHexInString(val);
             }
         }
-        public BitArray GetBits(Endian bitOrder = Endian.BigEndian)
+        public BitArray GetBits(Endian bitOrder = Endian.Big)
         {
 
             List<bool> arr = new List<bool>();
@@ -228,7 +228,7 @@ namespace MMBinaryViewer
 
         public int GetBit(int bitIndex)
         {
-            if(GetBits(Endian.BigEndian)[bitIndex] == false)
+            if(GetBits(Endian.Big)[bitIndex] == false)
             {
                 return 0;
             }

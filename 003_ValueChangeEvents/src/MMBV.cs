@@ -27,7 +27,7 @@ namespace MMBinaryViewer
         // true - прямой порядок (старший байт первым), false - обратный
         public static bool ByteOrder(Endian order)
         {
-            return order == Endian.BigEndian;
+            return order == Endian.Big;
         }
 
         public static bool SignToBool(Sign sign)

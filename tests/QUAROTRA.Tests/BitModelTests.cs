@@ -24,8 +24,8 @@ namespace QUAROTRA.Tests
         public void ByteOrderDecidesWhichByteIsMostSignificant()
         {
             var bytes = new byte[] { 0x11, 0x22, 0x33, 0x44 };
-            Assert.Equal("11223344", new BitProvider(bytes, Endian.BigEndian).GetStringValue(true));
-            Assert.Equal("44332211", new BitProvider(bytes, Endian.LittleEndian).GetStringValue(true));
+            Assert.Equal("11223344", new BitProvider(bytes, Endian.Big).GetStringValue(true));
+            Assert.Equal("44332211", new BitProvider(bytes, Endian.Little).GetStringValue(true));
         }
 
         [Fact]
@@ -35,7 +35,7 @@ namespace QUAROTRA.Tests
             Assert.Equal(1, bp.GetBit(0, 0));
             Assert.Equal(0, bp.GetBit(1, 0));
             Assert.Equal(1, bp.GetBit(9));                      // младший бит первым в каждом байте
-            Assert.Equal(1, bp.GetBit(14, Endian.LittleEndian)); // старший бит первым
+            Assert.Equal(1, bp.GetBit(14, Endian.Little)); // старший бит первым
             bp.ReverseBit(1, 7);
             Assert.Equal("0182", bp.GetStringValue(true, Sign.Unsigned));
             bp.ReverseBit(0, 0);

@@ -163,9 +163,9 @@ namespace MMBinaryViewer
     public enum Endian
     {
         [Description("прямой")]
-        BigEndian,      //0
+        Big,      //0
         [Description("обратный")]
-        LittleEndian       //1
+        Little       //1
 
     };
 
@@ -176,15 +176,17 @@ namespace MMBinaryViewer
         [Description("шестнадцатиричная")]
         hex,        //1
         [Description("обе")]
-        all         //2
+        all,        //2
+        [Description("двоичная")]
+        Binary      //3
 
     };
 
     public enum YesNo
     {
         [Description("да")]
-        yes,         //0
+        Yes,         //0
         [Description("нет")]
-        no           //1
+        No           //1
     };
 }
