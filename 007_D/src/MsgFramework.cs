@@ -20,9 +20,9 @@ namespace ZenlaVio
             {
                 if (device.Connected)
                 {
-                    object response = new byte[cmd.responseLength()];
-                    object additional = cmd.additionalCommand();
-                    device.Exchange(cmd.cmd(), cmd.wValue(), cmd.wIndex(), ref additional, ref response, rxTimeOut);
+                    object response = new byte[cmd.responseLength];
+                    object additional = cmd.additionalCommand;
+                    device.Exchange(cmd.cmd, cmd.wValue, cmd.wIndex, ref additional, ref response, rxTimeOut);
                     exRes = (byte[])response; result = 0;
                 }
                 else

@@ -31,5 +31,24 @@ namespace PortAPILib
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		[DispId(12)]
 		public virtual extern void Exchange([In] byte bRequest, [In] ushort wValue, [In] ushort wIndex, [In] [MarshalAs(UnmanagedType.Struct)] ref object data, [In] [MarshalAs(UnmanagedType.Struct)] [Out] ref object rxData, [In] double rxTimeout);
+
+		public virtual extern bool Connected
+		{
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			get;
+		}
+
+		public virtual extern bool Opened
+		{
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			get;
+		}
+
+		public virtual extern object guid
+		{
+			[return: MarshalAs(UnmanagedType.Struct)]
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			get;
+		}
 	}
 }

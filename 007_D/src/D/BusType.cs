@@ -46,6 +46,21 @@ namespace ZenlaVio
 
         public Boolean wordMode;   //Endian inversion in SPI etc
         
+        public BusType(string name, string text)
+            : this(BusTypeToByte(StringToBusType(name)), text)
+        {
+        }
+
+        public BusType(byte code, string desc)
+        {
+            this.code = code;
+            bustype = ByteToBusType(code);
+            msinterface = BusTypeToInterface(bustype);
+            wordMode = isWordMode(code);
+            description = desc;
+            codes = new byte[] { code };
+        }
+
 
         //Functions
 

@@ -154,7 +154,7 @@ namespace ZenlaVio
 
         public CmdExec(EEPROM eeprom)
         {
-            m_confDevice = (CoSiDevice)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid(Resources.CLSID_CoSiDevice)));
+            m_confDevice = new CoSiDevice();
 
             m_nResource = 1;
 
@@ -186,17 +186,17 @@ namespace ZenlaVio
             if (response == null)
                 return Resources.ermsg29 + cmd.ToString() + Resources.ermsg30;
 
-            if (cmd.cmd() != response[0])
+            if (cmd.cmd != response[0])
                 return Resources.ermsg31;
 
             string str = string.Empty, str2 = string.Empty, str3 = string.Empty, str4 = string.Empty, str5 = string.Empty, str6 = string.Empty;
 
-            Response cmdD = new Response(response);
+            Response cmdD = new Response(cmd, response);
 
             str = Resources.ermsg32 + cmd.ToString() + Environment.NewLine;
 
-            if (cmd.additionalCommand() != null)
-                str = str + Resources.ermsg33 + ExchExec.BTS(cmd.additionalCommand()) + Environment.NewLine;
+            if (cmd.additionalCommand != null)
+                str = str + Resources.ermsg33 + ExchExec.BTS(cmd.additionalCommand) + Environment.NewLine;
 
             str = str + Resources.ermsg34 + cmdD.ToString() + Environment.NewLine;
 
@@ -214,7 +214,7 @@ namespace ZenlaVio
                     {
                         str2 = Resources.ermsg35 + Environment.NewLine;
 
-                        byte[] value = BitConverter.GetBytes(cmd.wValue());
+                        byte[] value = BitConverter.GetBytes(cmd.wValue);
                         byte high = value[1];
                         byte low = value[0];
 
@@ -373,14 +373,14 @@ namespace ZenlaVio
         {
             EEPROMInit cmd = new EEPROMInit();
             cmd.PrepareCommand(sid);
-            return new Response(m_getExchangeCommand(cmd, 100));
+            return new Response(cmd, m_getExchangeCommand(cmd, 100));
         }
 
         public Response deinit(ushort sid)
         {
             EEPROMDeinit cmd = new EEPROMDeinit();
             cmd.PrepareCommand(sid);
-            return new Response(m_getExchangeCommand(cmd, 100));
+            return new Response(cmd, m_getExchangeCommand(cmd, 100));
         }
 
         public ushort config(string msinterface)
@@ -397,80 +397,80 @@ namespace ZenlaVio
             byte[] d = g.ToBytes();
 
             cmd.SetAdditionalCommand(d);
-            return new Response(m_getExchangeCommand(cmd, 100)).wIndex;
+            return new Response(cmd, m_getExchangeCommand(cmd, 100)).wIndex;
         }
 
-        public Response pwron(ushort sid)
+        public ResponseCtrl pwron(ushort sid)
         {
             AdapterCtrlPWRON cmd = new AdapterCtrlPWRON();
             cmd.PrepareCommand((_eeprom.GetRegion(_eeprom.MainInterface) as BusTypeConfig).ToBytes()[1], sid);
 
-            return new Response(m_getExchangeCommand(cmd, 100));
+            return new ResponseCtrl(cmd, m_getExchangeCommand(cmd, 100));
         }
 
-        public Response pwroff(ushort sid)
+        public ResponseCtrl pwroff(ushort sid)
         {
             AdapterCtrlPWROFF cmd = new AdapterCtrlPWROFF();
 
             cmd.PrepareCommand(sid);
 
-            return new Response(m_getExchangeCommand(cmd, 100));
+            return new ResponseCtrl(cmd, m_getExchangeCommand(cmd, 100));
         }
 
-        public Response pwrstatus(ushort sid)
+        public ResponseCtrl pwrstatus(ushort sid)
         {
             AdapterCtrlSTATUS cmd = new AdapterCtrlSTATUS();
             cmd.PrepareCommand(sid);
 
-            return new Response(m_getExchangeCommand(cmd, 100));
+            return new ResponseCtrl(cmd, m_getExchangeCommand(cmd, 100));
         }
 
-        public Response uartex(ushort sid, byte rByte)
+        public ResponseCtrl uartex(ushort sid, byte rByte)
         {
             AdapterCtrlUARTEX cmd = new AdapterCtrlUARTEX();
             cmd.PrepareCommand(rByte, sid);
 
-            return new Response(m_getExchangeCommand(cmd, 100));
+            return new ResponseCtrl(cmd, m_getExchangeCommand(cmd, 100));
         }
 
-        public Response uartsend(ushort sid, byte rByte)
+        public ResponseCtrl uartsend(ushort sid, byte rByte)
         {
             AdapterCtrlUARTSEND cmd = new AdapterCtrlUARTSEND();
             cmd.PrepareCommand(rByte, sid);
 
-            return new Response(m_getExchangeCommand(cmd, 100));
+            return new ResponseCtrl(cmd, m_getExchangeCommand(cmd, 100));
         }
 
-        public Response uartrecv(ushort sid)
+        public ResponseCtrl uartrecv(ushort sid)
         {
             AdapterCtrlUARTRECV cmd = new AdapterCtrlUARTRECV();
             cmd.PrepareCommand(sid);
 
-            return new Response(m_getExchangeCommand(cmd, 100));
+            return new ResponseCtrl(cmd, m_getExchangeCommand(cmd, 100));
         }
 
-        public Response pwrver()
+        public ResponseCtrl pwrver()
         {
             AdapterCtrlVERSION cmd = new AdapterCtrlVERSION();
             cmd.PrepareCommand(0);
 
-            return new Response(m_getExchangeCommand(cmd, 100));
+            return new ResponseCtrl(cmd, m_getExchangeCommand(cmd, 100));
         }
 
-        public Response prodate()
+        public ResponseCtrl prodate()
         {
             AdapterCtrlPRODDATE cmd = new AdapterCtrlPRODDATE();
             cmd.PrepareCommand(0);
 
-            return new Response(m_getExchangeCommand(cmd, 100));
+            return new ResponseCtrl(cmd, m_getExchangeCommand(cmd, 100));
         }
 
-        public Response invnum()
+        public ResponseCtrl invnum()
         {
             AdapterCtrlINVNUM cmd = new AdapterCtrlINVNUM();
             cmd.PrepareCommand(0);
 
-            return new Response(m_getExchangeCommand(cmd, 100));
+            return new ResponseCtrl(cmd, m_getExchangeCommand(cmd, 100));
         }
 
         public Response checkse(byte[] data)
@@ -488,7 +488,7 @@ namespace ZenlaVio
 
             cmd.SetAdditionalCommand(l_add);
 
-            return new Response(m_getExchangeCommand(cmd, 100));
+            return new Response(cmd, m_getExchangeCommand(cmd, 100));
         }
 
         #endregion
@@ -498,7 +498,7 @@ namespace ZenlaVio
         Response m_writebytewer(byte[] o, int r, bool s)
         {
             if (o.Length > 64)
-                return new Response(new byte[] { 0 });
+                return new Response(null, new byte[] { 0 });
 
             EEPROMWriteWer cmdWriteW = new EEPROMWriteWer(s);
 
@@ -507,13 +507,13 @@ namespace ZenlaVio
 
             cmdWriteW.SetAdditionalCommand(o);
             
-            return new Response(m_getExchangeCommand(cmdWriteW, 3000));
+            return new Response(cmdWriteW, m_getExchangeCommand(cmdWriteW, 3000));
         }
 
         Response m_writebyte(byte[] o, int r, bool s)
         {
             if (o.Length > 64)
-                return new Response(new byte[] { 0 });
+                return new Response(null, new byte[] { 0 });
 
             EEPROMWrite cmdWrite = new EEPROMWrite(s);
 
@@ -522,7 +522,7 @@ namespace ZenlaVio
 
             cmdWrite.SetAdditionalCommand(o);
 
-            return new Response(m_getExchangeCommand(cmdWrite, 3000));
+            return new Response(cmdWrite, m_getExchangeCommand(cmdWrite, 3000));
         }
 
         public bool WriteArea(byte[] data, string msinterface, bool verifyWrite = false)
@@ -734,7 +734,7 @@ namespace ZenlaVio
         public byte ReciveUart()
         {
             ushort l_SID = InitDevice(Resources.BMULAdapter);
-            Response t = default(Response);
+            ResponseCtrl t = default(ResponseCtrl);
 
             if (l_SID != 0)
             {
@@ -752,7 +752,7 @@ namespace ZenlaVio
         public byte ExchangeUart(byte sByte)
         {
             ushort l_SID = InitDevice(Resources.BMULAdapter);
-            Response o = default(Response);
+            ResponseCtrl o = default(ResponseCtrl);
             if (l_SID != 0)
             {
                 o = uartex(l_SID, sByte);
@@ -769,7 +769,7 @@ namespace ZenlaVio
 
         public string ProdDate()
         {
-            Response resp;
+            ResponseCtrl resp;
 
             if (m_confDevice.Opened)
                 resp = prodate();
@@ -784,7 +784,7 @@ namespace ZenlaVio
 
         public UInt16 InvNum()
         {
-            Response resp;
+            ResponseCtrl resp;
             if (m_confDevice.Opened)
                 resp = invnum();
             else
@@ -798,7 +798,7 @@ namespace ZenlaVio
 
         public byte Ver()
         {
-            Response resp;
+            ResponseCtrl resp;
             if (m_confDevice.Opened)
             {
                 resp = pwrver();
@@ -818,7 +818,7 @@ namespace ZenlaVio
 
         public ushort InitDevice(string msinterface)
         {
-            Response resp;
+            ResponseCtrl resp;
 
             if (InitCoSiDevice() != true)
             {
@@ -847,7 +847,7 @@ namespace ZenlaVio
             if (businit(wIndex).hasError)
                 return 0;
 
-            Response prs = pwron(wIndex);
+            ResponseCtrl prs = pwron(wIndex);
 
             if (prs.hasError)
                 return 0;

@@ -5,7 +5,7 @@ using System.Data;
 using System.Data.SQLite;
 using System.Drawing;
 using System.Drawing.Imaging;
-using MMDeviceCommands;
+using TaltaLia;
 
 namespace ZenlaVio
 {
@@ -42,7 +42,7 @@ namespace ZenlaVio
             if (!DBConnected())
                 return -1;
 
-            command = "Insert into Struct (ParentID, Name, Type, Kn) VALUES (@calc_name, @calc)";
+            command = "Insert into Struct (ParentID, Name, Type, Kn) VALUES (@ParentID, @Name, @Type, @Kn)";
             parameters = new SQLiteParameter[]
                              {new SQLiteParameter("@ParentID", parent),
                                 new SQLiteParameter("@Name", name),
@@ -85,7 +85,7 @@ namespace ZenlaVio
                 while (reader.Read())
                 {
                     result = new CalcStruct(Convert.ToInt32(reader["ParentID"]),
-                                                              Convert.ToInt32(reader["Kn"]), reader["Name"].ToString(), Convert.ToInt32(reader["Type"]));
+                                                              Convert.ToInt32(reader["Kn"]), reader["Name"].ToString(), Convert.ToInt32(reader["Type"])) { id = Convert.ToInt32(reader["ID"]) };
                 }
                 return result;
             }
@@ -109,7 +109,7 @@ namespace ZenlaVio
                 while (reader.Read())
                 {
                     ret.Add(new CalcStruct(Convert.ToInt32(reader["ParentID"]),
-                                                              Convert.ToInt32(reader["Kn"]), reader["Name"].ToString(), Convert.ToInt32(reader["Type"])));
+                                                              Convert.ToInt32(reader["Kn"]), reader["Name"].ToString(), Convert.ToInt32(reader["Type"])) { id = Convert.ToInt32(reader["ID"]) });
                 }
                 reader.Close();
                 return ret;
@@ -134,7 +134,7 @@ namespace ZenlaVio
                 while (reader.Read())
                 {
                     ret.Add(new CalcStruct(Convert.ToInt32(reader["ParentID"]),
-                                                              Convert.ToInt32(reader["Kn"]), reader["Name"].ToString(), Convert.ToInt32(reader["Type"])));
+                                                              Convert.ToInt32(reader["Kn"]), reader["Name"].ToString(), Convert.ToInt32(reader["Type"])) { id = Convert.ToInt32(reader["ID"]) });
                 }
                 reader.Close();
                 return ret;
@@ -160,7 +160,7 @@ namespace ZenlaVio
                 while (reader.Read())
                 {
                     ret.Add(new CalcStruct(Convert.ToInt32(reader["ParentID"]),
-                                                              Convert.ToInt32(reader["Kn"]), reader["Name"].ToString(), Convert.ToInt32(reader["Type"])));
+                                                              Convert.ToInt32(reader["Kn"]), reader["Name"].ToString(), Convert.ToInt32(reader["Type"])) { id = Convert.ToInt32(reader["ID"]) });
                 }
                 reader.Close();
                 return ret;
@@ -238,7 +238,7 @@ namespace ZenlaVio
 
         public bool AddCalc(int id, byte[] calc)
         {
-            string command = "Insert into Calcs (ID, Calc) VALUES (@calc_name, @calc)";
+            string command = "Insert into Calcs (ID, Calc) VALUES (@ID, @Calc)";
             SQLiteParameter[] parameters = new SQLiteParameter[]
                              {new SQLiteParameter("@ID", id),
                                 new SQLiteParameter("@Calc", calc)
@@ -278,7 +278,7 @@ namespace ZenlaVio
 
         public bool AddEEPROM(string eeprom)
         {
-            string command = "Insert into EEPROMs (ID, Calc) VALUES (@calc_name, @calc)";
+            string command = "Insert into EEPROMs (name) VALUES (@ID)";
             SQLiteParameter[] parameters = new SQLiteParameter[]
                              {new SQLiteParameter("@ID", eeprom),
                                 new SQLiteParameter("@Calc", null)
@@ -754,7 +754,7 @@ namespace ZenlaVio
                 string mainInterface = string.Empty;
                 while (reader.Read())
                 {
-                    var bustypeStr = reader["bus_type"].ToString();
+                    var bustypeStr = BusType.BusTypeToString(BusType.ByteToBusType(((byte[])reader["config"])[0]));
                     var bustype = Convert.ToInt32(reader["rowid"]);
                     var config = (byte[])reader["config"];
                     var mode = reader["name"].ToString();
