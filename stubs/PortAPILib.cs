@@ -44,6 +44,8 @@ namespace PortAPILib
 		{
 			if (!opened)
 				throw new COMException("Device is not open");
+			if (!(data is byte[]) && (bRequest == 0x83 || bRequest == 0x85 || bRequest == 0x86 || bRequest == 0x87))
+				throw new COMException("Type mismatch", unchecked((int)0x80020005));
 			lock (adapter)
 				rxData = Answer(bRequest, wValue, wIndex, data as byte[]);
 		}

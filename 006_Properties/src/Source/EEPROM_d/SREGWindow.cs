@@ -4,7 +4,7 @@ using WeifenLuo.WinFormsUI.Docking;
 using System.Collections;
 
 using ZenlaVio;
-using ZenlaVio.BusType;
+using static ZenlaVio.BusType;
 
 namespace QUAROTRA
 {
@@ -168,7 +168,7 @@ namespace QUAROTRA
             var MWSWP = data[1];
             var rs = new BitArray(new byte[] { MWSWP });
             checkBoxMWSWP.Checked = !rs[7];
-            textBoxMWSWPA.Text = (new byte[] { MWSWPA }).BTS();
+            textBoxMWSWPA.Text = ExchExec.BTS(new byte[] { MWSWPA });
 
         }
 
@@ -176,7 +176,7 @@ namespace QUAROTRA
         {
             try
             {
-                data[0] = ((byte[])(textBoxMWSWPA.Text.Substring(0, 2)).HexStringToByteArray())[0];
+                data[0] = ((byte[])ExchExec.HexStringToByteArray(textBoxMWSWPA.Text.Substring(0, 2)))[0];
                 var rs = new BitArray(new byte[] { data[1] });
                 rs[7] = !checkBoxMWSWP.Checked;
                 rs.CopyTo(data, 1);
@@ -191,7 +191,7 @@ namespace QUAROTRA
         {
             try
             {
-                data[0] = ((byte[])(textBoxMWSWPA.Text.PadRight(2, '0').Substring(0, 2)).HexStringToByteArray())[0];
+                data[0] = ((byte[])ExchExec.HexStringToByteArray(textBoxMWSWPA.Text.PadRight(2, '0').Substring(0, 2)))[0];
                 doEvent();
             }
             catch
@@ -223,9 +223,9 @@ namespace QUAROTRA
             var I2CSBB = data[0];
             var I2CSEB = data[1];
             var I2CHEBN = data[2];
-            textBoxI2CSBB.Text = (new byte[] { I2CSBB }).BTS();
-            textBoxI2CSEB.Text = (new byte[] { I2CSEB }).BTS();
-            textBoxI2CHEBN.Text = (new byte[] { I2CHEBN }).BTS();
+            textBoxI2CSBB.Text = ExchExec.BTS(new byte[] { I2CSBB });
+            textBoxI2CSEB.Text = ExchExec.BTS(new byte[] { I2CSEB });
+            textBoxI2CHEBN.Text = ExchExec.BTS(new byte[] { I2CHEBN });
             if (I2CSBB != 255 || I2CSEB != 255)
             {
                 textBoxI2CSBB.Enabled = false;
@@ -240,7 +240,7 @@ namespace QUAROTRA
         {
             try
             {
-                data = (byte[])(textBoxI2CSBB.Text.PadRight(2, '0').Substring(0, 2) + textBoxI2CSEB.Text.PadRight(2, '0').Substring(0, 2) + textBoxI2CHEBN.Text.PadRight(2, '0').Substring(0, 2)).HexStringToByteArray();
+                data = (byte[])ExchExec.HexStringToByteArray(textBoxI2CSBB.Text.PadRight(2, '0').Substring(0, 2) + textBoxI2CSEB.Text.PadRight(2, '0').Substring(0, 2) + textBoxI2CHEBN.Text.PadRight(2, '0').Substring(0, 2));
             }
             catch
             {

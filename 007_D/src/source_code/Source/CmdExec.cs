@@ -90,7 +90,7 @@ namespace ZenlaVio
             {
                 if (r.Verify)
                 {
-                    byte[] arr = readArea(r.Interface as string, false);
+                    byte[] arr = Read(r.Interface as string, false);
 
                     if (this.EcxangeReadFinishedEvent != null)
                         this.EcxangeReadFinishedEvent(this, new EcxangeReadFinishedEventArgs(arr, VerifyReadArea(arr, r.Interface as string)));
@@ -98,7 +98,7 @@ namespace ZenlaVio
                 else
                 {
                     if (this.EcxangeReadEvent != null)
-                        this.EcxangeReadEvent(this, new EcxangeReadEventArgs(readArea(r.Interface as string, false)));
+                        this.EcxangeReadEvent(this, new EcxangeReadEventArgs(Read(r.Interface as string, false)));
                 }
             }
         }

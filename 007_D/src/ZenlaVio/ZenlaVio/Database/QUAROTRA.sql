@@ -11,7 +11,8 @@ CREATE TABLE EEPROMS (name TEXT NOT NULL, parent INTEGER DEFAULT 0, manufacturer
 -- config: 12 bytes {bus code, voltage/0.0195 V, size-1 (LE, words in word mode), addrmask, readpage, writepage,
 -- writedelay, condition, maxclock (Clocks.rowid), 0, 0}; name 'tlconfiguration.ini' marks a main region,
 -- note (the bus type's description) is set on the main region only
-CREATE TABLE EEPROMBusTypeConfigs (eeprom_id INTEGER NOT NULL, bus_type INTEGER NOT NULL, config BLOB NOT NULL, name TEXT, note TEXT);
+-- DBCon reads rowid after SELECT *, so this table declares it as a column
+CREATE TABLE EEPROMBusTypeConfigs (rowid INTEGER PRIMARY KEY, eeprom_id INTEGER NOT NULL, bus_type INTEGER NOT NULL, config BLOB NOT NULL, name TEXT, note TEXT);
 CREATE TABLE ViewProperties (propName TEXT PRIMARY KEY, text TEXT);
 CREATE TABLE Struct (ID INTEGER PRIMARY KEY, ParentID INTEGER NOT NULL DEFAULT 0, Name TEXT NOT NULL, Type INTEGER NOT NULL DEFAULT 0, Kn INTEGER NOT NULL DEFAULT 0);
 CREATE TABLE Calcs (ID INTEGER PRIMARY KEY, Calc BLOB);
@@ -22,16 +23,16 @@ INSERT INTO Clocks (rowid, text) VALUES (1, '100 kHz'), (2, '400 kHz'), (3, '1 M
 INSERT INTO BusTypes (rowid, name, text) VALUES
  (17, 'MWM18', 'Microwire, 16-bit words'), (18, 'MWM8', 'Microwire, 8-bit bytes'), (19, 'MWM8M', 'Microwire, 16-bit words, ORG pin'),
  (20, 'MWS', 'Microwire S series, protect register'), (33, 'I2CA8', 'I2C, 8-bit address'), (34, 'I2CA1M', 'I2C, 16-bit address'),
- (36, 'I2CS', 'I2C, security register'), (37, 'I2CHE', 'I2C, hardware erase'), (65, 'SPIA8', 'SPI, 8-bit address'),
+ (36, 'I2CS', 'I2C, special register'), (37, 'I2CHE', 'I2C, hardware erase'), (65, 'SPIA8', 'SPI, 8-bit address'),
  (66, 'SPA16', 'SPI, 16-bit address'), (67, 'SPA24', 'SPI, 24-bit address'), (68, 'SPIIR', 'SPI, identification register'),
  (69, 'SPIS', 'SPI, status register'), (129, 'UART', 'UART on the PRE line');
 
-INSERT INTO EEPROMS (rowid, name, parent, manufacturer) VALUES (1, '93CS56', 0, 4), (2, 'AT24CS08', 0, 2), (3, '25LC080', 0, 1), (4, 'BMUL', 0, NULL);
+INSERT INTO EEPROMS (rowid, name, parent, manufacturer) VALUES (1, '93CS56', 0, 4), (2, '24C08', 0, 3), (3, '25LC080', 0, 1), (4, 'BMUL', 0, NULL);
 INSERT INTO EEPROMBusTypeConfigs (eeprom_id, bus_type, config, name, note) VALUES
  (1, 17, X'11FF7F007F00010A00030000', 'tlconfiguration.ini', 'Microwire, 16-bit words'),
- (1, 20, X'14FF00000000010A00030000', 'sreg.ini', ''),
+ (1, 20, X'14FF01000000020A00030000', 'sreg.ini', ''),
  (2, 33, X'21FFFF030300100500020000', 'tlconfiguration.ini', 'I2C, 8-bit address'),
- (2, 36, X'24FF0F000000100500020000', 'sreg.ini', ''),
+ (2, 36, X'24FF02000000030500020000', 'sreg.ini', ''),
  (3, 66, X'42A9FF030000100500040000', 'tlconfiguration.ini', 'SPI, 16-bit address'),
  (3, 69, X'45A900000000010500040000', 'sreg.ini', ''),
  (4, 129, X'81FF00000000000000010000', 'tlconfiguration.ini', 'UART on the PRE line');
