@@ -12,19 +12,22 @@ using ZenlaVio.Properties;
 namespace QUAROTRA.Tests
 {
     // ZenlaVio (007) over the shipped chip database and the USB adapter stand-in.
-    public class ZenlaVioTests
+    public class ZenlaVioTests : IDisposable
     {
-        static DBCon Db()
+        readonly string dir = Path.Combine(Path.GetTempPath(), "quarotra-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose() { if (Directory.Exists(dir)) Directory.Delete(dir, true); }
+
+        DBCon Db()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "quarotra-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             var db = new DBCon();
-            Assert.True(db.ConnectDb(DBScript.MakeDb(Path.Combine(dir, "QUAROTRA.db"),
+            Assert.True(db.ConnectDb(DBScript.MakeDb(Path.Combine(dir, Guid.NewGuid().ToString("N") + ".db"),
                 Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "QUAROTRA.sql"))));
             return db;
         }
 
-        static CmdExec Exec(string chip, List<string> log)
+        CmdExec Exec(string chip, List<string> log)
         {
             var exec = new CmdExec(Db().GetEEPROM(chip));
             exec.ExchangeEvent += (s, e) => log.Add(e.CMD.cmd == 0x82 ? "82/" + (e.CMD.wValue & 0xFF).ToString("X2") : e.CMD.cmd.ToString("X2"));
