@@ -1,7 +1,10 @@
 namespace EcuDataExchange;
 
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 using System.Windows.Forms;
 using AddressRanges;
 using App.Caching;
@@ -30,6 +33,11 @@ internal class EcuProtocolHandler : ECUHelper
 
     private uint secondAreaSize;
 
+    public EcuProtocolHandler(ECUType ecuType) : base(ecuType)
+    {
+        storageChecker = new StorageChecker();
+    }
+
     public override ECUFunctions[] ecuFunctions => new ECUFunctions[2]
     {
         ECUFunctions.Read,
@@ -52,6 +60,13 @@ internal class EcuProtocolHandler : ECUHelper
         {
             return true;
         }
+        XElement layout = XDocument.Parse(GetProtocolData()).Root.Elements().First(e => (string)e.Attribute("ecu") == ecuType.ToString());
+        fullImageAddress = Convert.ToUInt32((string)layout.Attribute("fullStart"), 16);
+        fullImageSize = Convert.ToUInt32((string)layout.Attribute("fullSize"), 16);
+        firstAreaAddress = Convert.ToUInt32((string)layout.Attribute("part1Start"), 16);
+        firstAreaSize = Convert.ToUInt32((string)layout.Attribute("part1Size"), 16);
+        secondAreaAddress = Convert.ToUInt32((string)layout.Attribute("part2Start"), 16);
+        secondAreaSize = Convert.ToUInt32((string)layout.Attribute("part2Size"), 16);
         pageCache = new PageCache();
         SetMessage(pageCache, StringTable.JgXpkBBDV0(64));
         ConfigureRequest(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(78), true, true, StringTable.JgXpkBBDV0(92));
@@ -278,7 +293,7 @@ internal class EcuProtocolHandler : ECUHelper
 
     internal static object GetProtocolResource()
     {
-        return ML2Mini.Properties.Resources.fsHqwQ80b();
+        return global::ML2Mini.Properties.Resources.fsHqwQ80b();
     }
 
     internal static void SetMessage(object cache, object name)

@@ -32,6 +32,12 @@ namespace EcuScriptBridge
         private uint reservedValue6;
         private uint reservedValue7;
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public EcuReadSequenceHelper(ECUType ecuType) : base(ecuType)
+        {
+            storageChecker = new StorageChecker();
+        }
+
         public override ECUFunctions[] ecuFunctions
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -47,6 +53,40 @@ namespace EcuScriptBridge
         public override string GetProtocolData()
         {
             return (string)GetProtocolResource();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override bool OnECUConnected(out string errorMsg)
+        {
+            errorMsg = null;
+            if (api == null)
+                return false;
+
+            if (pageCache != null)
+                return true;
+
+            object layout = null;
+            foreach (XElement element in ((XElement)GetXmlRoot(ParseXml(GetProtocolData()))).Elements())
+            {
+                if ((string)GetAttributeValue(GetXmlAttribute(element, ToXName("ecu"))) == ecuType.ToString())
+                    layout = element;
+            }
+            reservedValue1 = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("fullStart"))), 16);
+            reservedValue2 = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("fullSize"))), 16);
+            reservedValue3 = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("partStart"))), 16);
+            reservedValue4 = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("partSize"))), 16);
+            reservedValue5 = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("bootStart"))), 16);
+            reservedValue6 = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("bootSize"))), 16);
+
+            pageCache = new PageCache();
+            NotifyStorageMessage(pageCache, StringTable.JgXpkBBDV0(64));
+            WriteDataRecord(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(78), true, true, StringTable.JgXpkBBDV0(92));
+            WriteDataRange(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(104), reservedValue1, reservedValue2, 0u);
+            WriteDataRecord(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(144), true, true, StringTable.JgXpkBBDV0(170));
+            WriteDataRange(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), reservedValue3, reservedValue4, 0u);
+            WriteDataRecord(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(7504), "Загрузчик", true, true, ".boot.bin");
+            WriteDataRange(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(7504), StringTable.JgXpkBBDV0(8276), reservedValue5, reservedValue6, 0u);
+            return true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -76,6 +116,50 @@ namespace EcuScriptBridge
 
             AddStorageKeys(pageCache, SplitString(selection, new char[] { '|' }));
             return AppendReadStorage(ref storages, (PageCache)pageCache, (string)target, StringTable.JgXpkBBDV0(64), 512u);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override bool GenerateWriteSequence(ref List<IExchangeStorage> storages, byte[] data, object target)
+        {
+            if (storages == null)
+                return false;
+
+            long fileLength = GetFileLength(new FileInfo((string)target));
+            SetStorageOptions(pageCache, false, false);
+            if (fileLength == reservedValue2)
+            {
+                SetStorageMode(pageCache, StringTable.JgXpkBBDV0(64), true, true);
+                SetStorageMode(pageCache, StringTable.JgXpkBBDV0(8328), true, false);
+                SetStorageValue(pageCache, StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), reservedValue3 - reservedValue1);
+            }
+            else if (fileLength == reservedValue4)
+            {
+                SetStorageMode(pageCache, StringTable.JgXpkBBDV0(8328), true, true);
+                SetStorageValue(pageCache, StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), 0u);
+            }
+            else
+            {
+                ShowMessage(FormatWithArgs(StringTable.JgXpkBBDV0(1664), reservedValue2, reservedValue4));
+                return false;
+            }
+
+            bool hasDetails = false;
+            uint[] itemValues = null;
+            string[] items = ((PageCache)pageCache).ListNames(ref hasDetails, ref itemValues);
+
+            uint[] columnWidths;
+            if (hasDetails)
+                columnWidths = new uint[] { 70u, 30u };
+            else
+                columnWidths = new uint[] { 100u };
+
+            ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
+            string selection = (string)ShowScriptChecklist(utilities, StringTable.JgXpkBBDV0(1832), StringTable.JgXpkBBDV0(1878), columnWidths, items, itemValues, true, StringTable.JgXpkBBDV0(348));
+            if (IsNullOrEmptyString(selection))
+                return true;
+
+            AddStorageKeys(pageCache, SplitString(selection, new char[] { '|' }));
+            return AppendWriteStorage(ref storages, (PageCache)pageCache, (string)target, StringTable.JgXpkBBDV0(64), 512u);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -16,6 +16,12 @@ namespace EcuFlashing
 	{
 		private object exchangeBuilder;
 
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public FlashWriter(ML2Mini.ECUHelper.ECUType ecuType) : base(ecuType)
+		{
+			exchangeBuilder = new KwpExchangeBuilder(KWP2000Packet_PacketType.KWP2000Packet_PacketType_Request);
+		}
+
 		public override ML2Mini.ECUHelper.ECUFunctions[] ecuFunctions
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]

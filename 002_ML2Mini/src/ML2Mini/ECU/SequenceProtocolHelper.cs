@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
+using System.Xml.Linq;
 
 using CarExchangeStorageLib;
 using ScriptAPILib;
@@ -27,7 +29,40 @@ namespace ExchangeProtocol
         private uint writeAddress;
         private uint alternateImageSize;
 
+        public SequenceProtocolHelper(ECUType ecuType) : base(ecuType)
+        {
+            storageChecker = new StorageChecker();
+        }
+
         #region ECU Helper interface implementation
+
+        public override bool OnECUConnected(out string errorMsg)
+        {
+            errorMsg = null;
+            if (api == null)
+                return false;
+
+            if (pageCache != null)
+                return true;
+
+            XElement layout = XDocument.Parse(GetProtocolData()).Root.Elements().First(e => (string)e.Attribute("ecu") == ecuType.ToString());
+            baseAddress = Convert.ToUInt32((string)layout.Attribute("fullStart"), 16);
+            imageSize = Convert.ToUInt32((string)layout.Attribute("fullSize"), 16);
+            writeAddress = Convert.ToUInt32((string)layout.Attribute("partStart"), 16);
+            alternateImageSize = Convert.ToUInt32((string)layout.Attribute("partSize"), 16);
+            regionStart = Convert.ToUInt32((string)layout.Attribute("bootStart"), 16);
+            regionSize = Convert.ToUInt32((string)layout.Attribute("bootSize"), 16);
+
+            pageCache = new PageCache();
+            pageCache.AddPage(StringTable.Get(64));
+            pageCache.Configure(StringTable.Get(64), StringTable.Get(64), StringTable.Get(78), true, true, StringTable.Get(92));
+            pageCache.ReserveAppend(StringTable.Get(64), StringTable.Get(64), StringTable.Get(104), baseAddress, imageSize, 0);
+            pageCache.Configure(StringTable.Get(64), StringTable.Get(116), StringTable.Get(144), true, true, StringTable.Get(170));
+            pageCache.ReserveAppend(StringTable.Get(64), StringTable.Get(116), StringTable.Get(104), writeAddress, alternateImageSize, 0);
+            pageCache.Configure(StringTable.Get(64), StringTable.Get(7504), "Загрузчик", true, true, ".boot.bin");
+            pageCache.ReserveAppend(StringTable.Get(64), StringTable.Get(7504), StringTable.Get(8276), regionStart, regionSize, 0);
+            return true;
+        }
 
         public override bool GenerateReadSequence(ref List<IExchangeStorage> list, object iprot)
         {

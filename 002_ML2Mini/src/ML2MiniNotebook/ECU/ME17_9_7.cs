@@ -431,7 +431,7 @@ namespace EcuWriteSequences
         internal static /*CarExchangeStorageLib.IPacket*/object GetResponse(
             /*CarExchangeStorageLib.IExchangeData*/object e)
         {
-            return ((CarAPILib.IGeneralExchangeData)e).response;
+            return ((CarExchangeStorageLib.IGeneralExchangeData)e).Response;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -439,7 +439,7 @@ namespace EcuWriteSequences
             /*CarExchangeStorageLib.IKWP2000Packet*/object e,
             /*CarExchangeStorageLib.IOption*/object o)
         {
-            ((CarAPILib.IKWP2000Packet)e).IsEqualOption_DataVerificationMask = o;
+            ((CarExchangeStorageLib.IKWP2000Packet)e).IsEqualOption_DataVerificationMask = o;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

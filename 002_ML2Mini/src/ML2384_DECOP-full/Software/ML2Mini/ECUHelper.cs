@@ -29,6 +29,12 @@ namespace ProtocolSequences
         private UInt32 progressEnd;
         private UInt32 partialImageSize;
 
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public ProtocolSequenceHelper(ML2Mini.ECUHelper.ECUType ecuType) : base(ecuType)
+        {
+            this.storageChecker = new StorageChecker();
+        }
+
         public override ML2Mini.ECUHelper.ECUFunctions[] ecuFunctions
         {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -49,6 +55,7 @@ namespace ProtocolSequences
             {
                 case ML2Mini.ECUHelper.ECUType.M74_5:
                     return (string)GetStandardProtocolData();
+                case ML2Mini.ECUHelper.ECUType.M74_orCAN:
                 case ML2Mini.ECUHelper.ECUType.M74_5_CAN:
                     return (string)GetCanProtocolData();
                 case ML2Mini.ECUHelper.ECUType.M74_5_Repair:
@@ -68,6 +75,44 @@ namespace ProtocolSequences
                 default:
                     return null;
             }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public override bool OnECUConnected(out string errorMsg)
+        {
+            errorMsg = null;
+            if (base.api == null)
+            {
+                return false;
+            }
+            if (this.pageCache != null)
+            {
+                return true;
+            }
+            object layout = null;
+            foreach (XElement element in ((XElement)GetXmlRoot(ParseXml(GetProtocolData()))).Elements())
+            {
+                if (AreStringsEqual(GetAttributeValue(GetXmlAttribute(element, ToXName("ecu"))), base.ecuType.ToString()))
+                {
+                    layout = element;
+                }
+            }
+            this.progressStart = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("fullStart"))), 16);
+            this.fullImageSize = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("fullSize"))), 16);
+            this.blockSize = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("bootSize"))), 16);
+            this.progressEnd = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("partStart"))), 16);
+            this.partialImageSize = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("partSize"))), 16);
+            this.extensionSize = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("extSize"))), 16);
+            this.pageCache = new PageCache();
+            ExecuteCommand(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64));
+            ExecuteWithOptions(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(78), true, true, ResourceStrings.StringTable.JgXpkBBDV0(92));
+            ExecuteWithRanges(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), this.progressStart, this.blockSize, 0u);
+            ExecuteWithRanges(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(104), this.progressStart + this.blockSize, this.fullImageSize - this.blockSize, this.blockSize);
+            ExecuteWithOptions(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(144), true, true, ResourceStrings.StringTable.JgXpkBBDV0(170));
+            ExecuteWithRanges(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), this.progressEnd, this.partialImageSize, 0u);
+            ExecuteWithOptions(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(7504), "Загрузчик", true, true, ".boot.bin");
+            ExecuteWithRanges(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), this.progressStart, this.blockSize, 0u);
+            return true;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -177,6 +222,7 @@ namespace ProtocolSequences
             switch (this.ecuType)
             {
                 case ML2Mini.ECUHelper.ECUType.M74_5:
+                case ML2Mini.ECUHelper.ECUType.M74_orCAN:
                 case ML2Mini.ECUHelper.ECUType.M74_5_CAN:
                 case ML2Mini.ECUHelper.ECUType.M75:
                 case ML2Mini.ECUHelper.ECUType.Mikas12:
@@ -198,6 +244,7 @@ namespace ProtocolSequences
             switch (this.ecuType)
             {
                 case ML2Mini.ECUHelper.ECUType.M74_5:
+                case ML2Mini.ECUHelper.ECUType.M74_orCAN:
                 case ML2Mini.ECUHelper.ECUType.M74_5_CAN:
                 case ML2Mini.ECUHelper.ECUType.M74_5_Repair:
                     if (fileLength > this.fullImageSize)

@@ -12,6 +12,7 @@ using AddressRanges;
 using ScriptEvents;
 using ResourceStrings;
 using System.Runtime.CompilerServices;
+using System.Xml.Linq;
 
 namespace EcuFlashing2
 {
@@ -25,6 +26,12 @@ namespace EcuFlashing2
         uint _firstPartLength;
         uint _secondPartStart;
         uint _secondPartLength;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public EcuFlashHandler(ECUType ecuType) : base(ecuType)
+        {
+            _storageChecker = new StorageChecker();
+        }
 
         public override ECUFunctions[] ecuFunctions
         {
@@ -47,6 +54,13 @@ namespace EcuFlashing2
 
             if (_api == null)
             {
+                XElement layout = XDocument.Parse(GetProtocolData()).Root.Elements().First(e => (string)e.Attribute("ecu") == ecuType.ToString());
+                _fullStart = Convert.ToUInt32((string)layout.Attribute("fullStart"), 16);
+                _fullLength = Convert.ToUInt32((string)layout.Attribute("fullSize"), 16);
+                _firstPartStart = Convert.ToUInt32((string)layout.Attribute("part1Start"), 16);
+                _firstPartLength = Convert.ToUInt32((string)layout.Attribute("part1Size"), 16);
+                _secondPartStart = Convert.ToUInt32((string)layout.Attribute("part2Start"), 16);
+                _secondPartLength = Convert.ToUInt32((string)layout.Attribute("part2Size"), 16);
                 _api = new PageCache();
                 _api.AddPage(StringTable.JgXpkBBDV0(64));
                 _api.Configure(StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(78), true, true, StringTable.JgXpkBBDV0(92));

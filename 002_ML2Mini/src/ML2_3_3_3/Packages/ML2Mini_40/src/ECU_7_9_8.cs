@@ -13,6 +13,11 @@ namespace EcuProtocol
 	{
 		IsoTpPacketBuilder flashService;
 
+		public EcuWriteProtocol(ECUHelper.ECUType ecuType) : base(ecuType)
+		{
+			flashService = new IsoTpPacketBuilder(ISOTPPacket_PacketType.ISOTPPacket_PacketType_Request, ISOTPPacket_TargetAddressType.ISOTPPacket_TargetAddressType_Physical);
+		}
+
 		public override ECUHelper.ECUFunctions[] ecuFunctions
 		{
 			get

@@ -1,0 +1,16 @@
+using System.Runtime.CompilerServices;
+using ML2Mini;
+
+namespace EcuDataWriting
+{
+    /// <summary>
+    /// Delphi MR140 / HV240 и их восстановление: чтение и запись, как у Delphi MT05.2, по своей раскладке памяти.
+    /// </summary>
+    internal class EcuDataWriter : EcuScriptBridge.EcuReadSequenceHelper
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public EcuDataWriter(ECUHelper.ECUType ecuType) : base(ecuType)
+        {
+        }
+    }
+}
