@@ -243,6 +243,16 @@ namespace ML2Mini.Tests
                     Assert.Equal(boot, lines.Contains("ecu.write('FLASH', 0x00C00000, 0x1000);"));
                     Assert.Equal(boot ? 0x80 : 0x78, lines.Count(l => l.StartsWith("ecu.write(")));
                 }
+
+                // Delphi HV240 calibrations: one erase per range, then 512-byte writes
+                File.WriteAllBytes(part, new byte[0x20000]);
+                list = new List<IExchangeStorage>();
+                Assert.True(Answering(() => Connected(new EcuDataWriting.EcuDataWriter(T.Delphi_HV240)).GenerateWriteSequence(ref list, null, part), DialogResult.OK));
+                lines = Lines(list[0]);
+                Assert.Equal(new[] { "ecu.begin('write');", "ecu.page('FLASH').clear();", "ecu.page('FLASH').load('" + part + "', 0x0, 0x20000, 0x000E0000);",
+                    "ecu.erase('FLASH', 0x000E0000, 0x20000);", "ecu.write('FLASH', 0x000E0000, 0x200);" }, lines.Take(5));
+                Assert.Equal(0x100, lines.Count(l => l.StartsWith("ecu.write(")));
+                Assert.Equal("ecu.end('write');", lines.Last());
             }
             finally
             {
