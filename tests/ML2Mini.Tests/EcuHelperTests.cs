@@ -163,10 +163,10 @@ namespace ML2Mini.Tests
             List<Item> items = Items(list[0]);
             Assert.Equal(new[] { "F0", "F1", "FE", "FF" }, items.Where(i => i.Sid == "21").Select(i => i.Data));
             List<string> blocks = items.Where(i => i.Events.TryGetValue("OnBeforeSend", out string s) && s.StartsWith("ecu.progress(")).Select(i => i.Events["OnBeforeSend"]).ToList();
-            Assert.Equal(575, blocks.Count);
-            Assert.Equal(575, items.Count(i => i.Sid == "35" && i.Data == "80"));
+            Assert.Equal(576, blocks.Count);
+            Assert.Equal(576, items.Count(i => i.Sid == "35" && i.Data == "80"));
             Assert.Equal("ecu.progress(0x40000, 0x40FFF)", blocks[0]);
-            Assert.Equal("ecu.progress(0x27E000, 0x27EDFF)", blocks.Last());
+            Assert.Equal("ecu.progress(0x27F000, 0x27FDFF)", blocks.Last());   // calibrations through the end of the program area
             Assert.Equal(@"ecu.save(0x0, 0x280000, 'C:\\dumps\\ems.bin')", items.Last().Events["OnBeforeSend"]);
 
             byte[] image = new byte[0x280000];

@@ -144,7 +144,7 @@ namespace EcuProgramming
 			script = (IScriptableExchangeData)tmp.get_Items(tmp.count - 1);
 			script.SetScriptEventByName(StringTable.GetString(4426), StringTable.GetString(5220));
 
-			uint endAddress = calibrationStart + calibrationSize + programSize - 1;
+			uint endAddress = programStart + programSize - 1;
 			uint currentAddress = calibrationStart;
 
 			while (currentAddress <= endAddress)
