@@ -24,6 +24,13 @@ namespace QUAROTRA
         public event EventHandler<OtputEventArgs> LogEvent;
         public event EventHandler<OtputEventArgs> ErrorEvent;
 
+        public OutputWindow()
+        {
+            InitializeComponent();
+            this.outputList = new List<output>();
+            this.logHelper = new CoLogHelperClass();
+        }
+
         public string TypeToString(otputType type)
         {
             switch (type)

@@ -19,6 +19,11 @@ namespace QUAROTRA
 
         public event System.EventHandler ButtonMouseClick;
 
+        public RWControls()
+        {
+            InitializeComponent();
+        }
+
         public void I2CLock()
         {
             buttonWS.Enabled = false;

@@ -92,7 +92,7 @@ namespace ML2Mini
             }
 
             // using MSXML2.DOMDocument60 to check a correct syntax and well-formedness
-            MSXML2.IXMLDOMDocument doc = (MSXML2.DOMDocument)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("88d969c0-f192-11d4-a65f-0040963251e5")));
+            MSXML2.IXMLDOMDocument doc = new MSXML2.DOMDocumentClass();
 
             try
             {

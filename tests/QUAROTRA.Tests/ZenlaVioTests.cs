@@ -125,7 +125,7 @@ namespace QUAROTRA.Tests
             Assert.Equal(3, mw.maxclock);
             Assert.Equal("24C08", i2c.name);
             Assert.Equal("I2C", i2c.msinterface);
-            Assert.Equal(new[] { "I2CA8", "I2CS" }, i2c.GetRegions().Select(r => r.busTypeName).OrderBy(n => n));
+            Assert.Equal(new[] { "I2CA8", "I2CHE", "I2CS" }, i2c.GetRegions().Select(r => r.busTypeName).OrderBy(n => n));
         }
 
         [Fact]

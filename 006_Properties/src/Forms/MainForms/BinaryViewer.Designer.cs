@@ -9,6 +9,11 @@ namespace QUAROTRA
         /// </summary>
         private System.ComponentModel.IContainer components = null;
 
+        public BinaryViewer()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// Clean up any resources being used.
         /// </summary>

@@ -12,6 +12,11 @@ namespace QUAROTRA {
 	public partial class CalcWindow : ToolWindow {
 		public event EventHandler<CalcWindow.CalcventArgs> CalcMnuGet;
 
+		public CalcWindow(ZenlaVio.DBCon dbCon) {
+			this.InitializeComponent();
+			this.dbCon = dbCon;
+		}
+
 		public void ParseStructs(string find) {
 			this.treeViewCalc.Nodes.Clear();
 			List<ZenlaVio.CalcStruct> _structs;

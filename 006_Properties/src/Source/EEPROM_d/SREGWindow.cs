@@ -49,6 +49,11 @@ namespace QUAROTRA
 
         public event EventHandler<SREGWEventArgs> SREGWEvent;
 
+        public SREGWindow()
+        {
+            InitializeComponent();
+        }
+
         private void ParseData(byte[] data)
         {
             if (noInterface)

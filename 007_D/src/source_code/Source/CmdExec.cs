@@ -109,7 +109,7 @@ namespace ZenlaVio
 
             lock (CmdExec.arrayInit)
             {
-                WriteArea(r.Data as byte[], r.Interface as string, false);
+                Write(r.Data as byte[], r.Interface as string, false);
             }
         }
 

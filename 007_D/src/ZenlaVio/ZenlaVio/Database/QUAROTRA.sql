@@ -9,8 +9,10 @@ CREATE TABLE BusTypes (name TEXT NOT NULL, text TEXT);
 -- parent: node the chip is listed under (0 = top); manufacturer: Manufacturers.rowid
 CREATE TABLE EEPROMS (name TEXT NOT NULL, parent INTEGER DEFAULT 0, manufacturer INTEGER);
 -- config: 12 bytes {bus code, voltage/0.0195 V, size-1 (LE, words in word mode), addrmask, readpage, writepage,
--- writedelay, condition, maxclock (Clocks.rowid), 0, 0}; name 'tlconfiguration.ini' marks a main region,
--- note (the bus type's description) is set on the main region only
+-- writedelay, condition, maxclock (Clocks.rowid), 0, 0}; name 'tlconfiguration.ini' (chips) or '<MAIN_CONFIG_NAME_2>'
+-- (the UART adapter) marks a main region, as Regions reads them; the other names are those the R/W buttons look for:
+-- mws.ini, sr.ini, i2csblock.ini (SREG write), he.ini (I2C SREG read). The note (the bus type's description) is set
+-- on the main region only
 -- DBCon reads rowid after SELECT *, so this table declares it as a column
 CREATE TABLE EEPROMBusTypeConfigs (rowid INTEGER PRIMARY KEY, eeprom_id INTEGER NOT NULL, bus_type INTEGER NOT NULL, config BLOB NOT NULL, name TEXT, note TEXT);
 CREATE TABLE ViewProperties (propName TEXT PRIMARY KEY, text TEXT);
@@ -30,12 +32,13 @@ INSERT INTO BusTypes (rowid, name, text) VALUES
 INSERT INTO EEPROMS (rowid, name, parent, manufacturer) VALUES (1, '93CS56', 0, 4), (2, '24C08', 0, 3), (3, '25LC080', 0, 1), (4, 'BMUL', 0, NULL);
 INSERT INTO EEPROMBusTypeConfigs (eeprom_id, bus_type, config, name, note) VALUES
  (1, 17, X'11FF7F007F00010A00030000', 'tlconfiguration.ini', 'Microwire, 16-bit words'),
- (1, 20, X'14FF01000000020A00030000', 'sreg.ini', ''),
+ (1, 20, X'14FF01000000020A00030000', 'mws.ini', ''),
  (2, 33, X'21FFFF030300100500020000', 'tlconfiguration.ini', 'I2C, 8-bit address'),
- (2, 36, X'24FF02000000030500020000', 'sreg.ini', ''),
+ (2, 36, X'24FF02000000030500020000', 'i2csblock.ini', ''),
+ (2, 37, X'25FF00000000010500020000', 'he.ini', ''),
  (3, 66, X'42A9FF030000100500040000', 'tlconfiguration.ini', 'SPI, 16-bit address'),
- (3, 69, X'45A900000000010500040000', 'sreg.ini', ''),
- (4, 129, X'81FF00000000000000010000', 'tlconfiguration.ini', 'UART on the PRE line');
+ (3, 69, X'45A900000000010500040000', 'sr.ini', ''),
+ (4, 129, X'81FF00000000000000010000', '<MAIN_CONFIG_NAME_2>', 'UART on the PRE line');
 
 INSERT INTO ViewProperties (propName, text) VALUES ('DefaultView', ''), ('AutoSave', '');
 

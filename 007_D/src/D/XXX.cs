@@ -1,0 +1,16 @@
+namespace ZenlaVio
+{
+    /// <summary>
+    /// Interface names as BusType spells them (StringToMSIterface), and the SREG data error text.
+    /// </summary>
+    public static class XXX
+    {
+        public const string MW = "MW";
+        public const string MWAlias = "ByteBus";
+        public const string I2C = "I2C";
+        public const string I2CAlias = "I2C ";
+        public const string SPI = "SPI";
+        public const string SPIAlias = "in2C";
+        public const string OuterXpath = "Wrong SREG data for this interface";
+    }
+}
