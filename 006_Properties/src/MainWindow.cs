@@ -49,7 +49,7 @@ namespace QUAROTRA
             calcWindow = new CalcWindow(dbCon);
             foreach (ToolWindow window in new ToolWindow[] { outputWindow, rwControls, sregWindow, calcWindow, binaryViewer })
                 window.OtputEvent += (s, e) => outputWindow.AddOtputLine(e.OutputType);
-            outputWindow.LogEvent += (s, e) => statusLabel.Text = e.OutputType.msg;
+            outputWindow.LogEvent += (s, e) => statusLabel.Text = e.OutputType.msg.Split(new[] { Environment.NewLine }, StringSplitOptions.None)[0];
             outputWindow.ErrorEvent += (s, e) =>
             {
                 if (Properties.Settings.Default.ShowError)
@@ -143,7 +143,7 @@ namespace QUAROTRA
 
         private void Write(string region, byte[] data)
         {
-            outputWindow.AddOtputLine(otputType.message, "Write " + region + ": " + data.Length + " bytes");
+            outputWindow.AddOtputLine(otputType.message, "Write " + region + ": " + data.Length + " bytes " + ExchExec.BTS(data));
             cmdExec.WriteAsync(data, region);
         }
 

@@ -91,7 +91,8 @@ namespace QUAROTRA
         {
             this.outputList.Add(o);
             this.logHelper.PostString(otputTypeToLogStringType(o.type), o.msg);
-            this.DGV.Rows.Add(new object[] { o.oTime, o.type, o.msg });
+            if (this.comboBox.SelectedItem == null || this.comboBox.SelectedItem.ToString() == "All Types" || StringToType(this.comboBox.SelectedItem.ToString()) == o.type)
+                this.DGV.Rows.Add(new object[] { o.oTime, o.type, o.msg });
             if (LogEvent != null)
             {
                 LogEvent(this, new OtputEventArgs(o));

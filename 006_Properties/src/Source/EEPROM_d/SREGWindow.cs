@@ -135,6 +135,7 @@ namespace QUAROTRA
                     groupBoxSPI.Enabled = false;
                     groupBoxSPI.Visible = false;
                     noInterface = true;
+                    labelNoSREG.Text = "SREG data not available for this interface";
                     labelNoSREG.Visible = true;
                     break;
             }
