@@ -49,6 +49,11 @@ namespace QUAROTRA
 
         public event EventHandler<SREGWEventArgs> SREGWEvent;
 
+        public SREGWindow()
+        {
+            InitializeComponent();
+        }
+
         private void ParseData(byte[] data)
         {
             if (noInterface)
@@ -130,6 +135,7 @@ namespace QUAROTRA
                     groupBoxSPI.Enabled = false;
                     groupBoxSPI.Visible = false;
                     noInterface = true;
+                    labelNoSREG.Text = "SREG data not available for this interface";
                     labelNoSREG.Visible = true;
                     break;
             }
