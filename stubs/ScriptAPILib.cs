@@ -1,6 +1,8 @@
 // Stands in for ScriptAPILib, the car adapter maker's COM scripting library: the script host, whose Evaluate hands
 // the expression on to Jint (JavaScript), and the script utilities' check-list dialog. The interop's names are kept
 // (IScriptHost with its class CoScriptHostClass; IScriptUtilities, CoScriptUtilities, CoScriptUtilitiesClass).
+// For QUAROTRA's calc dialogs: the coclass CoScriptHost, whose variables the handler bodies read and set, and the global
+// object CoGlobal (IGlobal, CoGlobalClass) that hands the scripts the chip data.
 using System;
 using System.Drawing;
 using System.Linq;
@@ -16,7 +18,7 @@ namespace ScriptAPILib
     }
 
     /// <summary>One JavaScript engine; globals that one Evaluate defines stay for the next.</summary>
-    public class CoScriptHostClass : IScriptHost
+    public class CoScriptHostClass : CoScriptHost
     {
         private readonly Deadline deadline = new Deadline();
         private readonly Engine engine;
@@ -31,6 +33,12 @@ namespace ScriptAPILib
         {
             deadline.Milliseconds = timeout;
             return engine.Evaluate(expression).ToObject();
+        }
+
+        /// <summary>Makes a host object visible to the scripts under the name (as the script control's AddObject).</summary>
+        public void AddObject(string name, object value)
+        {
+            engine.SetValue(name, value);
         }
 
         private sealed class Deadline : Constraint
@@ -51,6 +59,39 @@ namespace ScriptAPILib
                 }
             }
         }
+
+        /// <summary>The script's variable of that name: a whole number comes as an int (as the engine's VARIANT VT_I4), undefined as null.</summary>
+        public object GetValue(string name)
+        {
+            object value = engine.GetValue(name).ToObject();
+            if (value is double d && d == Math.Floor(d) && d >= int.MinValue && d <= int.MaxValue)
+            {
+                return (int)d;
+            }
+            return value;
+        }
+    }
+
+    [ComImport, Guid("6F1C2A02-3D5E-4B7A-9C11-000000000002"), CoClass(typeof(CoScriptHostClass))]
+    public interface CoScriptHost : IScriptHost
+    {
+        void AddObject(string name, object value);
+        object GetValue(string name);
+    }
+
+    /// <summary>The calc scripts' global object.</summary>
+    public interface IGlobal
+    {
+        /// <summary>The chip data the calc works on (a byte array; the scripts read and set its items).</summary>
+        object Data { get; set; }
+    }
+
+    [ComImport, Guid("6F1C2A02-3D5E-4B7A-9C11-000000000003"), CoClass(typeof(CoGlobalClass))]
+    public interface CoGlobal : IGlobal { }
+
+    public class CoGlobalClass : CoGlobal
+    {
+        public virtual object Data { get; set; }
     }
 
     public interface IScriptUtilities

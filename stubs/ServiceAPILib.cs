@@ -77,6 +77,8 @@ namespace ServiceAPILib
 
         public virtual int LicenseFileUpdateIndex { get { return 0; } }
 
+        public virtual bool CheckLicense(ushort licenseIndex) { return false; }
+
         public virtual object deviceSerial { get { return new byte[0]; } }
 
         public virtual LicenseFileStateInfo CheckUpdateFile(IXMLDOMNode updateFile) { return LicenseFileStateInfo.LicenseFileStateInvalid; }

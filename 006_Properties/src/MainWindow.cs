@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using MMHexCL;
+using ScriptParser;
 using WeifenLuo.WinFormsUI.Docking;
 using ZenlaVio;
 using static QUAROTRA.ToolWindow;
@@ -60,6 +61,7 @@ namespace QUAROTRA
                 button.Height = 25;     // Mono draws no text on a button lower than its font's line and border
             sregWindow.SREGWEvent += (s, e) => eeprom.SetAreaData(SregRegion(e.MSInterface), e.Data);
             binaryViewer.DataChangedEvent += (s, e) => eeprom.SetAreaData(eeprom.MainInterface, binaryViewer.Data);
+            calcWindow.CalcMnuGet += (s, e) => OpenCalc(e.name, e.calc);
             // CmdExec raises these on its worker thread
             cmdExec.ExchangeEvent += (s, e) => Invoke(new Action(() => LogExchange(e)));
             cmdExec.EcxangeReadFinishedEvent += (s, e) => Invoke(new Action(() => ReadFinished(e.Data, e.Verifyed)));
@@ -163,6 +165,28 @@ namespace QUAROTRA
         {
             bool failed = e.Status != 0 || new TaltaLia.Response(e.CMD, e.Response).hasError;
             outputWindow.AddOtputLine(failed ? otputType.error : otputType.debug, failed ? CmdExec.ParseResponse(e.CMD, e.Response) : e.CMD + ": " + ExchExec.BTS(e.Response));
+        }
+
+        // A calc's dialog works on the binary viewer's data; what it applies goes back there (and to the chip's main region).
+        internal void OpenCalc(string name, string calc)
+        {
+            try
+            {
+                ScriptForm form = new ScriptForm(name, Parser.Parse(calc), binaryViewer.Data, dbCon.GetImages());
+                form.Applied += (s, e) =>
+                {
+                    binaryViewer.Data = form.Data;
+                    if (eeprom != null)
+                        eeprom.SetAreaData(eeprom.MainInterface, form.Data);
+                    outputWindow.AddOtputLine(otputType.message, "Calc " + name + " applied");
+                };
+                form.ScriptError += (s, e) => outputWindow.AddOtputLine(otputType.error, "Calc " + name + ": " + e.Exception.Message);
+                form.Show(this);
+            }
+            catch (Exception ex)
+            {
+                outputWindow.AddOtputLine(otputType.error, "Calc " + name + ": " + ex.Message);
+            }
         }
 
         // A dump is Intel HEX: its 06 record carries the chip id, each 07 record starts a region (id = bus type code).

@@ -111,7 +111,7 @@ namespace QUAROTRA.Tests
             Assert.Equal(16, Properties.Resources.open_book_green.Width);
             Assert.True(Properties.Settings.Default.AutoSaveView);
 
-            TreeNode folder = F<TreeView>(w.calcWindow, "treeViewCalc").Nodes.Cast<TreeNode>().Single();
+            TreeNode folder = F<TreeView>(w.calcWindow, "treeViewCalc").Nodes.Cast<TreeNode>().Single(n => n.Text == "Car");
             Assert.Equal(new[] { "Odometer", "Immo" }, folder.Nodes.Cast<TreeNode>().Select(n => n.Text));
             Assert.Equal(System.Drawing.SystemColors.GrayText, folder.Nodes[1].ForeColor);
             Assert.NotEqual(System.Drawing.SystemColors.GrayText, folder.Nodes[0].ForeColor);
@@ -234,6 +234,7 @@ namespace QUAROTRA.Tests
             OutputWindow o = w.outputWindow;
             DataGridView grid = F<DataGridView>(o, "DGV");
             ComboBox filter = F<ComboBox>(o, "comboBox");
+            F<ToolStripMenuItem>(o, "clearToolStripMenuItem").PerformClick();     // the start's lines
             o.AddOtputLine(otputType.error, "e1");
             o.AddOtputLine(otputType.debug, "d1");
             filter.SelectedItem = "Error";

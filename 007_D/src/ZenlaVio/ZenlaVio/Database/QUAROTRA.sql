@@ -42,4 +42,39 @@ INSERT INTO EEPROMBusTypeConfigs (eeprom_id, bus_type, config, name, note) VALUE
 
 INSERT INTO ViewProperties (propName, text) VALUES ('DefaultView', ''), ('AutoSave', '');
 
+-- Calc tree: rows hang on their ParentID (0 = top); a calc's name carries the '.calc' marker (StringTable 3236) that
+-- CalcWindow hides, and its text is the Calcs row of the same ID. Kn 0: free, stored as plain text; any other Kn needs
+-- the licence for that key number, and the calc is stored encrypted with that licence's key.
+INSERT INTO Struct (ID, ParentID, Name, Kn) VALUES (1, 0, 'Service', 0), (2, 1, 'Service counter.calc', 0),
+ (3, 0, 'Immobilizer', 0), (4, 3, 'Immobilizer PIN.calc', 1);
+-- Service counter: counter (bytes 0-1, low byte first), flags (byte 2: bit 7 locked, bits 0-1 mode), unit id (bytes 3-4)
+INSERT INTO Calcs (ID, Calc) VALUES (2, CAST('form {
+  size(330, 250);
+  group("Service counter", 10, 10, 310, 160) {
+    digit(count, "Count", 110, 25, 80);
+    hexdigit(id, "Unit ID", 110, 55, 0, 4);
+    checkbox(lock, "Locked", 110, 88);
+    combobox(mode, "Mode", 77, 120, 120, "Normal", "Service", "Test", "Off");
+  }
+  picture(chip, "chip", 14, 185);
+  onshow {
+    var d = global.Data;
+    count = d[0] + d[1] * 256;
+    id = d[3] + d[4] * 256;
+    lock = (d[2] & 0x80) ? 1 : 0;
+    mode = d[2] & 0x03;
+  }
+  onapply {
+    var d = global.Data;
+    var n = parseInt(count, 10);
+    d[0] = n & 0xFF;
+    d[1] = (n >> 8) & 0xFF;
+    d[2] = (lock ? 0x80 : 0) | mode;
+    d[3] = id & 0xFF;
+    d[4] = (id >> 8) & 0xFF;
+  }
+}' AS BLOB));
+INSERT INTO Calcs (ID, Calc) VALUES (4, X'9C2E51F7A04B83D61E6F0A2795C4B83E71D05A9F2C648BE3');
+INSERT INTO Images (Name, Image_Data) VALUES ('chip', X'89504e470d0a1a0a0000000d4948445200000030000000200803000000630a0b2e00000009504c5445ffffff818181202020e47964d6000000394944415438cb6360a01b6004027cf4b0d3c0442418f11a18191849d2000a6a46523410e7324a6c20d90fa34983061a865131c34492069a0100bf85062089865dba0000000049454e44ae426082');
+
 COMMIT;

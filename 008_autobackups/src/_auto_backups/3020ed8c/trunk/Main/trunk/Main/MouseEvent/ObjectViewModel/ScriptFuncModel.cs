@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 namespace ScriptParser
@@ -57,6 +58,30 @@ namespace ScriptParser
         public TypeScript Type
         {
             get { return type; }
+        }
+
+        /// <summary>
+        /// Выполняет функцию скрипта.
+        /// </summary>
+        /// <param name="fields">Ссылки контролов (GetFields()): переменные скрипта, задаются до выполнения и читаются после.</param>
+        /// <param name="data">Данные микросхемы, их даёт скрипту глобальный объект (global.Data).</param>
+        /// <returns>Данные микросхемы после выполнения.</returns>
+        public byte[] Execute(List<UIChangeInfo> fields, byte[] data)
+        {
+            ScriptAPILib.CoScriptHost host = new ScriptAPILib.CoScriptHost();
+            ScriptAPILib.CoGlobal globalObject = new ScriptAPILib.CoGlobal();
+            globalObject.Data = data;
+            host.AddObject("global", globalObject);
+            foreach (UIChangeInfo f in fields)
+            {
+                host.AddObject(f.name, f.value);
+            }
+            host.Evaluate(text, 0);
+            foreach (UIChangeInfo f in fields)
+            {
+                f.value = host.GetValue(f.name);
+            }
+            return (byte[])globalObject.Data;
         }
 
         /// <summary>
