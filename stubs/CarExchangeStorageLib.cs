@@ -42,6 +42,7 @@ namespace CarExchangeStorageLib
         IExchangeData exchangeData { get; set; }
         object GetExchangeData();
         void SetScriptEventByName(string eventName, string script);
+        string GetScriptEventByName(string eventName);
     }
 
     public interface IKWP2000Packet : IPacket
@@ -72,6 +73,7 @@ namespace CarExchangeStorageLib
         IExchangeData get_Items(uint index);
         void AddItem(IExchangeData item);
         void SetScriptEventByName(string eventName, string script);
+        string GetScriptEventByName(string eventName);
         IXMLDOMNode GetXMLNode();
         object ExportToXML();
     }
@@ -91,12 +93,11 @@ namespace CarExchangeStorageLib
     [ComImport, Guid("6F1C2A01-3D5E-4B7A-9C11-000000000005"), CoClass(typeof(CoISOTPPacketClass))]
     public interface CoISOTPPacket : IISOTPPacket { }
 
-    /// <summary>A DOM node of an exported storage.</summary>
-    public class XMLDOMNodeClass : IXMLDOMNode
+    /// <summary>A DOM node of an exported storage; an MSXML node too, as the window appends it to an MSXML document.</summary>
+    public class XMLDOMNodeClass : MSXML2.XMLDOMNodeClass, IXMLDOMNode
     {
-        public XMLDOMNodeClass(XmlNode node) { Node = node; }
+        public XMLDOMNodeClass(XmlNode node) : base(node) { Node = node; }
         public XmlNode Node { get; }
-        public string xml => Node.OuterXml;
     }
 
     /// <summary>An item that writes itself into an exported storage.</summary>
@@ -131,6 +132,8 @@ namespace CarExchangeStorageLib
         public void AddItem(IExchangeData item) => items.Add(item);
 
         public void SetScriptEventByName(string eventName, string script) => events[eventName] = script;
+
+        public string GetScriptEventByName(string eventName) => events.TryGetValue(eventName, out string script) ? script : null;
 
         public IXMLDOMNode GetXMLNode() => new XMLDOMNodeClass(ToXml(new XmlDocument()));
 
@@ -187,6 +190,8 @@ namespace CarExchangeStorageLib
         public object GetExchangeData() => exchangeData;
 
         public void SetScriptEventByName(string eventName, string script) => events[eventName] = script;
+
+        public string GetScriptEventByName(string eventName) => events.TryGetValue(eventName, out string script) ? script : null;
 
         public XmlElement ToXml(XmlDocument doc)
         {

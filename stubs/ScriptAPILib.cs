@@ -33,6 +33,12 @@ namespace ScriptAPILib
             return engine.Evaluate(expression).ToObject();
         }
 
+        /// <summary>Makes a host object visible to the scripts under the name (as the script control's AddObject).</summary>
+        public void AddObject(string name, object value)
+        {
+            engine.SetValue(name, value);
+        }
+
         private sealed class Deadline : Constraint
         {
             internal double Milliseconds;

@@ -37,6 +37,53 @@ namespace CarAPIUtilities
 
             detachDevice();
         }
+
+        public bool IsConnected
+        {
+            get { return DeviceOpened(); }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool OpenDevice(DeviceType deviceType, string deviceName, string deviceParameter)
+        {
+            bool attached;
+            switch (deviceType)
+            {
+                case DeviceType.dvSMCAN: attached = AttachDiagnosticsDeviceToDiagCAN(deviceName, deviceParameter); break;
+                case DeviceType.dvCOM: attached = AttachDiagnosticsDeviceToCOM(deviceName, deviceParameter); break;
+                case DeviceType.dvELM327: attached = AttachDiagnosticsDeviceToELM327(deviceName, deviceParameter); break;
+                case DeviceType.dvScanMasterCAN: attached = AttachDiagnosticsDeviceToScanMasterCAN(deviceName, deviceParameter); break;
+                default: return false;
+            }
+            if (!attached)
+            {
+                return false;
+            }
+            if (!AttachDiagnosticsToProtocolManager(protocolManager, diagDevice) || !AttachDiagnosticsToSecurityManager(GetSecurityManager(protocolManager), securityDiagDevice))
+            {
+                CloseDevice();
+                return false;
+            }
+            return true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void DetachDiagnostics()
+        {
+            if (powerManager != null)
+            {
+                ReleaseDevicePointer(diagDevice, DeviceFunctionality.dfPowerManagement, powerManager);
+                powerManager = null;
+            }
+            DetachProtocolDiagnostics(protocolManager);
+            DetachSecurityDiagnostics(GetSecurityManager(protocolManager));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public object GetErrorDescription()
+        {
+            return protocolManager.ErrorDescription;
+        }
         #endregion
 
         #region power-management

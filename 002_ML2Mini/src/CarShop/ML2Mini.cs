@@ -187,6 +187,24 @@ namespace ML2Mini
             {
                 return this.Text;
             }
+
+            private object A5Uu7a2rCU;
+            private string helpPath;
+            private ushort licenseIndex;
+            private bool available;
+            private bool jatu0qGYwD;
+            private ML2Mini.ComboBoxItem parent;
+            private bool groupItem;
+
+            public string Text { get; set; }
+
+            public ECUHelper.ECUType Id => (ECUHelper.ECUType)this.Value;
+
+            public bool IsGroup { get => this.GroupItem; set => this.GroupItem = value; }
+
+            public bool IsSeparator => this.GroupItem;
+
+            public bool IsEcu => !this.GroupItem && (this.Available || this.PermanentlyAvailable);
         }
     }
 }

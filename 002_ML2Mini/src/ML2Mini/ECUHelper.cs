@@ -75,11 +75,11 @@ namespace ML2Mini
 
         public abstract string GetProtocolData();
 
-        /// <summary>Связывает помощника с адаптером; без протокола работать нельзя.</summary>
+        /// <summary>Связывает помощника с адаптером и загружает в адаптер его протокол; без протокола работать нельзя.</summary>
         public bool Initialize(CarAPIUtilities.CarAPIUtilities utilities)
         {
             api = utilities;
-            return api != null && GetProtocolData() != null;
+            return api != null && GetProtocolData() != null && api.protocolManager.LoadProtocol(GetProtocolData());
         }
 
         public virtual bool OnECUConnected(out string errorMsg)

@@ -18,7 +18,7 @@ namespace ML2Mini
                 case ConnectionState.cnsConnected:
                     this.statusLabel.Text = "Connected to a VEC";
                     this.BrowseButton.Text = ResourceStrings.StringTable.JgXpkBBDV0(17332);
-                    this.xiMuW1EMOX.Enabled = false;
+                    this.ecuComboBox.Enabled = false;
                     if (this.ecuHelper != null && !this.ecuHelper.OnECUConnected(out errorText))
                     {
                         this.Disconnect();
@@ -48,7 +48,7 @@ namespace ML2Mini
                 case ConnectionState.cnsFailed:
                     this.statusLabel.Text = "Fail to connect";
                     this.BrowseButton.Text = "Retry";
-                    this.xiMuW1EMOX.Enabled = true;
+                    this.ecuComboBox.Enabled = true;
                     break;
                 case ConnectionState.cnsNotAvailable:
                     this.statusLabel.Text = "No VEC is available";
@@ -80,7 +80,7 @@ namespace ML2Mini
                 return;
             }
 
-            if (0u >= this.exchangeStorages[this.StepIndex].Count)
+            if (0u >= this.exchangeStorages[this.StepIndex].count)
             {
                 return;
             }
@@ -93,7 +93,7 @@ namespace ML2Mini
 
             this.pollTimer.Enabled = true;
 
-            exchangeData = (CarExchangeStorageLib.IExchangeData)this.exchangeStorages[this.StepIndex][0u];
+            exchangeData = (CarExchangeStorageLib.IExchangeData)this.exchangeStorages[this.StepIndex].get_Items(0u);
             if (exchangeData.PacketType == CarExchangeStorageLib.Packet_PacketType.ptScript)
             {
                 exchangeData = (CarExchangeStorageLib.IExchangeData)(exchangeData as CarExchangeStorageLib.IScriptableExchangeData).GetExchangeData();
@@ -135,7 +135,7 @@ namespace ML2Mini
                 return;
             }
 
-            errorMessage = (string)pHGumrMVac.GetErrorDescription();
+            errorMessage = (string)oCarAPIUtilities.GetErrorDescription();
 
             debugMessage = new object[5];
             debugMessage[0] = ResourceStrings.StringTable.JgXpkBBDV0(17506);
@@ -157,7 +157,7 @@ namespace ML2Mini
 
             kwp = (IKWP2000)connectionControl;
             kwp2000Exchange = (IKWP2000Exchange)connectionControl.CreateDefaultExchange();
-            if (kwp2000Exchange.SendKWP2000ECUIdentificationRequest((CarAPILib.IExchangeStorage)this.exchangeStorages[this.StepIndex], "identifier.ecu", false, kwp.FunctionalExchangeID, kwp.PhysicalExchangeID))
+            if (kwp2000Exchange.SendKWP2000ECUIdentificationRequest((CarExchangeStorageLib.IExchangeStorage)this.exchangeStorages[this.StepIndex], "identifier.ecu", false, kwp.FunctionalExchangeID, kwp.PhysicalExchangeID))
             {
                 return true;
             }
@@ -173,7 +173,7 @@ namespace ML2Mini
 
             iso15765 = (IISO15765)connectionControl;
             iSOTransportProtocol = (IISOTP)connectionControl.CreateDefaultExchange();
-            if (iSOTransportProtocol.SendISO15765DataByIncidentIdentifierRequest((CarAPILib.IExchangeStorage)this.exchangeStorages[this.StepIndex], "identifier.ecu", false, iso15765.FunctionalExchangeID, iso15765.PhysicalExchangeID))
+            if (iSOTransportProtocol.SendISO15765DataByIncidentIdentifierRequest((CarExchangeStorageLib.IExchangeStorage)this.exchangeStorages[this.StepIndex], "identifier.ecu", false, iso15765.FunctionalExchangeID, iso15765.PhysicalExchangeID))
             {
                 return true;
             }
@@ -188,7 +188,7 @@ namespace ML2Mini
 
             _ = (IScript)connectionControl;
             scriptExc = (IScriptExchange)connectionControl.CreateDefaultExchange();
-            if (scriptExc.SendScriptDataByIdentifier((CarAPILib.IExchangeStorage)this.exchangeStorages[this.StepIndex], "identifier.ecu", false))
+            if (scriptExc.SendScriptDataByIdentifier((CarExchangeStorageLib.IExchangeStorage)this.exchangeStorages[this.StepIndex], "identifier.ecu", false))
             {
                 return true;
             }
@@ -197,7 +197,7 @@ namespace ML2Mini
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void UpdateStepProgress(CarAPILib.IExchangeStorage exchange, object state, uint step, uint sequenceSize)
+        private void UpdateStepProgress(CarExchangeStorageLib.IExchangeStorage exchange, object state, uint step, uint sequenceSize)
         {
             StepContext context;
 
@@ -213,7 +213,7 @@ namespace ML2Mini
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ReportCompletion(CarAPILib.IExchangeStorage exchange, object state, bool succeeded)
+        private void ReportCompletion(CarExchangeStorageLib.IExchangeStorage exchange, object state, bool succeeded)
         {
             ResultContext context;
 
@@ -273,7 +273,7 @@ namespace ML2Mini
             }
 
             this.StopPolling();
-            errorMessage = (string)pHGumrMVac.GetErrorDescription();
+            errorMessage = (string)oCarAPIUtilities.GetErrorDescription();
 
             if (this.exchangeStorages == null)
             {

@@ -16,13 +16,13 @@ namespace ML2Mini
             try
             {
                 elapsedLabel.Text = "";
-                if (iEpQXNl2bSNaBZmo3BZ(xiMuW1EMOX) == null)
+                if (iEpQXNl2bSNaBZmo3BZ(ecuComboBox) == null)
                 {
                     MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(16758));
                 }
-                else if (!o6yXqHlmVpmurX9Uajn(pHGumrMVac))
+                else if (!o6yXqHlmVpmurX9Uajn(oCarAPIUtilities))
                 {
-                    ConnectEcu((ECUHelper.ECUType)Qw6x0EluRyjG2KL4lsx((ComboBoxItem)iEpQXNl2bSNaBZmo3BZ(xiMuW1EMOX)));
+                    ConnectEcu((ECUHelper.ECUType)Qw6x0EluRyjG2KL4lsx((ComboBoxItem)iEpQXNl2bSNaBZmo3BZ(ecuComboBox)));
                 }
                 else
                 {
@@ -66,20 +66,20 @@ namespace ML2Mini
                 rd6ZwLlrCO1LF9Ki3pj(ResourceStrings.StringTable.JgXpkBBDV0(16814));
                 return false;
             }
-            if (!Smy164ls3AaRTtmHbQF(pHGumrMVac, (CarAPILib.DeviceType)5, ResourceStrings.StringTable.JgXpkBBDV0(16318), ResourceStrings.StringTable.JgXpkBBDV0(16332)))
+            if (!Smy164ls3AaRTtmHbQF(oCarAPIUtilities, (CarAPILib.DeviceType)5, ResourceStrings.StringTable.JgXpkBBDV0(16318), ResourceStrings.StringTable.JgXpkBBDV0(16332)))
             {
                 rd6ZwLlrCO1LF9Ki3pj(ResourceStrings.StringTable.JgXpkBBDV0(16876));
                 return false;
             }
             try
             {
-                if (!KPF8nKlieneIR038xki(ecuHelper, pHGumrMVac))
+                if (!KPF8nKlieneIR038xki(ecuHelper, oCarAPIUtilities))
                 {
                     rd6ZwLlrCO1LF9Ki3pj(ResourceStrings.StringTable.JgXpkBBDV0(16928));
-                    UIOGvBlxQ9X4hJOdemW(pHGumrMVac);
+                    UIOGvBlxQ9X4hJOdemW(oCarAPIUtilities);
                     return false;
                 }
-                connectionControl = (CarAPILib.IConnectionControl)WrrrYVloRUUhHpsmO2j(fB7QF6lfhoNpVtRoNlM(pHGumrMVac.protocolManager));
+                connectionControl = (CarAPILib.IConnectionControl)WrrrYVloRUUhHpsmO2j(fB7QF6lfhoNpVtRoNlM(oCarAPIUtilities.protocolManager));
                 sequenceExecutor = (CarAPILib.CoSequenceExecutor)wgr66LlnbIi3ypyhKLV(uDhDEylHc8WH9A4Vp2E(connectionControl));
                 uiLZn2QeBR();
                 L1pZkoJBle();
@@ -91,7 +91,7 @@ namespace ML2Mini
             catch (Exception)
             {
                 rd6ZwLlrCO1LF9Ki3pj(ResourceStrings.StringTable.JgXpkBBDV0(17004));
-                UIOGvBlxQ9X4hJOdemW(pHGumrMVac);
+                UIOGvBlxQ9X4hJOdemW(oCarAPIUtilities);
                 return false;
             }
             return true;
@@ -152,7 +152,7 @@ namespace ML2Mini
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool Disconnect()
         {
-            oUpcnylNLdFxOLXiMqk(WrrrYVloRUUhHpsmO2j(fB7QF6lfhoNpVtRoNlM(pHGumrMVac.protocolManager)));
+            oUpcnylNLdFxOLXiMqk(WrrrYVloRUUhHpsmO2j(fB7QF6lfhoNpVtRoNlM(oCarAPIUtilities.protocolManager)));
             while (Kwln3clLCMLDbTsL1bW(connectionControl) != (CarAPILib.ConnectionState)6)
             {
                 E49EnllV8tD6n2uTLUF(10);
@@ -161,7 +161,7 @@ namespace ML2Mini
             lmCZ7Hmq6K();
             connectionControl = null;
             ecuHelper = null;
-            UIOGvBlxQ9X4hJOdemW(pHGumrMVac);
+            UIOGvBlxQ9X4hJOdemW(oCarAPIUtilities);
             return true;
         }
 
@@ -172,7 +172,7 @@ namespace ML2Mini
             for (int index = 0; index < keys.Length; index++)
             {
                 int key = keys[index];
-                EcuEntry entry = ecuSessions[key];
+                ResponseEntry entry = ecuSessions[key];
                 aIGQxWl0nwcVBDlkZmo(entry.response, ResourceStrings.StringTable.JgXpkBBDV0(17124));
                 entry.data = null;
                 ecuSessions[key] = entry;
@@ -184,10 +184,10 @@ namespace ML2Mini
         private void ExportEntries()
         {
             string text = ResourceStrings.StringTable.JgXpkBBDV0(17134);
-            EcuEntry[] entries = ecuSessions.Values.ToArray();
+            ResponseEntry[] entries = ecuSessions.Values.ToArray();
             for (int index = 0; index < entries.Length; index++)
             {
-                EcuEntry entry = entries[index];
+                ResponseEntry entry = entries[index];
                 if (entry.data == null)
                 {
                     continue;
@@ -226,7 +226,7 @@ namespace ML2Mini
             {
                 return;
             }
-            EcuEntry entry = ecuSessions[key];
+            ResponseEntry entry = ecuSessions[key];
             entry.data = value;
             ecuSessions[key] = entry;
             this.Invoke(new MethodInvoker(MNquVhXLN0));
@@ -241,5 +241,39 @@ namespace ML2Mini
             handler.owner = this;
             this.Invoke(new MethodInvoker(handler.ReportProgress));
         }
+
+        #region proxies
+        private void uiLZn2QeBR() { connectionControl.OnConnectionStateChanged += UpdateProgress; connectionControl.Exchange.OnExchangeStep += UpdateStepProgress; connectionControl.Exchange.OnExchangeComplete += ReportCompletion; }
+        private void L1pZkoJBle() { foreach (ECUConfiguratorLib.CoResponseParameter p in oCarAPIUtilities.protocolManager.Protocol.ResponseParameters) ecuSessions[p.Id] = new ResponseEntry { response = p }; sequenceExecutor.OnValueChanged += SetEntryValue; }
+        private void CvkZLQ436a() { connectionControl.OnConnectionStateChanged -= UpdateProgress; connectionControl.Exchange.OnExchangeStep -= UpdateStepProgress; connectionControl.Exchange.OnExchangeComplete -= ReportCompletion; }
+        private void lmCZ7Hmq6K() { sequenceExecutor.OnValueChanged -= SetEntryValue; ecuSessions.Clear(); }
+        private void MNquVhXLN0() => ExportEntries();
+        internal static object iEpQXNl2bSNaBZmo3BZ(object comboBox) => ((ComboBox)comboBox).SelectedItem;
+        internal static object Qw6x0EluRyjG2KL4lsx(object item) => ((ComboBoxItem)item).Value;
+        internal static bool o6yXqHlmVpmurX9Uajn(object utilities) => ((CarAPIUtilities.CarAPIUtilities)utilities).IsConnected;
+        internal static void UIOGvBlxQ9X4hJOdemW(object utilities) => ((CarAPIUtilities.CarAPIUtilities)utilities).CloseDevice();
+        internal static bool Smy164ls3AaRTtmHbQF(object utilities, CarAPILib.DeviceType type, object name, object parameter) => ((CarAPIUtilities.CarAPIUtilities)utilities).OpenDevice(type, (string)name, (string)parameter);
+        internal static object BIjFFolEgl2oaXJ2HC0(object device) => ((DiscoAPILib.IDevice)device).GUID;
+        internal static void ojOgDXldtTCnjljAJF8(object device) => ((DiscoAPILib.IDevice)device).Uninit();
+        internal static bool siqGo2lSJHbvY5kyy7s(object senselock, object deviceId) => ((CoSenselockUtilityClass)senselock).Open(deviceId);
+        internal static void rrp5nmlCmJ8xLRJXBpb(object senselock) => ((CoSenselockUtilityClass)senselock).Close();
+        internal static DialogResult rd6ZwLlrCO1LF9Ki3pj(object text) => MessageBox.Show((string)text);
+        internal static bool KPF8nKlieneIR038xki(object helper, object utilities) => ((ECUHelper)helper).Initialize((CarAPIUtilities.CarAPIUtilities)utilities);
+        internal static object fB7QF6lfhoNpVtRoNlM(object manager) => ((CarAPILib.IProtocolManager)manager).PrioritySender;
+        internal static object WrrrYVloRUUhHpsmO2j(object sender) => ((CarAPILib.IPrioritySender)sender).ConnectionControl;
+        internal static object uDhDEylHc8WH9A4Vp2E(object connection) => ((CarAPILib.IConnectionControl)connection).Exchange;
+        internal static object wgr66LlnbIi3ypyhKLV(object exchange) => ((CarAPILib.IExchange)exchange).SequenceExecutor;
+        internal static bool hlpVUmlclD8UB5Hu7id(object connection) => ((CarAPILib.IConnectionControl)connection).Connect();
+        internal static void oUpcnylNLdFxOLXiMqk(object connection) => ((CarAPILib.IConnectionControl)connection).Disconnect();
+        internal static CarAPILib.ConnectionState Kwln3clLCMLDbTsL1bW(object connection) => ((CarAPILib.IConnectionControl)connection).state;
+        internal static void E49EnllV8tD6n2uTLUF(int milliseconds) => System.Threading.Thread.Sleep(milliseconds);
+        internal static void aIGQxWl0nwcVBDlkZmo(object response, object text) => ((ECUConfiguratorLib.CoResponseParameter)response).Value = (string)text;
+        internal static void JZB3xal8dVhtx9SH95W(object response, object text) => ((ECUConfiguratorLib.CoResponseParameter)response).Value = (string)text;
+        internal static bool IhtSOmlqEq0Bu87D74Q(object response) => ((ECUConfiguratorLib.CoResponseParameter)response).IsEmpty;
+        internal static object wlxfyJl52l3gr0t3Vfq(object response) => ((ECUConfiguratorLib.CoResponseParameter)response).Name;
+        internal static int R67MhhlptTtN3K7Rnhh(object text, object value) => ((string)text).IndexOf((string)value);
+        internal static object ahq7QXlIekKyr6ZEOAl(object text, int start) => ((string)text).Substring(start);
+        internal static long THQvcQlPCH8PGtTdkiN(object text, int fromBase) => Convert.ToInt64((string)text, fromBase);
+        #endregion
     }
 }

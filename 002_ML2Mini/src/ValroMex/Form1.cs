@@ -18,7 +18,7 @@ namespace ML2Mini
             this.progressBar = new System.Windows.Forms.ProgressBar();
             this.WriteButton = new System.Windows.Forms.Button();
             this.OpenDialog = new System.Windows.Forms.OpenFileDialog();
-            this.FunctionComboBox = new System.Windows.Forms.ComboBox();
+            this.ecuComboBox = new System.Windows.Forms.ComboBox();
             this.titleLabel = new System.Windows.Forms.Label();
             this.detailLabel = new System.Windows.Forms.Label();
             this.autoDetectCheckBox = new System.Windows.Forms.CheckBox();
@@ -73,26 +73,26 @@ namespace ML2Mini
             this.OpenDialog.DefaultExt = ResourceStrings.StringTable.JgXpkBBDV0(18578);
             this.OpenDialog.Filter = ResourceStrings.StringTable.JgXpkBBDV0(18588);
             // 
-            // FunctionComboBox
+            // ecuComboBox
             // 
-            this.FunctionComboBox.BackColor = System.Drawing.SystemColors.Window;
-            this.FunctionComboBox.DrawMode = System.Windows.Forms.DrawMode.OwnerDrawFixed;
-            this.FunctionComboBox.ForeColor = System.Drawing.SystemColors.WindowText;
-            this.FunctionComboBox.FormattingEnabled = true;
-            this.FunctionComboBox.ItemHeight = 13;
-            this.FunctionComboBox.Items.AddRange(new object[] {
+            this.ecuComboBox.BackColor = System.Drawing.SystemColors.Window;
+            this.ecuComboBox.DrawMode = System.Windows.Forms.DrawMode.OwnerDrawFixed;
+            this.ecuComboBox.ForeColor = System.Drawing.SystemColors.WindowText;
+            this.ecuComboBox.FormattingEnabled = true;
+            this.ecuComboBox.ItemHeight = 13;
+            this.ecuComboBox.Items.AddRange(new object[] {
             ResourceStrings.StringTable.JgXpkBBDV0(18720),
             ResourceStrings.StringTable.JgXpkBBDV0(18752),
             ResourceStrings.StringTable.JgXpkBBDV0(18788),
             ResourceStrings.StringTable.JgXpkBBDV0(18826)});
-            this.FunctionComboBox.Location = new System.Drawing.Point(96, 12);
-            this.FunctionComboBox.Name = ResourceStrings.StringTable.JgXpkBBDV0(18868);
-            this.FunctionComboBox.Size = new System.Drawing.Size(169, 19);
-            this.FunctionComboBox.TabIndex = 0;
-            this.FunctionComboBox.DrawItem += new System.Windows.Forms.DrawItemEventHandler(this.HandleDrawItem);
-            this.FunctionComboBox.SelectedIndexChanged += new System.EventHandler(this.HandleFunctionChanged);
-            this.FunctionComboBox.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.HandleKeyPress);
-            this.FunctionComboBox.SelectionChangeCommitted += new System.EventHandler(this.HandleInvokeAction);
+            this.ecuComboBox.Location = new System.Drawing.Point(96, 12);
+            this.ecuComboBox.Name = ResourceStrings.StringTable.JgXpkBBDV0(18868);
+            this.ecuComboBox.Size = new System.Drawing.Size(169, 19);
+            this.ecuComboBox.TabIndex = 0;
+            this.ecuComboBox.DrawItem += new System.Windows.Forms.DrawItemEventHandler(this.HandleDrawItem);
+            this.ecuComboBox.SelectedIndexChanged += new System.EventHandler(this.HandleFunctionChanged);
+            this.ecuComboBox.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.HandleKeyPress);
+            this.ecuComboBox.SelectionChangeCommitted += new System.EventHandler(this.HandleInvokeAction);
             // 
             // titleLabel
             // 
@@ -182,7 +182,7 @@ namespace ML2Mini
             // pollTimer
             // 
             this.pollTimer.Interval = 10;
-            this.pollTimer.Tick += new System.EventHandler(this.HandlePollTick);
+            this.pollTimer.Tick += new System.EventHandler(this.UpdateApplyTime);
             // 
             // UtilitiesButton
             // 
@@ -208,7 +208,7 @@ namespace ML2Mini
             this.Controls.Add(this.autoDetectCheckBox);
             this.Controls.Add(this.detailLabel);
             this.Controls.Add(this.titleLabel);
-            this.Controls.Add(this.FunctionComboBox);
+            this.Controls.Add(this.ecuComboBox);
             this.Controls.Add(this.WriteButton);
             this.Controls.Add(this.progressBar);
             this.Controls.Add(this.statusLabel);

@@ -25,14 +25,14 @@ namespace ML2Mini
 				return;
 			}
 
-			this.SaveDialog.FileName = this.xiMuW1EMOX.Text + ResourceStrings.StringTable.JgXpkBBDV0(17868) + DateTime.Now.ToString(ResourceStrings.StringTable.JgXpkBBDV0(17874));
+			this.SaveDialog.FileName = this.ecuComboBox.Text + ResourceStrings.StringTable.JgXpkBBDV0(17868) + DateTime.Now.ToString(ResourceStrings.StringTable.JgXpkBBDV0(17874));
 
 			if (this.SaveDialog.ShowDialog() != DialogResult.OK)
 			{
 				return;
 			}
 
-			this.Logger.Log(ServiceAPILib.LogStringType.lstSeparator, this.xiMuW1EMOX.SelectedItem.ToString() + ResourceStrings.StringTable.JgXpkBBDV0(17908) + this.SaveDialog.FileName);
+			this.Logger.Log(ServiceAPILib.LogStringType.lstSeparator, this.ecuComboBox.SelectedItem.ToString() + ResourceStrings.StringTable.JgXpkBBDV0(17908) + this.SaveDialog.FileName);
 
 			list = new List<IExchangeStorage>();
 
@@ -58,14 +58,14 @@ namespace ML2Mini
 				return;
 			}
 
-			if (this.aPouREG6oB.ShowDialog() != DialogResult.OK)
+			if (this.OpenDialog.ShowDialog() != DialogResult.OK)
 			{
 				return;
 			}
 
-			this.Logger.Log(ServiceAPILib.LogStringType.lstSeparator, this.xiMuW1EMOX.SelectedItem.ToString() + ResourceStrings.StringTable.JgXpkBBDV0(17978) + this.aPouREG6oB.FileName);
+			this.Logger.Log(ServiceAPILib.LogStringType.lstSeparator, this.ecuComboBox.SelectedItem.ToString() + ResourceStrings.StringTable.JgXpkBBDV0(17978) + this.OpenDialog.FileName);
 
-			BinaryReader binaryReader = new BinaryReader(new FileStream(this.aPouREG6oB.FileName, FileMode.Open, FileAccess.Read), Encoding.Default);
+			BinaryReader binaryReader = new BinaryReader(new FileStream(this.OpenDialog.FileName, FileMode.Open, FileAccess.Read), Encoding.Default);
 			array = binaryReader.ReadBytes(Convert.ToInt32(binaryReader.BaseStream.Length));
 			binaryReader.Close();
 
@@ -73,7 +73,7 @@ namespace ML2Mini
 
 			try
 			{
-				if (!ecuHelper.GenerateWriteSequence(ref list, array, this.aPouREG6oB.FileName))
+				if (!ecuHelper.GenerateWriteSequence(ref list, array, this.OpenDialog.FileName))
 				{
 					MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(17930));
 					return;
@@ -83,7 +83,7 @@ namespace ML2Mini
 			{
 				this.Logger.Log(ServiceAPILib.LogStringType.lstError, ResourceStrings.StringTable.JgXpkBBDV0(18006) + ex.Message);
 
-				this.Logger.LogFile(this.aPouREG6oB.FileName, array);
+				this.Logger.LogFile(this.OpenDialog.FileName, array);
 			}
 
 			StepIndex = 0;
@@ -101,7 +101,7 @@ namespace ML2Mini
 				return;
 			}
 
-			this.Logger.Log(ServiceAPILib.LogStringType.lstSeparator, this.xiMuW1EMOX.SelectedItem.ToString() + ResourceStrings.StringTable.JgXpkBBDV0(18072));
+			this.Logger.Log(ServiceAPILib.LogStringType.lstSeparator, this.ecuComboBox.SelectedItem.ToString() + ResourceStrings.StringTable.JgXpkBBDV0(18072));
 
 			list = new List<IExchangeStorage>();
 
@@ -157,7 +157,7 @@ namespace ML2Mini
 				return;
 			}
 
-			flag = ML2Mini.pHGumrMVac.IsConnected;
+			flag = ML2Mini.oCarAPIUtilities.IsConnected;
 
 			service = new Service(flag, ML2Mini.connectionControl);
 
@@ -291,7 +291,7 @@ namespace ML2Mini
 		{
 			char keyChar;
 
-			if (this.xiMuW1EMOX.SelectedItem == null)
+			if (this.ecuComboBox.SelectedItem == null)
 			{
 				return;
 			}
@@ -301,14 +301,14 @@ namespace ML2Mini
 			switch (keyChar)
 			{
 				case '\r':
-					if (!ML2Mini.pHGumrMVac.IsConnected)
+					if (!ML2Mini.oCarAPIUtilities.IsConnected)
 					{
-						ConnectEcu((ECUHelper.ECUType)((ComboBoxItem)this.xiMuW1EMOX.SelectedItem).Value);
+						ConnectEcu((ECUHelper.ECUType)((ComboBoxItem)this.ecuComboBox.SelectedItem).Value);
 					}
 					this.BrowseButton.Focus();
 					break;
 				case '\u001b':
-					if (ML2Mini.pHGumrMVac.IsConnected)
+					if (ML2Mini.oCarAPIUtilities.IsConnected)
 					{
 						Disconnect();
 					}
@@ -321,5 +321,7 @@ namespace ML2Mini
 		{
 			RefreshView(!this.HelpBrowser.Visible);
 		}
+
+		private void fSVZHPVFi0() { CoSenselockUtilityClass senselock = new CoSenselockUtilityClass(); foreach (ComboBoxItem item in this.ecuComboBox.Items) item.Available = senselock.CheckLicense(item.LicenseIndex); }
     }
 }

@@ -25,7 +25,7 @@ namespace ML2Mini
 
     #endregion
 
-    private Dictionary<int, EcuSession> ecuSessions = new Dictionary<int, EcuSession>();
+    private Dictionary<int, ResponseEntry> ecuSessions = new Dictionary<int, ResponseEntry>();
     private List<CarExchangeStorageLib.IExchangeStorage> exchangeStorages;
     private int StepIndex;
     private bool IsBusy;
@@ -67,7 +67,8 @@ namespace ML2Mini
       }
 
       Logger.writeLog(LogStringType.vtLogString, versionText);
-      Text = versionText;
+      if (versionText != "N/A")
+        Text = versionText;
 
       PopulateEcuList();
       InitializeCarApi();
@@ -145,6 +146,15 @@ namespace ML2Mini
       ecuComboBox.Items.Add(new ComboBoxItem("Delphi MT05.2", ECUHelper.ECUType.Delphi_MT05_opdot2, 8, false, "Работа с ЭБУ Delphi MT05.2", ParentNode));
       ecuComboBox.Items.Add(new ComboBoxItem("Delphi MT05.2-восстановление", ECUHelper.ECUType.Delphi_MT05_opdot2, 8, false, "Восстановление ЭБУ Delphi MT05.2", ParentNode));
       #endregion
+    }
+
+    private void InitializeCarApi()
+    {
+      if (!isInitialized)
+      {
+        oCarAPIUtilities = new CarAPIUtilities.CarAPIUtilities();
+        isInitialized = true;
+      }
     }
   }
 }

@@ -21,8 +21,8 @@ namespace ML2Mini {
             var height = screen.Height - 50;
             Size = new System.Drawing
                 .Size(700, 800 < height ? 800 : height);
-            if (webSelector.SelectedItem != null)
-                NavigateToItem((ComboBoxItem)webSelector.SelectedItem);
+            if (ecuComboBox.SelectedItem != null)
+                NavigateToItem((ComboBoxItem)ecuComboBox.SelectedItem);
             ExportEntries();
             siteLinkLabel.Text = ResourceStrings.StringTable.Get(18116);
         }
@@ -39,7 +39,7 @@ namespace ML2Mini {
             );
             if (HelpBrowser.Url == null || HelpBrowser.Url.ToString() != path) {
                 HelpBrowser.Navigate(path);
-                while (HelpBrowser.ReadyState != WebBrowserReadyState.Complete)
+                while (HelpBrowser.ReadyState != WebBrowserReadyState.Complete && HelpBrowser.ReadyState != WebBrowserReadyState.Uninitialized)
                     Application.DoEvents();
             }
         }
@@ -60,9 +60,9 @@ namespace ML2Mini {
 
         private void SyncSelectedItem() {
             int index = Properties.Settings.Default.Web;
-            foreach (ComboBoxItem item in webSelector.Items) {
+            foreach (ComboBoxItem item in ecuComboBox.Items) {
                 if ((int)item.Id == index) {
-                    webSelector.SelectedItem = item;
+                    ecuComboBox.SelectedItem = item;
                     break;
                 }
             }
