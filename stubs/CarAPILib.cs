@@ -247,7 +247,8 @@ namespace CarAPILib
 
         public object CreateDefaultExchange() => exchange;
 
-        /// <summary>Starts connecting; the states follow as events from the connection's thread.</summary>
+        /// <summary>Starts connecting; the states follow as events from the connection's thread, and while connected
+        /// and idle the connection reports its state on each keep-alive cycle (200 ms).</summary>
         public bool Connect()
         {
             if (manager.device == null)
@@ -263,9 +264,9 @@ namespace CarAPILib
                     Raise(ConnectionState.cnsConnecting, 50);
                     state = ConnectionState.cnsConnected;
                 }
-                if (state == ConnectionState.cnsConnected)
+                if (state == ConnectionState.cnsConnected && !exchange.Running)
                     Raise(ConnectionState.cnsConnected, 100);
-            }, null, 0, 100);
+            }, null, 0, 200);
             return true;
         }
 
@@ -306,6 +307,7 @@ namespace CarAPILib
         }
 
         public ISequenceExecutor SequenceExecutor => executor;
+        internal bool Running => running != 0;
         public object exchangeStorage { get; private set; } = new CoExchangeStorageClass();
         public event ExchangeStepHandler OnExchangeStep;
         public event ExchangeCompleteHandler OnExchangeComplete;

@@ -293,7 +293,7 @@ namespace ML2Mini
                 MessageBoxButtons.YesNo))
             {
                 service = new Service(true, connectionControl);
-                service.Dispose();
+                service.ShowDialog();
             }
 
             this.exchangeStorages = null;
