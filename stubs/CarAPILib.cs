@@ -257,6 +257,7 @@ namespace CarAPILib
                 return false;
             }
             state = ConnectionState.cnsConnecting;
+            keepAlive?.Dispose();
             keepAlive = new Timer(_ =>
             {
                 if (state == ConnectionState.cnsConnecting)
@@ -476,7 +477,7 @@ namespace CarAPILib
 
         public void identification(double id, object reply) => executor.SetValue((int)id, Encoding.ASCII.GetString(Memory.Bytes(reply)));
 
-        /// <summary>Starts collecting an image of the range { start, end } from the replies appended to it.</summary>
+        /// <summary>Starts collecting an image of the range { start, end } from the replies appended to it; progress(from, to) sets where the next reply goes.</summary>
         public void image(object range)
         {
             collected = new Memory();
@@ -492,7 +493,8 @@ namespace CarAPILib
             cursor += (uint)bytes.Length;
         }
 
-        public void save(double start, double end, string path) => File.WriteAllBytes(path, collected.Read((uint)start, (uint)(end - start + 1)));
+        /// <summary>Saves the collected image from start up to (not including) end.</summary>
+        public void save(double start, double end, string path) => File.WriteAllBytes(path, collected.Read((uint)start, (uint)(end - start)));
     }
 
     /// <summary>A page of the script host: memory read from the ECU or loaded from files, saved to files.</summary>

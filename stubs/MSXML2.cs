@@ -35,8 +35,14 @@ namespace MSXML2
 
         public virtual IXMLDOMNode appendChild(IXMLDOMNode newChild)
         {
-            XmlNode child = ((XMLDOMNodeClass)newChild).node;
             XmlDocument owner = node as XmlDocument ?? node.OwnerDocument;
+            XmlNode child = newChild is XMLDOMNodeClass known ? known.node : null;
+            if (child == null)
+            {
+                XmlDocument other = new XmlDocument();
+                other.LoadXml(newChild.xml);
+                child = other.DocumentElement;
+            }
             if (child.OwnerDocument != owner)
                 child = owner.ImportNode(child, true);
             return Wrap(node.AppendChild(child));
