@@ -67,22 +67,22 @@ namespace ServiceAPILib
         }
     }
 
-    public class CoSenselockUtilityClass
+    public sealed class CoSenselockUtilityClass
     {
-        public virtual bool Open(object deviceId) { return false; }
+        public bool Open(object deviceId) { return false; }
 
-        public virtual void Close() { }
+        public void Close() { }
 
-        public virtual LicenseFileStateInfo LicenseFileState { get { return LicenseFileStateInfo.LicenseFileStateInvalid; } }
+        public LicenseFileStateInfo LicenseFileState { get { return LicenseFileStateInfo.LicenseFileStateInvalid; } }
 
-        public virtual int LicenseFileUpdateIndex { get { return 0; } }
+        public int LicenseFileUpdateIndex { get { return 0; } }
 
-        public virtual bool CheckLicense(ushort licenseIndex) { return false; }
+        public bool CheckLicense(ushort licenseIndex) { return false; }
 
-        public virtual object deviceSerial { get { return new byte[0]; } }
+        public object deviceSerial { get { return new byte[0]; } }
 
-        public virtual LicenseFileStateInfo CheckUpdateFile(IXMLDOMNode updateFile) { return LicenseFileStateInfo.LicenseFileStateInvalid; }
+        public LicenseFileStateInfo CheckUpdateFile(IXMLDOMNode updateFile) { return LicenseFileStateInfo.LicenseFileStateInvalid; }
 
-        public virtual void UploadUpdate(IXMLDOMNode updateFile) { throw new COMException("No valid licence update file"); }
+        public void UploadUpdate(IXMLDOMNode updateFile) { throw new COMException("No valid licence update file"); }
     }
 }
