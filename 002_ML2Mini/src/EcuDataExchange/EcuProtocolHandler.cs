@@ -60,7 +60,7 @@ internal class EcuProtocolHandler : ECUHelper
         {
             return true;
         }
-        XElement layout = XDocument.Parse(GetProtocolData()).Root.Elements().First(e => (string)e.Attribute("ecu") == ecuType.ToString());
+        XElement layout = GetLayout();
         fullImageAddress = Convert.ToUInt32((string)layout.Attribute("fullStart"), 16);
         fullImageSize = Convert.ToUInt32((string)layout.Attribute("fullSize"), 16);
         firstAreaAddress = Convert.ToUInt32((string)layout.Attribute("part1Start"), 16);

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
 
 namespace ML2Mini
 {
@@ -74,6 +76,12 @@ namespace ML2Mini
         }
 
         public abstract string GetProtocolData();
+
+        /// <summary>Раскладка памяти этого ЭБУ из протокольного XML (элемент с атрибутом ecu = тип ЭБУ).</summary>
+        protected XElement GetLayout()
+        {
+            return XDocument.Parse(GetProtocolData()).Root.Elements().First(e => (string)e.Attribute("ecu") == ecuType.ToString());
+        }
 
         /// <summary>Связывает помощника с адаптером и загружает в адаптер его протокол; без протокола работать нельзя.</summary>
         public bool Initialize(CarAPIUtilities.CarAPIUtilities utilities)

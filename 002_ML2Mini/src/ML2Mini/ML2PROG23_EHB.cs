@@ -65,12 +65,7 @@ namespace EcuScriptBridge
             if (pageCache != null)
                 return true;
 
-            object layout = null;
-            foreach (XElement element in ((XElement)GetXmlRoot(ParseXml(GetProtocolData()))).Elements())
-            {
-                if ((string)GetAttributeValue(GetXmlAttribute(element, ToXName("ecu"))) == ecuType.ToString())
-                    layout = element;
-            }
+            object layout = GetLayout();
             reservedValue1 = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("fullStart"))), 16);
             reservedValue2 = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("fullSize"))), 16);
             reservedValue3 = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("partStart"))), 16);
@@ -99,22 +94,9 @@ namespace EcuScriptBridge
             SetStorageFlag(pageCache, StringTable.JgXpkBBDV0(7504), StringTable.JgXpkBBDV0(8276), true);
             SetStorageOptions(pageCache, true, true);
 
-            bool hasDetails = false;
-            uint[] itemValues = null;
-            string[] items = ((PageCache)pageCache).ListNames(ref hasDetails, ref itemValues);
-
-            uint[] columnWidths;
-            if (hasDetails)
-                columnWidths = new uint[] { 70u, 30u };
-            else
-                columnWidths = new uint[] { 100u };
-
-            ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
-            string selection = (string)ShowScriptChecklist(utilities, StringTable.JgXpkBBDV0(222), StringTable.JgXpkBBDV0(268), columnWidths, items, itemValues, true, StringTable.JgXpkBBDV0(348));
-            if (IsNullOrEmptyString(selection))
+            if (!PickPages(StringTable.JgXpkBBDV0(222), StringTable.JgXpkBBDV0(268)))
                 return true;
 
-            AddStorageKeys(pageCache, SplitString(selection, new char[] { '|' }));
             return AppendReadStorage(ref storages, (PageCache)pageCache, (string)target, StringTable.JgXpkBBDV0(64), 512u);
         }
 
@@ -143,6 +125,16 @@ namespace EcuScriptBridge
                 return false;
             }
 
+            if (!PickPages(StringTable.JgXpkBBDV0(1832), StringTable.JgXpkBBDV0(1878)))
+                return true;
+
+            return AppendWriteStorage(ref storages, (PageCache)pageCache, (string)target, StringTable.JgXpkBBDV0(64), 512u);
+        }
+
+        /// <summary>Спрашивает, какие страницы взять, и отмечает выбранные; false, если ничего не выбрано.</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private bool PickPages(string title, string caption)
+        {
             bool hasDetails = false;
             uint[] itemValues = null;
             string[] items = ((PageCache)pageCache).ListNames(ref hasDetails, ref itemValues);
@@ -154,12 +146,12 @@ namespace EcuScriptBridge
                 columnWidths = new uint[] { 100u };
 
             ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
-            string selection = (string)ShowScriptChecklist(utilities, StringTable.JgXpkBBDV0(1832), StringTable.JgXpkBBDV0(1878), columnWidths, items, itemValues, true, StringTable.JgXpkBBDV0(348));
+            string selection = (string)ShowScriptChecklist(utilities, title, caption, columnWidths, items, itemValues, true, StringTable.JgXpkBBDV0(348));
             if (IsNullOrEmptyString(selection))
-                return true;
+                return false;
 
             AddStorageKeys(pageCache, SplitString(selection, new char[] { '|' }));
-            return AppendWriteStorage(ref storages, (PageCache)pageCache, (string)target, StringTable.JgXpkBBDV0(64), 512u);
+            return true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

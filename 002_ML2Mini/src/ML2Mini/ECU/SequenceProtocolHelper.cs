@@ -45,7 +45,7 @@ namespace ExchangeProtocol
             if (pageCache != null)
                 return true;
 
-            XElement layout = XDocument.Parse(GetProtocolData()).Root.Elements().First(e => (string)e.Attribute("ecu") == ecuType.ToString());
+            XElement layout = GetLayout();
             baseAddress = Convert.ToUInt32((string)layout.Attribute("fullStart"), 16);
             imageSize = Convert.ToUInt32((string)layout.Attribute("fullSize"), 16);
             writeAddress = Convert.ToUInt32((string)layout.Attribute("partStart"), 16);

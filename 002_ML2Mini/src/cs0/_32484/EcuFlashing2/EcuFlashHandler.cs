@@ -54,7 +54,7 @@ namespace EcuFlashing2
 
             if (_api == null)
             {
-                XElement layout = XDocument.Parse(GetProtocolData()).Root.Elements().First(e => (string)e.Attribute("ecu") == ecuType.ToString());
+                XElement layout = GetLayout();
                 _fullStart = Convert.ToUInt32((string)layout.Attribute("fullStart"), 16);
                 _fullLength = Convert.ToUInt32((string)layout.Attribute("fullSize"), 16);
                 _firstPartStart = Convert.ToUInt32((string)layout.Attribute("part1Start"), 16);
