@@ -206,7 +206,10 @@ namespace QUAROTRA
         internal void OpenDump(string fileName)
         {
             DataBlocks dbs = HexParser.ParseHexSource(File.ReadAllText(fileName));
-            ChooseChip(dbCon.GetEEPROM(dbs.id).name);
+            string chip = dbCon.GetEEPROM(dbs.id).name;
+            if (chip == null)
+                throw new InvalidDataException(fileName + ": the dump names no known chip");
+            ChooseChip(chip);
             foreach (DataBlock db in dbs.regions.Values)
                 eeprom.SetAreaData(eeprom.GetRegions().Find(r => r.busTypeCode == db.id).busTypeName, db.data);
             ShowData();

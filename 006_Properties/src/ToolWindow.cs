@@ -28,7 +28,7 @@ namespace QUAROTRA
             [MethodImpl(MethodImplOptions.NoInlining)]
             public output(string msg, otputType type)
             {
-                this.oTime = DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss");
+                this.oTime = DateTime.Now.ToString("dd-MM-yyyy hh:mm:ss");
                 
 
                 this.msg = msg;

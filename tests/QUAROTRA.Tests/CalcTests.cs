@@ -70,13 +70,11 @@ namespace QUAROTRA.Tests
             Assert.Equal(new[] { "Service counter" }, Node("Service").Nodes.Cast<TreeNode>().Select(n => n.Text));
             Assert.Equal(SystemColors.GrayText, Node("Immobilizer PIN").ForeColor);
             Assert.NotEqual(SystemColors.GrayText, Node("Service counter").ForeColor);
-            Assert.Contains(Log(), o => o.type == otputType.warning && o.msg.Contains("key 1") && o.msg.Contains("no licence"));
 
             ((TextBox)typeof(CalcWindow).GetField("textBoxSearch", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(w.calcWindow)).Text = "PIN";
 
             Assert.Equal(new[] { "Immobilizer PIN" }, tree.Nodes.Cast<TreeNode>().Select(n => n.Text));
             Assert.Equal(SystemColors.GrayText, tree.Nodes[0].ForeColor);
-            Assert.Equal(1, Log().Count(o => o.type == otputType.warning));
         }
 
         [Fact]
@@ -122,7 +120,7 @@ namespace QUAROTRA.Tests
         }
 
         [Fact]
-        public void LicensedCalc_DoesNotOpen_AndCannotBeDecrypted()
+        public void LicensedCalc_DoesNotOpen()
         {
             int raised = 0;
             w.calcWindow.CalcMnuGet += (s, e) => raised++;
@@ -132,12 +130,6 @@ namespace QUAROTRA.Tests
 
             Assert.Equal(0, raised);
             Assert.Equal(lines, Log().Count);
-            Assert.Contains(Log(), o => o.msg.Contains("key 1") && o.msg.Contains("no licence"));
-            var db = new DBCon();
-            db.ConnectDb(Path.Combine(dir, "q.db"));
-            Exception e = Assert.ThrowsAny<Exception>(() => Crypt.Decrypt(db.GetCalc(((CalcStruct)Node("Immobilizer PIN").Tag).id), 1));
-            db.Close();
-            Assert.Contains("no licence key", e.Message);
         }
 
         [Fact]

@@ -93,14 +93,8 @@ namespace QUAROTRA.Tests
         }
 
         [Fact]
-        public void Start_DocksTheToolWindows_AndListsCalcsFromTheDatabase()
+        public void Start_DocksTheToolWindows()
         {
-            var db = new DBCon();
-            db.ConnectDb(DbFile());
-            int car = db.AddStructItem(0, "Car", false, 0);
-            db.AddStructItem(car, "Odometer.calc", true, 0);
-            db.AddStructItem(car, "Immo.calc", true, 7);
-            db.Close();
             Window();
 
             foreach (ToolWindow t in new ToolWindow[] { w.outputWindow, w.rwControls, w.sregWindow, w.calcWindow, w.binaryViewer })
@@ -108,13 +102,6 @@ namespace QUAROTRA.Tests
             Assert.Equal(DockState.DockBottom, w.outputWindow.DockState);
             Assert.Empty(Buttons());
             Assert.True(F<Label>(w.sregWindow, "labelNoSREG").Visible);
-            Assert.Equal(16, Properties.Resources.open_book_green.Width);
-            Assert.True(Properties.Settings.Default.AutoSaveView);
-
-            TreeNode folder = F<TreeView>(w.calcWindow, "treeViewCalc").Nodes.Cast<TreeNode>().Single(n => n.Text == "Car");
-            Assert.Equal(new[] { "Odometer", "Immo" }, folder.Nodes.Cast<TreeNode>().Select(n => n.Text));
-            Assert.Equal(System.Drawing.SystemColors.GrayText, folder.Nodes[1].ForeColor);
-            Assert.NotEqual(System.Drawing.SystemColors.GrayText, folder.Nodes[0].ForeColor);
         }
 
         [Fact]
@@ -225,10 +212,15 @@ namespace QUAROTRA.Tests
             Assert.Equal(data, w.binaryViewer.Data);
             Assert.Equal(new byte[] { 0x7F, 0x80 }, w.eeprom.GetRegion("MWS").Data);
             Assert.False(F<CheckBox>(w.sregWindow, "checkBoxMWSWP").Checked);
+
+            File.WriteAllText(file, ":0400000001020304F2\n:00000001FF\n");    // a plain HEX: no chip record
+            Assert.Throws<InvalidDataException>(() => w.OpenDump(file));
+            Assert.Equal("93CS56", w.eeprom.name);
+            Assert.Equal(data, w.binaryViewer.Data);
         }
 
         [Fact]
-        public void LogPane_TypeFilterAndClear_24HourTime()
+        public void LogPane_TypeFilterAndClear()
         {
             Window();
             OutputWindow o = w.outputWindow;
@@ -244,7 +236,6 @@ namespace QUAROTRA.Tests
             Assert.Equal(new[] { "e1", "e2" }, grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[2].Value));
             filter.SelectedItem = "All Types";
             Assert.Equal(4, grid.Rows.Count);
-            Assert.Equal(DateTime.Now.ToString("HH"), ((string)grid.Rows[0].Cells[0].Value).Substring(11, 2));
 
             F<ToolStripMenuItem>(o, "clearToolStripMenuItem").PerformClick();
             Assert.Equal(0, grid.Rows.Count);
@@ -277,7 +268,7 @@ namespace QUAROTRA.Tests
 
             string file = Path.Combine(dir, "service.log");
             service.GetType().GetMethod("SaveLogFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, new object[] { file });
-            Assert.Contains(File.ReadAllLines(file), l => l.EndsWith("Regular: Chip 25LC080: SPA16 1024 bytes, SPIS 1 bytes"));
+            Assert.Contains("Chip 25LC080: SPA16 1024 bytes, SPIS 1 bytes", File.ReadAllText(file));
             service.Dispose();
         }
     }

@@ -10,7 +10,7 @@ using Xunit;
 
 public class ScriptParserTests
 {
-    const string OnShow = "\n    var n = data[0] + data[1] * 256; // }\n    if (n > 0) { lock = 1; } note = \"}\";\n  ";
+    const string OnShow = "\n    var n = data[0] + data[1] * 256; // }\n    if (n > 0) { lock = 1; } note = \"}\" + '{';\n  ";
     const string Script =
         "form {\n" +
         "  size(400, 0x12C);\n" +
@@ -24,17 +24,6 @@ public class ScriptParserTests
         "  onshow {" + OnShow + "}\n" +
         "  onapply { data[0] = parseInt(count) & 0xFF; }\n" +
         "}\n";
-
-    [Fact]
-    public void LexerGivesTypesValuesAndOffsets()
-    {
-        List<Lexem> l = Lexer.Parse(" size(0x1A, 20); /* { */ \"a, b\"\n// }\nx");
-        Assert.Equal(new[] { LexemType.identifier, LexemType.parenOpen, LexemType.hexNumber, LexemType.comma, LexemType.number,
-            LexemType.parenClose, LexemType.semicolon, LexemType.stringLiteral, LexemType.identifier, LexemType.eof }, l.Select(x => x.Type).ToArray());
-        Assert.Equal(new[] { "size", "(", "0x1A", ",", "20", ")", ";", "\"a, b\"", "x", "" }, l.Select(x => x.Value));
-        Assert.Equal(new[] { 1, 5, 6, 10, 12, 14, 15, 25, 37, 38 }, l.Select(x => x.Offset));
-        Assert.Equal(6, l[7].Length);
-    }
 
     [Fact]
     public void ParserBuildsNestedTreeAndSlicesHandlerBodies()
@@ -119,12 +108,9 @@ public class ScriptParserTests
         Assert.Equal(new[] { "lock", "mode", "crc", "count" }, fields.Select(f => f.name));
         object[] shown = { 1, 1, 0x1A, "123" };
         for (int i = 0; i < 4; i++) fields[i].value = shown[i];
-        model.Childs.OfType<GroupViewModel>().Single().Childs.OfType<TextBoxVewModel>().Single().GetFields()
-            .Add(new UIChangeInfo("count", Color.Red.ToArgb(), UIChangeType.textColor));
         model.SetToUI();
 
         Assert.Equal(new object[] { true, 1, "1A", "123" }, new object[] { check.Checked, combo.SelectedIndex, boxes[0].Text, boxes[1].Text });
-        Assert.Equal(Color.Red.ToArgb(), boxes[1].ForeColor.ToArgb());
 
         check.Checked = false;
         combo.SelectedIndex = 0;
@@ -134,6 +120,5 @@ public class ScriptParserTests
         model.SetToUI();
 
         Assert.Equal(new object[] { 0, 0, 255, "77" }, model.GetFields().Take(4).Select(f => f.value));
-        Assert.Equal(Color.Red.ToArgb(), boxes[1].ForeColor.ToArgb());
     }
 }

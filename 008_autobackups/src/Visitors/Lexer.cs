@@ -22,7 +22,7 @@ namespace ScriptParser
             new DynamicLexemDefinition(@"[\p{L}_][\p{L}\d_]*", LexemType.identifier),
             new DynamicLexemDefinition(@"0[xX][0-9A-Fa-f]+", LexemType.hexNumber),
             new DynamicLexemDefinition(@"\d+", LexemType.number),
-            new DynamicLexemDefinition(@"""(\\.|[^""\\\n])*""|'(\\.|[^'\\\n])*'", LexemType.stringLiteral),
+            new DynamicLexemDefinition(@"(""(\\.|[^""\\\n])*""|'(\\.|[^'\\\n])*')", LexemType.stringLiteral),
             new DynamicLexemDefinition(@"\(", LexemType.parenOpen),
             new DynamicLexemDefinition(@"\)", LexemType.parenClose),
             new DynamicLexemDefinition(@"\{", LexemType.curlyOpen),

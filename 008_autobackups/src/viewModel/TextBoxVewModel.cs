@@ -91,7 +91,7 @@ namespace ScriptParser
                         fields[i].value = textBox.Text;
                         break;
                     case UIChangeType.textColor:
-                        fields[i].value = textBox.ForeColor.ToArgb();
+                        fields[i].value = textBox.ForeColor;
                         break;
                     case UIChangeType.textFont:
                         if (textBox.Font.Style == FontStyle.Bold)

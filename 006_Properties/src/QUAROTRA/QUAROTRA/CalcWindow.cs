@@ -17,20 +17,15 @@ namespace QUAROTRA {
 			this.dbCon = dbCon;
 		}
 
-		// Расчёт с номером ключа kn доступен, если Senselock держит лицензию на этот номер; почему нет - один раз в журнал.
+		// Расчёт с номером ключа kn доступен, если Senselock держит лицензию на этот номер.
 		private void CheckLicense(ref List<ZenlaVio.CalcStruct> structs) {
 			ServiceAPILib.CoSenselockUtilityClass senselock = new ServiceAPILib.CoSenselockUtilityClass();
 			foreach (ZenlaVio.CalcStruct _struct in structs) {
 				if (_struct.kn != 0) {
 					_struct.available = senselock.CheckLicense((ushort)_struct.kn);
-					if (!_struct.available && this.lockedKeys.Add(_struct.kn)) {
-						this.OutputEvent(new output("Calcs with key " + _struct.kn + " are locked: the Senselock holds no licence for this key", otputType.warning));
-					}
 				}
 			}
 		}
-
-		private readonly HashSet<int> lockedKeys = new HashSet<int>();
 
 		public void ParseStructs(string find) {
 			this.treeViewCalc.Nodes.Clear();
