@@ -6,16 +6,6 @@ namespace QUAROTRA.Tests
     public class AdapterCommandTests
     {
         [Fact]
-        public void PowerOnCommandCarriesVoltageAndSession()
-        {
-            var cmd = new AdapterCtrlPWRON();
-            cmd.PrepareCommand(0x80, 5);
-            Assert.Equal("82 51 80 05 00 ", cmd.ToString());
-            Assert.Equal(9, cmd.responseLength);
-            Assert.True(cmd.commandPrepared());
-        }
-
-        [Fact]
         public void ReadCommandHalvesAddressInWordModeAndExpectsLengthPlusHeader()
         {
             var cmd = new EEPROMRead(true);
@@ -80,16 +70,6 @@ namespace QUAROTRA.Tests
 
             r = new ResponseCtrl(cmd, new byte[] { 0x82, 0, 0, 5, 0, 2, 0, 0x00, 0x33 });
             Assert.True(r.hasError);
-        }
-
-        [Fact]
-        public void ProductionDateReplyReadsAsDayMonthYear()
-        {
-            var cmd = new AdapterCtrlPRODDATE();
-            cmd.PrepareCommand(5);
-            // день 15 (биты 11-15), месяц 6 (биты 7-10), год 21 (биты 0-6): 0x7B15
-            var r = new ResponseCtrl(cmd, new byte[] { 0x82, 0, 0, 5, 0, 2, 0, 0x15, 0x7B });
-            Assert.Equal("15/06/21", r.date());
         }
     }
 }

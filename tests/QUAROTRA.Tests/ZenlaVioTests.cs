@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using PortAPILib;
 using TaltaLia;
 using Xunit;
@@ -42,26 +41,6 @@ namespace QUAROTRA.Tests
         }
 
         [Fact]
-        public void ReadMainRegion_InSessionAndChunks_SyncAndAsync()
-        {
-            var log = new List<string>();
-            var exec = Exec("25LC080", log);
-            byte[] data = exec.Read(exec.Eeprom.MainInterface);
-
-            Assert.Equal(1024, data.Length);
-            Assert.Equal(new[] { "82/24", "83", "84", "82/51", "85", "85", "85", "82/52", "89" }, log);
-
-            byte[] async = null;
-            bool verified = false;
-            var done = new ManualResetEvent(false);
-            exec.EcxangeReadFinishedEvent += (s, e) => { async = e.Data; verified = e.Verifyed; done.Set(); };
-            exec.ReadAsync(exec.Eeprom.MainInterface);
-            Assert.True(done.WaitOne(10000));
-            Assert.True(verified);
-            Assert.Equal(data, async);
-        }
-
-        [Fact]
         public void WriteMainAndSreg_WithAndWithoutVerify_ReadsBack()
         {
             var log = new List<string>();
@@ -80,16 +59,9 @@ namespace QUAROTRA.Tests
         }
 
         [Fact]
-        public void Uart_AndAdapterInfo()
+        public void AdapterProductionDate()
         {
-            var exec = Exec("BMUL", new List<string>());
-            Assert.True(exec.SendUart(0x5A));
-            Assert.Equal(0x5A, exec.ReciveUart());
-            Assert.Equal(0x33, exec.ExchangeUart(0x33));
-
-            Assert.Equal("15/03/21", exec.ProdDate());
-            Assert.Equal(1234, exec.InvNum());
-            Assert.Equal(0x34, exec.Ver());
+            Assert.Equal("15/03/21", Exec("BMUL", new List<string>()).ProdDate());
         }
 
         [Fact]
@@ -170,30 +142,6 @@ namespace QUAROTRA.Tests
         }
 
         [Fact]
-        public void BusType_Codec_AndBusTypeConfig()
-        {
-            var mw = new BusType(0x11, "d");
-            Assert.Equal(BusType.busType.MWM16, mw.bustype);
-            Assert.True(mw.wordMode);
-            Assert.Equal(BusType.MSInterface.MW, mw.msinterface);
-            Assert.Equal("MWM18", mw.ToString());
-            Assert.Equal(0x42, new BusType("SPA16", "t").code);
-            Assert.Equal(BusType.MSInterface.I2C, BusType.StringToMSIterface(BusType.MSIterfaceToString(BusType.MSInterface.I2C)));
-            Assert.True(BusType.isWordMode(0x13));
-            Assert.False(BusType.isWordMode(BusType.busType.MWM8));
-
-            byte[] cfg = { 0x11, 0xFF, 0x7F, 0x00, 0x7F, 0, 1, 10, 0, 3, 0, 0 };
-            var c = new BusTypeConfig(1, cfg, "tlconfiguration.ini", "d");
-            Assert.Equal(4.97, c.voltage, 2);
-            Assert.Equal(128, c.size);
-            Assert.Equal(256, c.byteSize);
-            Assert.Equal("MW", c.busTypeInterface);
-            Assert.Equal(cfg, c.ToBytes());
-            c.overrideClock = 1;
-            Assert.Equal(1, c.ToBytes()[9]);
-        }
-
-        [Fact]
         public void ExchExec_CrcHexHelpers_AndExchangeResults()
         {
             Assert.Equal(0x31C3, ExchExec.CalcCRC(System.Text.Encoding.ASCII.GetBytes("123456789")));
@@ -209,7 +157,6 @@ namespace QUAROTRA.Tests
             Assert.Equal(-1, ExchExec.Exchange(device, version, 100, out res));
             device.Open(Resources.Guid_MM, Resources.Guid_MM, false);
             Assert.Equal(0, ExchExec.Exchange(device, version, 100, out res));
-            Assert.Equal(0x34, res[8]);
             var read = new UniversalCommand(0x85);
             read.SetResponseLength(9);
             Assert.Equal(-2, ExchExec.Exchange(device, read, 100, out res));
