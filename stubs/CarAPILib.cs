@@ -3,8 +3,9 @@
 // the connection's default exchange (KWP2000 / ISO 15765 / script) and its sequence executor with the script host.
 // It is a device, plain: connecting needs an attached device; while connected the connection reports its state on each
 // keep-alive cycle; an exchange runs a storage item by item on its own thread, raising a step event per item and a
-// completion event; the stand-in ECU answers each request with the response its packet expects and keeps its flash
-// in memory (erased at first), which the script vocabulary's `ecu.read` / `ecu.erase` / `ecu.write` read and change.
+// completion event. The stand-in ECU keeps its flash in memory (erased at first), which the script vocabulary's
+// `ecu.read` / `ecu.erase` / `ecu.write` read and change, and so do the memory services of the KWP2000 / ISO-TP requests
+// the helpers send (see CoSequenceExecutorClass.Answer); any other request gets the response its packet expects.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -382,6 +383,7 @@ namespace CarAPILib
         private readonly ScriptAPILib.CoScriptHostClass host = new ScriptAPILib.CoScriptHostClass();
         private readonly EcuScriptObject ecu;
         private readonly DateTime start = DateTime.Now;
+        private uint download;
 
         internal CoSequenceExecutorClass(CoProtocolManagerClass manager)
         {
@@ -404,8 +406,7 @@ namespace CarAPILib
                 RunScript(scriptable?.GetScriptEventByName("OnBeforeSend"));
                 if (exchange != null && !ecu.aborted)
                 {
-                    // the stand-in ECU answers with the response the packet expects
-                    ecu.lastReply = (byte[])((Packet)exchange.Response)?.data ?? new byte[0];
+                    ecu.lastReply = Answer((Packet)exchange.Request, (Packet)exchange.Response);
                     RunScript(scriptable?.GetScriptEventByName("OnPositiveReply"));
                 }
                 return ecu.aborted ? "aborted" : null;
@@ -415,6 +416,36 @@ namespace CarAPILib
                 return e.Message;
             }
         }
+
+        /// <summary>The stand-in ECU's reply to a request. Its memory services work on the flash (24-bit addresses, high byte first):
+        /// 31 [02 start end] erases start..end; 34 [address 00 size] opens a download that the following 36 [data] fill;
+        /// a longer 34 [area address n data(n) crc] writes its data; 35 [area] uploads the range the script's ecu.progress names.
+        /// Any other request gets the response its packet expects.</summary>
+        private byte[] Answer(Packet request, Packet expected)
+        {
+            byte[] data = (byte[])request?.data ?? new byte[0];
+            switch (request?.SID)
+            {
+                case 0x31 when data.Length == 7 && data[0] == 2:
+                    manager.ecuFlash.Erase(Address(data, 1), Address(data, 4) - Address(data, 1) + 1);
+                    break;
+                case 0x34 when data.Length == 7:
+                    download = Address(data, 0);
+                    break;
+                case 0x34:
+                    manager.ecuFlash.Write(Address(data, 1), data.Skip(5).Take(data[4]).ToArray());
+                    break;
+                case 0x36:
+                    manager.ecuFlash.Write(download, data);
+                    download += (uint)data.Length;
+                    break;
+                case 0x35:
+                    return manager.ecuFlash.Read(ecu.uploadStart, ecu.uploadEnd - ecu.uploadStart + 1);
+            }
+            return (byte[])expected?.data ?? new byte[0];
+        }
+
+        private static uint Address(byte[] data, int at) => (uint)(data[at] << 16 | data[at + 1] << 8 | data[at + 2]);
 
         internal void RunScript(string script)
         {
@@ -440,6 +471,7 @@ namespace CarAPILib
         private uint cursor;
         internal byte[] lastReply = new byte[0];
         internal bool aborted;
+        internal uint uploadStart, uploadEnd;
 
         internal EcuScriptObject(CoSequenceExecutorClass executor, Memory flash)
         {
@@ -477,14 +509,18 @@ namespace CarAPILib
 
         public void identification(double id, object reply) => executor.SetValue((int)id, Encoding.ASCII.GetString(Memory.Bytes(reply)));
 
-        /// <summary>Starts collecting an image of the range { start, end } from the replies appended to it; progress(from, to) sets where the next reply goes.</summary>
+        /// <summary>Starts collecting an image of the range { start, end } from the replies appended to it; progress(from, to) names the range the next upload (35) covers, which is where its reply goes.</summary>
         public void image(object range)
         {
             collected = new Memory();
             cursor = Convert.ToUInt32(((IDictionary<string, object>)range)["start"]);
         }
 
-        public void progress(double from, double to) => cursor = (uint)from;
+        public void progress(double from, double to)
+        {
+            cursor = uploadStart = (uint)from;
+            uploadEnd = (uint)to;
+        }
 
         public void append(object reply)
         {

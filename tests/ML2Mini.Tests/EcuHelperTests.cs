@@ -59,11 +59,29 @@ namespace ML2Mini.Tests
             }
         }
 
-        static T2 Connected<T2>(T2 helper) where T2 : ECUHelper
+        static T2 Connected<T2>(T2 helper, CarAPIUtilities.CarAPIUtilities api = null) where T2 : ECUHelper
         {
-            Assert.True(helper.Initialize(new CarAPIUtilities.CarAPIUtilities()));
+            Assert.True(helper.Initialize(api ?? new CarAPIUtilities.CarAPIUtilities()));
             Assert.True(helper.OnECUConnected(out string error));
             return helper;
+        }
+
+        static CarAPILib.Memory Flash(CarAPIUtilities.CarAPIUtilities api) => ((CarAPILib.CoProtocolManagerClass)api.protocolManager).ecuFlash;
+
+        /// <summary>Runs the storages in turn, each to its end, through the adapter connected to the stand-in ECU.</summary>
+        static void RunOnEcu(CarAPIUtilities.CarAPIUtilities api, IEnumerable<IExchangeStorage> list)
+        {
+            Assert.True(api.OpenDevice(CarAPILib.DeviceType.dvScanMasterCAN, ResourceStrings.StringTable.JgXpkBBDV0(16318), ResourceStrings.StringTable.JgXpkBBDV0(16332)));
+            CarAPILib.IConnectionControl connection = api.protocolManager.PrioritySender.ConnectionControl;
+            Assert.True(connection.Connect());
+            while (connection.state != CarAPILib.ConnectionState.cnsConnected)
+                System.Threading.Thread.Sleep(10);
+            foreach (IExchangeStorage storage in list)
+            {
+                Assert.True(((CarAPILib.IISOTP)connection.Exchange).SendISO15765DataByIncidentIdentifierRequest(storage, null, true, 0, 0));
+                Assert.Equal("", api.protocolManager.ErrorDescription);
+            }
+            connection.Disconnect();
         }
 
         [Fact]
@@ -73,11 +91,14 @@ namespace ML2Mini.Tests
             var list = new List<IExchangeStorage>();
             Assert.True(new EcuWriteSequences.EcuWriteSequenceHelper(T.ME17_9_7_VAZ).GenerateWriteSequence(ref list, image, null));
             List<Item> items = Items(Assert.Single(list));
+            var api = new CarAPIUtilities.CarAPIUtilities();
+            RunOnEcu(api, list);
 
             int at = 0;
             foreach (var (start, end, chunks) in new[] { (0x000000, 0x007FFF, 137), (0x040000, 0x0FFFFF, 3277), (0x020000, 0x03FFFF, 547) })
             {
                 int length = end - start + 1;
+                Assert.Equal(image.Skip(start).Take(length), Flash(api).Read((uint)start, (uint)length));   // the ECU's flash holds the block
                 Assert.Equal(("31", Hex(2, start >> 16, (start >> 8) & 0xFF, 0, end >> 16, (end >> 8) & 0xFF, 0xFF)), (items[at].Sid, items[at].Data));
                 Assert.Equal("ecu.timeout(15000)", items[at].Events["OnBeforeSend"]);
                 Assert.Equal(("33", "02"), (items[at + 1].Sid, items[at + 1].Data));
@@ -111,6 +132,10 @@ namespace ML2Mini.Tests
             var list = new List<IExchangeStorage>();
             Assert.True(new EcuFlashing.FlashWriter(T.M7_9_7).GenerateWriteSequence(ref list, image, null));
             List<Item> items = Items(Assert.Single(list));
+            var api = new CarAPIUtilities.CarAPIUtilities();
+            Flash(api).Write(0, Enumerable.Repeat((byte)0x5A, 0xD0000).ToArray());   // an older image: erased whole, 8000-17FFF stays erased
+            RunOnEcu(api, list);
+            Assert.Equal(Enumerable.Repeat((byte)0xFF, 0x10000), Flash(api).Read(0x8000, 0x10000));
 
             Assert.Equal(("31", Hex(2, 0, 0, 0, 0x0C, 0xFF, 0xFF)), (items[0].Sid, items[0].Data));
             Assert.Equal("33", items[1].Sid);
@@ -118,6 +143,7 @@ namespace ML2Mini.Tests
             foreach (var (start, end, chunks) in new[] { (0, 0x7FFF, 137), (0x18000, 0xCFFFF, 3141) })
             {
                 int length = end - start + 1;
+                Assert.Equal(image.Skip(start).Take(length), Flash(api).Read((uint)start, (uint)length));
                 Assert.Equal(("34", Hex(start >> 16, (start >> 8) & 0xFF, 0, 0, length >> 16, (length >> 8) & 0xFF, 0)), (items[at].Sid, items[at].Data));
                 Assert.Equal(Enumerable.Repeat("36", chunks).Concat(new[] { "37", "31", "33" }), items.Skip(at + 1).Take(chunks + 3).Select(i => i.Sid));
                 Assert.Equal(Hex(image.Skip(start).Take(length).Select(b => (int)b).ToArray()), string.Join(" ", items.Skip(at + 1).Take(chunks).Select(i => i.Data)));
@@ -152,14 +178,20 @@ namespace ML2Mini.Tests
             Assert.Equal(new[] { "00 00", "00 01", "01 00", "00 02" }, items.Where(i => i.Sid == "31").Select(i => i.Data));
             Assert.Equal(new[] { Hex(0, 0, 0, 0, 0, 0x80, 0), Hex(1, 0x80, 0, 0, 0x08, 0x80, 0), Hex(0x0A, 0, 0, 0, 2, 0, 0), Hex(0x0C, 0, 0, 0, 1, 0, 0) },
                 items.Where(i => i.Sid == "34").Select(i => i.Data));
+            var api = new CarAPIUtilities.CarAPIUtilities();
+            RunOnEcu(api, list);
+            foreach (var (start, length) in new[] { (0, 0x8000), (0x18000, 0x88000), (0xA0000, 0x20000), (0xC0000, 0x10000) })
+                Assert.Equal(image.Skip(start).Take(length), Flash(api).Read((uint)start, (uint)length));
         }
 
         [Fact]
         public void EMS3125_ReadsBlockListAndWritesFramesWithCrc16()
         {
-            var helper = Connected(new EcuProgramming.EcuFlashHelper(T.EMS3125));
+            string dump = Path.GetTempFileName();
+            var api = new CarAPIUtilities.CarAPIUtilities();
+            var helper = Connected(new EcuProgramming.EcuFlashHelper(T.EMS3125), api);
             var list = new List<IExchangeStorage>();
-            Assert.True(helper.GenerateReadSequence(ref list, @"C:\dumps\ems.bin"));
+            Assert.True(helper.GenerateReadSequence(ref list, dump));
             List<Item> items = Items(list[0]);
             Assert.Equal(new[] { "F0", "F1", "FE", "FF" }, items.Where(i => i.Sid == "21").Select(i => i.Data));
             List<string> blocks = items.Where(i => i.Events.TryGetValue("OnBeforeSend", out string s) && s.StartsWith("ecu.progress(")).Select(i => i.Events["OnBeforeSend"]).ToList();
@@ -167,16 +199,23 @@ namespace ML2Mini.Tests
             Assert.Equal(576, items.Count(i => i.Sid == "35" && i.Data == "80"));
             Assert.Equal("ecu.progress(0x40000, 0x40FFF)", blocks[0]);
             Assert.Equal("ecu.progress(0x27F000, 0x27FDFF)", blocks.Last());   // calibrations through the end of the program area
-            Assert.Equal(@"ecu.save(0x0, 0x280000, 'C:\\dumps\\ems.bin')", items.Last().Events["OnBeforeSend"]);
+            Assert.Equal("ecu.save(0x0, 0x280000, '" + dump.Replace(@"\", @"\\") + "')", items.Last().Events["OnBeforeSend"]);
+            Flash(api).Write(0x40000, Image(0x23FE00));   // the area read
+            RunOnEcu(api, list);
+            Assert.Equal(Flash(api).Read(0, 0x280000), File.ReadAllBytes(dump));
+            File.Delete(dump);
 
             byte[] image = new byte[0x280000];
-            for (int i = 0; i < 0x80; i++) image[0x80000 + i] = (byte)(i + 1);
+            for (int i = 0; i < 0x80; i++) (image[0x80000 + i], image[0x40000 + i]) = ((byte)(i + 1), (byte)(0x80 - i));
             list = new List<IExchangeStorage>();
             Assert.True(helper.GenerateWriteSequence(ref list, image, null));
             items = list.SelectMany(Items).ToList();
             Assert.Equal(new[] { "27 80", "34 " + Hex(0x80, 8, 0, 0, 0x80) + " " + Hex(Enumerable.Range(1, 0x80).ToArray()) + " 52 CF",
-                "27 82", "31 82 00", "31 82 01", "34 " + Hex(0x81, 0, 0, 0, 0x30) + " " + Hex(new int[48]) + " 47 07" },
+                "27 82", "34 " + Hex(0x82, 4, 0, 0, 0x80) + " " + Hex(Enumerable.Range(1, 0x80).Reverse().ToArray()) + " 1E 2B", "31 82 00", "31 82 01", "34 " + Hex(0x81, 0, 0, 0, 0x30) + " " + Hex(new int[48]) + " 47 07" },
                 items.Select(i => i.Sid + " " + i.Data));
+            RunOnEcu(api, list);
+            foreach (int at in new[] { 0x40000, 0x80000 })
+                Assert.Equal(image.Skip(at).Take(0x80), Flash(api).Read((uint)at, 0x80));
         }
 
         public static IEnumerable<object[]> ScriptHelpers() => new[]
