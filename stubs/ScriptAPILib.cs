@@ -106,7 +106,7 @@ namespace ScriptAPILib
     {
         /// <summary>
         /// A dialog listing the items (columns split by tabs, widths in percent) with check boxes set from checkedStates;
-        /// returns the first column of the checked items joined by the separator, or null on cancel.
+        /// returns the first column of the checked items joined by the separator, or an empty string on cancel.
         /// </summary>
         public string ShowCheckList(string title, string caption, object columnWidths, object items, object checkedStates, bool multiSelect, string separator)
         {
@@ -145,7 +145,7 @@ namespace ScriptAPILib
 
                 if (form.ShowDialog() != DialogResult.OK)
                 {
-                    return null;
+                    return "";
                 }
                 return string.Join(separator, list.Items.Cast<ListViewItem>().Where(item => item.Checked).Select(item => item.Text));
             }
