@@ -90,6 +90,7 @@ namespace ML2Mini.Tests
         static void Close(ML2Mini w)
         {
             Call(w, "Disconnect");
+            Assert.Equal(("Disconnected", ST.JgXpkBBDV0(18402), true), (Ctl<Label>(w, "statusLabel").Text, Ctl<Button>(w, "BrowseButton").Text, Ctl<ComboBox>(w, "ecuComboBox").Enabled));
             Assert.False(Api.IsConnected);
             w.Close();
         }

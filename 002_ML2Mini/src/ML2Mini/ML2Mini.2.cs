@@ -44,6 +44,8 @@ namespace ML2Mini
                     break;
                 case ConnectionState.cnsDisconnected:
                     this.statusLabel.Text = "Disconnected";
+                    this.BrowseButton.Text = ResourceStrings.StringTable.JgXpkBBDV0(18402);
+                    this.ecuComboBox.Enabled = true;
                     break;
                 case ConnectionState.cnsFailed:
                     this.statusLabel.Text = "Fail to connect";
