@@ -94,9 +94,22 @@ namespace EcuScriptBridge
             SetStorageFlag(pageCache, StringTable.JgXpkBBDV0(7504), StringTable.JgXpkBBDV0(8276), true);
             SetStorageOptions(pageCache, true, true);
 
-            if (!PickPages(StringTable.JgXpkBBDV0(222), StringTable.JgXpkBBDV0(268)))
+            bool hasDetails = false;
+            uint[] itemValues = null;
+            string[] items = ((PageCache)pageCache).ListNames(ref hasDetails, ref itemValues);
+
+            uint[] columnWidths;
+            if (hasDetails)
+                columnWidths = new uint[] { 70u, 30u };
+            else
+                columnWidths = new uint[] { 100u };
+
+            ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
+            string selection = (string)ShowScriptChecklist(utilities, StringTable.JgXpkBBDV0(222), StringTable.JgXpkBBDV0(268), columnWidths, items, itemValues, true, StringTable.JgXpkBBDV0(348));
+            if (IsNullOrEmptyString(selection))
                 return true;
 
+            AddStorageKeys(pageCache, SplitString(selection, new char[] { '|' }));
             return AppendReadStorage(ref storages, (PageCache)pageCache, (string)target, StringTable.JgXpkBBDV0(64), 512u);
         }
 
@@ -125,16 +138,6 @@ namespace EcuScriptBridge
                 return false;
             }
 
-            if (!PickPages(StringTable.JgXpkBBDV0(1832), StringTable.JgXpkBBDV0(1878)))
-                return true;
-
-            return AppendWriteStorage(ref storages, (PageCache)pageCache, (string)target, StringTable.JgXpkBBDV0(64), 512u);
-        }
-
-        /// <summary>Спрашивает, какие страницы взять, и отмечает выбранные; false, если ничего не выбрано.</summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool PickPages(string title, string caption)
-        {
             bool hasDetails = false;
             uint[] itemValues = null;
             string[] items = ((PageCache)pageCache).ListNames(ref hasDetails, ref itemValues);
@@ -146,12 +149,12 @@ namespace EcuScriptBridge
                 columnWidths = new uint[] { 100u };
 
             ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
-            string selection = (string)ShowScriptChecklist(utilities, title, caption, columnWidths, items, itemValues, true, StringTable.JgXpkBBDV0(348));
+            string selection = (string)ShowScriptChecklist(utilities, StringTable.JgXpkBBDV0(1832), StringTable.JgXpkBBDV0(1878), columnWidths, items, itemValues, true, StringTable.JgXpkBBDV0(348));
             if (IsNullOrEmptyString(selection))
-                return false;
+                return true;
 
             AddStorageKeys(pageCache, SplitString(selection, new char[] { '|' }));
-            return true;
+            return AppendWriteStorage(ref storages, (PageCache)pageCache, (string)target, StringTable.JgXpkBBDV0(64), 512u);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
