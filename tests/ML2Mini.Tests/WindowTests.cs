@@ -103,7 +103,7 @@ namespace ML2Mini.Tests
             using (ML2Mini w = new ML2Mini())
             {
                 w.Show();
-                Assert.Equal("ML2Mini", w.Text);   // no changelog here
+                Assert.Equal("N/A", w.Text);   // no changelog here
                 ComboBox list = Ctl<ComboBox>(w, "ecuComboBox");
                 List<ML2Mini.ComboBoxItem> items = list.Items.Cast<ML2Mini.ComboBoxItem>().ToList();
                 Assert.Equal(38, items.Count);

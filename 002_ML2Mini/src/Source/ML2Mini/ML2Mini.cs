@@ -67,8 +67,7 @@ namespace ML2Mini
       }
 
       Logger.writeLog(LogStringType.vtLogString, versionText);
-      if (versionText != "N/A")
-        Text = versionText;
+      Text = versionText;
 
       PopulateEcuList();
       InitializeCarApi();
