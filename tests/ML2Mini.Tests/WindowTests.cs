@@ -126,13 +126,14 @@ namespace ML2Mini.Tests
                 Assert.Equal(expected, string.Join(" ", Enum.GetValues(typeof(T)).Cast<T>()
                     .Select(t => Call(w, "CreateEcuHelper", t)?.GetType().Name).Select(n => n == null ? "-" : Array.IndexOf(classes, n).ToString())));
 
+                // behind the licence check: the functions that turn the buttons on
+                Assert.Equal(new[] { ECUHelper.ECUFunctions.Read, ECUHelper.ECUFunctions.Write }, ((ECUHelper)Call(w, "CreateEcuHelper", T.ME17_9_71)).AllowedECUFunctions);
+
                 ComboBox list = Ctl<ComboBox>(w, "ecuComboBox");
-                list.Items.Add(new ML2Mini.ComboBoxItem("ME17.9.71", T.ME17_9_71, 4, true, "", null));   // an item held without licence
-                list.SelectedIndex = list.Items.Count - 1;
-                Assert.Equal(new[] { true, true, true, false }, new[] { "BrowseButton", "ReadButton", "WriteButton", "UtilitiesButton" }.Select(b => Ctl<Button>(w, b).Enabled));
+                list.SelectedIndex = 1;
+                list.SelectedIndex = 6;   // ME17.9.71: greyed, its buttons stay off; the choice is kept
+                Assert.All(new[] { "BrowseButton", "ReadButton", "WriteButton", "UtilitiesButton" }, b => Assert.False(Ctl<Button>(w, b).Enabled));
                 Assert.Equal((int)T.ME17_9_71, Properties.Settings.Default.Web);
-                list.SelectedIndex = 1;   // ME17.9.7 (ВАЗ): greyed
-                Assert.False(Ctl<Button>(w, "BrowseButton").Enabled || Ctl<Button>(w, "WriteButton").Enabled);
             }
         }
 
