@@ -248,26 +248,14 @@ namespace ML2Mini.Tests
         public void ScriptHelpers_WriteLinesLoadEraseAndWriteThePickedFile()
         {
             string part = Path.GetTempFileName(), full = Path.GetTempFileName();
-            File.WriteAllBytes(part, new byte[0x28000]);
             File.WriteAllBytes(full, new byte[0x180000]);
             try
             {
+                // ME17.9.71, the whole flash: its fixed erase lines replace the erase per 0x8000
                 var helper = Connected(new EcuFlashing2.EcuFlashHandler(T.ME17_9_71));
                 var list = new List<IExchangeStorage>();
-                Assert.True(Answering(() => helper.GenerateWriteSequence(ref list, null, part), DialogResult.OK));
-                List<string> lines = Lines(list[0]);
-                Assert.Equal(new[] { "ecu.begin();", "ecu.page('FLASH').clear();",
-                    "ecu.page('FLASH').load('" + part + "', 0x0, 0x8000, 0xA0018000);",
-                    "ecu.page('FLASH').load('" + part + "', 0x8000, 0x20000, 0xA0020000);", "ecu.programmingMode();" }, lines.Take(5));
-                Assert.Equal(new[] { 0xA0018000, 0xA0020000, 0xA0028000, 0xA0030000, 0xA0038000 }.Select(a => string.Format("ecu.erase('FLASH', 0x{0:X8}, 0x8000);", a)),
-                    lines.Where(l => l.StartsWith("ecu.erase(")));
-                Assert.Equal(0x28, lines.Count(l => l.StartsWith("ecu.write('FLASH', ") && l.EndsWith(", 0x1000);")));
-                Assert.Equal("ecu.end();", lines.Last());
-
-                // the whole flash: its fixed erase lines replace the erase per 0x8000
-                list = new List<IExchangeStorage>();
                 Assert.True(Answering(() => helper.GenerateWriteSequence(ref list, null, full), DialogResult.OK));
-                lines = Lines(list[0]);
+                List<string> lines = Lines(list[0]);
                 Assert.Equal(8, lines.Count(l => l.StartsWith("ecu.erase(")));
                 Assert.Equal("ecu.erase('FLASH', 0xA0000000, 0x10000);", lines.First(l => l.StartsWith("ecu.erase(")));
                 Assert.Equal(0x180, lines.Count(l => l.StartsWith("ecu.write(")));

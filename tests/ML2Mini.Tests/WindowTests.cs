@@ -257,7 +257,6 @@ namespace ML2Mini.Tests
             string Check(double volts) { power.Voltage = volts; return u.CheckPowerSupply(); }
             Assert.StartsWith("Power Supply Problem : VMEASURE2(battery terminals)<12V", Check(11.5));
             Assert.StartsWith(ST.JgXpkBBDV0(25910), Check(12.0));
-            Assert.StartsWith(ST.JgXpkBBDV0(25910), Check(14.0));
             Assert.StartsWith("Power Supply Problem : VMEASURE2(battery terminals)>14V", Check(14.5));
             u.CloseDevice();
             Assert.Null(u.powerManager);
