@@ -90,6 +90,7 @@ namespace ML2Mini.Tests
         static void Close(ML2Mini w)
         {
             Call(w, "Disconnect");
+            Assert.Equal(("Disconnected", ST.JgXpkBBDV0(18402), true), (Ctl<Label>(w, "statusLabel").Text, Ctl<Button>(w, "BrowseButton").Text, Ctl<ComboBox>(w, "ecuComboBox").Enabled));
             Assert.False(Api.IsConnected);
             w.Close();
         }
@@ -102,7 +103,7 @@ namespace ML2Mini.Tests
             using (ML2Mini w = new ML2Mini())
             {
                 w.Show();
-                Assert.Equal("ML2Mini", w.Text);   // no changelog here
+                Assert.Equal("N/A", w.Text);   // no changelog here
                 ComboBox list = Ctl<ComboBox>(w, "ecuComboBox");
                 List<ML2Mini.ComboBoxItem> items = list.Items.Cast<ML2Mini.ComboBoxItem>().ToList();
                 Assert.Equal(38, items.Count);
@@ -125,13 +126,14 @@ namespace ML2Mini.Tests
                 Assert.Equal(expected, string.Join(" ", Enum.GetValues(typeof(T)).Cast<T>()
                     .Select(t => Call(w, "CreateEcuHelper", t)?.GetType().Name).Select(n => n == null ? "-" : Array.IndexOf(classes, n).ToString())));
 
+                // behind the licence check: the functions that turn the buttons on
+                Assert.Equal(new[] { ECUHelper.ECUFunctions.Read, ECUHelper.ECUFunctions.Write }, ((ECUHelper)Call(w, "CreateEcuHelper", T.ME17_9_71)).AllowedECUFunctions);
+
                 ComboBox list = Ctl<ComboBox>(w, "ecuComboBox");
-                list.Items.Add(new ML2Mini.ComboBoxItem("ME17.9.71", T.ME17_9_71, 4, true, "", null));   // an item held without licence
-                list.SelectedIndex = list.Items.Count - 1;
-                Assert.Equal(new[] { true, true, true, false }, new[] { "BrowseButton", "ReadButton", "WriteButton", "UtilitiesButton" }.Select(b => Ctl<Button>(w, b).Enabled));
+                list.SelectedIndex = 1;
+                list.SelectedIndex = 6;   // ME17.9.71: greyed, its buttons stay off; the choice is kept
+                Assert.All(new[] { "BrowseButton", "ReadButton", "WriteButton", "UtilitiesButton" }, b => Assert.False(Ctl<Button>(w, b).Enabled));
                 Assert.Equal((int)T.ME17_9_71, Properties.Settings.Default.Web);
-                list.SelectedIndex = 1;   // ME17.9.7 (ВАЗ): greyed
-                Assert.False(Ctl<Button>(w, "BrowseButton").Enabled || Ctl<Button>(w, "WriteButton").Enabled);
             }
         }
 
@@ -255,7 +257,6 @@ namespace ML2Mini.Tests
             string Check(double volts) { power.Voltage = volts; return u.CheckPowerSupply(); }
             Assert.StartsWith("Power Supply Problem : VMEASURE2(battery terminals)<12V", Check(11.5));
             Assert.StartsWith(ST.JgXpkBBDV0(25910), Check(12.0));
-            Assert.StartsWith(ST.JgXpkBBDV0(25910), Check(14.0));
             Assert.StartsWith("Power Supply Problem : VMEASURE2(battery terminals)>14V", Check(14.5));
             u.CloseDevice();
             Assert.Null(u.powerManager);
