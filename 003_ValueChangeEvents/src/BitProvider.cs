@@ -140,7 +140,7 @@ namespace MMBinaryViewer
         }
         public int GetInt32()
         {
-            byte[] bytes = new byte[] {0xff,0xff,0xff,0xff};
+            byte[] bytes = new byte[] {0x0,0x0,0x0,0x0};
             int index = 0;
             foreach (var i in !MMBV.ByteOrder(byteOrder) ? Data : ReverseData())
             {

@@ -46,10 +46,10 @@ namespace QUAROTRA
         public void SetInterface(string[] msInterfaceConfigNames)
         {
             RestInterface();
-            if (msInterfaceConfigNames != null || msInterfaceConfigNames.Length != 0)
+            if (msInterfaceConfigNames != null && msInterfaceConfigNames.Length != 0)
                 buttonRead.Visible = true;
 
-            foreach (string configName in msInterfaceConfigNames)
+            foreach (string configName in msInterfaceConfigNames ?? new string[0])
             {
                 if (configName == Resources2.StringResources.Ushn1vyok(3466))
                     buttonWM.Visible = true;

@@ -45,6 +45,23 @@ namespace QUAROTRA.Tests
             Assert.True(r.hasError);
             Assert.Equal(5, r.wIndex);
             Assert.Contains("I2C no ACK after send command", r.ParseResponse());
+
+            // a reply shorter than its 7-byte header, and header-only error replies to a verified write and to adapter control
+            Assert.True(new Response(cmd, new byte[] { 0x84, 0x41 }).hasError);
+            var wer = new EEPROMWriteWer(false);
+            wer.PrepareCommand(0x40, 5);
+            Assert.Contains("USB data wrong CRC", new Response(wer, new byte[] { 0x87, 0x80, 0, 5, 0, 0, 0 }).ParseResponse());
+            var pwr = new AdapterCtrlPWRON();
+            pwr.PrepareCommand(0x80, 5);
+            Assert.Contains("USB wrong session", new ResponseCtrl(pwr, new byte[] { 0x82, 0x81, 0, 5, 0, 0, 0 }).ParseResponse());
+        }
+
+        [Fact]
+        public void SwitchReplyOfSevenBytesIsNoError()
+        {
+            var cmd = new SwitchCTRL();
+            cmd.PrepareCommand(1, 0);
+            Assert.False(new Response(cmd, new byte[] { 0x81, 0, 0, 0, 0, 0, 0 }).hasError);
         }
 
         [Fact]

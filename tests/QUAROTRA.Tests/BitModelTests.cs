@@ -18,6 +18,7 @@ namespace QUAROTRA.Tests
             Assert.Equal("-2 254 FE FE", Value(new BitProvider(new byte[] { 0xFE })));
             Assert.Equal("-200 65336 FF38 FF38", Value(new BitProvider(new byte[] { 0xFF, 0x38 })));
             Assert.Equal("-100 4294967196 FFFFFF9C FFFFFF9C", Value(new BitProvider(new byte[] { 0xFF, 0xFF, 0xFF, 0x9C })));
+            Assert.Equal(5, new BitProvider(new byte[] { 0x05 }).GetInt32());
         }
 
         [Fact]

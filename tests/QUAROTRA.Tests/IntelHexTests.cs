@@ -23,6 +23,20 @@ namespace QUAROTRA.Tests
         }
 
         [Fact]
+        public void FirstRecordAboveZeroAndSegmentBase()
+        {
+            string hex = Lines(":04010000DEADBEEFC3", ":00000001FF");
+            var blocks = HexParser.LoadHex(hex);
+            Assert.Equal(0x100, Assert.Single(blocks).startAddress);
+            Assert.Equal(hex, HexParser.PrintHex(blocks, 16));
+
+            // 02: segment 0x1000, base 0x10000
+            Assert.Equal(0x10010, Assert.Single(HexParser.LoadHex(Lines(":020000021000EC", ":04001000DEADBEEFB4", ":00000001FF"))).startAddress);
+            DataBlocks dbs = HexParser.ParseHexSource(Lines(":00000506F5", ":0400010700000100F3", ":020000021000EC", ":04000000DEADBEEFC4", ":00000001FF"));
+            Assert.Equal(new byte[] { 0xDE, 0xAD, 0xBE, 0xEF }, dbs.GetBlock(1).GetData(0x10000, 4));
+        }
+
+        [Fact]
         public void RegionsWithFileIdRoundTripAcross64K()
         {
             string hex = Lines(

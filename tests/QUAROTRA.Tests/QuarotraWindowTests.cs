@@ -121,6 +121,10 @@ namespace QUAROTRA.Tests
             Label none = F<Label>(w.sregWindow, "labelNoSREG");
             Assert.True(none.Visible);
             Assert.Equal("SREG data not available for this interface", none.Text);
+            w.rwControls.SetInterface(new string[0]);
+            Assert.Empty(Buttons());
+            w.rwControls.SetInterface(null);
+            Assert.Empty(Buttons());
         }
 
         [Fact]
@@ -156,6 +160,8 @@ namespace QUAROTRA.Tests
         {
             Window("93CS56");
             F<CheckBox>(w.sregWindow, "checkBoxMWSWP").Checked = false;    // not protected: max address, bit 7
+            Assert.Equal(new byte[] { 0x7F, 0x80 }, w.eeprom.GetRegion("MWS").Data);
+            typeof(SREGWindow).GetMethod("buttonWrite_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(w.sregWindow, new object[] { null, EventArgs.Empty });
             Assert.Equal(new byte[] { 0x7F, 0x80 }, w.eeprom.GetRegion("MWS").Data);
             ClickAndWrite("buttonWS");
             Assert.Equal(new byte[] { 0x7F, 0x80 }, new CmdExec(w.eeprom).Read("MWS"));

@@ -76,6 +76,22 @@ namespace QUAROTRA.Tests
             string text = CmdExec.ParseResponse(config.CMD, config.Response);
             Assert.Contains(Resources.ermsg60, text);
             Assert.Contains("Error clock value", text);
+            Assert.False(exec.Write(new byte[1024], exec.Eeprom.MainInterface));
+
+            var uart = Exec("BMUL", new List<string>());
+            uart.Eeprom.SetOverrideClock(0);
+            Assert.False(uart.SendUart(0x5A));
+            Assert.Equal(0xFF, uart.ReciveUart());
+            Assert.Equal(0xFF, uart.ExchangeUart(0x5A));
+        }
+
+        [Fact]
+        public void ReadGettingAShortErrorReplyFails()
+        {
+            var exec = Exec("24C08", new List<string>());
+            // the adapter resets once the chip is powered (power off, session closed): the read gets a 7-byte error reply
+            exec.ExchangeEvent += (s, e) => { if (e.CMD.cmd == 0x82 && (e.CMD.wValue & 0xFF) == 0x51) { exec.pwroff(e.CMD.wIndex); exec.deinit(e.CMD.wIndex); } };
+            Assert.Null(exec.Read(exec.Eeprom.MainInterface));
         }
 
         [Fact]

@@ -73,7 +73,7 @@ namespace MMHexCL
             List<DataBlock> dataBlockList = new List<DataBlock>();
             DataBlock currentBlock = new DataBlock();
             currentBlock.startAddress = 0; // Assumes start is 0. In some cases it is not.
-            UInt16 upperAddress = 0x0000;
+            int upperAddress = 0x0000;
             foreach (string line in lines)
             {
                 if(Convert.ToChar(line.Substring(0, 1)) != ':' || line.Length > 255)
@@ -121,15 +121,15 @@ namespace MMHexCL
 
                 if(2 == recordType)
                 {
-                    upperAddress = (UInt16)((data[0] << 8) | data[1]);
+                    upperAddress = ((data[0] << 8) | data[1]) << 4;
                 }
 
                 if (4 == recordType)
                 {
-                    upperAddress =(UInt16)( (data[0] << 8) | data[1]);
+                    upperAddress = ((data[0] << 8) | data[1]) << 16;
                 }
 
-                int address = (upperAddress << 16) | currentAddress;
+                int address = upperAddress + currentAddress;
                 r.SetAddress(address);
 
                 if (recordType == 0) // Only add data to data blocks
@@ -138,7 +138,8 @@ namespace MMHexCL
 
                     if (address > currentBlock.endAdress())
                     {
-                        dataBlockList.Add(currentBlock);
+                        if (currentBlock.data != null)
+                            dataBlockList.Add(currentBlock);
 
                         currentBlock = new DataBlock();
                         currentBlock.startAddress = address;
@@ -255,8 +256,10 @@ namespace MMHexCL
                         currentBlock.AppendData(r.Data);
                         break;
                     case types.LOFFSET:
-                    case types.SOFFSET:
                         currentAddress = (UInt16)((r.Data[0] << 8) | r.Data[1]) << 16 | r.Address() ;
+                        break;
+                    case types.SOFFSET:
+                        currentAddress = (((r.Data[0] << 8) | r.Data[1]) << 4) + r.Address();
                         break;
                     case types.MW:
                         allBlocks.id = r.Address();

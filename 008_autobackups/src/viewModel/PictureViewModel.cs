@@ -38,6 +38,7 @@ namespace ScriptParser
                MemoryStream stream = new MemoryStream(imageBytes, 0, imageBytes.Length);
             //Запись байтов в поток
             stream.Write(imageBytes, 0, imageBytes.Length);
+            stream.Position = 0;
             //Формирование нового изображения
             Bitmap bitmap = new Bitmap(stream);
              Color transparent = bitmap.GetPixel(1, 1);

@@ -126,6 +126,9 @@ namespace TaltaLia
             }
             if (response.Length < 7) {
                 hasError = true;
+                responseBytes = new byte[7];
+                Array.Copy(response, responseBytes, response.Length);
+                return;
             }
             responseBytes = response;
 
@@ -200,7 +203,7 @@ namespace TaltaLia
                     break;
                 case 135:
                     cmdString = "Запись данных в EEPROM с проверкой" + Environment.NewLine;
-                    if (responseBytes[7] != 0 || responseBytes[8] != 0) {
+                    if (responseBytes.Length > 8 && (responseBytes[7] != 0 || responseBytes[8] != 0)) {
                         cmdString = cmdString + "ошибка записи! " + ((responseBytes[8] << 8) | responseBytes[7]) + "байт не записано" + Environment.NewLine;
                     }
                     break;
@@ -419,6 +422,9 @@ namespace TaltaLia
 
             byte val1 = cmdBytes[1];
             byte val2 = cmdBytes[0];
+            if (additionalBytes == null || additionalBytes.Length < 2) {
+                return base.ParseResponse().Replace("cmdinfo", string.Empty);
+            }
             byte aval1 = additionalBytes[1];
             byte aval2 = additionalBytes[0];
             BitArray bits = new BitArray(new byte[] { aval2 });
@@ -765,6 +771,7 @@ namespace TaltaLia
         protected int _responseLength = 7;
 
         public void PrepareCommand(UInt16 wValue, UInt16 wIndex){
+            respLength = _responseLength;
             if (wValue == 0 || wValue == 1)
             {
                 if (wIndex == 0 || wIndex == 1) {

@@ -182,7 +182,8 @@ namespace QUAROTRA
         {
             try
             {
-                data[0] = ((byte[])ExchExec.HexStringToByteArray(textBoxMWSWPA.Text.Substring(0, 2)))[0];
+                if (checkBoxMWSWP.Checked)
+                    data[0] = ((byte[])ExchExec.HexStringToByteArray(textBoxMWSWPA.Text.Substring(0, 2)))[0];
                 var rs = new BitArray(new byte[] { data[1] });
                 rs[7] = !checkBoxMWSWP.Checked;
                 rs.CopyTo(data, 1);

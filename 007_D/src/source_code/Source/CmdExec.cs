@@ -609,7 +609,7 @@ namespace ZenlaVio
                 }
             }
             DeinitDevice(l_SID);
-            return true;
+            return l_SID != 0;
         }
         #endregion
 
@@ -629,7 +629,7 @@ namespace ZenlaVio
             cmdRead.SetAdditionalCommand(q);
 
             byte[] b = m_getExchangeCommand(cmdRead, 500);
-            if (b == null || b.Length == 0)
+            if (b == null || b.Length < cmdRead.responseLength)
                 return null;
 
             return b;
@@ -728,7 +728,7 @@ namespace ZenlaVio
 
             DeinitDevice(l_SID);
 
-            return true;
+            return l_SID != 0;
         }
 
         public byte ReciveUart()
@@ -746,7 +746,7 @@ namespace ZenlaVio
 
             DeinitDevice(l_SID);
 
-            return t.SerialRecv();
+            return t == null ? (byte)0xFF : t.SerialRecv();
         }
 
         public byte ExchangeUart(byte sByte)
@@ -760,7 +760,7 @@ namespace ZenlaVio
                     DeinitDevice(l_SID);
             }
             DeinitDevice(l_SID);
-            return o.SerialRecv();
+            return o == null ? (byte)0xFF : o.SerialRecv();
         }
 
         #endregion
