@@ -115,13 +115,13 @@ namespace ML2Mini.Tests
             }
             Assert.Equal(items.Count, at);
 
-            // UAZ ME E3: the first block is erased to 13FFF but written only to 12FFF
+            // UAZ ME E3: the first block is erased and written to 13FFF
             list = new List<IExchangeStorage>();
             Assert.True(new EcuWriteSequences.EcuWriteSequenceHelper(T.ME17_9_7_UAZ_ME_E3).GenerateWriteSequence(ref list, image, null));
             items = Items(list[0]);
             Assert.Equal(Hex(2, 0, 0x80, 0, 1, 0x3F, 0xFF), items[0].Data);
-            Assert.Equal(Hex(0, 0x80, 0, 0, 0, 0xB0, 0), items[2].Data);
-            Assert.Equal(188, items.Skip(3).TakeWhile(i => i.Sid == "36").Count());
+            Assert.Equal(Hex(0, 0x80, 0, 0, 0, 0xC0, 0), items[2].Data);
+            Assert.Equal(205, items.Skip(3).TakeWhile(i => i.Sid == "36").Count());
         }
 
         [Fact]

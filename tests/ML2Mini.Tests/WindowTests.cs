@@ -19,6 +19,9 @@ namespace ML2Mini.Tests
     {
         const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 
+        // Mono's file dialog opens on the folder it showed last, or on the desktop once that folder is gone (these tests delete theirs), and hangs without a desktop folder.
+        static WindowTests() => Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Desktop, Environment.SpecialFolderOption.Create));
+
         static object Call(object o, string name, params object[] args) => o.GetType().GetMethod(name, Any).Invoke(o, args);
         static object Get(object o, string name) => typeof(ML2Mini).GetField(name, Any)?.GetValue(o) ?? o.GetType().GetField(name, Any).GetValue(o);
         static TC Ctl<TC>(object o, string name) => (TC)o.GetType().GetField(name, Any).GetValue(o);
@@ -122,7 +125,7 @@ namespace ML2Mini.Tests
                 w.Show();
                 string[] classes = { "EcuWriteSequenceHelper", "EcuProtocolHandler", "EcuFlashHandler", "FlashWriter", "EcuFlashHelper", "EcuSequenceProvider",
                     "EcuWriteProtocol", "EcuStorageHelper", "M74OrCanHelper", "ProtocolSequenceHelper", "SequenceProtocolHelper", "EcuDataWriter", "EcuReadSequenceHelper" };
-                string expected = "- 0 0 0 0 1 2 3 - 4 4 5 - 6 7 - 8 9 9 9 - 9 9 - 9 9 - 10 9 9 - 11 11 11 11 12";
+                string expected = "- 0 0 0 0 1 2 3 - 4 4 5 - 6 7 - 8 9 9 9 - 9 9 - 9 9 - 10 9 9 - 11 11 11 11 12 12";
                 Assert.Equal(expected, string.Join(" ", Enum.GetValues(typeof(T)).Cast<T>()
                     .Select(t => Call(w, "CreateEcuHelper", t)?.GetType().Name).Select(n => n == null ? "-" : Array.IndexOf(classes, n).ToString())));
 
@@ -134,6 +137,13 @@ namespace ML2Mini.Tests
                 list.SelectedIndex = 6;   // ME17.9.71: greyed, its buttons stay off; the choice is kept
                 Assert.All(new[] { "BrowseButton", "ReadButton", "WriteButton", "UtilitiesButton" }, b => Assert.False(Ctl<Button>(w, b).Enabled));
                 Assert.Equal((int)T.ME17_9_71, Properties.Settings.Default.Web);
+
+                list.SelectedIndex = 37;  // MT05.2 repair: its own type, so a new window comes back to it
+                using (ML2Mini again = new ML2Mini())
+                {
+                    again.Show();
+                    Assert.Equal(37, Ctl<ComboBox>(again, "ecuComboBox").SelectedIndex);
+                }
             }
         }
 
@@ -194,6 +204,12 @@ namespace ML2Mini.Tests
                     Answer(DialogResult.Yes, messages), f => { tabs = Ctl<TabControl>(f, "tabControl1"); f.Close(); });
                 Assert.StartsWith(ST.JgXpkBBDV0(17506) + "1/1 : item 387: ", messages.Single());
                 Assert.Equal(ST.JgXpkBBDV0(20104), tabs.SelectedTab.Name);
+
+                // a file the helper cannot take (ME17.9.7, too short): the error is logged and nothing runs
+                Set(w, "ecuHelper", Call(w, "CreateEcuHelper", T.ME17_9_7_VAZ));
+                System.IO.File.WriteAllBytes(Path.Combine(dir, "short.bin"), new byte[0x100]);
+                Run(() => Call(w, "HandleWriteClick", null, EventArgs.Empty), File(Path.Combine(dir, "short.bin")));
+                Assert.Null(Get(w, "exchangeStorages"));
             }
             finally
             {

@@ -47,7 +47,8 @@ namespace ML2Mini
             Delphi_HV240,
             Delphi_MR140_Repair,
             Delphi_HV240_Repair,
-            Delphi_MT05_opdot2
+            Delphi_MT05_opdot2,
+            Delphi_MT05_opdot2_Repair
         }
 
         public enum ECUFunctions

@@ -143,6 +143,7 @@ namespace ML2Mini
                 case ECUHelper.ECUType.Delphi_HV240_Repair:
                     return new EcuDataWriting.EcuDataWriter(ecuType);
                 case ECUHelper.ECUType.Delphi_MT05_opdot2:
+                case ECUHelper.ECUType.Delphi_MT05_opdot2_Repair:
                     return new EcuScriptBridge.EcuReadSequenceHelper(ecuType);
                 default:
                     return null;

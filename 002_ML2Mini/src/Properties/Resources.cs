@@ -76,6 +76,7 @@ namespace ML2Mini.Properties
         internal static object sN7STuXSo() =>
             "<Protocol name='Delphi' type='ptScript'>" +
             "<Layout ecu='Delphi_MT05_opdot2' fullStart='0' fullSize='80000' partStart='10000' partSize='10000' bootStart='0' bootSize='10000' />" +
+            "<Layout ecu='Delphi_MT05_opdot2_Repair' fullStart='0' fullSize='80000' partStart='10000' partSize='10000' bootStart='0' bootSize='10000' />" +
             "<Layout ecu='Delphi_MR140' fullStart='0' fullSize='80000' partStart='70000' partSize='10000' bootStart='0' bootSize='8000' />" +
             "<Layout ecu='Delphi_MR140_Repair' fullStart='0' fullSize='80000' partStart='70000' partSize='10000' bootStart='0' bootSize='8000' />" +
             "<Layout ecu='Delphi_HV240' fullStart='0' fullSize='100000' partStart='E0000' partSize='20000' bootStart='0' bootSize='10000' />" +

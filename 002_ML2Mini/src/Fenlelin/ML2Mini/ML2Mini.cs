@@ -84,6 +84,7 @@ namespace ML2Mini
 				this.Logger.Log(ServiceAPILib.LogStringType.lstError, ResourceStrings.StringTable.JgXpkBBDV0(18006) + ex.Message);
 
 				this.Logger.LogFile(this.OpenDialog.FileName, array);
+				return;
 			}
 
 			StepIndex = 0;

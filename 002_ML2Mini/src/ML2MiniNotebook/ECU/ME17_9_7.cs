@@ -101,7 +101,7 @@ namespace EcuWriteSequences
 
             CarExchangeStorageLib.IExchangeStorage storage = exchange[0];
 
-            if (!WriteBlock(storage, flash, 0xA0008000, 0xA0013FFF, 0xA0012FFF, flash, 0x00008000, 0xF0, true, true, 15000, 15000))
+            if (!WriteBlock(storage, flash, 0xA0008000, 0xA0013FFF, 0xA0013FFF, flash, 0x00008000, 0xF0, true, true, 15000, 15000))
                 return false;
 
             if (!WriteBlock(storage, flash, 0xA0040000, 0xA00FFFFF, 0xA00FFFFF, flash, 0x00040000, 0xF0, true, true, 15000, 15000))

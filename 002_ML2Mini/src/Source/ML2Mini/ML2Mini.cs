@@ -143,7 +143,7 @@ namespace ML2Mini
       ecuComboBox.Items.Add(new ComboBoxItem("Delphi MR140-восстановление", ECUHelper.ECUType.Delphi_MR140_Repair, 7, false, "Восстановление ЭБУ Delphi MR140", ParentNode));
       ecuComboBox.Items.Add(new ComboBoxItem("Delphi HV240-восстановление", ECUHelper.ECUType.Delphi_HV240_Repair, 7, false, "Восстановление ЭБУ Delphi HV240", ParentNode));
       ecuComboBox.Items.Add(new ComboBoxItem("Delphi MT05.2", ECUHelper.ECUType.Delphi_MT05_opdot2, 8, false, "Работа с ЭБУ Delphi MT05.2", ParentNode));
-      ecuComboBox.Items.Add(new ComboBoxItem("Delphi MT05.2-восстановление", ECUHelper.ECUType.Delphi_MT05_opdot2, 8, false, "Восстановление ЭБУ Delphi MT05.2", ParentNode));
+      ecuComboBox.Items.Add(new ComboBoxItem("Delphi MT05.2-восстановление", ECUHelper.ECUType.Delphi_MT05_opdot2_Repair, 8, false, "Восстановление ЭБУ Delphi MT05.2", ParentNode));
       #endregion
     }
 
