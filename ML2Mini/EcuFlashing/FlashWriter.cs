@@ -1,0 +1,297 @@
+#define TRACE
+
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+using Bootstrap;
+using CarExchangeStorageLib;
+using KwpExchange;
+using ResourceStrings;
+
+namespace EcuFlashing
+{
+	internal class FlashWriter : ML2Mini.ECUHelper
+	{
+		private object exchangeBuilder;
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public FlashWriter(ML2Mini.ECUHelper.ECUType ecuType) : base(ecuType)
+		{
+			exchangeBuilder = new KwpExchangeBuilder(KWP2000Packet_PacketType.KWP2000Packet_PacketType_Request);
+		}
+
+		public override ML2Mini.ECUHelper.ECUFunctions[] ecuFunctions
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				return new ML2Mini.ECUHelper.ECUFunctions[1] { ML2Mini.ECUHelper.ECUFunctions.Write };
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public override string GetProtocolData()
+		{
+			return (string)GetProtocolResource();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public override bool GenerateWriteSequence(ref List<IExchangeStorage> sequences, byte[] image, object options)
+		{
+			if (sequences == null)
+			{
+				return false;
+			}
+			sequences.Add((IExchangeStorage)new CoExchangeStorageClass());
+			IExchangeStorage storage = sequences[0];
+			if (!EraseRange(storage, 0u, 851967u, 15000.0))
+			{
+				return false;
+			}
+			if (!WriteRange(storage, 0u, 32767u, image, 0u, 240u))
+			{
+				return false;
+			}
+			if (!VerifyChecksum(storage, 0u, 32767u, image, 0u))
+			{
+				return false;
+			}
+			if (!WriteRange(storage, 98304u, 851967u, image, 98304u, 240u))
+			{
+				return false;
+			}
+			if (!VerifyChecksum(storage, 98304u, 851967u, image, 98304u))
+			{
+				return false;
+			}
+			return true;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private bool EraseRange(IExchangeStorage storage, uint startAddress, uint endAddress, double timeout)
+		{
+			if (!IsValidRange(startAddress, endAddress))
+			{
+				return false;
+			}
+			byte[] request = new byte[7]
+			{
+				2,
+				GetByte(startAddress, 2),
+				GetByte(startAddress, 1),
+				GetByte(startAddress, 0),
+				GetByte(endAddress, 2),
+				GetByte(endAddress, 1),
+				GetByte(endAddress, 0)
+			};
+			if (!ExecuteExchange(exchangeBuilder, storage, 49, request, new byte[1] { 2 }, true))
+			{
+				return false;
+			}
+			IScriptableExchangeData exchangeData = (IScriptableExchangeData)GetItem(storage, GetItemCount(storage) - 1);
+			SetScriptEvent(exchangeData, StringTable.JgXpkBBDV0(4774), (string)ConcatText(StringTable.JgXpkBBDV0(6864), timeout, StringTable.JgXpkBBDV0(5480)));
+			if (!ExecuteExchange(exchangeBuilder, storage, 51, new byte[1] { 2 }, new byte[1] { 2 }, true))
+			{
+				return false;
+			}
+			exchangeData = (IScriptableExchangeData)GetItem(storage, GetItemCount(storage) - 1);
+			SetScriptEvent(exchangeData, StringTable.JgXpkBBDV0(4508), StringTable.JgXpkBBDV0(7268));
+			return true;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private bool WriteRange(IExchangeStorage storage, uint startAddress, uint endAddress, byte[] data, uint dataOffset, uint blockSize)
+		{
+			uint length = endAddress - startAddress + 1;
+			if (!IsValidRange(startAddress, endAddress))
+			{
+				return false;
+			}
+			if (blockSize == 0)
+			{
+				return false;
+			}
+			if (254 < blockSize)
+			{
+				return false;
+			}
+			byte[] request = new byte[7];
+			request[0] = GetByte(startAddress, 2);
+			request[1] = GetByte(startAddress, 1);
+			request[2] = GetByte(startAddress, 0);
+			request[4] = GetByte(length, 2);
+			request[5] = GetByte(length, 1);
+			request[6] = GetByte(length, 0);
+			if (!ExecuteExchange(exchangeBuilder, storage, 52, request, new byte[1] { 254 }, false))
+			{
+				return false;
+			}
+			int written = 0;
+			while (written < length)
+			{
+				uint chunkSize = (uint)(length - written);
+				if (blockSize < chunkSize)
+				{
+					chunkSize = blockSize;
+				}
+				byte[] block = new byte[chunkSize];
+				CopyArray(data, written + dataOffset, block, 0L, chunkSize);
+				if (!ExecuteExchange(exchangeBuilder, storage, 54, block, new byte[0], false))
+				{
+					return false;
+				}
+				written += (int)chunkSize;
+			}
+			return ExecuteExchange(exchangeBuilder, storage, 55, new byte[0], new byte[0], false);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private bool VerifyChecksum(IExchangeStorage storage, uint startAddress, uint endAddress, byte[] data, uint dataOffset)
+		{
+			if (!IsValidRange(startAddress, endAddress))
+			{
+				return false;
+			}
+			uint checksum = ComputeCrc(data, dataOffset, endAddress - startAddress + 1);
+			byte[] request = new byte[11]
+			{
+				1,
+				GetByte(startAddress, 2),
+				GetByte(startAddress, 1),
+				GetByte(startAddress, 0),
+				GetByte(endAddress, 2),
+				GetByte(endAddress, 1),
+				GetByte(endAddress, 0),
+				GetByte(checksum, 3),
+				GetByte(checksum, 2),
+				GetByte(checksum, 1),
+				GetByte(checksum, 0)
+			};
+			if (!ExecuteExchange(exchangeBuilder, storage, 49, request, new byte[1] { 1 }, false))
+			{
+				return false;
+			}
+			if (!ExecuteExchange(exchangeBuilder, storage, 51, new byte[1] { 1 }, new byte[1] { 1 }, true))
+			{
+				return false;
+			}
+			IScriptableExchangeData exchangeData = (IScriptableExchangeData)GetItem(storage, GetItemCount(storage) - 1);
+			SetScriptEvent(exchangeData, StringTable.JgXpkBBDV0(4508), StringTable.JgXpkBBDV0(7268));
+			return true;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private bool IsValidRange(uint startAddress, uint endAddress)
+		{
+			bool valid = startAddress <= endAddress
+				&& endAddress <= 851967u
+				&& (startAddress < 32768u || startAddress >= 98304u)
+				&& (endAddress < 32768u || endAddress >= 98304u);
+			if (!valid)
+			{
+				WriteTrace(StringTable.JgXpkBBDV0(7344));
+			}
+			return valid;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static uint ComputeCrc32(object data, uint offset, uint length)
+		{
+			if (((Array)data).Length < (long)(ulong)(offset + length))
+			{
+				throw new Exception(StringTable.JgXpkBBDV0(7378));
+			}
+			uint[] table = new uint[256];
+			for (uint n = 0u; n < 256u; n++)
+			{
+				uint value = n;
+				for (int bit = 8; bit > 0; bit--)
+				{
+					if ((value & 1u) == 1u)
+					{
+						value = value >> 1 ^ 0xEDB88320u;
+					}
+					else
+					{
+						value >>= 1;
+					}
+				}
+				table[n] = value;
+			}
+			uint crc = uint.MaxValue;
+			for (uint i = 0u; i < length; i++)
+			{
+				crc = crc >> 8 ^ table[((byte[])data)[offset + i] ^ crc & 0xFF];
+			}
+			return ~crc;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void RunStartupTasks()
+		{
+			DiagnosticLog.Fr6PE1qz4WEm0();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void RaiseError(object e, object o)
+		{
+			((ML2Mini.ECUHelper)e).FireOnError((ML2Mini.ErrorEventArgs)o);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static object GetProtocolResource()
+		{
+			return ML2Mini.Properties.Resources.MbCnfYHQO();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static bool ExecuteExchange(object e, object o, byte @as, object bb, object bc, bool bd)
+		{
+			return ((KwpExchangeBuilder)e).BuildExchange((IExchangeStorage)o, @as, (byte[])bb, (byte[])bc, bd);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static uint GetItemCount(object e)
+		{
+			return ((IExchangeStorage)e).count;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static object GetItem(object e, uint o)
+		{
+			return ((IExchangeStorage)e).get_Items(o);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static object ConcatText(object first, object second, object third)
+		{
+			return string.Concat(first, second, third);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void SetScriptEvent(object e, object o, object @as)
+		{
+			((IScriptableExchangeData)e).SetScriptEventByName((string)o, (string)@as);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void CopyArray(object e, long o, object @as, long bb, long bc)
+		{
+			Array.Copy((Array)e, o, (Array)@as, bb, bc);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static uint ComputeCrc(object e, uint o, uint @as)
+		{
+			return ComputeCrc32(e, o, @as);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void WriteTrace(object e)
+		{
+			Trace.WriteLine((string)e);
+		}
+	}
+}
