@@ -9,8 +9,8 @@ namespace PortAPILib
     
     [ComImport()]
     [Guid("A54C658B-CCFC-434C-89E6-B33990DC3477")]
-    [InterfaceType(2)]
-    [TypeLibType(4096)]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    [TypeLibType(TypeLibTypeFlags.FDispatchable)]
     public interface _IELM327Events
     {
         
@@ -24,7 +24,7 @@ namespace PortAPILib
     
     [ComImport()]
     [Guid("006889B5-B596-4F22-BB24-2A5C3F3BACB6")]
-    [TypeLibType(4288)]
+    [TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
     public interface ISPI
     {
         
@@ -136,7 +136,7 @@ namespace PortAPILib
     
     [ComImport()]
     [Guid("FAFB3AD3-4ED1-4C2C-8A27-0814B418B610")]
-    [TypeLibType(4288)]
+    [TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
     public interface ISiDevice
     {
         
@@ -165,8 +165,8 @@ namespace PortAPILib
     
     [ComImport()]
     [Guid("95C21666-348C-4CAA-AD80-3BA9D864E066")]
-    [InterfaceType(2)]
-    [TypeLibType(4096)]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    [TypeLibType(TypeLibTypeFlags.FDispatchable)]
     public interface _I1WireEvents
     {
         
@@ -223,7 +223,7 @@ namespace PortAPILib
     
     [ComImport()]
     [Guid("485A5A00-B385-4FB7-B7DF-0CC4F5D4300B")]
-    [TypeLibType(4288)]
+    [TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
     public interface IUART
     {
         
@@ -295,7 +295,7 @@ namespace PortAPILib
     
     [Guid("97AA0795-4677-4BE7-846A-AA96C32003D5")]
     [ComImport()]
-    [TypeLibType(4288)]
+    [TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
     public interface ISMCANUART : IUART
     {
         
@@ -325,8 +325,8 @@ namespace PortAPILib
         uint WriteDataEx([In] SMCANUART_TxMode txMode, [In, MarshalAs(UnmanagedType.Struct)] object data);
     }
     
-    [InterfaceType(2)]
-    [TypeLibType(4096)]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    [TypeLibType(TypeLibTypeFlags.FDispatchable)]
     [Guid("524BD39E-FE37-4C64-81CC-69A4C3281C7B")]
     [ComImport()]
     public interface _IComPortEvents
@@ -376,7 +376,7 @@ namespace PortAPILib
     }
     
     [Guid("CDFF9446-7293-48A0-9E99-03ECDCA1A11C")]
-    [TypeLibType(4288)]
+    [TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
     [ComImport()]
     public interface IMCP2515 : ICANPort
     {
