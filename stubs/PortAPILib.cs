@@ -1,5 +1,5 @@
 // Stand-in for PortAPILib.CoSiDeviceClass, the vendor's COM class over the USB EEPROM adapter and its driver
-// (compiled off Windows in place of 001's [ComImport] class). One adapter with a chip in its socket: it answers
+// (compiled off Windows in place of the [ComImport] class in PortAPILib/CoSiDeviceClass.cs). One adapter with a chip in its socket: it answers
 // the TaltaLia commands (0x82 adapter control, 0x83 config, 0x84 init, 0x85 read, 0x86/0x87 write, 0x89 deinit)
 // over an in-memory EEPROM, checks and sends CRC-16/XMODEM, and loops its PRE-line UART back.
 using System;
