@@ -101,11 +101,11 @@ namespace ScriptParser
                 {
                     if (checkBox.CheckState == CheckState.Checked)
                     {
-                        f.value = (int)1;
+                        f.value = 1;
                     }
                     else
                     {
-                        f.value = (int)0;
+                        f.value = 0;
                     }
 
                 }
