@@ -51,8 +51,7 @@ namespace ScriptParser
             label = new Label();
             label.Location = new System.Drawing.Point(checkBox.Left + checkRectangleWidth, checkBox.Top);
             label.Text = name.Trim('"');
-            float width = label.Text.Length * label.Font.Size;
-            label.Width = (int)width;
+            label.Width = (int)(label.Text.Length * label.Font.Size);
 
             owner.Controls.Add(checkBox);
             owner.Controls.Add(label);

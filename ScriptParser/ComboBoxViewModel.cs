@@ -51,8 +51,7 @@ namespace ScriptParser
             label = new Label();
             label.Location = new System.Drawing.Point(node.Left, node.Top);
             label.Text = name.Trim('"');
-            float width = label.Text.Length*label.Font.Size;
-            label.Width = (int)width;
+            label.Width = (int)(label.Text.Length * label.Font.Size);
 
             comboBox.Location = new System.Drawing.Point(label.Right, node.Top);
             comboBox.Width = node.Width;

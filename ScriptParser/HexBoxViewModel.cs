@@ -55,8 +55,7 @@ namespace ScriptParser
             hexBox.Location = new Point(node.Left, node.Top);
             label.Text = name.Trim('"');
             label.AutoSize = true;
-            float width = label.Text.Length * label.Font.Size;
-            label.Width = (int)width;
+            label.Width = (int)(label.Text.Length * label.Font.Size);
             label.Location = new Point(hexBox.Left - label.Width, hexBox.Top);
 
             owner.Controls.Add(hexBox);

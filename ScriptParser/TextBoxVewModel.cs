@@ -24,8 +24,7 @@ namespace ScriptParser
             // и делая её размер соответствующим размеру содеражимого
             label.AutoSize = true;
             
-            float fontWidth = (label.Text.Length) * label.Font.Size;
-            label.Width = (int)fontWidth;
+            label.Width = (int)(label.Text.Length * label.Font.Size);
             label.Location = new System.Drawing.Point(textBox.Left - label.Width, textBox.Top);
 
             name = node.Ref.ToString();            
