@@ -51,8 +51,7 @@ namespace ScriptParser
             label = new Label();
             label.Location = new System.Drawing.Point(checkBox.Left + checkRectangleWidth, checkBox.Top);
             label.Text = name.Trim('"');
-            float width = label.Text.Length * label.Font.Size;
-            label.Width = (int)width;
+            label.Width = (int)(label.Text.Length * label.Font.Size);
 
             owner.Controls.Add(checkBox);
             owner.Controls.Add(label);
@@ -101,11 +100,11 @@ namespace ScriptParser
                 {
                     if (checkBox.CheckState == CheckState.Checked)
                     {
-                        f.value = (int)1;
+                        f.value = 1;
                     }
                     else
                     {
-                        f.value = (int)0;
+                        f.value = 0;
                     }
 
                 }
