@@ -25,7 +25,7 @@ namespace MMBinaryViewer
                 }
                 if (newByteCount < _ibyteCount)
                 {
-                    if(MMBV.ByteOrder(byteOrder) == false)
+                    if(MMBV.IsBigEndian(byteOrder) == false)
                     {
                         Data?.RemoveRange(0, (_ibyteCount - newByteCount));
                     }
@@ -36,7 +36,7 @@ namespace MMBinaryViewer
                 }
                 if (newByteCount > _ibyteCount)
                 {
-                    if (MMBV.ByteOrder(byteOrder) == false)
+                    if (MMBV.IsBigEndian(byteOrder) == false)
                     {
                         for (int i = _ibyteCount; i < newByteCount; i++)
                         {
@@ -109,7 +109,7 @@ namespace MMBinaryViewer
             this._ibyteCount = MMBV.ByteCountToByte(this.byteCount);
             var bytes = BitConverter.GetBytes(val);
             Data = BitFunc.BytesToBits(bytes);
-            if(MMBV.ByteOrder(this.byteOrder) == false)
+            if(MMBV.IsBigEndian(this.byteOrder) == false)
             {
                 Data.Reverse();
             }
@@ -125,9 +125,9 @@ namespace MMBinaryViewer
         {
 
             List<bool> arr = new List<bool>();
-            foreach (var i in MMBV.ByteOrder(byteOrder) ? Data : ReverseData())
+            foreach (var i in MMBV.IsBigEndian(byteOrder) ? Data : ReverseData())
             {
-                if (MMBV.ByteOrder(bitOrder))
+                if (MMBV.IsBigEndian(bitOrder))
                 {
                     arr.AddRange(i.Cast<bool>().ToList());
                 }
@@ -142,7 +142,7 @@ namespace MMBinaryViewer
         {
             byte[] bytes = new byte[] {0x0,0x0,0x0,0x0};
             int index = 0;
-            foreach (var i in !MMBV.ByteOrder(byteOrder) ? Data : ReverseData())
+            foreach (var i in !MMBV.IsBigEndian(byteOrder) ? Data : ReverseData())
             {
                 bytes[index] = BitFunc.ToByte(i);
                 ++index;
@@ -153,7 +153,7 @@ namespace MMBinaryViewer
         {
             byte[] bytes = new byte[] { 0x0, 0x0, 0x0, 0x0 };
             int index = 0;
-            foreach (var i in !MMBV.ByteOrder(byteOrder) ? Data : ReverseData())
+            foreach (var i in !MMBV.IsBigEndian(byteOrder) ? Data : ReverseData())
             {
                 bytes[index] = BitFunc.ToByte(i);
                 ++index;
@@ -164,7 +164,7 @@ namespace MMBinaryViewer
         {
             byte[] bytes = new byte[MMBV.ByteCountToByte(_byteCount)];
             int index = 0;
-            foreach (var i in !MMBV.ByteOrder(byteOrder) ? Data : ReverseData())
+            foreach (var i in !MMBV.IsBigEndian(byteOrder) ? Data : ReverseData())
             {
                 bytes[index] = BitFunc.ToByte(i);
                 ++index;

@@ -51,7 +51,7 @@ namespace MMBinaryViewer
         private bool Locate(int cell, out int byteIndex, out int bitIndex)
         {
             int v = bits.bitCount - 1 - cell;
-            byteIndex = MMBV.ByteOrder(Endian) ? bits.bitCount / 8 - 1 - v / 8 : v / 8;
+            byteIndex = MMBV.IsBigEndian(Endian) ? bits.bitCount / 8 - 1 - v / 8 : v / 8;
             bitIndex = v % 8;
             return byteIndex < data.Length && (bitMask == 0 || ((bitMask >> v) & 1) == 1);
         }

@@ -25,7 +25,7 @@ namespace MMBinaryViewer
         }
 
         // true - прямой порядок (старший байт первым), false - обратный
-        public static bool ByteOrder(Endian order)
+        public static bool IsBigEndian(Endian order)
         {
             return order == Endian.Big;
         }
