@@ -31,7 +31,7 @@ namespace MMBinaryViewer
         [Browsable(true),
          Description("отображаемое количество байт"),
          DisplayName("Байт"),
-         TypeConverter(typeof(DirConverter))
+         TypeConverter(typeof(DescriptionConverter))
          ]
         public ByteCount ByteCount
         {
@@ -46,7 +46,7 @@ namespace MMBinaryViewer
         [Browsable(true),
         Description("знаковое/беззнаковое"),
         DisplayName("Знак"),
-        TypeConverter(typeof(DirConverter))
+        TypeConverter(typeof(DescriptionConverter))
         ]
         public Sign Signed
         {
@@ -61,7 +61,7 @@ namespace MMBinaryViewer
         [Browsable(true),
         Description("порядок байт прямой/обратный"),
         DisplayName("Порядок байт"),
-        TypeConverter(typeof(DirConverter))
+        TypeConverter(typeof(DescriptionConverter))
         ]
         public Endian Endian
         {
@@ -76,7 +76,7 @@ namespace MMBinaryViewer
         [Browsable(true),
         Description("Система исчисления 10/16/обе"),
         DisplayName("Система исчисления"),
-        TypeConverter(typeof(DirConverter))
+        TypeConverter(typeof(DescriptionConverter))
         ]
         public NumSys NumericSystem
         {
@@ -98,11 +98,11 @@ namespace MMBinaryViewer
             get { return m_posViewVisible; }
         }
 
-        private class DirConverter : EnumConverter
+        private class DescriptionConverter : EnumConverter
         {
             private Type type;
 
-            public DirConverter(Type type) : base(type)
+            public DescriptionConverter(Type type) : base(type)
             {
                 this.type = type;
             }
