@@ -85,8 +85,8 @@ namespace MMBinaryViewer
         public static uint ToUInt32(BitArray bits)
         {
             byte[] bytes = new byte[4] { 0, 0, 0, 0 };
-            var bytes2 = ToBytes(bits);
-            Array.Copy(ToBytes(bits), 0, bytes, 0, bytes2.Length >= 4 ? 4 : bytes2.Length);
+            var bytesOut = ToBytes(bits);
+            Array.Copy(bytesOut, 0, bytes, 0, bytesOut.Length >= 4 ? 4 : bytesOut.Length);
             if (BitConverter.IsLittleEndian)
             {
                 Array.Reverse(bytes);
