@@ -50,10 +50,10 @@ namespace MMBinaryViewer
         // ячейка слева направо (старший бит слева) -> байт и бит в BitProvider; false - бит недоступен
         private bool Locate(int cell, out int byteIndex, out int bitIndex)
         {
-            int v = bits.bitCount - 1 - cell;
-            byteIndex = MMBV.IsBigEndian(Endian) ? bits.bitCount / 8 - 1 - v / 8 : v / 8;
-            bitIndex = v % 8;
-            return byteIndex < data.Length && (bitMask == 0 || ((bitMask >> v) & 1) == 1);
+            int bitPosition = bits.bitCount - 1 - cell;
+            byteIndex = MMBV.IsBigEndian(Endian) ? bits.bitCount / 8 - 1 - bitPosition / 8 : bitPosition / 8;
+            bitIndex = bitPosition % 8;
+            return byteIndex < data.Length && (bitMask == 0 || ((bitMask >> bitPosition) & 1) == 1);
         }
 
         private Rectangle Cell(int cell)
