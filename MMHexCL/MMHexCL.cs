@@ -119,12 +119,12 @@ namespace MMHexCL
                     throw new IntelHexParserException(IntelHexParserException.Kind.INVALID_CHECKSUM);
                 }
 
-                if(2 == recordType)
+                if((types)recordType == types.SOFFSET)
                 {
                     upperAddress = ((data[0] << 8) | data[1]) << 4;
                 }
 
-                if (4 == recordType)
+                if ((types)recordType == types.LOFFSET)
                 {
                     upperAddress = ((data[0] << 8) | data[1]) << 16;
                 }
@@ -132,7 +132,7 @@ namespace MMHexCL
                 int address = upperAddress + currentAddress;
                 r.SetAddress(address);
 
-                if (recordType == 0) // Only add data to data blocks
+                if ((types)recordType == types.LINE) // Only add data to data blocks
                 {
                     currentBlock.endAdress();
 
