@@ -76,7 +76,7 @@ namespace MMHexCL
             int upperAddress = 0x0000;
             foreach (string line in lines)
             {
-                if(Convert.ToChar(line.Substring(0, 1)) != ':' || line.Length > 255)
+                if(Convert.ToChar(line.Substring(START_CODE_OFFSET, START_CODE_LENGTH)) != ':' || line.Length > 255)
                 {
                     throw new IntelHexParserException(IntelHexParserException.Kind.MISSING_START_CODE);
                 }
@@ -105,7 +105,7 @@ namespace MMHexCL
                 byte aH = Convert.ToByte(line.Substring(ADDRESS_OFFSET, 2), 16);
                 byte aL = Convert.ToByte(line.Substring(ADDRESS_OFFSET + 2, 2), 16);
                 UInt16 currentAddress = (UInt16)((((aH << 8) & 0xFF00)) | aL);
-                byte cSum = Convert.ToByte(line.Substring(line.Length - 2, 2), 16);
+                byte cSum = Convert.ToByte(line.Substring(line.Length - CHECKSUM_LENGTH, CHECKSUM_LENGTH), 16);
                 byte[] data = new byte[byteCount];
                 for (int i = 0; i < byteCount; i++)
                 {
@@ -281,18 +281,18 @@ namespace MMHexCL
         public static Record LineToRecord(string line)
         {
             // Check StartCode
-            if (Convert.ToChar(line.Substring(0, 1)) != ':' || line.Length > 255)
+            if (Convert.ToChar(line.Substring(START_CODE_OFFSET, START_CODE_LENGTH)) != ':' || line.Length > 255)
             {
                 throw new IntelHexParserException(IntelHexParserException.Kind.MISSING_START_CODE);
             }
-            byte byteCount = Convert.ToByte(line.Substring(1, 2), 16);
-            byte recordType = Convert.ToByte(line.Substring(7, 2), 16);
-            UInt16 address = Convert.ToUInt16(line.Substring(3, 2 * 2), 16);
-            byte cSum = Convert.ToByte(line.Substring(line.Length - 2, 2), 16);
+            byte byteCount = Convert.ToByte(line.Substring(BYTE_COUNT_OFFSET, BYTE_COUNT_LENGTH), 16);
+            byte recordType = Convert.ToByte(line.Substring(RECORD_TYPE_OFFSET, RECORD_TYPE_LENGTH), 16);
+            UInt16 address = Convert.ToUInt16(line.Substring(ADDRESS_OFFSET, ADDRESS_LENGTH), 16);
+            byte cSum = Convert.ToByte(line.Substring(line.Length - CHECKSUM_LENGTH, CHECKSUM_LENGTH), 16);
             byte[] data = new byte[byteCount];
             for (int i = 0; i < byteCount; i++)
             {
-                data[i] = Convert.ToByte(line.Substring(9 + 2 * i, 2), 16);
+                data[i] = Convert.ToByte(line.Substring(DATA_OFFSET + 2 * i, 2), 16);
             }
             Record r = new Record(recordType, address, data); //Regions disregarded for now...
 
