@@ -256,7 +256,7 @@ namespace MMHexCL
                         currentBlock.AppendData(r.Data);
                         break;
                     case types.LOFFSET:
-                        currentAddress = (UInt16)((r.Data[0] << 8) | r.Data[1]) << 16 | r.Address() ;
+                        currentAddress = ((r.Data[0] << 8) | r.Data[1]) << 16 | r.Address() ;
                         break;
                     case types.SOFFSET:
                         currentAddress = (((r.Data[0] << 8) | r.Data[1]) << 4) + r.Address();
@@ -307,7 +307,7 @@ namespace MMHexCL
 
         public static string DataBlocksToString(DataBlocks dbs, byte strLen)
         {
-            string Ihex = new Record((byte)types.MW, (UInt16)dbs.id, null).ToString() + Environment.NewLine ; //MW record.
+            string Ihex = new Record((byte)types.MW, dbs.id, null).ToString() + Environment.NewLine ; //MW record.
             
             foreach (DataBlock db in dbs.regions.Values)
             {
