@@ -151,11 +151,11 @@ namespace MMHexCL
             return null; // No EOF record
         }
 
-        public static List<Record> DataBlockListToRecords(List<DataBlock> byteSoutce, byte strLen)
+        public static List<Record> DataBlockListToRecords(List<DataBlock> byteSource, byte strLen)
         {
             List<Record> ihex = new List<Record>();
 
-            foreach(var dataBlock in byteSoutce)
+            foreach(var dataBlock in byteSource)
             {
                 ihex.AddRange(DataBlockToRecords(dataBlock, strLen));
             }
@@ -208,10 +208,10 @@ namespace MMHexCL
             return ihex;
         }
 
-        public static string PrintHex(List<DataBlock> byteSoutce, byte strLen)
+        public static string PrintHex(List<DataBlock> byteSource, byte strLen)
         {
             string printout = null;
-            foreach (var line in DataBlockListToRecords(byteSoutce, strLen))
+            foreach (var line in DataBlockListToRecords(byteSource, strLen))
             {
                 printout = printout + line + Environment.NewLine;
             }
