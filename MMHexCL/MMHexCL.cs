@@ -76,7 +76,7 @@ namespace MMHexCL
             int upperAddress = 0x0000;
             foreach (string line in lines)
             {
-                if(Convert.ToChar(line.Substring(0, 1)) != ':' || line.Length > 255)
+                if(Convert.ToChar(line.Substring(START_CODE_OFFSET, START_CODE_LENGTH)) != ':' || line.Length > 255)
                 {
                     throw new IntelHexParserException(IntelHexParserException.Kind.MISSING_START_CODE);
                 }
@@ -105,7 +105,7 @@ namespace MMHexCL
                 byte aH = Convert.ToByte(line.Substring(ADDRESS_OFFSET, 2), 16);
                 byte aL = Convert.ToByte(line.Substring(ADDRESS_OFFSET + 2, 2), 16);
                 UInt16 currentAddress = (UInt16)((((aH << 8) & 0xFF00)) | aL);
-                byte cSum = Convert.ToByte(line.Substring(line.Length - 2, 2), 16);
+                byte cSum = Convert.ToByte(line.Substring(line.Length - CHECKSUM_LENGTH, CHECKSUM_LENGTH), 16);
                 byte[] data = new byte[byteCount];
                 for (int i = 0; i < byteCount; i++)
                 {
@@ -119,12 +119,12 @@ namespace MMHexCL
                     throw new IntelHexParserException(IntelHexParserException.Kind.INVALID_CHECKSUM);
                 }
 
-                if(2 == recordType)
+                if((types)recordType == types.SOFFSET)
                 {
                     upperAddress = ((data[0] << 8) | data[1]) << 4;
                 }
 
-                if (4 == recordType)
+                if ((types)recordType == types.LOFFSET)
                 {
                     upperAddress = ((data[0] << 8) | data[1]) << 16;
                 }
@@ -132,7 +132,7 @@ namespace MMHexCL
                 int address = upperAddress + currentAddress;
                 r.SetAddress(address);
 
-                if (recordType == 0) // Only add data to data blocks
+                if ((types)recordType == types.LINE) // Only add data to data blocks
                 {
                     currentBlock.endAdress();
 
@@ -151,11 +151,11 @@ namespace MMHexCL
             return null; // No EOF record
         }
 
-        public static List<Record> DataBlockListToRecords(List<DataBlock> byteSoutce, byte strLen)
+        public static List<Record> DataBlockListToRecords(List<DataBlock> byteSource, byte strLen)
         {
             List<Record> ihex = new List<Record>();
 
-            foreach(var dataBlock in byteSoutce)
+            foreach(var dataBlock in byteSource)
             {
                 ihex.AddRange(DataBlockToRecords(dataBlock, strLen));
             }
@@ -208,10 +208,10 @@ namespace MMHexCL
             return ihex;
         }
 
-        public static string PrintHex(List<DataBlock> byteSoutce, byte strLen)
+        public static string PrintHex(List<DataBlock> byteSource, byte strLen)
         {
             string printout = null;
-            foreach (var line in DataBlockListToRecords(byteSoutce, strLen))
+            foreach (var line in DataBlockListToRecords(byteSource, strLen))
             {
                 printout = printout + line + Environment.NewLine;
             }
@@ -256,7 +256,7 @@ namespace MMHexCL
                         currentBlock.AppendData(r.Data);
                         break;
                     case types.LOFFSET:
-                        currentAddress = (UInt16)((r.Data[0] << 8) | r.Data[1]) << 16 | r.Address() ;
+                        currentAddress = ((r.Data[0] << 8) | r.Data[1]) << 16 | r.Address() ;
                         break;
                     case types.SOFFSET:
                         currentAddress = (((r.Data[0] << 8) | r.Data[1]) << 4) + r.Address();
@@ -281,18 +281,18 @@ namespace MMHexCL
         public static Record LineToRecord(string line)
         {
             // Check StartCode
-            if (Convert.ToChar(line.Substring(0, 1)) != ':' || line.Length > 255)
+            if (Convert.ToChar(line.Substring(START_CODE_OFFSET, START_CODE_LENGTH)) != ':' || line.Length > 255)
             {
                 throw new IntelHexParserException(IntelHexParserException.Kind.MISSING_START_CODE);
             }
-            byte byteCount = Convert.ToByte(line.Substring(1, 2), 16);
-            byte recordType = Convert.ToByte(line.Substring(7, 2), 16);
-            UInt16 address = Convert.ToUInt16(line.Substring(3, 2 * 2), 16);
-            byte cSum = Convert.ToByte(line.Substring(line.Length - 2, 2), 16);
+            byte byteCount = Convert.ToByte(line.Substring(BYTE_COUNT_OFFSET, BYTE_COUNT_LENGTH), 16);
+            byte recordType = Convert.ToByte(line.Substring(RECORD_TYPE_OFFSET, RECORD_TYPE_LENGTH), 16);
+            UInt16 address = Convert.ToUInt16(line.Substring(ADDRESS_OFFSET, ADDRESS_LENGTH), 16);
+            byte cSum = Convert.ToByte(line.Substring(line.Length - CHECKSUM_LENGTH, CHECKSUM_LENGTH), 16);
             byte[] data = new byte[byteCount];
             for (int i = 0; i < byteCount; i++)
             {
-                data[i] = Convert.ToByte(line.Substring(9 + 2 * i, 2), 16);
+                data[i] = Convert.ToByte(line.Substring(DATA_OFFSET + 2 * i, 2), 16);
             }
             Record r = new Record(recordType, address, data); //Regions disregarded for now...
 
@@ -307,7 +307,7 @@ namespace MMHexCL
 
         public static string DataBlocksToString(DataBlocks dbs, byte strLen)
         {
-            string Ihex = new Record((byte)types.MW, (UInt16)dbs.id, null).ToString() + Environment.NewLine ; //MW record.
+            string Ihex = new Record((byte)types.MW, dbs.id, null).ToString() + Environment.NewLine ; //MW record.
             
             foreach (DataBlock db in dbs.regions.Values)
             {
