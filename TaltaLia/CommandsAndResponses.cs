@@ -724,7 +724,7 @@ namespace TaltaLia
         }
     }
 
-    public class ExchangeCommandSequnce
+    public class ExchangeCommandSequence
     {
         public List<IExchangeCommand> cmdSeq;
 
