@@ -775,7 +775,7 @@ namespace TaltaLia
             if (wValue == 0 || wValue == 1)
             {
                 if (wIndex == 0 || wIndex == 1) {
-                    command = new Command(0x81, wValue, wIndex);
+                    command = new Command(DeviceConst.CMD_SWITCH_CTRL, wValue, wIndex);
                     checkCmd = true;
                     return;
                 }
@@ -794,8 +794,8 @@ namespace TaltaLia
     [Serializable]
     public class AdapterCtrlPWRON : AdapterCtrl { 
         public void PrepareCommand(byte voltage, UInt16 wIndex) {
-            UInt16 val = (UInt16)((voltage << 8) | 0x51);
-            command = new Command(0x82, val, wIndex);
+            UInt16 val = (UInt16)((voltage << 8) | DeviceConst.PWRON);
+            command = new Command(DeviceConst.CMD_ADAPTER_CTRL, val, wIndex);
             checkCmd = true;
         }
     }
@@ -804,7 +804,7 @@ namespace TaltaLia
     public class AdapterCtrlPWROFF : AdapterCtrl
     {
         public void PrepareCommand(UInt16 wIndex){
-            command = new Command(0x82, 0x0052, wIndex);
+            command = new Command(DeviceConst.CMD_ADAPTER_CTRL, DeviceConst.PWROFF, wIndex);
             checkCmd = true;
         }
     }
@@ -812,7 +812,7 @@ namespace TaltaLia
     [Serializable]
     public class AdapterCtrlSTATUS : AdapterCtrl {
         public void PrepareCommand(UInt16 wIndex) {
-            command = new Command(0x82, 0x003D, wIndex);
+            command = new Command(DeviceConst.CMD_ADAPTER_CTRL, DeviceConst.STATUS, wIndex);
             checkCmd = true;
         }
     }
@@ -822,7 +822,7 @@ namespace TaltaLia
     {
         public void PrepareCommand(UInt16 wIndex)
         {
-            command = new Command(0x82, 0x0085, wIndex); 
+            command = new Command(DeviceConst.CMD_ADAPTER_CTRL, DeviceConst.PRODDATE, wIndex); 
             checkCmd = true;
         }
     }
@@ -832,7 +832,7 @@ namespace TaltaLia
     {
         public void PrepareCommand(UInt16 wIndex)
         {
-            command = new Command(0x82, 0x008A, wIndex); 
+            command = new Command(DeviceConst.CMD_ADAPTER_CTRL, DeviceConst.INVNUM, wIndex); 
             checkCmd = true;
         }
     }
@@ -842,7 +842,7 @@ namespace TaltaLia
     {
         public void PrepareCommand(UInt16 wIndex)
         {
-            command = new Command(0x82, 0x0024, wIndex); 
+            command = new Command(DeviceConst.CMD_ADAPTER_CTRL, DeviceConst.VERSION, wIndex); 
             checkCmd = true;
         }
     }
@@ -850,7 +850,7 @@ namespace TaltaLia
     [Serializable]
     public class AdapterCtrlPREON : AdapterCtrl {
         public void PrepareCommand(UInt16 wIndex) {
-            command = new Command(0x82, 0x0054, wIndex);
+            command = new Command(DeviceConst.CMD_ADAPTER_CTRL, DeviceConst.PREON, wIndex);
             checkCmd = true;
         }
     }
@@ -858,7 +858,7 @@ namespace TaltaLia
     [Serializable]
     public class AdapterCtrlPREOFF : AdapterCtrl {
         public void PrepareCommand(UInt16 wIndex) {
-            command = new Command(0x82, 0x0058, wIndex);
+            command = new Command(DeviceConst.CMD_ADAPTER_CTRL, DeviceConst.PREOFF, wIndex);
             checkCmd = true;
         }
     }
@@ -866,8 +866,8 @@ namespace TaltaLia
     [Serializable]
     public class AdapterCtrlUARTEX : AdapterCtrl {        
         public void PrepareCommand(byte rByte, UInt16 wIndex) {
-            UInt16 val = (UInt16)((rByte << 8) | 0x61);
-            command = new Command(0x82, val, wIndex);
+            UInt16 val = (UInt16)((rByte << 8) | DeviceConst.UARTEX);
+            command = new Command(DeviceConst.CMD_ADAPTER_CTRL, val, wIndex);
             checkCmd = true;
         }
     }
@@ -875,8 +875,8 @@ namespace TaltaLia
     [Serializable]
     public class AdapterCtrlUARTSEND : AdapterCtrl {
         public void PrepareCommand(byte rByte, UInt16 wIndex) {
-            UInt16 val = (UInt16)((rByte << 8) | 0x62);
-            command = new Command(0x82, val, wIndex);
+            UInt16 val = (UInt16)((rByte << 8) | DeviceConst.UARTSEND);
+            command = new Command(DeviceConst.CMD_ADAPTER_CTRL, val, wIndex);
             checkCmd = true;
         }
     }
@@ -884,7 +884,7 @@ namespace TaltaLia
     [Serializable]
     public class AdapterCtrlUARTRECV : AdapterCtrl { 
         public void PrepareCommand(UInt16 wIndex) {
-            command = new Command(0x82, 0x0064, wIndex);
+            command = new Command(DeviceConst.CMD_ADAPTER_CTRL, DeviceConst.UARTRECV, wIndex);
             checkCmd = true;
         }
     }
@@ -895,7 +895,7 @@ namespace TaltaLia
         public void PrepareCommand(UInt16 wIndex)
         {
             respLength = 7;
-            command = new Command(0x83, 0, wIndex);
+            command = new Command(DeviceConst.CMD_EEPROM_CONFIG, 0, wIndex);
         }
 
         public override void SetAdditionalCommand(byte[] aCmd)
@@ -915,7 +915,7 @@ namespace TaltaLia
         public void PrepareCommand(UInt16 wIndex)
         {
             respLength = 7;
-            command = new Command(0x84, 0, wIndex);
+            command = new Command(DeviceConst.CMD_EEPROM_INIT, 0, wIndex);
             checkCmd = true;
         }
     }
@@ -928,7 +928,7 @@ namespace TaltaLia
         private bool wordMode;
         public EEPROMRead(bool wordMode)
         {
-            respLength = 9;
+            respLength = _responseDefLength;
             this.wordMode = wordMode;
         }
         public void PrepareCommand(UInt16 wValue, UInt16 wIndex)
@@ -940,7 +940,7 @@ namespace TaltaLia
                 }
                 wValue = (UInt16)(wValue/2);
             }
-            command = new Command(0x85, wValue, wIndex);
+            command = new Command(DeviceConst.CMD_EEPROM_READ, wValue, wIndex);
             checkCmd = true;
         }
 
@@ -983,7 +983,7 @@ namespace TaltaLia
         {
             try
             {
-                command = new Command(0x86, PrepareValue(wValue), wIndex);
+                command = new Command(DeviceConst.CMD_EEPROM_WRITE, PrepareValue(wValue), wIndex);
                 checkCmd = true;
             }
             catch
@@ -1008,7 +1008,7 @@ namespace TaltaLia
         {
             try
             {
-                command = new Command(0x87, PrepareValue(wValue), wIndex);
+                command = new Command(DeviceConst.CMD_EEPROM_WRITEVER, PrepareValue(wValue), wIndex);
                 checkCmd = true;
             }
             catch
@@ -1027,7 +1027,7 @@ namespace TaltaLia
     {
         public void PrepareCommand(UInt16 wValue, UInt16 wIndex)
         {
-            command = new Command(0x88, wValue, wIndex);
+            command = new Command(DeviceConst.CMD_EEPROM_ERASE, wValue, wIndex);
             respLength = 7;
             checkCmd = true;
         }
@@ -1038,7 +1038,7 @@ namespace TaltaLia
     {
         public void PrepareCommand(UInt16 wIndex)
         {
-            command = new Command(0x89, 0, wIndex);
+            command = new Command(DeviceConst.CMD_EEPROM_DEINIT, 0, wIndex);
             respLength = 7;
             checkCmd = true;
         }
