@@ -179,35 +179,35 @@ namespace TaltaLia
 
             switch (this.cmd)
             {
-                case 130:
+                case DeviceConst.CMD_ADAPTER_CTRL:
                     cmdString = "Управление контроллером адаптера EEPROM" + Environment.NewLine;
                     cmdString += "cmdinfo";
                     break;
-                case 131:
+                case DeviceConst.CMD_EEPROM_CONFIG:
                     cmdString = "Конфигурация интерфейса EEPROM" + Environment.NewLine;
                     break;
-                case 137:
+                case DeviceConst.CMD_EEPROM_DEINIT:
                     cmdString = "Деинициализация интерфейса EEPROM" + Environment.NewLine;
                     break;
-                case 136:
+                case DeviceConst.CMD_EEPROM_ERASE:
                     cmdString = "Стирание данных в EEPROM" + Environment.NewLine;
                     break;
-                case 132:
+                case DeviceConst.CMD_EEPROM_INIT:
                     cmdString = "Инициализация интерфейса с EEPROM" + Environment.NewLine;
                     break;
-                case 133:
+                case DeviceConst.CMD_EEPROM_READ:
                     cmdString = "Чтение данных с EEPROM" + Environment.NewLine;
                     break;
-                case 134:
+                case DeviceConst.CMD_EEPROM_WRITE:
                     cmdString = "Запись данных в EEPROM" + Environment.NewLine;
                     break;
-                case 135:
+                case DeviceConst.CMD_EEPROM_WRITEVER:
                     cmdString = "Запись данных в EEPROM с проверкой" + Environment.NewLine;
                     if (responseBytes.Length > 8 && (responseBytes[7] != 0 || responseBytes[8] != 0)) {
                         cmdString = cmdString + "ошибка записи! " + ((responseBytes[8] << 8) | responseBytes[7]) + "байт не записано" + Environment.NewLine;
                     }
                     break;
-                case 129:
+                case DeviceConst.CMD_SWITCH_CTRL:
                     cmdString = "Управляет выходными ключами ScanMaster" + Environment.NewLine;
                     break;
                 default:
@@ -382,7 +382,7 @@ namespace TaltaLia
                     return "неизвестная ошибка";
             }
             idString = "идентификатор сессии: " + wIndex + Environment.NewLine;
-            if (cmd == 0x85 || cmd == 0x8A) {
+            if (cmd == DeviceConst.CMD_EEPROM_READ || cmd == DeviceConst.CMD_CHECKSE) {
                 lenString = "получено от устройства: " +  responseBytes.Length + "b длина ответа: " + wLength + "b";
             }
             else {
@@ -402,12 +402,12 @@ namespace TaltaLia
        
         public ResponseCtrl(AdapterCtrl command, byte[] response) : base(command, response) {
             byte wV = BitConverter.GetBytes(this.command.wValue)[0];
-            if (wV == 0x51 || wV == 0x3D) {
+            if (wV == DeviceConst.PWRON || wV == DeviceConst.STATUS) {
                 if (pwrErr()) {
                     hasError = true;
                 }
             }
-            if (wV == 0x24) {
+            if (wV == DeviceConst.VERSION) {
                 if (!pwrVer()) {
                     hasError = true;
                 }
@@ -430,39 +430,39 @@ namespace TaltaLia
             BitArray bits = new BitArray(new byte[] { aval2 });
             switch (val2)
             {
-                case 0x51:
+                case DeviceConst.PWRON:
                     mainString += "включение питания:" + Environment.NewLine;
                     mainString += "заданное напряжение на м/с eeprom " + val1*0.0195 + "В" + Environment.NewLine; 
                     mainString += "текущее напряжение на м/с eeprom " + aval1*0.02353 + "В" + Environment.NewLine;
                     break;
-                case 0x52:
+                case DeviceConst.PWROFF:
                     mainString += "выключение питания." + Environment.NewLine;
                     break;
-                case 0x3D:
+                case DeviceConst.STATUS:
                     mainString += "запрос статуса." + Environment.NewLine;
                     break;
-                case 0x24:
+                case DeviceConst.VERSION:
                     mainString += "запрос версии." + Environment.NewLine;
                     break;
-                case 0x54:
+                case DeviceConst.PREON:
                     mainString += "включение линии PRE." + Environment.NewLine;
                     break;
-                case 0x58:
+                case DeviceConst.PREOFF:
                     mainString += "выключение линии PRE." + Environment.NewLine;
                     break;
-                case 0x61:
+                case DeviceConst.UARTEX:
                     mainString += "обмен байтами по UART через линию PRE." + Environment.NewLine;
                     break;
-                case 0x64:
+                case DeviceConst.UARTRECV:
                     mainString += "получить байт по UART через линию PRE." + Environment.NewLine;
                     break;
-                case 0x62:
+                case DeviceConst.UARTSEND:
                     mainString += "отправить байт по UART через линию PRE." + Environment.NewLine;
                     break;
-                case 0x85:
+                case DeviceConst.PRODDATE:
                     mainString += "получить дату изготовления" + Environment.NewLine;
                     break;
-                case 0x8A:
+                case DeviceConst.INVNUM:
                     mainString += "получить порядковый номер" + Environment.NewLine;
                     break;
                 default:
@@ -516,7 +516,7 @@ namespace TaltaLia
 
         public int status {
             get {
-                if (ctrlcmd == 0x85 || ctrlcmd == 0x8A) {
+                if (ctrlcmd == DeviceConst.PRODDATE || ctrlcmd == DeviceConst.INVNUM) {
                     throw new Exception("Команда не поддерживается");
                 }
                 byte val = 0;
@@ -531,20 +531,20 @@ namespace TaltaLia
         }
 
         public bool pwr() {
-            if (ctrlcmd == 0x85 || ctrlcmd == 0x8A) {
+            if (ctrlcmd == DeviceConst.PRODDATE || ctrlcmd == DeviceConst.INVNUM) {
                 throw new Exception("Команда не поддерживается");
             }
-            if (cmd != 0x82) { return false; }
+            if (cmd != DeviceConst.CMD_ADAPTER_CTRL) { return false; }
             if (additionalBytes == null || additionalBytes.Length == 0) { return false; }
             BitArray bits = new BitArray(new byte[] { additionalBytes[0] });
             return bits[0];
         }
 
         public bool pwrErr() {
-            if (ctrlcmd == 0x85 || ctrlcmd == 0x8A) {
+            if (ctrlcmd == DeviceConst.PRODDATE || ctrlcmd == DeviceConst.INVNUM) {
                 throw new Exception("Команда не поддерживается");
             }
-            if (cmd != 0x82) { return false; }
+            if (cmd != DeviceConst.CMD_ADAPTER_CTRL) { return false; }
             if (additionalBytes == null || additionalBytes.Length == 0) { return false; }
             BitArray bits = new BitArray(new byte[] { additionalBytes[0] });
             if (bits[0] == true) {
@@ -556,45 +556,45 @@ namespace TaltaLia
         }
 
         public bool pwrVer() {
-            if (ctrlcmd != 0x24)
+            if (ctrlcmd != DeviceConst.VERSION)
                 throw new Exception("Команда не поддерживается");
-            if (cmd != 0x82) { return false; }
+            if (cmd != DeviceConst.CMD_ADAPTER_CTRL) { return false; }
             if (additionalBytes == null || additionalBytes.Length == 0) { return false; }
-            if (additionalBytes[1] != 0x34) { return false; }
+            if (additionalBytes[1] != DeviceConst.version) { return false; }
             return true;
         }
 
         public byte pwrVerVal() {
-            if (ctrlcmd != 0x24)
+            if (ctrlcmd != DeviceConst.VERSION)
                 throw new Exception("Команда не поддерживается");
-            if (cmd != 0x82) { return 0; }
+            if (cmd != DeviceConst.CMD_ADAPTER_CTRL) { return 0; }
             if (additionalBytes == null || additionalBytes.Length == 0) { return 0; }
             return additionalBytes[1];
         }
 
         public bool exuart() {
-            if (ctrlcmd == 0x85 || ctrlcmd == 0x8A) {
+            if (ctrlcmd == DeviceConst.PRODDATE || ctrlcmd == DeviceConst.INVNUM) {
                 throw new Exception("Команда не поддерживается");
             }
-            if (cmd != 0x82) { return false; }
+            if (cmd != DeviceConst.CMD_ADAPTER_CTRL) { return false; }
             if (additionalBytes == null || additionalBytes.Length == 0) { return false; }
             BitArray bits = new BitArray(new byte[] { additionalBytes[0] });
             return bits[6];
         }
 
         public byte SerialRecv() {
-            if (ctrlcmd != 0x61 && ctrlcmd != 0x64)
+            if (ctrlcmd != DeviceConst.UARTEX && ctrlcmd != DeviceConst.UARTRECV)
                 throw new Exception("Команда не поддерживается");
-            if (cmd != 0x82) { return 0xFF; }
+            if (cmd != DeviceConst.CMD_ADAPTER_CTRL) { return 0xFF; }
             if (additionalBytes == null || additionalBytes.Length == 0) { return 0xFF; }
             return additionalBytes[1];
 
         }
 
         public string date() {
-            if (ctrlcmd != 0x85)
+            if (ctrlcmd != DeviceConst.PRODDATE)
                 throw new Exception("Команда не поддерживается");
-            if (cmd != 0x82) { return string.Empty; }
+            if (cmd != DeviceConst.CMD_ADAPTER_CTRL) { return string.Empty; }
             if (additionalBytes == null || additionalBytes.Length == 0) { return string.Empty; }
 
             BitArray bits = new BitArray(new byte[] {additionalBytes[0],additionalBytes[1]});
@@ -635,9 +635,9 @@ namespace TaltaLia
         }
 
         public UInt16 invnum() {
-            if (ctrlcmd != 0x8A)
+            if (ctrlcmd != DeviceConst.INVNUM)
                 throw new Exception("Команда не поддерживается");
-            if (cmd != 0x82) { return 0; }
+            if (cmd != DeviceConst.CMD_ADAPTER_CTRL) { return 0; }
             if (additionalBytes == null || additionalBytes.Length == 0) { return 0; }
 
             return (UInt16)((additionalBytes[1] << 8) | additionalBytes[0]);
@@ -677,7 +677,7 @@ namespace TaltaLia
         public ResponseWrite(EEPROMWriteWer command, byte[] response) : base(command, response) { }
 
         public bool VerificationWriteError() {
-            if (cmd != 0x87) { return false; }
+            if (cmd != DeviceConst.CMD_EEPROM_WRITEVER) { return false; }
             if (additionalBytes == null || additionalBytes.Length == 0) { return true; }
             if (additionalBytes[0] != 0 || additionalBytes[1] != 0) { return true; }
             return false;
