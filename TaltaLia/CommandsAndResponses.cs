@@ -949,7 +949,7 @@ namespace TaltaLia
             if (4 != aCmd.Length) {
                 return;
             }
-            respLength = _responseDefLength + (UInt16)((aCmd[1] << 8) | aCmd[0]);
+            respLength = _responseDefLength + ((aCmd[1] << 8) | aCmd[0]);
             base.SetAdditionalCommand(aCmd);
         }
 
