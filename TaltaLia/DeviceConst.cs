@@ -413,7 +413,7 @@ namespace TaltaLia
         /// </summary>
         public const byte PRODDATE = 0x85;
         /// <summary>
-        /// Get the invoice number..
+        /// Get the inventory number.
         /// </summary>
         public const byte INVNUM = 0x8A;
 
@@ -434,7 +434,7 @@ namespace TaltaLia
         /// </summary>
         public const byte CMD_EEPROM_WRITE = 0x86;
         /// <summary>
-        /// Write version command SecureEEPROM.
+        /// Write with verification command SecureEEPROM.
         /// </summary>
         public const byte CMD_EEPROM_WRITEVER = 0x87;
         /// <summary>

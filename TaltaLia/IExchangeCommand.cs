@@ -47,7 +47,7 @@ namespace TaltaLia
         }
 
         /// <summary>
-        /// Method throws an exception if the command is not prepared.
+        /// Method tells whether the command is prepared.
         /// </summary>
         /// <returns>
         ///   <c>true</c> if [is command prepared]; otherwise, <c>false</c>.
