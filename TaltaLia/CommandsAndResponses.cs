@@ -179,35 +179,35 @@ namespace TaltaLia
 
             switch (this.cmd)
             {
-                case 130:
+                case DeviceConst.CMD_ADAPTER_CTRL:
                     cmdString = "Управление контроллером адаптера EEPROM" + Environment.NewLine;
                     cmdString += "cmdinfo";
                     break;
-                case 131:
+                case DeviceConst.CMD_EEPROM_CONFIG:
                     cmdString = "Конфигурация интерфейса EEPROM" + Environment.NewLine;
                     break;
-                case 137:
+                case DeviceConst.CMD_EEPROM_DEINIT:
                     cmdString = "Деинициализация интерфейса EEPROM" + Environment.NewLine;
                     break;
-                case 136:
+                case DeviceConst.CMD_EEPROM_ERASE:
                     cmdString = "Стирание данных в EEPROM" + Environment.NewLine;
                     break;
-                case 132:
+                case DeviceConst.CMD_EEPROM_INIT:
                     cmdString = "Инициализация интерфейса с EEPROM" + Environment.NewLine;
                     break;
-                case 133:
+                case DeviceConst.CMD_EEPROM_READ:
                     cmdString = "Чтение данных с EEPROM" + Environment.NewLine;
                     break;
-                case 134:
+                case DeviceConst.CMD_EEPROM_WRITE:
                     cmdString = "Запись данных в EEPROM" + Environment.NewLine;
                     break;
-                case 135:
+                case DeviceConst.CMD_EEPROM_WRITEVER:
                     cmdString = "Запись данных в EEPROM с проверкой" + Environment.NewLine;
                     if (responseBytes.Length > 8 && (responseBytes[7] != 0 || responseBytes[8] != 0)) {
                         cmdString = cmdString + "ошибка записи! " + ((responseBytes[8] << 8) | responseBytes[7]) + "байт не записано" + Environment.NewLine;
                     }
                     break;
-                case 129:
+                case DeviceConst.CMD_SWITCH_CTRL:
                     cmdString = "Управляет выходными ключами ScanMaster" + Environment.NewLine;
                     break;
                 default:
@@ -382,7 +382,7 @@ namespace TaltaLia
                     return "неизвестная ошибка";
             }
             idString = "идентификатор сессии: " + wIndex + Environment.NewLine;
-            if (cmd == 0x85 || cmd == 0x8A) {
+            if (cmd == DeviceConst.CMD_EEPROM_READ || cmd == DeviceConst.CMD_CHECKSE) {
                 lenString = "получено от устройства: " +  responseBytes.Length + "b длина ответа: " + wLength + "b";
             }
             else {
@@ -402,12 +402,12 @@ namespace TaltaLia
        
         public ResponseCtrl(AdapterCtrl command, byte[] response) : base(command, response) {
             byte wV = BitConverter.GetBytes(this.command.wValue)[0];
-            if (wV == 0x51 || wV == 0x3D) {
+            if (wV == DeviceConst.PWRON || wV == DeviceConst.STATUS) {
                 if (pwrErr()) {
                     hasError = true;
                 }
             }
-            if (wV == 0x24) {
+            if (wV == DeviceConst.VERSION) {
                 if (!pwrVer()) {
                     hasError = true;
                 }
@@ -430,39 +430,39 @@ namespace TaltaLia
             BitArray bits = new BitArray(new byte[] { aval2 });
             switch (val2)
             {
-                case 0x51:
+                case DeviceConst.PWRON:
                     mainString += "включение питания:" + Environment.NewLine;
                     mainString += "заданное напряжение на м/с eeprom " + val1*0.0195 + "В" + Environment.NewLine; 
                     mainString += "текущее напряжение на м/с eeprom " + aval1*0.02353 + "В" + Environment.NewLine;
                     break;
-                case 0x52:
+                case DeviceConst.PWROFF:
                     mainString += "выключение питания." + Environment.NewLine;
                     break;
-                case 0x3D:
+                case DeviceConst.STATUS:
                     mainString += "запрос статуса." + Environment.NewLine;
                     break;
-                case 0x24:
+                case DeviceConst.VERSION:
                     mainString += "запрос версии." + Environment.NewLine;
                     break;
-                case 0x54:
+                case DeviceConst.PREON:
                     mainString += "включение линии PRE." + Environment.NewLine;
                     break;
-                case 0x58:
+                case DeviceConst.PREOFF:
                     mainString += "выключение линии PRE." + Environment.NewLine;
                     break;
-                case 0x61:
+                case DeviceConst.UARTEX:
                     mainString += "обмен байтами по UART через линию PRE." + Environment.NewLine;
                     break;
-                case 0x64:
+                case DeviceConst.UARTRECV:
                     mainString += "получить байт по UART через линию PRE." + Environment.NewLine;
                     break;
-                case 0x62:
+                case DeviceConst.UARTSEND:
                     mainString += "отправить байт по UART через линию PRE." + Environment.NewLine;
                     break;
-                case 0x85:
+                case DeviceConst.PRODDATE:
                     mainString += "получить дату изготовления" + Environment.NewLine;
                     break;
-                case 0x8A:
+                case DeviceConst.INVNUM:
                     mainString += "получить порядковый номер" + Environment.NewLine;
                     break;
                 default:
@@ -516,7 +516,7 @@ namespace TaltaLia
 
         public int status {
             get {
-                if (ctrlcmd == 0x85 || ctrlcmd == 0x8A) {
+                if (ctrlcmd == DeviceConst.PRODDATE || ctrlcmd == DeviceConst.INVNUM) {
                     throw new Exception("Команда не поддерживается");
                 }
                 byte val = 0;
@@ -531,20 +531,20 @@ namespace TaltaLia
         }
 
         public bool pwr() {
-            if (ctrlcmd == 0x85 || ctrlcmd == 0x8A) {
+            if (ctrlcmd == DeviceConst.PRODDATE || ctrlcmd == DeviceConst.INVNUM) {
                 throw new Exception("Команда не поддерживается");
             }
-            if (cmd != 0x82) { return false; }
+            if (cmd != DeviceConst.CMD_ADAPTER_CTRL) { return false; }
             if (additionalBytes == null || additionalBytes.Length == 0) { return false; }
             BitArray bits = new BitArray(new byte[] { additionalBytes[0] });
             return bits[0];
         }
 
         public bool pwrErr() {
-            if (ctrlcmd == 0x85 || ctrlcmd == 0x8A) {
+            if (ctrlcmd == DeviceConst.PRODDATE || ctrlcmd == DeviceConst.INVNUM) {
                 throw new Exception("Команда не поддерживается");
             }
-            if (cmd != 0x82) { return false; }
+            if (cmd != DeviceConst.CMD_ADAPTER_CTRL) { return false; }
             if (additionalBytes == null || additionalBytes.Length == 0) { return false; }
             BitArray bits = new BitArray(new byte[] { additionalBytes[0] });
             if (bits[0] == true) {
@@ -556,45 +556,45 @@ namespace TaltaLia
         }
 
         public bool pwrVer() {
-            if (ctrlcmd != 0x24)
+            if (ctrlcmd != DeviceConst.VERSION)
                 throw new Exception("Команда не поддерживается");
-            if (cmd != 0x82) { return false; }
+            if (cmd != DeviceConst.CMD_ADAPTER_CTRL) { return false; }
             if (additionalBytes == null || additionalBytes.Length == 0) { return false; }
-            if (additionalBytes[1] != 0x34) { return false; }
+            if (additionalBytes[1] != DeviceConst.version) { return false; }
             return true;
         }
 
         public byte pwrVerVal() {
-            if (ctrlcmd != 0x24)
+            if (ctrlcmd != DeviceConst.VERSION)
                 throw new Exception("Команда не поддерживается");
-            if (cmd != 0x82) { return 0; }
+            if (cmd != DeviceConst.CMD_ADAPTER_CTRL) { return 0; }
             if (additionalBytes == null || additionalBytes.Length == 0) { return 0; }
             return additionalBytes[1];
         }
 
         public bool exuart() {
-            if (ctrlcmd == 0x85 || ctrlcmd == 0x8A) {
+            if (ctrlcmd == DeviceConst.PRODDATE || ctrlcmd == DeviceConst.INVNUM) {
                 throw new Exception("Команда не поддерживается");
             }
-            if (cmd != 0x82) { return false; }
+            if (cmd != DeviceConst.CMD_ADAPTER_CTRL) { return false; }
             if (additionalBytes == null || additionalBytes.Length == 0) { return false; }
             BitArray bits = new BitArray(new byte[] { additionalBytes[0] });
             return bits[6];
         }
 
         public byte SerialRecv() {
-            if (ctrlcmd != 0x61 && ctrlcmd != 0x64)
+            if (ctrlcmd != DeviceConst.UARTEX && ctrlcmd != DeviceConst.UARTRECV)
                 throw new Exception("Команда не поддерживается");
-            if (cmd != 0x82) { return 0xFF; }
+            if (cmd != DeviceConst.CMD_ADAPTER_CTRL) { return 0xFF; }
             if (additionalBytes == null || additionalBytes.Length == 0) { return 0xFF; }
             return additionalBytes[1];
 
         }
 
         public string date() {
-            if (ctrlcmd != 0x85)
+            if (ctrlcmd != DeviceConst.PRODDATE)
                 throw new Exception("Команда не поддерживается");
-            if (cmd != 0x82) { return string.Empty; }
+            if (cmd != DeviceConst.CMD_ADAPTER_CTRL) { return string.Empty; }
             if (additionalBytes == null || additionalBytes.Length == 0) { return string.Empty; }
 
             BitArray bits = new BitArray(new byte[] {additionalBytes[0],additionalBytes[1]});
@@ -635,9 +635,9 @@ namespace TaltaLia
         }
 
         public UInt16 invnum() {
-            if (ctrlcmd != 0x8A)
+            if (ctrlcmd != DeviceConst.INVNUM)
                 throw new Exception("Команда не поддерживается");
-            if (cmd != 0x82) { return 0; }
+            if (cmd != DeviceConst.CMD_ADAPTER_CTRL) { return 0; }
             if (additionalBytes == null || additionalBytes.Length == 0) { return 0; }
 
             return (UInt16)((additionalBytes[1] << 8) | additionalBytes[0]);
@@ -677,7 +677,7 @@ namespace TaltaLia
         public ResponseWrite(EEPROMWriteWer command, byte[] response) : base(command, response) { }
 
         public bool VerificationWriteError() {
-            if (cmd != 0x87) { return false; }
+            if (cmd != DeviceConst.CMD_EEPROM_WRITEVER) { return false; }
             if (additionalBytes == null || additionalBytes.Length == 0) { return true; }
             if (additionalBytes[0] != 0 || additionalBytes[1] != 0) { return true; }
             return false;
@@ -724,7 +724,7 @@ namespace TaltaLia
         }
     }
 
-    public class ExchangeCommandSequnce
+    public class ExchangeCommandSequence
     {
         public List<IExchangeCommand> cmdSeq;
 
@@ -775,7 +775,7 @@ namespace TaltaLia
             if (wValue == 0 || wValue == 1)
             {
                 if (wIndex == 0 || wIndex == 1) {
-                    command = new Command(0x81, wValue, wIndex);
+                    command = new Command(DeviceConst.CMD_SWITCH_CTRL, wValue, wIndex);
                     checkCmd = true;
                     return;
                 }
@@ -794,8 +794,8 @@ namespace TaltaLia
     [Serializable]
     public class AdapterCtrlPWRON : AdapterCtrl { 
         public void PrepareCommand(byte voltage, UInt16 wIndex) {
-            UInt16 val = (UInt16)((voltage << 8) | 0x51);
-            command = new Command(0x82, val, wIndex);
+            UInt16 val = (UInt16)((voltage << 8) | DeviceConst.PWRON);
+            command = new Command(DeviceConst.CMD_ADAPTER_CTRL, val, wIndex);
             checkCmd = true;
         }
     }
@@ -804,7 +804,7 @@ namespace TaltaLia
     public class AdapterCtrlPWROFF : AdapterCtrl
     {
         public void PrepareCommand(UInt16 wIndex){
-            command = new Command(0x82, 0x0052, wIndex);
+            command = new Command(DeviceConst.CMD_ADAPTER_CTRL, DeviceConst.PWROFF, wIndex);
             checkCmd = true;
         }
     }
@@ -812,7 +812,7 @@ namespace TaltaLia
     [Serializable]
     public class AdapterCtrlSTATUS : AdapterCtrl {
         public void PrepareCommand(UInt16 wIndex) {
-            command = new Command(0x82, 0x003D, wIndex);
+            command = new Command(DeviceConst.CMD_ADAPTER_CTRL, DeviceConst.STATUS, wIndex);
             checkCmd = true;
         }
     }
@@ -822,7 +822,7 @@ namespace TaltaLia
     {
         public void PrepareCommand(UInt16 wIndex)
         {
-            command = new Command(0x82, 0x0085, wIndex); 
+            command = new Command(DeviceConst.CMD_ADAPTER_CTRL, DeviceConst.PRODDATE, wIndex); 
             checkCmd = true;
         }
     }
@@ -832,7 +832,7 @@ namespace TaltaLia
     {
         public void PrepareCommand(UInt16 wIndex)
         {
-            command = new Command(0x82, 0x008A, wIndex); 
+            command = new Command(DeviceConst.CMD_ADAPTER_CTRL, DeviceConst.INVNUM, wIndex); 
             checkCmd = true;
         }
     }
@@ -842,7 +842,7 @@ namespace TaltaLia
     {
         public void PrepareCommand(UInt16 wIndex)
         {
-            command = new Command(0x82, 0x0024, wIndex); 
+            command = new Command(DeviceConst.CMD_ADAPTER_CTRL, DeviceConst.VERSION, wIndex); 
             checkCmd = true;
         }
     }
@@ -850,7 +850,7 @@ namespace TaltaLia
     [Serializable]
     public class AdapterCtrlPREON : AdapterCtrl {
         public void PrepareCommand(UInt16 wIndex) {
-            command = new Command(0x82, 0x0054, wIndex);
+            command = new Command(DeviceConst.CMD_ADAPTER_CTRL, DeviceConst.PREON, wIndex);
             checkCmd = true;
         }
     }
@@ -858,7 +858,7 @@ namespace TaltaLia
     [Serializable]
     public class AdapterCtrlPREOFF : AdapterCtrl {
         public void PrepareCommand(UInt16 wIndex) {
-            command = new Command(0x82, 0x0058, wIndex);
+            command = new Command(DeviceConst.CMD_ADAPTER_CTRL, DeviceConst.PREOFF, wIndex);
             checkCmd = true;
         }
     }
@@ -866,8 +866,8 @@ namespace TaltaLia
     [Serializable]
     public class AdapterCtrlUARTEX : AdapterCtrl {        
         public void PrepareCommand(byte rByte, UInt16 wIndex) {
-            UInt16 val = (UInt16)((rByte << 8) | 0x61);
-            command = new Command(0x82, val, wIndex);
+            UInt16 val = (UInt16)((rByte << 8) | DeviceConst.UARTEX);
+            command = new Command(DeviceConst.CMD_ADAPTER_CTRL, val, wIndex);
             checkCmd = true;
         }
     }
@@ -875,8 +875,8 @@ namespace TaltaLia
     [Serializable]
     public class AdapterCtrlUARTSEND : AdapterCtrl {
         public void PrepareCommand(byte rByte, UInt16 wIndex) {
-            UInt16 val = (UInt16)((rByte << 8) | 0x62);
-            command = new Command(0x82, val, wIndex);
+            UInt16 val = (UInt16)((rByte << 8) | DeviceConst.UARTSEND);
+            command = new Command(DeviceConst.CMD_ADAPTER_CTRL, val, wIndex);
             checkCmd = true;
         }
     }
@@ -884,7 +884,7 @@ namespace TaltaLia
     [Serializable]
     public class AdapterCtrlUARTRECV : AdapterCtrl { 
         public void PrepareCommand(UInt16 wIndex) {
-            command = new Command(0x82, 0x0064, wIndex);
+            command = new Command(DeviceConst.CMD_ADAPTER_CTRL, DeviceConst.UARTRECV, wIndex);
             checkCmd = true;
         }
     }
@@ -895,7 +895,7 @@ namespace TaltaLia
         public void PrepareCommand(UInt16 wIndex)
         {
             respLength = 7;
-            command = new Command(0x83, 0, wIndex);
+            command = new Command(DeviceConst.CMD_EEPROM_CONFIG, 0, wIndex);
         }
 
         public override void SetAdditionalCommand(byte[] aCmd)
@@ -915,7 +915,7 @@ namespace TaltaLia
         public void PrepareCommand(UInt16 wIndex)
         {
             respLength = 7;
-            command = new Command(0x84, 0, wIndex);
+            command = new Command(DeviceConst.CMD_EEPROM_INIT, 0, wIndex);
             checkCmd = true;
         }
     }
@@ -928,7 +928,7 @@ namespace TaltaLia
         private bool wordMode;
         public EEPROMRead(bool wordMode)
         {
-            respLength = 9;
+            respLength = _responseDefLength;
             this.wordMode = wordMode;
         }
         public void PrepareCommand(UInt16 wValue, UInt16 wIndex)
@@ -940,7 +940,7 @@ namespace TaltaLia
                 }
                 wValue = (UInt16)(wValue/2);
             }
-            command = new Command(0x85, wValue, wIndex);
+            command = new Command(DeviceConst.CMD_EEPROM_READ, wValue, wIndex);
             checkCmd = true;
         }
 
@@ -949,7 +949,7 @@ namespace TaltaLia
             if (4 != aCmd.Length) {
                 return;
             }
-            respLength = _responseDefLength + (UInt16)((aCmd[1] << 8) | aCmd[0]);
+            respLength = _responseDefLength + ((aCmd[1] << 8) | aCmd[0]);
             base.SetAdditionalCommand(aCmd);
         }
 
@@ -983,7 +983,7 @@ namespace TaltaLia
         {
             try
             {
-                command = new Command(0x86, PrepareValue(wValue), wIndex);
+                command = new Command(DeviceConst.CMD_EEPROM_WRITE, PrepareValue(wValue), wIndex);
                 checkCmd = true;
             }
             catch
@@ -1008,7 +1008,7 @@ namespace TaltaLia
         {
             try
             {
-                command = new Command(0x87, PrepareValue(wValue), wIndex);
+                command = new Command(DeviceConst.CMD_EEPROM_WRITEVER, PrepareValue(wValue), wIndex);
                 checkCmd = true;
             }
             catch
@@ -1027,7 +1027,7 @@ namespace TaltaLia
     {
         public void PrepareCommand(UInt16 wValue, UInt16 wIndex)
         {
-            command = new Command(0x88, wValue, wIndex);
+            command = new Command(DeviceConst.CMD_EEPROM_ERASE, wValue, wIndex);
             respLength = 7;
             checkCmd = true;
         }
@@ -1038,7 +1038,7 @@ namespace TaltaLia
     {
         public void PrepareCommand(UInt16 wIndex)
         {
-            command = new Command(0x89, 0, wIndex);
+            command = new Command(DeviceConst.CMD_EEPROM_DEINIT, 0, wIndex);
             respLength = 7;
             checkCmd = true;
         }
