@@ -42,8 +42,8 @@ namespace QUAROTRA {
 					_struct.available = true;
 				}
 				string text = _struct.name;
-				if (text.Contains(ResourceStrings.StringTable.Ushn1vyok(3236))) {
-					text = text.Replace(ResourceStrings.StringTable.Ushn1vyok(3236), "");
+				if (text.Contains(ResourceStrings.StringTable.GetString(3236))) {
+					text = text.Replace(ResourceStrings.StringTable.GetString(3236), "");
 				}
 				TreeNode value = new TreeNode(text);
 				value.Tag = _struct;
@@ -73,7 +73,7 @@ namespace QUAROTRA {
 
 		private void getCalcToolStripMenuItem_Click(object sender, EventArgs e) {
 			TreeNode selectedNode = this.treeViewCalc.SelectedNode;
-			if (selectedNode.Text.Contains(ResourceStrings.StringTable.Ushn1vyok(3236))) {
+			if (selectedNode.Text.Contains(ResourceStrings.StringTable.GetString(3236))) {
 				EventHandler<CalcventArgs> calcMnuGet = this.CalcMnuGet;
 				if (calcMnuGet != null) {
 					calcMnuGet(this, new CalcventArgs(selectedNode.Text, (this.dbCon.GetCalc(((ZenlaVio.CalcStruct)selectedNode.Tag).id)).ToString()));

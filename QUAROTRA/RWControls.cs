@@ -51,18 +51,18 @@ namespace QUAROTRA
 
             foreach (string configName in msInterfaceConfigNames ?? new string[0])
             {
-                if (configName == Resources2.StringResources.Ushn1vyok(3466))
+                if (configName == ResourceStrings.StringTable.GetString(3466))
                     buttonWM.Visible = true;
 
-                if (configName == Resources2.StringResources.Ushn1vyok(14644)
-                    || configName == Resources2.StringResources.Ushn1vyok(14662)
-                    || configName == Resources2.StringResources.Ushn1vyok(14678))
+                if (configName == ResourceStrings.StringTable.GetString(14644)
+                    || configName == ResourceStrings.StringTable.GetString(14662)
+                    || configName == ResourceStrings.StringTable.GetString(14678))
                     buttonWS.Visible = true;
 
-                if (configName == Resources2.StringResources.Ushn1vyok(14708))
+                if (configName == ResourceStrings.StringTable.GetString(14708))
                     buttonRI2CS.Visible = true;
 
-                if (configName == Resources2.StringResources.Ushn1vyok(4636))
+                if (configName == ResourceStrings.StringTable.GetString(4636))
                 {
                     buttonRead.Visible = false;
                     buttonUartRecive.Visible = true;
@@ -157,77 +157,77 @@ namespace QUAROTRA
             this.flowLayoutPanel1.Controls.Add(this.buttonUartTransfer);
             this.flowLayoutPanel1.Dock = System.Windows.Forms.DockStyle.Fill;
             this.flowLayoutPanel1.Location = new System.Drawing.Point(0, 0);
-            this.flowLayoutPanel1.Name = Resources2.StringResources.Ushn1vyok(14724);
+            this.flowLayoutPanel1.Name = ResourceStrings.StringTable.GetString(14724);
             this.flowLayoutPanel1.Size = new System.Drawing.Size(178, 385);
             this.flowLayoutPanel1.TabIndex = 0;
             // 
             // buttonRead
             // 
             this.buttonRead.Location = new System.Drawing.Point(3, 3);
-            this.buttonRead.Name = Resources2.StringResources.Ushn1vyok(8118);
+            this.buttonRead.Name = ResourceStrings.StringTable.GetString(8118);
             this.buttonRead.Size = new System.Drawing.Size(169, 19);
             this.buttonRead.TabIndex = 4;
-            this.buttonRead.Text = Resources2.StringResources.Ushn1vyok(14760);
+            this.buttonRead.Text = ResourceStrings.StringTable.GetString(14760);
             this.buttonRead.UseVisualStyleBackColor = true;
             this.buttonRead.Click += new System.EventHandler(this.buttonRead_Click);
             // 
             // buttonWM
             // 
             this.buttonWM.Location = new System.Drawing.Point(3, 28);
-            this.buttonWM.Name = Resources2.StringResources.Ushn1vyok(8142);
+            this.buttonWM.Name = ResourceStrings.StringTable.GetString(8142);
             this.buttonWM.Size = new System.Drawing.Size(169, 19);
             this.buttonWM.TabIndex = 5;
-            this.buttonWM.Text = Resources2.StringResources.Ushn1vyok(14790);
+            this.buttonWM.Text = ResourceStrings.StringTable.GetString(14790);
             this.buttonWM.UseVisualStyleBackColor = true;
             this.buttonWM.Click += new System.EventHandler(this.buttonWM_Click);
             // 
             // buttonWS
             // 
             this.buttonWS.Location = new System.Drawing.Point(3, 53);
-            this.buttonWS.Name = Resources2.StringResources.Ushn1vyok(8162);
+            this.buttonWS.Name = ResourceStrings.StringTable.GetString(8162);
             this.buttonWS.Size = new System.Drawing.Size(169, 19);
             this.buttonWS.TabIndex = 6;
-            this.buttonWS.Text = Resources2.StringResources.Ushn1vyok(14844);
+            this.buttonWS.Text = ResourceStrings.StringTable.GetString(14844);
             this.buttonWS.UseVisualStyleBackColor = true;
             this.buttonWS.Click += new System.EventHandler(this.buttonWS_Click);
             // 
             // buttonRI2CS
             // 
             this.buttonRI2CS.Location = new System.Drawing.Point(3, 78);
-            this.buttonRI2CS.Name = Resources2.StringResources.Ushn1vyok(8182);
+            this.buttonRI2CS.Name = ResourceStrings.StringTable.GetString(8182);
             this.buttonRI2CS.Size = new System.Drawing.Size(169, 19);
             this.buttonRI2CS.TabIndex = 8;
-            this.buttonRI2CS.Text = Resources2.StringResources.Ushn1vyok(14892);
+            this.buttonRI2CS.Text = ResourceStrings.StringTable.GetString(14892);
             this.buttonRI2CS.UseVisualStyleBackColor = true;
             this.buttonRI2CS.Click += new System.EventHandler(this.buttonRI2CS_Click);
             // 
             // buttonUartSend
             // 
             this.buttonUartSend.Location = new System.Drawing.Point(3, 103);
-            this.buttonUartSend.Name = Resources2.StringResources.Ushn1vyok(8244);
+            this.buttonUartSend.Name = ResourceStrings.StringTable.GetString(8244);
             this.buttonUartSend.Size = new System.Drawing.Size(169, 19);
             this.buttonUartSend.TabIndex = 9;
-            this.buttonUartSend.Text = Resources2.StringResources.Ushn1vyok(14934);
+            this.buttonUartSend.Text = ResourceStrings.StringTable.GetString(14934);
             this.buttonUartSend.UseVisualStyleBackColor = true;
             this.buttonUartSend.Click += new System.EventHandler(this.buttonUartSend_Click);
             // 
             // buttonUartRecive
             // 
             this.buttonUartRecive.Location = new System.Drawing.Point(3, 128);
-            this.buttonUartRecive.Name = Resources2.StringResources.Ushn1vyok(8208);
+            this.buttonUartRecive.Name = ResourceStrings.StringTable.GetString(8208);
             this.buttonUartRecive.Size = new System.Drawing.Size(169, 19);
             this.buttonUartRecive.TabIndex = 10;
-            this.buttonUartRecive.Text = Resources2.StringResources.Ushn1vyok(14972);
+            this.buttonUartRecive.Text = ResourceStrings.StringTable.GetString(14972);
             this.buttonUartRecive.UseVisualStyleBackColor = true;
             this.buttonUartRecive.Click += new System.EventHandler(this.buttonUartRecive_Click);
             // 
             // buttonUartTransfer
             // 
             this.buttonUartTransfer.Location = new System.Drawing.Point(3, 153);
-            this.buttonUartTransfer.Name = Resources2.StringResources.Ushn1vyok(8276);
+            this.buttonUartTransfer.Name = ResourceStrings.StringTable.GetString(8276);
             this.buttonUartTransfer.Size = new System.Drawing.Size(169, 19);
             this.buttonUartTransfer.TabIndex = 11;
-            this.buttonUartTransfer.Text = Resources2.StringResources.Ushn1vyok(15008);
+            this.buttonUartTransfer.Text = ResourceStrings.StringTable.GetString(15008);
             this.buttonUartTransfer.UseVisualStyleBackColor = true;
             this.buttonUartTransfer.Click += new System.EventHandler(this.buttonUartTransfer_Click);
             // 
@@ -237,8 +237,8 @@ namespace QUAROTRA
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(178, 385);
             this.Controls.Add(this.flowLayoutPanel1);
-            this.Name = Resources2.StringResources.Ushn1vyok(15038);
-            this.Text = Resources2.StringResources.Ushn1vyok(9986);
+            this.Name = ResourceStrings.StringTable.GetString(15038);
+            this.Text = ResourceStrings.StringTable.GetString(9986);
             this.flowLayoutPanel1.ResumeLayout(false);
             this.ResumeLayout(false);
         }

@@ -37,8 +37,8 @@ namespace QUAROTRA
             | WeifenLuo.WinFormsUI.Docking.DockAreas.DockTop) 
             | WeifenLuo.WinFormsUI.Docking.DockAreas.DockBottom)));
             this.HideOnClose = true;
-            this.Name = global::ResourceStrings.StringTable.Ushn1vyok(16620);
-            this.Text = global::ResourceStrings.StringTable.Ushn1vyok(16620);
+            this.Name = global::ResourceStrings.StringTable.GetString(16620);
+            this.Text = global::ResourceStrings.StringTable.GetString(16620);
             this.ResumeLayout(false);
         }
 

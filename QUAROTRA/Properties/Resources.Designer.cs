@@ -58,7 +58,7 @@ namespace QUAROTRA.Properties
         internal static System.Drawing.Bitmap arrow_redo {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::ResourceStrings.StringTable.Ushn1vyok(16712), resourceCulture);
+                object obj = ResourceManager.GetObject(global::ResourceStrings.StringTable.GetString(16712), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -69,7 +69,7 @@ namespace QUAROTRA.Properties
         internal static System.Drawing.Bitmap arrow_switch {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::ResourceStrings.StringTable.Ushn1vyok(16736), resourceCulture);
+                object obj = ResourceManager.GetObject(global::ResourceStrings.StringTable.GetString(16736), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -80,7 +80,7 @@ namespace QUAROTRA.Properties
         internal static System.Drawing.Bitmap arrow_undo {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::ResourceStrings.StringTable.Ushn1vyok(16764), resourceCulture);
+                object obj = ResourceManager.GetObject(global::ResourceStrings.StringTable.GetString(16764), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -91,7 +91,7 @@ namespace QUAROTRA.Properties
         internal static System.Drawing.Bitmap open_book_green {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::ResourceStrings.StringTable.Ushn1vyok(16788), resourceCulture);
+                object obj = ResourceManager.GetObject(global::ResourceStrings.StringTable.GetString(16788), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -102,7 +102,7 @@ namespace QUAROTRA.Properties
         internal static System.Drawing.Bitmap Write3 {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::ResourceStrings.StringTable.Ushn1vyok(16822), resourceCulture);
+                object obj = ResourceManager.GetObject(global::ResourceStrings.StringTable.GetString(16822), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }

@@ -29,10 +29,10 @@ namespace QUAROTRA.Properties
         public string Setting {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ((string)(this[global::ResourceStrings.StringTable.Ushn1vyok(16644)]));
+                return ((string)(this[global::ResourceStrings.StringTable.GetString(16644)]));
             }
             set {
-                this[global::ResourceStrings.StringTable.Ushn1vyok(16644)] = value;
+                this[global::ResourceStrings.StringTable.GetString(16644)] = value;
             }
         }
 
@@ -42,10 +42,10 @@ namespace QUAROTRA.Properties
         public bool AutoSaveView {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ((bool)(this[global::ResourceStrings.StringTable.Ushn1vyok(16662)]));
+                return ((bool)(this[global::ResourceStrings.StringTable.GetString(16662)]));
             }
             set {
-                this[global::ResourceStrings.StringTable.Ushn1vyok(16662)] = value;
+                this[global::ResourceStrings.StringTable.GetString(16662)] = value;
             }
         }
         
@@ -55,10 +55,10 @@ namespace QUAROTRA.Properties
         public bool ShowError {
             [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ((bool)(this[global::ResourceStrings.StringTable.Ushn1vyok(16690)]));
+                return ((bool)(this[global::ResourceStrings.StringTable.GetString(16690)]));
             }
             set {
-                this[global::ResourceStrings.StringTable.Ushn1vyok(16690)] = value;
+                this[global::ResourceStrings.StringTable.GetString(16690)] = value;
             }
         }
 

@@ -29,23 +29,9 @@ namespace ResourceStrings
             { 16822, "Write3" },
         };
 
-        internal static string Ushn1vyok(int id)
+        internal static string GetString(int id)
         {
             return strings[id];
-        }
-    }
-}
-
-namespace Resources2
-{
-    /// <summary>
-    /// Second name of the same string table (one id space).
-    /// </summary>
-    internal static class StringResources
-    {
-        internal static string Ushn1vyok(int id)
-        {
-            return ResourceStrings.StringTable.Ushn1vyok(id);
         }
     }
 }
