@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using WeifenLuo.WinFormsUI.Docking;
-using System.Runtime.CompilerServices;
 
 namespace QUAROTRA
 {
@@ -17,7 +16,6 @@ namespace QUAROTRA
             public string msg;
 
             public otputType type;
-            [MethodImpl(MethodImplOptions.NoInlining)]
             public output(string oTime, string msg, otputType type)
             {
                 this.oTime = oTime; 
@@ -25,7 +23,6 @@ namespace QUAROTRA
                 this.type = type;
 
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             public output(string msg, otputType type)
             {
                 this.oTime = DateTime.Now.ToString("dd-MM-yyyy hh:mm:ss");
@@ -51,18 +48,15 @@ namespace QUAROTRA
             private output ot;
             public ToolWindow.output OutputType
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get
                 {
                     return ot;
                 }
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 set
                 {
                     ot = value;
                 }
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             public OtputEventArgs(output ot)
             {
                 this.ot = ot;
@@ -74,12 +68,10 @@ namespace QUAROTRA
 
         public event EventHandler<OtputEventArgs> OtputEvent;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void OutputEvent(output ot)
         {
             OtputEvent?.Invoke(this, new OtputEventArgs(ot));
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public ToolWindow()
         {
             InitializeComponent();

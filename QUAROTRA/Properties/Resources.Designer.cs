@@ -17,7 +17,6 @@ namespace QUAROTRA.Properties
         
         private static global::System.Globalization.CultureInfo resourceCulture;
         
-        [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal Resources() {
         }
         
@@ -26,7 +25,6 @@ namespace QUAROTRA.Properties
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
         internal static global::System.Resources.ResourceManager ResourceManager {
-            [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
                     global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("QUAROTRA.Properties.Resources", typeof(Resources).Assembly);
@@ -42,11 +40,9 @@ namespace QUAROTRA.Properties
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
         internal static global::System.Globalization.CultureInfo Culture {
-            [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
                 return resourceCulture;
             }
-            [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set {
                 resourceCulture = value;
             }
@@ -56,7 +52,6 @@ namespace QUAROTRA.Properties
         ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
         internal static System.Drawing.Bitmap arrow_redo {
-            [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
                 object obj = ResourceManager.GetObject(global::ResourceStrings.StringTable.GetString(16712), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
@@ -67,7 +62,6 @@ namespace QUAROTRA.Properties
         ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
         internal static System.Drawing.Bitmap arrow_switch {
-            [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
                 object obj = ResourceManager.GetObject(global::ResourceStrings.StringTable.GetString(16736), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
@@ -78,7 +72,6 @@ namespace QUAROTRA.Properties
         ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
         internal static System.Drawing.Bitmap arrow_undo {
-            [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
                 object obj = ResourceManager.GetObject(global::ResourceStrings.StringTable.GetString(16764), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
@@ -89,7 +82,6 @@ namespace QUAROTRA.Properties
         ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
         internal static System.Drawing.Bitmap open_book_green {
-            [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
                 object obj = ResourceManager.GetObject(global::ResourceStrings.StringTable.GetString(16788), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
@@ -100,7 +92,6 @@ namespace QUAROTRA.Properties
         ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
         internal static System.Drawing.Bitmap Write3 {
-            [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
                 object obj = ResourceManager.GetObject(global::ResourceStrings.StringTable.GetString(16822), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
