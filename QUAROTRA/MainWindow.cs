@@ -49,12 +49,12 @@ namespace QUAROTRA
             dbCon.ConnectDb(dbFileName);
             calcWindow = new CalcWindow(dbCon);
             foreach (ToolWindow window in new ToolWindow[] { outputWindow, rwControls, sregWindow, calcWindow, binaryViewer })
-                window.OtputEvent += (s, e) => outputWindow.AddOtputLine(e.OutputType);
-            outputWindow.LogEvent += (s, e) => statusLabel.Text = e.OutputType.msg.Split(new[] { Environment.NewLine }, StringSplitOptions.None)[0];
+                window.OtputEvent += (s, e) => outputWindow.AddOtputLine(e.Output);
+            outputWindow.LogEvent += (s, e) => statusLabel.Text = e.Output.msg.Split(new[] { Environment.NewLine }, StringSplitOptions.None)[0];
             outputWindow.ErrorEvent += (s, e) =>
             {
                 if (Properties.Settings.Default.ShowError)
-                    MessageBox.Show(this, e.OutputType.msg, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(this, e.Output.msg, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
             };
             rwControls.ButtonMouseClick += RWControls_ButtonMouseClick;
             foreach (Control button in rwControls.Controls[0].Controls)

@@ -46,7 +46,7 @@ namespace QUAROTRA
         public class OtputEventArgs : EventArgs
         {
             private output ot;
-            public ToolWindow.output OutputType
+            public ToolWindow.output Output
             {
                 get
                 {

@@ -42,7 +42,7 @@ namespace QUAROTRA.Tests
         MainWindow Window(string chip = null)
         {
             w = new MainWindow(DbFile());
-            w.outputWindow.LogEvent += (s, e) => log.Add(e.OutputType);
+            w.outputWindow.LogEvent += (s, e) => log.Add(e.Output);
             w.Show();
             if (chip != null)
                 w.chipBox.SelectedItem = chip;
