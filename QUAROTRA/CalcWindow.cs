@@ -157,15 +157,6 @@ namespace QUAROTRA {
 		public class CalcventArgs : EventArgs {
 			public string name {
 				get {
-					return this._calc;
-				}
-				set {
-					this._calc = value;
-				}
-			}
-
-			public string calc {
-				get {
 					return this._name;
 				}
 				set {
@@ -173,14 +164,23 @@ namespace QUAROTRA {
 				}
 			}
 
-			public CalcventArgs(string name, string calc) {
-				this._calc = name;
-				this._name = calc;
+			public string calc {
+				get {
+					return this._calc;
+				}
+				set {
+					this._calc = value;
+				}
 			}
 
-			private string _name;
+			public CalcventArgs(string name, string calc) {
+				this._name = name;
+				this._calc = calc;
+			}
 
 			private string _calc;
+
+			private string _name;
 		}
 	}
 }
