@@ -45,18 +45,15 @@ namespace QUAROTRA {
 				if (text.Contains(ResourceStrings.StringTable.GetString(3236))) {
 					text = text.Replace(ResourceStrings.StringTable.GetString(3236), "");
 				}
-				TreeNode value = new TreeNode(text);
-				value.Tag = _struct;
+				TreeNode node = new TreeNode(text);
+				node.Tag = _struct;
 				if (!_struct.available) {
-					value.ForeColor = System.Drawing.SystemColors.GrayText;
+					node.ForeColor = System.Drawing.SystemColors.GrayText;
 				}
-				list.Add(value);
+				list.Add(node);
 			}
-			using (List<TreeNode>.Enumerator enumerator = list.GetEnumerator()) {
-				while (enumerator.MoveNext()) {
-					TreeNode n = enumerator.Current;
-					n.Nodes.AddRange(list.FindAll((TreeNode x) => ((ZenlaVio.CalcStruct)x.Tag).parent == ((ZenlaVio.CalcStruct)n.Tag).id).ToArray());
-				}
+			foreach (TreeNode n in list) {
+				n.Nodes.AddRange(list.FindAll((TreeNode x) => ((ZenlaVio.CalcStruct)x.Tag).parent == ((ZenlaVio.CalcStruct)n.Tag).id).ToArray());
 			}
 			this.treeViewCalc.Nodes.AddRange(list.FindAll((TreeNode x) => ((ZenlaVio.CalcStruct)x.Tag).parent == 0).ToArray());
 			if (this.treeViewCalc.Nodes.Count == 0) {
