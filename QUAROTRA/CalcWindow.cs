@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using WeifenLuo.WinFormsUI.Docking;
 
 namespace QUAROTRA {
 	public partial class CalcWindow : ToolWindow {
@@ -137,7 +136,7 @@ namespace QUAROTRA {
 			base.Name = "CalcWindow";
 			this.Text = "CalcWindow";
 			this.contextMenuStrip.ResumeLayout(false);
-			(this as DockContent).ResumeLayout(false);
+			base.ResumeLayout(false);
 			this.PerformLayout();
 		}
 
