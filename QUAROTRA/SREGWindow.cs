@@ -183,7 +183,7 @@ namespace QUAROTRA
             try
             {
                 if (checkBoxMWSWP.Checked)
-                    data[0] = ((byte[])ExchExec.HexStringToByteArray(textBoxMWSWPA.Text.Substring(0, 2)))[0];
+                    data[0] = ExchExec.HexStringToByteArray(textBoxMWSWPA.Text.Substring(0, 2))[0];
                 var rs = new BitArray(new byte[] { data[1] });
                 rs[7] = !checkBoxMWSWP.Checked;
                 rs.CopyTo(data, 1);
@@ -198,7 +198,7 @@ namespace QUAROTRA
         {
             try
             {
-                data[0] = ((byte[])ExchExec.HexStringToByteArray(textBoxMWSWPA.Text.PadRight(2, '0').Substring(0, 2)))[0];
+                data[0] = ExchExec.HexStringToByteArray(textBoxMWSWPA.Text.PadRight(2, '0').Substring(0, 2))[0];
                 doEvent();
             }
             catch
@@ -247,7 +247,7 @@ namespace QUAROTRA
         {
             try
             {
-                data = (byte[])ExchExec.HexStringToByteArray(textBoxI2CSBB.Text.PadRight(2, '0').Substring(0, 2) + textBoxI2CSEB.Text.PadRight(2, '0').Substring(0, 2) + textBoxI2CHEBN.Text.PadRight(2, '0').Substring(0, 2));
+                data = ExchExec.HexStringToByteArray(textBoxI2CSBB.Text.PadRight(2, '0').Substring(0, 2) + textBoxI2CSEB.Text.PadRight(2, '0').Substring(0, 2) + textBoxI2CHEBN.Text.PadRight(2, '0').Substring(0, 2));
             }
             catch
             {
