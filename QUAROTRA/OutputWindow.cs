@@ -83,8 +83,7 @@ namespace QUAROTRA
 
         public void AddOtputLine(otputType type, string msg)
         {
-            output item = new output(msg, type);
-            this.AddOtputLine(item);
+            this.AddOtputLine(new output(msg, type));
         }
 
         public void AddOtputLine(output o)
