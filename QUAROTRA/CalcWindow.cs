@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using WeifenLuo.WinFormsUI.Docking;
 
 namespace QUAROTRA {
 	public partial class CalcWindow : ToolWindow {
@@ -42,21 +41,18 @@ namespace QUAROTRA {
 					_struct.available = true;
 				}
 				string text = _struct.name;
-				if (text.Contains(ResourceStrings.StringTable.Ushn1vyok(3236))) {
-					text = text.Replace(ResourceStrings.StringTable.Ushn1vyok(3236), "");
+				if (text.Contains(ResourceStrings.StringTable.GetString(3236))) {
+					text = text.Replace(ResourceStrings.StringTable.GetString(3236), "");
 				}
-				TreeNode value = new TreeNode(text);
-				value.Tag = _struct;
+				TreeNode node = new TreeNode(text);
+				node.Tag = _struct;
 				if (!_struct.available) {
-					value.ForeColor = System.Drawing.SystemColors.GrayText;
+					node.ForeColor = System.Drawing.SystemColors.GrayText;
 				}
-				list.Add(value);
+				list.Add(node);
 			}
-			using (List<TreeNode>.Enumerator enumerator = list.GetEnumerator()) {
-				while (enumerator.MoveNext()) {
-					TreeNode n = enumerator.Current;
-					n.Nodes.AddRange(list.FindAll((TreeNode x) => ((ZenlaVio.CalcStruct)x.Tag).parent == ((ZenlaVio.CalcStruct)n.Tag).id).ToArray());
-				}
+			foreach (TreeNode n in list) {
+				n.Nodes.AddRange(list.FindAll((TreeNode x) => ((ZenlaVio.CalcStruct)x.Tag).parent == ((ZenlaVio.CalcStruct)n.Tag).id).ToArray());
 			}
 			this.treeViewCalc.Nodes.AddRange(list.FindAll((TreeNode x) => ((ZenlaVio.CalcStruct)x.Tag).parent == 0).ToArray());
 			if (this.treeViewCalc.Nodes.Count == 0) {
@@ -73,7 +69,7 @@ namespace QUAROTRA {
 
 		private void getCalcToolStripMenuItem_Click(object sender, EventArgs e) {
 			TreeNode selectedNode = this.treeViewCalc.SelectedNode;
-			if (selectedNode.Text.Contains(ResourceStrings.StringTable.Ushn1vyok(3236))) {
+			if (selectedNode.Text.Contains(ResourceStrings.StringTable.GetString(3236))) {
 				EventHandler<CalcventArgs> calcMnuGet = this.CalcMnuGet;
 				if (calcMnuGet != null) {
 					calcMnuGet(this, new CalcventArgs(selectedNode.Text, (this.dbCon.GetCalc(((ZenlaVio.CalcStruct)selectedNode.Tag).id)).ToString()));
@@ -140,7 +136,7 @@ namespace QUAROTRA {
 			base.Name = "CalcWindow";
 			this.Text = "CalcWindow";
 			this.contextMenuStrip.ResumeLayout(false);
-			(this as DockContent).ResumeLayout(false);
+			base.ResumeLayout(false);
 			this.PerformLayout();
 		}
 
@@ -157,15 +153,6 @@ namespace QUAROTRA {
 		public class CalcventArgs : EventArgs {
 			public string name {
 				get {
-					return this._calc;
-				}
-				set {
-					this._calc = value;
-				}
-			}
-
-			public string calc {
-				get {
 					return this._name;
 				}
 				set {
@@ -173,14 +160,23 @@ namespace QUAROTRA {
 				}
 			}
 
-			public CalcventArgs(string name, string calc) {
-				this._calc = name;
-				this._name = calc;
+			public string calc {
+				get {
+					return this._calc;
+				}
+				set {
+					this._calc = value;
+				}
 			}
 
-			private string _name;
+			public CalcventArgs(string name, string calc) {
+				this._name = name;
+				this._calc = calc;
+			}
 
 			private string _calc;
+
+			private string _name;
 		}
 	}
 }

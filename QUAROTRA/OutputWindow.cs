@@ -83,8 +83,7 @@ namespace QUAROTRA
 
         public void AddOtputLine(otputType type, string msg)
         {
-            output item = new output(msg, type);
-            this.AddOtputLine(item);
+            this.AddOtputLine(new output(msg, type));
         }
 
         public void AddOtputLine(output o)
@@ -190,7 +189,7 @@ namespace QUAROTRA
             this.comboBox.Items.AddRange(new object[] { "All Types", "Error", "Warning", "Debug", "Regular" });
             this.comboBox.Location = new Point(0, 0);
             this.comboBox.Name = "comboBox";
-            this.comboBox.Size = new Size(370, 0x15);
+            this.comboBox.Size = new Size(370, 21);
             this.comboBox.TabIndex = 3;
             this.comboBox.SelectedIndexChanged += new EventHandler(this.comboBox_SelectedIndexChanged);
             this.DGV.AllowUserToAddRows = false;
@@ -201,22 +200,22 @@ namespace QUAROTRA
             this.DGV.Columns.AddRange(new DataGridViewColumn[] { this.DT, this.Type, this.Log });
             this.DGV.ContextMenuStrip = this.contextMenuStrip1;
             this.DGV.Dock = DockStyle.Fill;
-            this.DGV.Location = new Point(0, 0x15);
+            this.DGV.Location = new Point(0, 21);
             this.DGV.Name = "DGV";
             this.DGV.ReadOnly = true;
-            this.DGV.Size = new Size(370, 0x105);
+            this.DGV.Size = new Size(370, 261);
             this.DGV.TabIndex = 4;
             this.contextMenuStrip1.Items.AddRange(new ToolStripItem[] { this.clearToolStripMenuItem });
             this.contextMenuStrip1.Name = "contextMenuStrip1";
-            this.contextMenuStrip1.Size = new Size(127, 0x1a);
+            this.contextMenuStrip1.Size = new Size(127, 26);
             this.clearToolStripMenuItem.Name = "clearToolStripMenuItem";
-            this.clearToolStripMenuItem.Size = new Size(0x7e, 0x16);
+            this.clearToolStripMenuItem.Size = new Size(126, 22);
             this.clearToolStripMenuItem.Text = "Clear";
             this.clearToolStripMenuItem.Click += new EventHandler(this.clearToolStripMenuItem_Click);
             this.Type.HeaderText = "Type";
             this.Type.Name = "Type";
             this.Type.ReadOnly = true;
-            this.Type.Width = 0x31;
+            this.Type.Width = 49;
             this.Log.DefaultCellStyle = dataGridViewCellStyle;
             this.Log.HeaderText = "Log";
             this.Log.Name = "Log";
@@ -225,10 +224,10 @@ namespace QUAROTRA
             this.DT.HeaderText = "Date/Time";
             this.DT.Name = "DT";
             this.DT.ReadOnly = true;
-            this.DT.Width = 0x40;
+            this.DT.Width = 64;
             base.AutoScaleDimensions = new SizeF(6f, 13f);
             base.AutoScaleMode = AutoScaleMode.Font;
-            base.ClientSize = new Size(370, 0x11a);
+            base.ClientSize = new Size(370, 282);
             base.Controls.Add(this.DGV);
             base.Controls.Add(this.comboBox);
             base.Name = "OutputWindow";

@@ -17,7 +17,6 @@ namespace QUAROTRA.Properties
         
         private static global::System.Globalization.CultureInfo resourceCulture;
         
-        [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal Resources() {
         }
         
@@ -26,7 +25,6 @@ namespace QUAROTRA.Properties
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
         internal static global::System.Resources.ResourceManager ResourceManager {
-            [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
                     global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("QUAROTRA.Properties.Resources", typeof(Resources).Assembly);
@@ -42,11 +40,9 @@ namespace QUAROTRA.Properties
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
         internal static global::System.Globalization.CultureInfo Culture {
-            [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
                 return resourceCulture;
             }
-            [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set {
                 resourceCulture = value;
             }
@@ -56,9 +52,8 @@ namespace QUAROTRA.Properties
         ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
         internal static System.Drawing.Bitmap arrow_redo {
-            [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::ResourceStrings.StringTable.Ushn1vyok(16712), resourceCulture);
+                object obj = ResourceManager.GetObject(global::ResourceStrings.StringTable.GetString(16712), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -67,9 +62,8 @@ namespace QUAROTRA.Properties
         ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
         internal static System.Drawing.Bitmap arrow_switch {
-            [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::ResourceStrings.StringTable.Ushn1vyok(16736), resourceCulture);
+                object obj = ResourceManager.GetObject(global::ResourceStrings.StringTable.GetString(16736), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -78,9 +72,8 @@ namespace QUAROTRA.Properties
         ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
         internal static System.Drawing.Bitmap arrow_undo {
-            [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::ResourceStrings.StringTable.Ushn1vyok(16764), resourceCulture);
+                object obj = ResourceManager.GetObject(global::ResourceStrings.StringTable.GetString(16764), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -89,9 +82,8 @@ namespace QUAROTRA.Properties
         ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
         internal static System.Drawing.Bitmap open_book_green {
-            [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::ResourceStrings.StringTable.Ushn1vyok(16788), resourceCulture);
+                object obj = ResourceManager.GetObject(global::ResourceStrings.StringTable.GetString(16788), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
@@ -100,9 +92,8 @@ namespace QUAROTRA.Properties
         ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
         internal static System.Drawing.Bitmap Write3 {
-            [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                object obj = ResourceManager.GetObject(global::ResourceStrings.StringTable.Ushn1vyok(16822), resourceCulture);
+                object obj = ResourceManager.GetObject(global::ResourceStrings.StringTable.GetString(16822), resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }

@@ -8,16 +8,13 @@ namespace QUAROTRA.Properties
         
         private static Settings defaultInstance;
 
-        [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void SettingChangingEventHandler(object sender, global::System.Configuration.SettingChangingEventArgs e) {
         }
 
-        [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void SettingsSavingEventHandler(object sender, global::System.ComponentModel.CancelEventArgs e) {
         }
         
         public static Settings Default {
-            [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
                 return defaultInstance;
             }
@@ -27,12 +24,11 @@ namespace QUAROTRA.Properties
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("")]
         public string Setting {
-            [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ((string)(this[global::ResourceStrings.StringTable.Ushn1vyok(16644)]));
+                return ((string)(this[global::ResourceStrings.StringTable.GetString(16644)]));
             }
             set {
-                this[global::ResourceStrings.StringTable.Ushn1vyok(16644)] = value;
+                this[global::ResourceStrings.StringTable.GetString(16644)] = value;
             }
         }
 
@@ -40,12 +36,11 @@ namespace QUAROTRA.Properties
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("True")]
         public bool AutoSaveView {
-            [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ((bool)(this[global::ResourceStrings.StringTable.Ushn1vyok(16662)]));
+                return ((bool)(this[global::ResourceStrings.StringTable.GetString(16662)]));
             }
             set {
-                this[global::ResourceStrings.StringTable.Ushn1vyok(16662)] = value;
+                this[global::ResourceStrings.StringTable.GetString(16662)] = value;
             }
         }
         
@@ -53,16 +48,14 @@ namespace QUAROTRA.Properties
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("True")]
         public bool ShowError {
-            [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ((bool)(this[global::ResourceStrings.StringTable.Ushn1vyok(16690)]));
+                return ((bool)(this[global::ResourceStrings.StringTable.GetString(16690)]));
             }
             set {
-                this[global::ResourceStrings.StringTable.Ushn1vyok(16690)] = value;
+                this[global::ResourceStrings.StringTable.GetString(16690)] = value;
             }
         }
 
-        [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static Settings() {
             defaultInstance = ((Settings)(global::System.Configuration.SettingsBase.Synchronized(new Settings())));
         }
