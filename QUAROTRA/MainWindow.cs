@@ -105,9 +105,9 @@ namespace QUAROTRA
         {
             switch (msinterface)
             {
-                case XXX.MW: return BusType.BusTypeToString(BusType.busType.MWS);
-                case XXX.I2C: return BusType.BusTypeToString(BusType.busType.I2CS);
-                case XXX.SPI: return BusType.BusTypeToString(BusType.busType.SPIS);
+                case InterfaceNames.MW: return BusType.BusTypeToString(BusType.busType.MWS);
+                case InterfaceNames.I2C: return BusType.BusTypeToString(BusType.busType.I2CS);
+                case InterfaceNames.SPI: return BusType.BusTypeToString(BusType.busType.SPIS);
             }
             return string.Empty;
         }

@@ -62,22 +62,22 @@ namespace QUAROTRA
             switch (msInterface)
             {
                 case MSInterface.MW:
-                    if (data.Length != 2) throw new Exception(XXX.OuterXpath);
+                    if (data.Length != 2) throw new Exception(InterfaceNames.WrongSregData);
                     ParseMWS(data);
                     break;
 
                 case MSInterface.I2C:
-                    if (data.Length != 3) throw new Exception(XXX.OuterXpath);
+                    if (data.Length != 3) throw new Exception(InterfaceNames.WrongSregData);
                     ParseI2C(data);
                     break;
 
                 case MSInterface.SPI:
-                    if (data.Length != 1) throw new Exception(XXX.OuterXpath);
+                    if (data.Length != 1) throw new Exception(InterfaceNames.WrongSregData);
                     ParseSPIS(data);
                     break;
 
                 default:
-                    throw new Exception(XXX.OuterXpath);
+                    throw new Exception(InterfaceNames.WrongSregData);
             }
         }
 
@@ -85,8 +85,8 @@ namespace QUAROTRA
         {
             switch (msinterface)
             {
-                case XXX.MWAlias:
-                case XXX.MW:
+                case InterfaceNames.MWAlias:
+                case InterfaceNames.MW:
                     groupBoxMW.Enabled = true;
                     groupBoxMW.Visible = true;
                     groupBoxI2C.Enabled = false;
@@ -98,8 +98,8 @@ namespace QUAROTRA
                     labelNoSREG.Visible = false;
                     break;
 
-                case XXX.I2C:
-                case XXX.I2CAlias:
+                case InterfaceNames.I2C:
+                case InterfaceNames.I2CAlias:
                     groupBoxMW.Enabled = false;
                     groupBoxMW.Visible = false;
                     groupBoxI2C.Enabled = true;
@@ -114,8 +114,8 @@ namespace QUAROTRA
                     labelNoSREG.Visible = false;
                     break;
 
-                case XXX.SPI:
-                case XXX.SPIAlias:
+                case InterfaceNames.SPI:
+                case InterfaceNames.SPIAlias:
                     groupBoxMW.Enabled = false;
                     groupBoxMW.Visible = false;
                     groupBoxI2C.Enabled = false;
@@ -190,7 +190,7 @@ namespace QUAROTRA
             }
             catch
             {
-                OutputEvent(new output(XXX.OuterXpath, otputType.error));
+                OutputEvent(new output(InterfaceNames.WrongSregData, otputType.error));
             }
         }
 
@@ -203,7 +203,7 @@ namespace QUAROTRA
             }
             catch
             {
-                OutputEvent(new output(XXX.OuterXpath, otputType.error));
+                OutputEvent(new output(InterfaceNames.WrongSregData, otputType.error));
             }
         }
 
@@ -251,7 +251,7 @@ namespace QUAROTRA
             }
             catch
             {
-                OutputEvent(new output(XXX.OuterXpath, otputType.error));
+                OutputEvent(new output(InterfaceNames.WrongSregData, otputType.error));
             }
         }
 
@@ -350,13 +350,13 @@ namespace QUAROTRA
             switch (msInterface)
             {
                 case MSInterface.I2C:
-                    message = XXX.I2C;
+                    message = InterfaceNames.I2C;
                     break;
                 case MSInterface.MW:
-                    message = XXX.MW;
+                    message = InterfaceNames.MW;
                     break;
                 case MSInterface.SPI:
-                    message = XXX.SPI;
+                    message = InterfaceNames.SPI;
                     break;
                 default:
                     message = String.Empty;
@@ -374,15 +374,15 @@ namespace QUAROTRA
             {
                 case MSInterface.I2C:
                     SetI2C();
-                    message = XXX.I2C;
+                    message = InterfaceNames.I2C;
                     break;
                 case MSInterface.MW:
                     SetMWS();
-                    message = XXX.MW;
+                    message = InterfaceNames.MW;
                     break;
                 case MSInterface.SPI:
                     SetSPIS();
-                    message = XXX.SPI;
+                    message = InterfaceNames.SPI;
                     break;
                 default:
                     message = String.Empty;

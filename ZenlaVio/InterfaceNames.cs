@@ -3,7 +3,7 @@ namespace ZenlaVio
     /// <summary>
     /// Interface names as BusType spells them (StringToMSIterface), and the SREG data error text.
     /// </summary>
-    public static class XXX
+    public static class InterfaceNames
     {
         public const string MW = "MW";
         public const string MWAlias = "ByteBus";
@@ -11,6 +11,6 @@ namespace ZenlaVio
         public const string I2CAlias = "I2C ";
         public const string SPI = "SPI";
         public const string SPIAlias = "in2C";
-        public const string OuterXpath = "Wrong SREG data for this interface";
+        public const string WrongSregData = "Wrong SREG data for this interface";
     }
 }
