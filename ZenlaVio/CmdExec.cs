@@ -86,7 +86,7 @@ namespace ZenlaVio
         {
             ReadEventData r = o as ReadEventData;
 
-            lock (CmdExec.arrayInit)
+            lock (CmdExec.asyncLock)
             {
                 if (r.Verify)
                 {
@@ -107,7 +107,7 @@ namespace ZenlaVio
         {
             WriteEventData r = o as WriteEventData;
 
-            lock (CmdExec.arrayInit)
+            lock (CmdExec.asyncLock)
             {
                 Write(r.Data as byte[], r.Interface as string, false);
             }
@@ -365,7 +365,7 @@ namespace ZenlaVio
             return str + Environment.NewLine + str2 + str3 + str4 + str5 + str6;
         }
 
-        static readonly object arrayInit = new object();
+        static readonly object asyncLock = new object();
 
         #region other
 
@@ -540,17 +540,17 @@ namespace ZenlaVio
             
             for (int y = 0; y < l_iIterations; y++)
             {
-                byte[] l_bArrayWordAdress = new byte[l_iMaxBytesPerPacket];
-                Array.Copy(data, l_iMaxBytesPerPacket * y, l_bArrayWordAdress, 0, l_iMaxBytesPerPacket);
+                byte[] l_bArrayChunk = new byte[l_iMaxBytesPerPacket];
+                Array.Copy(data, l_iMaxBytesPerPacket * y, l_bArrayChunk, 0, l_iMaxBytesPerPacket);
 
-                ushort l_iWordAdress = ExchExec.CalcCRC(l_bArrayWordAdress);
+                ushort l_iCrc = ExchExec.CalcCRC(l_bArrayChunk);
 
                 byte[] bpData = new byte[l_iMaxBytesPerPacket + 2];
 
-                Array.Copy(l_bArrayWordAdress, 0, bpData, 0, l_bArrayWordAdress.Length);
+                Array.Copy(l_bArrayChunk, 0, bpData, 0, l_bArrayChunk.Length);
 
-                bpData[bpData.Length - 2] = (byte)l_iWordAdress;
-                bpData[bpData.Length - 1] = (byte)(l_iWordAdress >> 8);
+                bpData[bpData.Length - 2] = (byte)l_iCrc;
+                bpData[bpData.Length - 1] = (byte)(l_iCrc >> 8);
 
                 if (verifyWrite)
                 {
@@ -566,18 +566,18 @@ namespace ZenlaVio
             //Если остаток есть мы записываем его
             if (l_iRemainingBytes != 0)
             {
-                byte[] l_bArrayWordAdress = new byte[l_iRemainingBytes];
+                byte[] l_bArrayChunk = new byte[l_iRemainingBytes];
 
-                Array.Copy(data, l_iMaxBytesPerPacket * l_iIterations, l_bArrayWordAdress, 0, l_iRemainingBytes);
+                Array.Copy(data, l_iMaxBytesPerPacket * l_iIterations, l_bArrayChunk, 0, l_iRemainingBytes);
 
-                ushort l_iWordAdress = ExchExec.CalcCRC(l_bArrayWordAdress);
+                ushort l_iCrc = ExchExec.CalcCRC(l_bArrayChunk);
 
                 byte[] l_bdata = new byte[l_iRemainingBytes + 2];
 
-                Array.Copy(l_bArrayWordAdress, 0, l_bdata, 0, l_bArrayWordAdress.Length);
+                Array.Copy(l_bArrayChunk, 0, l_bdata, 0, l_bArrayChunk.Length);
 
-                l_bdata[l_bdata.Length - 2] = (byte)l_iWordAdress;
-                l_bdata[l_bdata.Length - 1] = (byte)(l_iWordAdress >> 8);
+                l_bdata[l_bdata.Length - 2] = (byte)l_iCrc;
+                l_bdata[l_bdata.Length - 1] = (byte)(l_iCrc >> 8);
 
                 if (verifyWrite)
                 {
