@@ -72,10 +72,10 @@ namespace ZenlaVio
 
         class ReadEventData
         {
-            public ReadEventData(string o, bool r = true)
+            public ReadEventData(string msinterface, bool verify = true)
             {
-                Interface = o;
-                Verify = r;
+                Interface = msinterface;
+                Verify = verify;
             }
 
             public object Interface;
@@ -115,11 +115,11 @@ namespace ZenlaVio
 
         class WriteEventData
         {
-            public WriteEventData(string o, byte[] r)
+            public WriteEventData(string msinterface, byte[] data)
             {
-                Interface = o;
+                Interface = msinterface;
 
-                Data = r;
+                Data = data;
             }
 
             public object Interface, Data;
@@ -495,32 +495,32 @@ namespace ZenlaVio
 
         #region write
 
-        Response m_writebytewer(byte[] o, int r, bool s)
+        Response m_writebytewer(byte[] data, int address, bool wordMode)
         {
-            if (o.Length > 64)
+            if (data.Length > 64)
                 return new Response(null, new byte[] { 0 });
 
-            EEPROMWriteWer cmdWriteW = new EEPROMWriteWer(s);
+            EEPROMWriteWer cmdWriteW = new EEPROMWriteWer(wordMode);
 
             // Ресурс
-            cmdWriteW.PrepareCommand((ushort)r, m_nResource);
+            cmdWriteW.PrepareCommand((ushort)address, m_nResource);
 
-            cmdWriteW.SetAdditionalCommand(o);
+            cmdWriteW.SetAdditionalCommand(data);
             
             return new Response(cmdWriteW, m_getExchangeCommand(cmdWriteW, 3000));
         }
 
-        Response m_writebyte(byte[] o, int r, bool s)
+        Response m_writebyte(byte[] data, int address, bool wordMode)
         {
-            if (o.Length > 64)
+            if (data.Length > 64)
                 return new Response(null, new byte[] { 0 });
 
-            EEPROMWrite cmdWrite = new EEPROMWrite(s);
+            EEPROMWrite cmdWrite = new EEPROMWrite(wordMode);
 
             // Ресурс
-            cmdWrite.PrepareCommand((ushort)r, m_nResource);
+            cmdWrite.PrepareCommand((ushort)address, m_nResource);
 
-            cmdWrite.SetAdditionalCommand(o);
+            cmdWrite.SetAdditionalCommand(data);
 
             return new Response(cmdWrite, m_getExchangeCommand(cmdWrite, 3000));
         }
@@ -613,16 +613,16 @@ namespace ZenlaVio
         }
         #endregion
 
-        private byte[] m_read(int page, int r, bool s)
+        private byte[] m_read(int page, int length, bool wordMode)
         {
-            if (r > 502)
-                r = 502;
+            if (length > 502)
+                length = 502;
 
-            EEPROMRead cmdRead = new EEPROMRead(s);
+            EEPROMRead cmdRead = new EEPROMRead(wordMode);
 
             cmdRead.PrepareCommand((ushort)page, m_nResource);
 
-            byte[] bpData = new byte[] { (byte)r, (byte)(r >> 8) };
+            byte[] bpData = new byte[] { (byte)length, (byte)(length >> 8) };
             ushort crc = ExchExec.CalcCRC(bpData);
 
             var q = new byte[] { bpData[0], bpData[1], (byte)crc, (byte)(crc >> 8) };
@@ -734,33 +734,33 @@ namespace ZenlaVio
         public byte ReciveUart()
         {
             ushort l_SID = InitDevice(Resources.BMULAdapter);
-            ResponseCtrl t = default(ResponseCtrl);
+            ResponseCtrl resp = default(ResponseCtrl);
 
             if (l_SID != 0)
             {
-                t = uartrecv(l_SID);
+                resp = uartrecv(l_SID);
 
-                if (t.hasError)
+                if (resp.hasError)
                     DeinitDevice(l_SID);
             }
 
             DeinitDevice(l_SID);
 
-            return t == null ? (byte)0xFF : t.SerialRecv();
+            return resp == null ? (byte)0xFF : resp.SerialRecv();
         }
 
         public byte ExchangeUart(byte sByte)
         {
             ushort l_SID = InitDevice(Resources.BMULAdapter);
-            ResponseCtrl o = default(ResponseCtrl);
+            ResponseCtrl resp = default(ResponseCtrl);
             if (l_SID != 0)
             {
-                o = uartex(l_SID, sByte);
-                if (o.hasError)
+                resp = uartex(l_SID, sByte);
+                if (resp.hasError)
                     DeinitDevice(l_SID);
             }
             DeinitDevice(l_SID);
-            return o == null ? (byte)0xFF : o.SerialRecv();
+            return resp == null ? (byte)0xFF : resp.SerialRecv();
         }
 
         #endregion
