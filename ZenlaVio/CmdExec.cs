@@ -392,7 +392,7 @@ namespace ZenlaVio
 
             cmd.PrepareCommand(m_nResource);
 
-            var g = _eeprom.GetRegion(msinterface) as BusTypeConfig;
+            var g = _eeprom.GetRegion(msinterface);
 
             byte[] d = g.ToBytes();
 
@@ -403,7 +403,7 @@ namespace ZenlaVio
         public ResponseCtrl pwron(ushort sid)
         {
             AdapterCtrlPWRON cmd = new AdapterCtrlPWRON();
-            cmd.PrepareCommand((_eeprom.GetRegion(_eeprom.MainInterface) as BusTypeConfig).ToBytes()[1], sid);
+            cmd.PrepareCommand(_eeprom.GetRegion(_eeprom.MainInterface).ToBytes()[1], sid);
 
             return new ResponseCtrl(cmd, m_getExchangeCommand(cmd, 100));
         }
@@ -528,8 +528,8 @@ namespace ZenlaVio
         public bool WriteArea(byte[] data, string msinterface, bool verifyWrite = false)
         {
             // Get options for device
-            int l_iTotalBytes = (_eeprom.GetRegion(msinterface) as BusTypeConfig).byteSize;
-            bool l_bWordMode = (_eeprom.GetRegion(msinterface) as BusTypeConfig).wordMode;
+            int l_iTotalBytes = _eeprom.GetRegion(msinterface).byteSize;
+            bool l_bWordMode = _eeprom.GetRegion(msinterface).wordMode;
 
             int l_iMaxBytesPerPacket = 62;
             
@@ -638,9 +638,9 @@ namespace ZenlaVio
         public byte[] readArea(string msinterface, bool hide = false)
         {
             // Get options for device
-            int l_iTotalBytes = (_eeprom.GetRegion(msinterface) as BusTypeConfig).byteSize;
+            int l_iTotalBytes = _eeprom.GetRegion(msinterface).byteSize;
 
-            bool mode = (_eeprom.GetRegion(msinterface) as BusTypeConfig).wordMode;
+            bool mode = _eeprom.GetRegion(msinterface).wordMode;
 
             byte[] result = new byte[l_iTotalBytes];
 

@@ -23,10 +23,10 @@ namespace ZenlaVio
         {
             get
             {
-                string iface = (string)regions.First().busTypeInterface;
+                string iface = regions.First().busTypeInterface;
                 foreach (BusTypeConfig p in regions)
                 {
-                    if (iface != (string)p.busTypeInterface)
+                    if (iface != p.busTypeInterface)
                     {
                         throw new System.Exception("主区域未找到");
                     }
