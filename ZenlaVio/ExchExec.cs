@@ -5,12 +5,10 @@ namespace ZenlaVio
     using System.Security.Cryptography;
     using TaltaLia;
     using PortAPILib;
-    using System.Runtime.CompilerServices;
 
 
     public static class ExchExec
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int Exchange(CoSiDevice device, IExchangeCommand cmd, int rxTimeOut, out byte[] exRes)
         {
             int result;
@@ -34,7 +32,6 @@ namespace ZenlaVio
             return result;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string BTS(byte[] res)
         {
             if (res == null)
@@ -47,7 +44,6 @@ namespace ZenlaVio
             return builder.ToString();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static byte[] HexStringToByteArray(string hex)
         {
             if (hex.Length % 2 == 1)
@@ -58,13 +54,11 @@ namespace ZenlaVio
             return result;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetHexVal(char hex)
         {
             int o = hex; return o - (o < 58 ? 48 : o < 97 ? 55 : 87);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static ushort CalcCRC(byte[] data)
         {
             ushort crc = 0;
@@ -83,14 +77,12 @@ namespace ZenlaVio
             return crc;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string CRC(byte[] data)
         {
             ushort o = ExchExec.CalcCRC(data)
             ; return (string)ExchExec.BTS(new byte[] { (byte)o, (byte)(o >> 8) });
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool ByteArrayCompare(byte[] p_BytesLeft, byte[] p_BytesRight)
         {
             if (p_BytesLeft == null || p_BytesRight == null)
@@ -103,7 +95,6 @@ namespace ZenlaVio
             return true;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static byte[] ReverseEndian(byte[] data)
         {
             if (data.Length % 2 == 1)
@@ -116,7 +107,6 @@ namespace ZenlaVio
             return result;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static byte[] RandomArray(int len)
         {
             byte[] result = new byte[len];
