@@ -39,7 +39,7 @@ namespace ZenlaVio
             StringBuilder builder = new StringBuilder(res.Length * 2);
             for (int i = 0; i < res.Length; i++)
             {
-                byte ab = res[i]; builder.AppendFormat("{0:X2}", ab);
+                builder.AppendFormat("{0:X2}", res[i]);
             }
             return builder.ToString();
         }
@@ -56,7 +56,7 @@ namespace ZenlaVio
 
         public static int GetHexVal(char hex)
         {
-            int o = hex; return o - (o < 58 ? 48 : o < 97 ? 55 : 87);
+            return hex - (hex < 58 ? 48 : hex < 97 ? 55 : 87);
         }
 
         public static ushort CalcCRC(byte[] data)
@@ -79,8 +79,8 @@ namespace ZenlaVio
 
         public static string CRC(byte[] data)
         {
-            ushort o = ExchExec.CalcCRC(data)
-            ; return (string)ExchExec.BTS(new byte[] { (byte)o, (byte)(o >> 8) });
+            ushort crc = ExchExec.CalcCRC(data);
+            return ExchExec.BTS(new byte[] { (byte)crc, (byte)(crc >> 8) });
         }
 
         public static bool ByteArrayCompare(byte[] p_BytesLeft, byte[] p_BytesRight)
