@@ -750,20 +750,20 @@ namespace ZenlaVio
                 var command = connection.CreateCommand();
                 command.CommandText = "SELECT * FROM EEPROMBusTypeConfigs WHERE (eeprom_id = " + eepromId + ")";
                 var reader = command.ExecuteReader();
-                Dictionary<string, BusTypeConfig> det = new Dictionary<string, BusTypeConfig>();
+                Dictionary<string, BusTypeConfig> regions = new Dictionary<string, BusTypeConfig>();
                 string mainInterface = string.Empty;
                 while (reader.Read())
                 {
                     var bustypeStr = BusType.BusTypeToString(BusType.ByteToBusType(((byte[])reader["config"])[0]));
-                    var bustype = Convert.ToInt32(reader["rowid"]);
+                    var configId = Convert.ToInt32(reader["rowid"]);
                     var config = (byte[])reader["config"];
-                    var mode = reader["name"].ToString();
+                    var configName = reader["name"].ToString();
                     if (reader["Note"].ToString() != string.Empty)
                         mainInterface = bustypeStr;
-                    det.Add(bustypeStr, new BusTypeConfig(bustype, config, mode, reader["note"].ToString()));
+                    regions.Add(bustypeStr, new BusTypeConfig(configId, config, configName, reader["note"].ToString()));
                 }
                 reader.Close();
-                Regions ret = new Regions(det);
+                Regions ret = new Regions(regions);
                 if (mainInterface != string.Empty)
                     ret.MainInterface = mainInterface;
                 return ret;
