@@ -7,7 +7,6 @@ using ZenlaVio.Properties;
 using TaltaLia;
 using System.Threading;
 using PortAPILib;
-using System.Net.NetworkInformation;
 
 namespace ZenlaVio
 {

@@ -5,7 +5,6 @@ using System.Data;
 using System.Data.SQLite;
 using System.Drawing;
 using System.Drawing.Imaging;
-using TaltaLia;
 
 namespace ZenlaVio
 {
