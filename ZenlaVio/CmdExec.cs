@@ -530,7 +530,7 @@ namespace ZenlaVio
             int l_iTotalBytes = _eeprom.GetRegion(msinterface).byteSize;
             bool l_bWordMode = _eeprom.GetRegion(msinterface).wordMode;
 
-            int l_iMaxBytesPerPacket = 62;
+            int l_iMaxBytesPerPacket = DeviceConst.maxWriteData;
             
             // Вычисляем сколько необходимо итераций
             int l_iIterations = l_iTotalBytes / l_iMaxBytesPerPacket;
@@ -614,8 +614,8 @@ namespace ZenlaVio
 
         private byte[] m_read(int page, int length, bool wordMode)
         {
-            if (length > 502)
-                length = 502;
+            if (length > DeviceConst.maxReadData)
+                length = DeviceConst.maxReadData;
 
             EEPROMRead cmdRead = new EEPROMRead(wordMode);
 
@@ -643,7 +643,7 @@ namespace ZenlaVio
 
             byte[] result = new byte[l_iTotalBytes];
 
-            int l_iMaxBytesPerPacket = 502;
+            int l_iMaxBytesPerPacket = DeviceConst.maxReadData;
 
             // Вычисляем сколько необходимо итераций
             int l_iIterations = l_iTotalBytes / l_iMaxBytesPerPacket;
