@@ -391,11 +391,7 @@ namespace ZenlaVio
 
             cmd.PrepareCommand(m_nResource);
 
-            var g = _eeprom.GetRegion(msinterface);
-
-            byte[] d = g.ToBytes();
-
-            cmd.SetAdditionalCommand(d);
+            cmd.SetAdditionalCommand(_eeprom.GetRegion(msinterface).ToBytes());
             return new Response(cmd, m_getExchangeCommand(cmd, 100)).wIndex;
         }
 
@@ -624,8 +620,7 @@ namespace ZenlaVio
             byte[] bpData = new byte[] { (byte)length, (byte)(length >> 8) };
             ushort crc = ExchExec.CalcCRC(bpData);
 
-            var q = new byte[] { bpData[0], bpData[1], (byte)crc, (byte)(crc >> 8) };
-            cmdRead.SetAdditionalCommand(q);
+            cmdRead.SetAdditionalCommand(new byte[] { bpData[0], bpData[1], (byte)crc, (byte)(crc >> 8) });
 
             byte[] b = m_getExchangeCommand(cmdRead, 500);
             if (b == null || b.Length < cmdRead.responseLength)
