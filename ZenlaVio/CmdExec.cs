@@ -201,15 +201,15 @@ namespace ZenlaVio
 
             switch (cmdD.cmd)
             {
-                case 129: str2 = Resources.ermsg69 + Environment.NewLine; break;
-                case 131: str2 = Resources.ermsg60 + Environment.NewLine; break;
-                case 132: str2 = Resources.ermsg63 + Environment.NewLine; break;
-                case 133: str2 = Resources.ermsg64 + Environment.NewLine; break;
-                case 134: str2 = Resources.ermsg65 + Environment.NewLine; break;
-                case 136: str2 = Resources.ermsg62 + Environment.NewLine; break;
-                case 137: str2 = Resources.ermsg61 + Environment.NewLine; break;
+                case DeviceConst.CMD_SWITCH_CTRL: str2 = Resources.ermsg69 + Environment.NewLine; break;
+                case DeviceConst.CMD_EEPROM_CONFIG: str2 = Resources.ermsg60 + Environment.NewLine; break;
+                case DeviceConst.CMD_EEPROM_INIT: str2 = Resources.ermsg63 + Environment.NewLine; break;
+                case DeviceConst.CMD_EEPROM_READ: str2 = Resources.ermsg64 + Environment.NewLine; break;
+                case DeviceConst.CMD_EEPROM_WRITE: str2 = Resources.ermsg65 + Environment.NewLine; break;
+                case DeviceConst.CMD_EEPROM_ERASE: str2 = Resources.ermsg62 + Environment.NewLine; break;
+                case DeviceConst.CMD_EEPROM_DEINIT: str2 = Resources.ermsg61 + Environment.NewLine; break;
 
-                case 130:
+                case DeviceConst.CMD_ADAPTER_CTRL:
                     {
                         str2 = Resources.ermsg35 + Environment.NewLine;
 
@@ -225,21 +225,21 @@ namespace ZenlaVio
 
                         switch (low)
                         {
-                            case 36: str2 = str2 + Resources.ermsg43 + Environment.NewLine; break;
-                            case 61: str2 = str2 + Resources.ermsg42 + Environment.NewLine; break;
-                            case 81:
+                            case DeviceConst.VERSION: str2 = str2 + Resources.ermsg43 + Environment.NewLine; break;
+                            case DeviceConst.STATUS: str2 = str2 + Resources.ermsg42 + Environment.NewLine; break;
+                            case DeviceConst.PWRON:
                                 str2 = string.Concat(new object[] { str2, Resources.ermsg37, Environment.NewLine,
                                     Resources.ermsg38, high * 0.0195, Resources.ermsg39, Environment.NewLine,
                                     Resources.ermsg40, extra * 0.02353, Resources.ermsg39, Environment.NewLine });
                                 break;
-                            case 82: str2 = str2 + Resources.ermsg41 + Environment.NewLine; break;
-                            case 84: str2 = str2 + Resources.ermsg44 + Environment.NewLine; break;
-                            case 88: str2 = str2 + Resources.ermsg45 + Environment.NewLine; break;
-                            case 97: str2 = str2 + Resources.ermsg46 + Environment.NewLine; break;
-                            case 98: str2 = str2 + Resources.ermsg48 + Environment.NewLine; break;
-                            case 100: str2 = str2 + Resources.ermsg47 + Environment.NewLine; break;
-                            case 133: str2 = str2 + Resources.ermsg49 + Environment.NewLine; break;
-                            case 138: str2 = str2 + Resources.ermsg50 + Environment.NewLine; break;
+                            case DeviceConst.PWROFF: str2 = str2 + Resources.ermsg41 + Environment.NewLine; break;
+                            case DeviceConst.PREON: str2 = str2 + Resources.ermsg44 + Environment.NewLine; break;
+                            case DeviceConst.PREOFF: str2 = str2 + Resources.ermsg45 + Environment.NewLine; break;
+                            case DeviceConst.UARTEX: str2 = str2 + Resources.ermsg46 + Environment.NewLine; break;
+                            case DeviceConst.UARTSEND: str2 = str2 + Resources.ermsg48 + Environment.NewLine; break;
+                            case DeviceConst.UARTRECV: str2 = str2 + Resources.ermsg47 + Environment.NewLine; break;
+                            case DeviceConst.PRODDATE: str2 = str2 + Resources.ermsg49 + Environment.NewLine; break;
+                            case DeviceConst.INVNUM: str2 = str2 + Resources.ermsg50 + Environment.NewLine; break;
                             default:
                                 return Resources.ermsg51 + Environment.NewLine;
                         }
@@ -283,7 +283,7 @@ namespace ZenlaVio
                         break;
                     }
 
-                case 135:
+                case DeviceConst.CMD_EEPROM_WRITEVER:
                     str2 = Resources.ermsg66 + Environment.NewLine;
 
                     if (response[7] != 0 || response[8] != 0)
@@ -296,67 +296,67 @@ namespace ZenlaVio
 
             switch (cmdD.wValue)
             {
-                case 0: str5 = Resources.ermsg70 + Environment.NewLine; break;
-                case 16: str5 = Resources.ermsg71 + Environment.NewLine; break;
-                case 17: str5 = Resources.ermsg72 + Environment.NewLine; break;
-                case 18: str5 = Resources.ermsg73 + Environment.NewLine; break;
-                case 48: str5 = Resources.ermsg74 + Environment.NewLine; break;
-                case 49: str5 = Resources.ermsg75 + Environment.NewLine; break;
-                case 50: str5 = Resources.ermsg76 + Environment.NewLine; break;
-                case 51: str5 = Resources.ermsg77 + Environment.NewLine; break;
-                case 52: str5 = Resources.ermsg78 + Environment.NewLine; break;
-                case 53: str5 = Resources.ermsg79 + Environment.NewLine; break;
-                case 54: str5 = Resources.ermsg80 + Environment.NewLine; break;
-                case 55: str5 = Resources.ermsg81 + Environment.NewLine; break;
-                case 56: str5 = Resources.ermsg82 + Environment.NewLine; break;
-                case 57: str5 = Resources.ermsg83 + Environment.NewLine; break;
-                case 58: str5 = Resources.ermsg84 + Environment.NewLine; break;
-                case 64: str5 = Resources.ermsg85 + Environment.NewLine; break;
-                case 65: str5 = Resources.ermsg86 + Environment.NewLine; break;
-                case 66: str5 = Resources.ermsg87 + Environment.NewLine; break;
-                case 67: str5 = Resources.ermsg88 + Environment.NewLine; break;
-                case 68: str5 = Resources.ermsg89 + Environment.NewLine; break;
-                case 69: str5 = Resources.ermsg90 + Environment.NewLine; break;
-                case 70: str5 = Resources.ermsg91 + Environment.NewLine; break;
-                case 71: str5 = Resources.ermsg92 + Environment.NewLine; break;
-                case 72: str5 = Resources.ermsg93 + Environment.NewLine; break;
-                case 80: str5 = Resources.ermsg94 + Environment.NewLine; break;
-                case 81: str5 = Resources.ermsg95 + Environment.NewLine; break;
-                case 82: str5 = Resources.ermsg96 + Environment.NewLine; break;
-                case 83: str5 = Resources.ermsg97 + Environment.NewLine; break;
-                case 84: str5 = Resources.ermsg98 + Environment.NewLine; break;
-                case 85: str5 = Resources.ermsg95 + Environment.NewLine; break;
-                case 86: str5 = Resources.ermsg95 + Environment.NewLine; break;
-                case 87: str5 = Resources.ermsg99 + Environment.NewLine; break;
-                case 88: str5 = Resources.ermsg100 + Environment.NewLine; break;
-                case 96: str5 = Resources.ermsg101 + Environment.NewLine; break;
-                case 97: str5 = Resources.ermsg102 + Environment.NewLine; break;
-                case 112: str5 = Resources.ermsg103 + Environment.NewLine; break;
-                case 113: str5 = Resources.ermsg104 + Environment.NewLine; break;
-                case 114: str5 = Resources.ermsg105 + Environment.NewLine; break;
-                case 115: str5 = Resources.ermsg106 + Environment.NewLine; break;
-                case 116: str5 = Resources.ermsg107 + Environment.NewLine; break;
-                case 117: str5 = Resources.ermsg108 + Environment.NewLine; break;
-                case 118: str5 = Resources.ermsg109 + Environment.NewLine; break;
-                case 119: str5 = Resources.ermsg110 + Environment.NewLine; break;
-                case 120: str5 = Resources.ermsg111 + Environment.NewLine; break;
-                case 121: str5 = Resources.ermsg112 + Environment.NewLine; break;
-                case 122: str5 = Resources.ermsg113 + Environment.NewLine; break;
-                case 128: str5 = Resources.ermsg114 + Environment.NewLine; break;
-                case 129: str5 = Resources.ermsg115 + Environment.NewLine; break;
-                case 130: str5 = Resources.ermsg116 + Environment.NewLine; break;
-                case 131: str5 = Resources.ermsg117 + Environment.NewLine; break;
-                case 132: str5 = Resources.ermsg118 + Environment.NewLine; break;
-                case 133: str5 = Resources.ermsg119 + Environment.NewLine; break;
-                case 134: str5 = Resources.ermsg120 + Environment.NewLine; break;
-                case 135: str5 = Resources.ermsg121 + Environment.NewLine; break;
+                case DeviceConst.E_NONE: str5 = Resources.ermsg70 + Environment.NewLine; break;
+                case DeviceConst.E_CMD_UNKNOWN: str5 = Resources.ermsg71 + Environment.NewLine; break;
+                case DeviceConst.E_EEPROM_UNKNOWN: str5 = Resources.ermsg72 + Environment.NewLine; break;
+                case DeviceConst.E_BUS_UNKNOWN: str5 = Resources.ermsg73 + Environment.NewLine; break;
+                case DeviceConst.E_MW_INIT_LINELEVEL: str5 = Resources.ermsg74 + Environment.NewLine; break;
+                case DeviceConst.E_MWWRITE_TIMEOUT: str5 = Resources.ermsg75 + Environment.NewLine; break;
+                case DeviceConst.E_MWPRE_WRNOTPOSSIBLE: str5 = Resources.ermsg76 + Environment.NewLine; break;
+                case DeviceConst.E_MWPRE_PRCLEAR_TIMEOUT: str5 = Resources.ermsg77 + Environment.NewLine; break;
+                case DeviceConst.E_MWPRE_PRWRITE_TIMEOUT: str5 = Resources.ermsg78 + Environment.NewLine; break;
+                case DeviceConst.E_MWERASE_TIMEOUT: str5 = Resources.ermsg79 + Environment.NewLine; break;
+                case DeviceConst.E_MWS_CMD_ERROR: str5 = Resources.ermsg80 + Environment.NewLine; break;
+                case DeviceConst.E_MW_DATA16ONLY: str5 = Resources.ermsg81 + Environment.NewLine; break;
+                case DeviceConst.E_MW_DATA8ONLY: str5 = Resources.ermsg82 + Environment.NewLine; break;
+                case DeviceConst.E_MW_WRONGLEN16: str5 = Resources.ermsg83 + Environment.NewLine; break;
+                case DeviceConst.E_MW_SPEC_WRONGLEN: str5 = Resources.ermsg84 + Environment.NewLine; break;
+                case DeviceConst.E_I2C_INIT_LINELEVEL: str5 = Resources.ermsg85 + Environment.NewLine; break;
+                case DeviceConst.E_I2C_CMD_NOACK: str5 = Resources.ermsg86 + Environment.NewLine; break;
+                case DeviceConst.E_I2C_ADDR_NOACK: str5 = Resources.ermsg87 + Environment.NewLine; break;
+                case DeviceConst.E_I2C_DATA_NOACK: str5 = Resources.ermsg88 + Environment.NewLine; break;
+                case DeviceConst.E_I2C_CMD_ACKTIMEOUT: str5 = Resources.ermsg89 + Environment.NewLine; break;
+                case DeviceConst.E_I2C_CMD_WRTIMEOUT: str5 = Resources.ermsg90 + Environment.NewLine; break;
+                case DeviceConst.E_I2C_CMD_ERASE: str5 = Resources.ermsg91 + Environment.NewLine; break;
+                case DeviceConst.E_I2C_SLAVE_NOTRELEASE: str5 = Resources.ermsg92 + Environment.NewLine; break;
+                case DeviceConst.E_I2C_SPECIAL_WRONGLEN: str5 = Resources.ermsg93 + Environment.NewLine; break;
+                case DeviceConst.E_SPI_INIT_LINELEVEL: str5 = Resources.ermsg94 + Environment.NewLine; break;
+                case DeviceConst.E_SPI_WRITE_TIMEOUT: str5 = Resources.ermsg95 + Environment.NewLine; break;
+                case DeviceConst.E_SPI_STATUS_BUSY: str5 = Resources.ermsg96 + Environment.NewLine; break;
+                case DeviceConst.E_SPI_MODE3_WRONGADDR: str5 = Resources.ermsg97 + Environment.NewLine; break;
+                case DeviceConst.E_SPI_MODE3_WRONGLEN: str5 = Resources.ermsg98 + Environment.NewLine; break;
+                case DeviceConst.E_SPI_WRSR_TIMEOUT: str5 = Resources.ermsg95 + Environment.NewLine; break;
+                case DeviceConst.E_SPI_WRITE_HWPROTECT: str5 = Resources.ermsg95 + Environment.NewLine; break;
+                case DeviceConst.E_SPI_CMD_ERASE: str5 = Resources.ermsg99 + Environment.NewLine; break;
+                case DeviceConst.E_SPI_MODE5_WRONGLEN: str5 = Resources.ermsg100 + Environment.NewLine; break;
+                case DeviceConst.E_UART_RECEIVE: str5 = Resources.ermsg101 + Environment.NewLine; break;
+                case DeviceConst.E_UART_RXTIMEOUT: str5 = Resources.ermsg102 + Environment.NewLine; break;
+                case DeviceConst.E_PWR_MANAGER: str5 = Resources.ermsg103 + Environment.NewLine; break;
+                case DeviceConst.E_PWR_NIL: str5 = Resources.ermsg104 + Environment.NewLine; break;
+                case DeviceConst.E_PWR_GENERROR: str5 = Resources.ermsg105 + Environment.NewLine; break;
+                case DeviceConst.E_PWR_EQUVOLTAGE: str5 = Resources.ermsg106 + Environment.NewLine; break;
+                case DeviceConst.E_PWR_WRONGLEVEL: str5 = Resources.ermsg107 + Environment.NewLine; break;
+                case DeviceConst.E_PWR_RXTIMEOUT: str5 = Resources.ermsg108 + Environment.NewLine; break;
+                case DeviceConst.E_PWR_ERRALIGN: str5 = Resources.ermsg109 + Environment.NewLine; break;
+                case DeviceConst.E_PWR_EQUON: str5 = Resources.ermsg110 + Environment.NewLine; break;
+                case DeviceConst.E_PWR_LOWSETVOLT: str5 = Resources.ermsg111 + Environment.NewLine; break;
+                case DeviceConst.E_PWR_WRONGCMD: str5 = Resources.ermsg112 + Environment.NewLine; break;
+                case DeviceConst.E_PWR_SETORG: str5 = Resources.ermsg113 + Environment.NewLine; break;
+                case DeviceConst.E_SEL_WRONGCRC: str5 = Resources.ermsg114 + Environment.NewLine; break;
+                case DeviceConst.E_SEL_SESSION: str5 = Resources.ermsg115 + Environment.NewLine; break;
+                case DeviceConst.E_SEL_CONFIGNOTSET: str5 = Resources.ermsg116 + Environment.NewLine; break;
+                case DeviceConst.E_SEL_ZEROHIGHADDR: str5 = Resources.ermsg117 + Environment.NewLine; break;
+                case DeviceConst.E_SEL_ZEROPAGESIZE: str5 = Resources.ermsg118 + Environment.NewLine; break;
+                case DeviceConst.E_SEL_ZEROWRDELAY: str5 = Resources.ermsg119 + Environment.NewLine; break;
+                case DeviceConst.E_SEL_WRONGCLOCK: str5 = Resources.ermsg120 + Environment.NewLine; break;
+                case DeviceConst.E_SEL_WRONGWRDELAY: str5 = Resources.ermsg121 + Environment.NewLine; break;
                 default:
                     return Resources.ermsg122;
             }
 
             str3 = Resources.ermsg123 + cmdD.wIndex + Environment.NewLine;
 
-            if (cmdD.cmd == 133 || cmdD.cmd == 134 || cmdD.cmd == 135)
+            if (cmdD.cmd == DeviceConst.CMD_EEPROM_READ || cmdD.cmd == DeviceConst.CMD_EEPROM_WRITE || cmdD.cmd == DeviceConst.CMD_EEPROM_WRITEVER)
                 str6 = Resources.ermsg124 + response.Length + Resources.ermsg125 + cmdD.wLength + Resources.ermsg126;
             else
                 str6 = Resources.ermsg124 + response.Length + Resources.ermsg126;
