@@ -7,7 +7,6 @@ using ZenlaVio.Properties;
 using TaltaLia;
 using System.Threading;
 using PortAPILib;
-using System.Net.NetworkInformation;
 
 namespace ZenlaVio
 {
@@ -72,10 +71,10 @@ namespace ZenlaVio
 
         class ReadEventData
         {
-            public ReadEventData(string o, bool r = true)
+            public ReadEventData(string msinterface, bool verify = true)
             {
-                Interface = o;
-                Verify = r;
+                Interface = msinterface;
+                Verify = verify;
             }
 
             public object Interface;
@@ -86,7 +85,7 @@ namespace ZenlaVio
         {
             ReadEventData r = o as ReadEventData;
 
-            lock (CmdExec.arrayInit)
+            lock (CmdExec.asyncLock)
             {
                 if (r.Verify)
                 {
@@ -107,7 +106,7 @@ namespace ZenlaVio
         {
             WriteEventData r = o as WriteEventData;
 
-            lock (CmdExec.arrayInit)
+            lock (CmdExec.asyncLock)
             {
                 Write(r.Data as byte[], r.Interface as string, false);
             }
@@ -115,11 +114,11 @@ namespace ZenlaVio
 
         class WriteEventData
         {
-            public WriteEventData(string o, byte[] r)
+            public WriteEventData(string msinterface, byte[] data)
             {
-                Interface = o;
+                Interface = msinterface;
 
-                Data = r;
+                Data = data;
             }
 
             public object Interface, Data;
@@ -202,15 +201,15 @@ namespace ZenlaVio
 
             switch (cmdD.cmd)
             {
-                case 129: str2 = Resources.ermsg69 + Environment.NewLine; break;
-                case 131: str2 = Resources.ermsg60 + Environment.NewLine; break;
-                case 132: str2 = Resources.ermsg63 + Environment.NewLine; break;
-                case 133: str2 = Resources.ermsg64 + Environment.NewLine; break;
-                case 134: str2 = Resources.ermsg65 + Environment.NewLine; break;
-                case 136: str2 = Resources.ermsg62 + Environment.NewLine; break;
-                case 137: str2 = Resources.ermsg61 + Environment.NewLine; break;
+                case DeviceConst.CMD_SWITCH_CTRL: str2 = Resources.ermsg69 + Environment.NewLine; break;
+                case DeviceConst.CMD_EEPROM_CONFIG: str2 = Resources.ermsg60 + Environment.NewLine; break;
+                case DeviceConst.CMD_EEPROM_INIT: str2 = Resources.ermsg63 + Environment.NewLine; break;
+                case DeviceConst.CMD_EEPROM_READ: str2 = Resources.ermsg64 + Environment.NewLine; break;
+                case DeviceConst.CMD_EEPROM_WRITE: str2 = Resources.ermsg65 + Environment.NewLine; break;
+                case DeviceConst.CMD_EEPROM_ERASE: str2 = Resources.ermsg62 + Environment.NewLine; break;
+                case DeviceConst.CMD_EEPROM_DEINIT: str2 = Resources.ermsg61 + Environment.NewLine; break;
 
-                case 130:
+                case DeviceConst.CMD_ADAPTER_CTRL:
                     {
                         str2 = Resources.ermsg35 + Environment.NewLine;
 
@@ -226,21 +225,21 @@ namespace ZenlaVio
 
                         switch (low)
                         {
-                            case 36: str2 = str2 + Resources.ermsg43 + Environment.NewLine; break;
-                            case 61: str2 = str2 + Resources.ermsg42 + Environment.NewLine; break;
-                            case 81:
+                            case DeviceConst.VERSION: str2 = str2 + Resources.ermsg43 + Environment.NewLine; break;
+                            case DeviceConst.STATUS: str2 = str2 + Resources.ermsg42 + Environment.NewLine; break;
+                            case DeviceConst.PWRON:
                                 str2 = string.Concat(new object[] { str2, Resources.ermsg37, Environment.NewLine,
                                     Resources.ermsg38, high * 0.0195, Resources.ermsg39, Environment.NewLine,
                                     Resources.ermsg40, extra * 0.02353, Resources.ermsg39, Environment.NewLine });
                                 break;
-                            case 82: str2 = str2 + Resources.ermsg41 + Environment.NewLine; break;
-                            case 84: str2 = str2 + Resources.ermsg44 + Environment.NewLine; break;
-                            case 88: str2 = str2 + Resources.ermsg45 + Environment.NewLine; break;
-                            case 97: str2 = str2 + Resources.ermsg46 + Environment.NewLine; break;
-                            case 98: str2 = str2 + Resources.ermsg48 + Environment.NewLine; break;
-                            case 100: str2 = str2 + Resources.ermsg47 + Environment.NewLine; break;
-                            case 133: str2 = str2 + Resources.ermsg49 + Environment.NewLine; break;
-                            case 138: str2 = str2 + Resources.ermsg50 + Environment.NewLine; break;
+                            case DeviceConst.PWROFF: str2 = str2 + Resources.ermsg41 + Environment.NewLine; break;
+                            case DeviceConst.PREON: str2 = str2 + Resources.ermsg44 + Environment.NewLine; break;
+                            case DeviceConst.PREOFF: str2 = str2 + Resources.ermsg45 + Environment.NewLine; break;
+                            case DeviceConst.UARTEX: str2 = str2 + Resources.ermsg46 + Environment.NewLine; break;
+                            case DeviceConst.UARTSEND: str2 = str2 + Resources.ermsg48 + Environment.NewLine; break;
+                            case DeviceConst.UARTRECV: str2 = str2 + Resources.ermsg47 + Environment.NewLine; break;
+                            case DeviceConst.PRODDATE: str2 = str2 + Resources.ermsg49 + Environment.NewLine; break;
+                            case DeviceConst.INVNUM: str2 = str2 + Resources.ermsg50 + Environment.NewLine; break;
                             default:
                                 return Resources.ermsg51 + Environment.NewLine;
                         }
@@ -284,7 +283,7 @@ namespace ZenlaVio
                         break;
                     }
 
-                case 135:
+                case DeviceConst.CMD_EEPROM_WRITEVER:
                     str2 = Resources.ermsg66 + Environment.NewLine;
 
                     if (response[7] != 0 || response[8] != 0)
@@ -297,67 +296,67 @@ namespace ZenlaVio
 
             switch (cmdD.wValue)
             {
-                case 0: str5 = Resources.ermsg70 + Environment.NewLine; break;
-                case 16: str5 = Resources.ermsg71 + Environment.NewLine; break;
-                case 17: str5 = Resources.ermsg72 + Environment.NewLine; break;
-                case 18: str5 = Resources.ermsg73 + Environment.NewLine; break;
-                case 48: str5 = Resources.ermsg74 + Environment.NewLine; break;
-                case 49: str5 = Resources.ermsg75 + Environment.NewLine; break;
-                case 50: str5 = Resources.ermsg76 + Environment.NewLine; break;
-                case 51: str5 = Resources.ermsg77 + Environment.NewLine; break;
-                case 52: str5 = Resources.ermsg78 + Environment.NewLine; break;
-                case 53: str5 = Resources.ermsg79 + Environment.NewLine; break;
-                case 54: str5 = Resources.ermsg80 + Environment.NewLine; break;
-                case 55: str5 = Resources.ermsg81 + Environment.NewLine; break;
-                case 56: str5 = Resources.ermsg82 + Environment.NewLine; break;
-                case 57: str5 = Resources.ermsg83 + Environment.NewLine; break;
-                case 58: str5 = Resources.ermsg84 + Environment.NewLine; break;
-                case 64: str5 = Resources.ermsg85 + Environment.NewLine; break;
-                case 65: str5 = Resources.ermsg86 + Environment.NewLine; break;
-                case 66: str5 = Resources.ermsg87 + Environment.NewLine; break;
-                case 67: str5 = Resources.ermsg88 + Environment.NewLine; break;
-                case 68: str5 = Resources.ermsg89 + Environment.NewLine; break;
-                case 69: str5 = Resources.ermsg90 + Environment.NewLine; break;
-                case 70: str5 = Resources.ermsg91 + Environment.NewLine; break;
-                case 71: str5 = Resources.ermsg92 + Environment.NewLine; break;
-                case 72: str5 = Resources.ermsg93 + Environment.NewLine; break;
-                case 80: str5 = Resources.ermsg94 + Environment.NewLine; break;
-                case 81: str5 = Resources.ermsg95 + Environment.NewLine; break;
-                case 82: str5 = Resources.ermsg96 + Environment.NewLine; break;
-                case 83: str5 = Resources.ermsg97 + Environment.NewLine; break;
-                case 84: str5 = Resources.ermsg98 + Environment.NewLine; break;
-                case 85: str5 = Resources.ermsg95 + Environment.NewLine; break;
-                case 86: str5 = Resources.ermsg95 + Environment.NewLine; break;
-                case 87: str5 = Resources.ermsg99 + Environment.NewLine; break;
-                case 88: str5 = Resources.ermsg100 + Environment.NewLine; break;
-                case 96: str5 = Resources.ermsg101 + Environment.NewLine; break;
-                case 97: str5 = Resources.ermsg102 + Environment.NewLine; break;
-                case 112: str5 = Resources.ermsg103 + Environment.NewLine; break;
-                case 113: str5 = Resources.ermsg104 + Environment.NewLine; break;
-                case 114: str5 = Resources.ermsg105 + Environment.NewLine; break;
-                case 115: str5 = Resources.ermsg106 + Environment.NewLine; break;
-                case 116: str5 = Resources.ermsg107 + Environment.NewLine; break;
-                case 117: str5 = Resources.ermsg108 + Environment.NewLine; break;
-                case 118: str5 = Resources.ermsg109 + Environment.NewLine; break;
-                case 119: str5 = Resources.ermsg110 + Environment.NewLine; break;
-                case 120: str5 = Resources.ermsg111 + Environment.NewLine; break;
-                case 121: str5 = Resources.ermsg112 + Environment.NewLine; break;
-                case 122: str5 = Resources.ermsg113 + Environment.NewLine; break;
-                case 128: str5 = Resources.ermsg114 + Environment.NewLine; break;
-                case 129: str5 = Resources.ermsg115 + Environment.NewLine; break;
-                case 130: str5 = Resources.ermsg116 + Environment.NewLine; break;
-                case 131: str5 = Resources.ermsg117 + Environment.NewLine; break;
-                case 132: str5 = Resources.ermsg118 + Environment.NewLine; break;
-                case 133: str5 = Resources.ermsg119 + Environment.NewLine; break;
-                case 134: str5 = Resources.ermsg120 + Environment.NewLine; break;
-                case 135: str5 = Resources.ermsg121 + Environment.NewLine; break;
+                case DeviceConst.E_NONE: str5 = Resources.ermsg70 + Environment.NewLine; break;
+                case DeviceConst.E_CMD_UNKNOWN: str5 = Resources.ermsg71 + Environment.NewLine; break;
+                case DeviceConst.E_EEPROM_UNKNOWN: str5 = Resources.ermsg72 + Environment.NewLine; break;
+                case DeviceConst.E_BUS_UNKNOWN: str5 = Resources.ermsg73 + Environment.NewLine; break;
+                case DeviceConst.E_MW_INIT_LINELEVEL: str5 = Resources.ermsg74 + Environment.NewLine; break;
+                case DeviceConst.E_MWWRITE_TIMEOUT: str5 = Resources.ermsg75 + Environment.NewLine; break;
+                case DeviceConst.E_MWPRE_WRNOTPOSSIBLE: str5 = Resources.ermsg76 + Environment.NewLine; break;
+                case DeviceConst.E_MWPRE_PRCLEAR_TIMEOUT: str5 = Resources.ermsg77 + Environment.NewLine; break;
+                case DeviceConst.E_MWPRE_PRWRITE_TIMEOUT: str5 = Resources.ermsg78 + Environment.NewLine; break;
+                case DeviceConst.E_MWERASE_TIMEOUT: str5 = Resources.ermsg79 + Environment.NewLine; break;
+                case DeviceConst.E_MWS_CMD_ERROR: str5 = Resources.ermsg80 + Environment.NewLine; break;
+                case DeviceConst.E_MW_DATA16ONLY: str5 = Resources.ermsg81 + Environment.NewLine; break;
+                case DeviceConst.E_MW_DATA8ONLY: str5 = Resources.ermsg82 + Environment.NewLine; break;
+                case DeviceConst.E_MW_WRONGLEN16: str5 = Resources.ermsg83 + Environment.NewLine; break;
+                case DeviceConst.E_MW_SPEC_WRONGLEN: str5 = Resources.ermsg84 + Environment.NewLine; break;
+                case DeviceConst.E_I2C_INIT_LINELEVEL: str5 = Resources.ermsg85 + Environment.NewLine; break;
+                case DeviceConst.E_I2C_CMD_NOACK: str5 = Resources.ermsg86 + Environment.NewLine; break;
+                case DeviceConst.E_I2C_ADDR_NOACK: str5 = Resources.ermsg87 + Environment.NewLine; break;
+                case DeviceConst.E_I2C_DATA_NOACK: str5 = Resources.ermsg88 + Environment.NewLine; break;
+                case DeviceConst.E_I2C_CMD_ACKTIMEOUT: str5 = Resources.ermsg89 + Environment.NewLine; break;
+                case DeviceConst.E_I2C_CMD_WRTIMEOUT: str5 = Resources.ermsg90 + Environment.NewLine; break;
+                case DeviceConst.E_I2C_CMD_ERASE: str5 = Resources.ermsg91 + Environment.NewLine; break;
+                case DeviceConst.E_I2C_SLAVE_NOTRELEASE: str5 = Resources.ermsg92 + Environment.NewLine; break;
+                case DeviceConst.E_I2C_SPECIAL_WRONGLEN: str5 = Resources.ermsg93 + Environment.NewLine; break;
+                case DeviceConst.E_SPI_INIT_LINELEVEL: str5 = Resources.ermsg94 + Environment.NewLine; break;
+                case DeviceConst.E_SPI_WRITE_TIMEOUT: str5 = Resources.ermsg95 + Environment.NewLine; break;
+                case DeviceConst.E_SPI_STATUS_BUSY: str5 = Resources.ermsg96 + Environment.NewLine; break;
+                case DeviceConst.E_SPI_MODE3_WRONGADDR: str5 = Resources.ermsg97 + Environment.NewLine; break;
+                case DeviceConst.E_SPI_MODE3_WRONGLEN: str5 = Resources.ermsg98 + Environment.NewLine; break;
+                case DeviceConst.E_SPI_WRSR_TIMEOUT: str5 = Resources.ermsg95 + Environment.NewLine; break;
+                case DeviceConst.E_SPI_WRITE_HWPROTECT: str5 = Resources.ermsg95 + Environment.NewLine; break;
+                case DeviceConst.E_SPI_CMD_ERASE: str5 = Resources.ermsg99 + Environment.NewLine; break;
+                case DeviceConst.E_SPI_MODE5_WRONGLEN: str5 = Resources.ermsg100 + Environment.NewLine; break;
+                case DeviceConst.E_UART_RECEIVE: str5 = Resources.ermsg101 + Environment.NewLine; break;
+                case DeviceConst.E_UART_RXTIMEOUT: str5 = Resources.ermsg102 + Environment.NewLine; break;
+                case DeviceConst.E_PWR_MANAGER: str5 = Resources.ermsg103 + Environment.NewLine; break;
+                case DeviceConst.E_PWR_NIL: str5 = Resources.ermsg104 + Environment.NewLine; break;
+                case DeviceConst.E_PWR_GENERROR: str5 = Resources.ermsg105 + Environment.NewLine; break;
+                case DeviceConst.E_PWR_EQUVOLTAGE: str5 = Resources.ermsg106 + Environment.NewLine; break;
+                case DeviceConst.E_PWR_WRONGLEVEL: str5 = Resources.ermsg107 + Environment.NewLine; break;
+                case DeviceConst.E_PWR_RXTIMEOUT: str5 = Resources.ermsg108 + Environment.NewLine; break;
+                case DeviceConst.E_PWR_ERRALIGN: str5 = Resources.ermsg109 + Environment.NewLine; break;
+                case DeviceConst.E_PWR_EQUON: str5 = Resources.ermsg110 + Environment.NewLine; break;
+                case DeviceConst.E_PWR_LOWSETVOLT: str5 = Resources.ermsg111 + Environment.NewLine; break;
+                case DeviceConst.E_PWR_WRONGCMD: str5 = Resources.ermsg112 + Environment.NewLine; break;
+                case DeviceConst.E_PWR_SETORG: str5 = Resources.ermsg113 + Environment.NewLine; break;
+                case DeviceConst.E_SEL_WRONGCRC: str5 = Resources.ermsg114 + Environment.NewLine; break;
+                case DeviceConst.E_SEL_SESSION: str5 = Resources.ermsg115 + Environment.NewLine; break;
+                case DeviceConst.E_SEL_CONFIGNOTSET: str5 = Resources.ermsg116 + Environment.NewLine; break;
+                case DeviceConst.E_SEL_ZEROHIGHADDR: str5 = Resources.ermsg117 + Environment.NewLine; break;
+                case DeviceConst.E_SEL_ZEROPAGESIZE: str5 = Resources.ermsg118 + Environment.NewLine; break;
+                case DeviceConst.E_SEL_ZEROWRDELAY: str5 = Resources.ermsg119 + Environment.NewLine; break;
+                case DeviceConst.E_SEL_WRONGCLOCK: str5 = Resources.ermsg120 + Environment.NewLine; break;
+                case DeviceConst.E_SEL_WRONGWRDELAY: str5 = Resources.ermsg121 + Environment.NewLine; break;
                 default:
                     return Resources.ermsg122;
             }
 
             str3 = Resources.ermsg123 + cmdD.wIndex + Environment.NewLine;
 
-            if (cmdD.cmd == 133 || cmdD.cmd == 134 || cmdD.cmd == 135)
+            if (cmdD.cmd == DeviceConst.CMD_EEPROM_READ || cmdD.cmd == DeviceConst.CMD_EEPROM_WRITE || cmdD.cmd == DeviceConst.CMD_EEPROM_WRITEVER)
                 str6 = Resources.ermsg124 + response.Length + Resources.ermsg125 + cmdD.wLength + Resources.ermsg126;
             else
                 str6 = Resources.ermsg124 + response.Length + Resources.ermsg126;
@@ -365,7 +364,7 @@ namespace ZenlaVio
             return str + Environment.NewLine + str2 + str3 + str4 + str5 + str6;
         }
 
-        static readonly object arrayInit = new object();
+        static readonly object asyncLock = new object();
 
         #region other
 
@@ -392,18 +391,14 @@ namespace ZenlaVio
 
             cmd.PrepareCommand(m_nResource);
 
-            var g = _eeprom.GetRegion(msinterface) as BusTypeConfig;
-
-            byte[] d = g.ToBytes();
-
-            cmd.SetAdditionalCommand(d);
+            cmd.SetAdditionalCommand(_eeprom.GetRegion(msinterface).ToBytes());
             return new Response(cmd, m_getExchangeCommand(cmd, 100)).wIndex;
         }
 
         public ResponseCtrl pwron(ushort sid)
         {
             AdapterCtrlPWRON cmd = new AdapterCtrlPWRON();
-            cmd.PrepareCommand((_eeprom.GetRegion(_eeprom.MainInterface) as BusTypeConfig).ToBytes()[1], sid);
+            cmd.PrepareCommand(_eeprom.GetRegion(_eeprom.MainInterface).ToBytes()[1], sid);
 
             return new ResponseCtrl(cmd, m_getExchangeCommand(cmd, 100));
         }
@@ -495,32 +490,32 @@ namespace ZenlaVio
 
         #region write
 
-        Response m_writebytewer(byte[] o, int r, bool s)
+        Response m_writebytewer(byte[] data, int address, bool wordMode)
         {
-            if (o.Length > 64)
+            if (data.Length > 64)
                 return new Response(null, new byte[] { 0 });
 
-            EEPROMWriteWer cmdWriteW = new EEPROMWriteWer(s);
+            EEPROMWriteWer cmdWriteW = new EEPROMWriteWer(wordMode);
 
             // Ресурс
-            cmdWriteW.PrepareCommand((ushort)r, m_nResource);
+            cmdWriteW.PrepareCommand((ushort)address, m_nResource);
 
-            cmdWriteW.SetAdditionalCommand(o);
+            cmdWriteW.SetAdditionalCommand(data);
             
             return new Response(cmdWriteW, m_getExchangeCommand(cmdWriteW, 3000));
         }
 
-        Response m_writebyte(byte[] o, int r, bool s)
+        Response m_writebyte(byte[] data, int address, bool wordMode)
         {
-            if (o.Length > 64)
+            if (data.Length > 64)
                 return new Response(null, new byte[] { 0 });
 
-            EEPROMWrite cmdWrite = new EEPROMWrite(s);
+            EEPROMWrite cmdWrite = new EEPROMWrite(wordMode);
 
             // Ресурс
-            cmdWrite.PrepareCommand((ushort)r, m_nResource);
+            cmdWrite.PrepareCommand((ushort)address, m_nResource);
 
-            cmdWrite.SetAdditionalCommand(o);
+            cmdWrite.SetAdditionalCommand(data);
 
             return new Response(cmdWrite, m_getExchangeCommand(cmdWrite, 3000));
         }
@@ -528,10 +523,10 @@ namespace ZenlaVio
         public bool WriteArea(byte[] data, string msinterface, bool verifyWrite = false)
         {
             // Get options for device
-            int l_iTotalBytes = (_eeprom.GetRegion(msinterface) as BusTypeConfig).byteSize;
-            bool l_bWordMode = (_eeprom.GetRegion(msinterface) as BusTypeConfig).wordMode;
+            int l_iTotalBytes = _eeprom.GetRegion(msinterface).byteSize;
+            bool l_bWordMode = _eeprom.GetRegion(msinterface).wordMode;
 
-            int l_iMaxBytesPerPacket = 62;
+            int l_iMaxBytesPerPacket = DeviceConst.maxWriteData;
             
             // Вычисляем сколько необходимо итераций
             int l_iIterations = l_iTotalBytes / l_iMaxBytesPerPacket;
@@ -540,17 +535,17 @@ namespace ZenlaVio
             
             for (int y = 0; y < l_iIterations; y++)
             {
-                byte[] l_bArrayWordAdress = new byte[l_iMaxBytesPerPacket];
-                Array.Copy(data, l_iMaxBytesPerPacket * y, l_bArrayWordAdress, 0, l_iMaxBytesPerPacket);
+                byte[] l_bArrayChunk = new byte[l_iMaxBytesPerPacket];
+                Array.Copy(data, l_iMaxBytesPerPacket * y, l_bArrayChunk, 0, l_iMaxBytesPerPacket);
 
-                ushort l_iWordAdress = ExchExec.CalcCRC(l_bArrayWordAdress);
+                ushort l_iCrc = ExchExec.CalcCRC(l_bArrayChunk);
 
                 byte[] bpData = new byte[l_iMaxBytesPerPacket + 2];
 
-                Array.Copy(l_bArrayWordAdress, 0, bpData, 0, l_bArrayWordAdress.Length);
+                Array.Copy(l_bArrayChunk, 0, bpData, 0, l_bArrayChunk.Length);
 
-                bpData[bpData.Length - 2] = (byte)l_iWordAdress;
-                bpData[bpData.Length - 1] = (byte)(l_iWordAdress >> 8);
+                bpData[bpData.Length - 2] = (byte)l_iCrc;
+                bpData[bpData.Length - 1] = (byte)(l_iCrc >> 8);
 
                 if (verifyWrite)
                 {
@@ -566,18 +561,18 @@ namespace ZenlaVio
             //Если остаток есть мы записываем его
             if (l_iRemainingBytes != 0)
             {
-                byte[] l_bArrayWordAdress = new byte[l_iRemainingBytes];
+                byte[] l_bArrayChunk = new byte[l_iRemainingBytes];
 
-                Array.Copy(data, l_iMaxBytesPerPacket * l_iIterations, l_bArrayWordAdress, 0, l_iRemainingBytes);
+                Array.Copy(data, l_iMaxBytesPerPacket * l_iIterations, l_bArrayChunk, 0, l_iRemainingBytes);
 
-                ushort l_iWordAdress = ExchExec.CalcCRC(l_bArrayWordAdress);
+                ushort l_iCrc = ExchExec.CalcCRC(l_bArrayChunk);
 
                 byte[] l_bdata = new byte[l_iRemainingBytes + 2];
 
-                Array.Copy(l_bArrayWordAdress, 0, l_bdata, 0, l_bArrayWordAdress.Length);
+                Array.Copy(l_bArrayChunk, 0, l_bdata, 0, l_bArrayChunk.Length);
 
-                l_bdata[l_bdata.Length - 2] = (byte)l_iWordAdress;
-                l_bdata[l_bdata.Length - 1] = (byte)(l_iWordAdress >> 8);
+                l_bdata[l_bdata.Length - 2] = (byte)l_iCrc;
+                l_bdata[l_bdata.Length - 1] = (byte)(l_iCrc >> 8);
 
                 if (verifyWrite)
                 {
@@ -613,20 +608,19 @@ namespace ZenlaVio
         }
         #endregion
 
-        private byte[] m_read(int page, int r, bool s)
+        private byte[] m_read(int page, int length, bool wordMode)
         {
-            if (r > 502)
-                r = 502;
+            if (length > DeviceConst.maxReadData)
+                length = DeviceConst.maxReadData;
 
-            EEPROMRead cmdRead = new EEPROMRead(s);
+            EEPROMRead cmdRead = new EEPROMRead(wordMode);
 
             cmdRead.PrepareCommand((ushort)page, m_nResource);
 
-            byte[] bpData = new byte[] { (byte)r, (byte)(r >> 8) };
+            byte[] bpData = new byte[] { (byte)length, (byte)(length >> 8) };
             ushort crc = ExchExec.CalcCRC(bpData);
 
-            var q = new byte[] { bpData[0], bpData[1], (byte)crc, (byte)(crc >> 8) };
-            cmdRead.SetAdditionalCommand(q);
+            cmdRead.SetAdditionalCommand(new byte[] { bpData[0], bpData[1], (byte)crc, (byte)(crc >> 8) });
 
             byte[] b = m_getExchangeCommand(cmdRead, 500);
             if (b == null || b.Length < cmdRead.responseLength)
@@ -638,13 +632,13 @@ namespace ZenlaVio
         public byte[] readArea(string msinterface, bool hide = false)
         {
             // Get options for device
-            int l_iTotalBytes = (_eeprom.GetRegion(msinterface) as BusTypeConfig).byteSize;
+            int l_iTotalBytes = _eeprom.GetRegion(msinterface).byteSize;
 
-            bool mode = (_eeprom.GetRegion(msinterface) as BusTypeConfig).wordMode;
+            bool mode = _eeprom.GetRegion(msinterface).wordMode;
 
             byte[] result = new byte[l_iTotalBytes];
 
-            int l_iMaxBytesPerPacket = 502;
+            int l_iMaxBytesPerPacket = DeviceConst.maxReadData;
 
             // Вычисляем сколько необходимо итераций
             int l_iIterations = l_iTotalBytes / l_iMaxBytesPerPacket;
@@ -734,33 +728,33 @@ namespace ZenlaVio
         public byte ReciveUart()
         {
             ushort l_SID = InitDevice(Resources.BMULAdapter);
-            ResponseCtrl t = default(ResponseCtrl);
+            ResponseCtrl resp = default(ResponseCtrl);
 
             if (l_SID != 0)
             {
-                t = uartrecv(l_SID);
+                resp = uartrecv(l_SID);
 
-                if (t.hasError)
+                if (resp.hasError)
                     DeinitDevice(l_SID);
             }
 
             DeinitDevice(l_SID);
 
-            return t == null ? (byte)0xFF : t.SerialRecv();
+            return resp == null ? (byte)0xFF : resp.SerialRecv();
         }
 
         public byte ExchangeUart(byte sByte)
         {
             ushort l_SID = InitDevice(Resources.BMULAdapter);
-            ResponseCtrl o = default(ResponseCtrl);
+            ResponseCtrl resp = default(ResponseCtrl);
             if (l_SID != 0)
             {
-                o = uartex(l_SID, sByte);
-                if (o.hasError)
+                resp = uartex(l_SID, sByte);
+                if (resp.hasError)
                     DeinitDevice(l_SID);
             }
             DeinitDevice(l_SID);
-            return o == null ? (byte)0xFF : o.SerialRecv();
+            return resp == null ? (byte)0xFF : resp.SerialRecv();
         }
 
         #endregion

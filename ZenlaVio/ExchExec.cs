@@ -5,12 +5,10 @@ namespace ZenlaVio
     using System.Security.Cryptography;
     using TaltaLia;
     using PortAPILib;
-    using System.Runtime.CompilerServices;
 
 
     public static class ExchExec
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int Exchange(CoSiDevice device, IExchangeCommand cmd, int rxTimeOut, out byte[] exRes)
         {
             int result;
@@ -34,7 +32,6 @@ namespace ZenlaVio
             return result;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string BTS(byte[] res)
         {
             if (res == null)
@@ -42,12 +39,11 @@ namespace ZenlaVio
             StringBuilder builder = new StringBuilder(res.Length * 2);
             for (int i = 0; i < res.Length; i++)
             {
-                byte ab = res[i]; builder.AppendFormat("{0:X2}", ab);
+                builder.AppendFormat("{0:X2}", res[i]);
             }
             return builder.ToString();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static byte[] HexStringToByteArray(string hex)
         {
             if (hex.Length % 2 == 1)
@@ -58,13 +54,11 @@ namespace ZenlaVio
             return result;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetHexVal(char hex)
         {
-            int o = hex; return o - (o < 58 ? 48 : o < 97 ? 55 : 87);
+            return hex - (hex < 58 ? 48 : hex < 97 ? 55 : 87);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static ushort CalcCRC(byte[] data)
         {
             ushort crc = 0;
@@ -83,14 +77,12 @@ namespace ZenlaVio
             return crc;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string CRC(byte[] data)
         {
-            ushort o = ExchExec.CalcCRC(data)
-            ; return (string)ExchExec.BTS(new byte[] { (byte)o, (byte)(o >> 8) });
+            ushort crc = ExchExec.CalcCRC(data);
+            return ExchExec.BTS(new byte[] { (byte)crc, (byte)(crc >> 8) });
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool ByteArrayCompare(byte[] p_BytesLeft, byte[] p_BytesRight)
         {
             if (p_BytesLeft == null || p_BytesRight == null)
@@ -103,7 +95,6 @@ namespace ZenlaVio
             return true;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static byte[] ReverseEndian(byte[] data)
         {
             if (data.Length % 2 == 1)
@@ -116,7 +107,6 @@ namespace ZenlaVio
             return result;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static byte[] RandomArray(int len)
         {
             byte[] result = new byte[len];
