@@ -15,7 +15,6 @@ namespace AddressRanges
         [MethodImpl(MethodImplOptions.NoInlining)]
         public RangeMerger()
 		{
-            svqg1tdC099EBHUeGPh(this);
             Ranges = new List<RangeMerger.RangeSegment>();
 		}
         [MethodImpl(MethodImplOptions.NoInlining)]

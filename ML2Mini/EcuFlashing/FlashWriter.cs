@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using Bootstrap;
 using CarExchangeStorageLib;
 using KwpExchange;
 using ResourceStrings;
@@ -226,12 +225,6 @@ namespace EcuFlashing
 				crc = crc >> 8 ^ table[((byte[])data)[offset + i] ^ crc & 0xFF];
 			}
 			return ~crc;
-		}
-
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void RunStartupTasks()
-		{
-			DiagnosticLog.Fr6PE1qz4WEm0();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -276,12 +276,6 @@ namespace EcuScriptBridge
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void InitializeLibraries()
-        {
-            Bootstrap.DiagnosticLog.Fr6PE1qz4WEm0();
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void RaiseError(object helper, object args)
         {
             ((ECUHelper)helper).FireOnError((ML2Mini.ErrorEventArgs)args);

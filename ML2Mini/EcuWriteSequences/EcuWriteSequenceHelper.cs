@@ -301,12 +301,6 @@ namespace EcuWriteSequences
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void InitializeBootstrap()
-        {
-            Bootstrap.DiagnosticLog.Initialize();
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void RaiseErrorEvent(
             Object e,
             Object o)

@@ -32,7 +32,6 @@ namespace IsoTpExchange
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IsoTpPacketBuilder(ISOTPPacket_PacketType packetType, ISOTPPacket_TargetAddressType targetAddressType)
         {
-            nTqYRyEyZXJLCEPiQG1(this);
             this.packetType = packetType;
             this.targetAddressType = targetAddressType;
         }

@@ -381,12 +381,6 @@ namespace ProtocolSequences
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void RunStartupInitialization()
-        {
-            Bootstrap.DiagnosticLog.Fr6PE1qz4WEm0();
-		}
-
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void RaiseError(object e, object o)
         {
             ((ML2Mini.ECUHelper)(e)).FireOnError(((ML2Mini.ErrorEventArgs)(o)));

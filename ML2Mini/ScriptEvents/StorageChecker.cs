@@ -10,7 +10,7 @@ namespace ScriptEvents
 	internal partial class StorageChecker
 	{
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public StorageChecker() { eqjKMGdrNeggjleZ0C7(this); }
+        public StorageChecker() { }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool AddScriptEvent(IExchangeStorage storage, string scriptEvent)
 		{
