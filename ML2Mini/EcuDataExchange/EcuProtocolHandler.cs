@@ -348,7 +348,7 @@ internal class EcuProtocolHandler : ECUHelper
 
     internal static bool ValidateStorage(object checker, object storage, object command)
     {
-        return ((StorageChecker)checker).JnqVQ3ffVE((IExchangeStorage)storage, (string)command);
+        return ((StorageChecker)checker).AddScriptEvent((IExchangeStorage)storage, (string)command);
     }
 
     internal static object ConcatPath(object first, object second, object third)

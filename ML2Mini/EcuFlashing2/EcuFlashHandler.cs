@@ -112,12 +112,12 @@ namespace EcuFlashing2
 
             exData = new CoExchangeStorageClass();
             exchangeData.Add(exData);
-            if (!_storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(354)))
+            if (!_storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(354)))
                 return false;
 
             if (ranges.Ranges.Count > 0)
             {
-                if (!_storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(414) + device + StringTable.JgXpkBBDV0(450)))
+                if (!_storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(414) + device + StringTable.JgXpkBBDV0(450)))
                     return false;
 
                 foreach (RangeMerger.RangeSegment range in ranges.Ranges)
@@ -127,7 +127,7 @@ namespace EcuFlashing2
                     {
                         uint address = range.Start + offset;
                         uint blockLen = range.Length - offset >= maxBlockLen ? maxBlockLen : range.Length - offset;
-                        if (!_storageChecker.JnqVQ3ffVE(exData, string.Format(StringTable.JgXpkBBDV0(476) + device + StringTable.JgXpkBBDV0(508), address, blockLen)))
+                        if (!_storageChecker.AddScriptEvent(exData, string.Format(StringTable.JgXpkBBDV0(476) + device + StringTable.JgXpkBBDV0(508), address, blockLen)))
                             return false;
                         offset += blockLen;
                     }
@@ -146,7 +146,7 @@ namespace EcuFlashing2
                         index++;
                     }
 
-                    if (!_storageChecker.JnqVQ3ffVE(exData, segmentList
+                    if (!_storageChecker.AddScriptEvent(exData, segmentList
                             + string.Format(StringTable.JgXpkBBDV0(414) + device + StringTable.JgXpkBBDV0(1182), new object[0])
                             + package.OutputPath.Replace(StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518))
                             + StringTable.JgXpkBBDV0(1526)))
@@ -154,7 +154,7 @@ namespace EcuFlashing2
                 }
             }
 
-            return _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(1580));
+            return _storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(1580));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -210,19 +210,19 @@ namespace EcuFlashing2
 
             exData = new CoExchangeStorageClass();
             exchangeData.Add(exData);
-            if (!_storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(354)))
+            if (!_storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(354)))
                 return false;
 
             if (packages.Count > 0)
             {
-                if (!_storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(414) + device + StringTable.JgXpkBBDV0(450)))
+                if (!_storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(414) + device + StringTable.JgXpkBBDV0(450)))
                     return false;
 
                 foreach (ArchiveIndex.PackageEntry package in packages)
                 {
                     foreach (ArchiveIndex.Segment segment in package.Segments.Values)
                     {
-                        if (!_storageChecker.JnqVQ3ffVE(exData, string.Format(StringTable.JgXpkBBDV0(414) + device + StringTable.JgXpkBBDV0(1960),
+                        if (!_storageChecker.AddScriptEvent(exData, string.Format(StringTable.JgXpkBBDV0(414) + device + StringTable.JgXpkBBDV0(1960),
                                 package.SourcePath.Replace(StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)),
                                 segment.Checksum, segment.Length, segment.Offset)))
                             return false;
@@ -230,7 +230,7 @@ namespace EcuFlashing2
                 }
             }
 
-            if (!_storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(2136)))
+            if (!_storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(2136)))
                 return false;
 
             if (ranges.Ranges.Count > 0)
@@ -249,7 +249,7 @@ namespace EcuFlashing2
                         {
                             uint address = range.Start + offset;
                             uint blockLen = range.Length - offset >= primaryBlockLen ? primaryBlockLen : range.Length - offset;
-                            if (!_storageChecker.JnqVQ3ffVE(exData, string.Format(StringTable.JgXpkBBDV0(2300) + device + StringTable.JgXpkBBDV0(508), address, blockLen)))
+                            if (!_storageChecker.AddScriptEvent(exData, string.Format(StringTable.JgXpkBBDV0(2300) + device + StringTable.JgXpkBBDV0(508), address, blockLen)))
                                 return false;
                             offset += blockLen;
                         }
@@ -260,27 +260,27 @@ namespace EcuFlashing2
                     {
                         uint address = range.Start + secondaryOffset;
                         uint blockLen = range.Length - secondaryOffset >= secondaryBlockLen ? secondaryBlockLen : range.Length - secondaryOffset;
-                        if (!_storageChecker.JnqVQ3ffVE(exData, string.Format(StringTable.JgXpkBBDV0(2334) + device + StringTable.JgXpkBBDV0(508), address, blockLen)))
+                        if (!_storageChecker.AddScriptEvent(exData, string.Format(StringTable.JgXpkBBDV0(2334) + device + StringTable.JgXpkBBDV0(508), address, blockLen)))
                             return false;
                         secondaryOffset += blockLen;
                     }
                 }
             }
 
-            return _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(1580));
+            return _storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(1580));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool AppendProtectedRegionSteps(IExchangeStorage exData)
         {
-            return _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(2368))
-                && _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(2506))
-                && _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(2644))
-                && _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(2782))
-                && _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(2920))
-                && _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(3058))
-                && _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(3196))
-                && _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(3334));
+            return _storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(2368))
+                && _storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(2506))
+                && _storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(2644))
+                && _storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(2782))
+                && _storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(2920))
+                && _storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(3058))
+                && _storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(3196))
+                && _storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(3334));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -452,7 +452,7 @@ namespace EcuScriptBridge
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool CheckStorageItem(object checker, object storage, object item)
         {
-            return ((StorageChecker)checker).JnqVQ3ffVE((IExchangeStorage)storage, (string)item);
+            return ((StorageChecker)checker).AddScriptEvent((IExchangeStorage)storage, (string)item);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -186,12 +186,12 @@ namespace ExchangeProtocol
             IExchangeStorage storage = new CoExchangeStorageClass();
             list.Add(storage);
 
-            if (!storageChecker.AddLine(storage, StringTable.Get(354)))
+            if (!storageChecker.AddScriptEvent(storage, StringTable.Get(354)))
                 return false;
 
             if (blocks.Ranges.Count > 0)
             {
-                if (!storageChecker.AddLine(storage, StringTable.Get(414) + pageName + StringTable.Get(450)))
+                if (!storageChecker.AddScriptEvent(storage, StringTable.Get(414) + pageName + StringTable.Get(450)))
                     return false;
 
                 foreach (RangeMerger.RangeSegment pair in blocks.Ranges)
@@ -203,7 +203,7 @@ namespace ExchangeProtocol
                         uint addr = pair.Start + pLen;
                         uint z = pair.Length - pLen >= blockSize ? blockSize : pair.Length - pLen;
 
-                        if (!storageChecker.AddLine(storage, string.Format(StringTable.Get(476) + pageName + StringTable.Get(508), addr, z)))
+                        if (!storageChecker.AddScriptEvent(storage, string.Format(StringTable.Get(476) + pageName + StringTable.Get(508), addr, z)))
                             return false;
 
                         pLen += z;
@@ -229,12 +229,12 @@ namespace ExchangeProtocol
                         + file.OutputPath.Replace(StringTable.Get(1512), StringTable.Get(1518))
                         + StringTable.Get(1526);
 
-                    if (!storageChecker.AddLine(storage, command))
+                    if (!storageChecker.AddScriptEvent(storage, command))
                         return false;
                 }
             }
 
-            return storageChecker.AddLine(storage, StringTable.Get(1580));
+            return storageChecker.AddScriptEvent(storage, StringTable.Get(1580));
         }
 
         private bool WritePages(ref List<IExchangeStorage> list, PageCache cache, string path, string pageName, uint eraseBlockSize, uint blockSize)
@@ -250,12 +250,12 @@ namespace ExchangeProtocol
             IExchangeStorage storage = new CoExchangeStorageClass();
             list.Add(storage);
 
-            if (!storageChecker.AddLine(storage, StringTable.Get(354)))
+            if (!storageChecker.AddScriptEvent(storage, StringTable.Get(354)))
                 return false;
 
             if (filecombis.Count > 0)
             {
-                if (!storageChecker.AddLine(storage, StringTable.Get(414) + pageName + StringTable.Get(450)))
+                if (!storageChecker.AddScriptEvent(storage, StringTable.Get(414) + pageName + StringTable.Get(450)))
                     return false;
 
                 foreach (ArchiveIndex.PackageEntry file in filecombis)
@@ -270,13 +270,13 @@ namespace ExchangeProtocol
                             segment.Offset
                         });
 
-                        if (!storageChecker.AddLine(storage, command))
+                        if (!storageChecker.AddScriptEvent(storage, command))
                             return false;
                     }
                 }
             }
 
-            if (!storageChecker.AddLine(storage, StringTable.Get(22176)))
+            if (!storageChecker.AddScriptEvent(storage, StringTable.Get(22176)))
                 return false;
 
             if (blocks.Ranges.Count > 0)
@@ -293,7 +293,7 @@ namespace ExchangeProtocol
                             uint addr = pair.Start + eLen;
                             uint z = pair.Length - eLen >= eraseBlockSize ? eraseBlockSize : pair.Length - eLen;
 
-                            if (!storageChecker.AddLine(storage, string.Format(StringTable.Get(2300) + pageName + StringTable.Get(508), addr, z)))
+                            if (!storageChecker.AddScriptEvent(storage, string.Format(StringTable.Get(2300) + pageName + StringTable.Get(508), addr, z)))
                                 return false;
 
                             eLen += z;
@@ -308,7 +308,7 @@ namespace ExchangeProtocol
                         uint addr = pair.Start + pLen;
                         uint z = pair.Length - pLen >= blockSize ? blockSize : pair.Length - pLen;
 
-                        if (!storageChecker.AddLine(storage, string.Format(StringTable.Get(2334) + pageName + StringTable.Get(508), addr, z)))
+                        if (!storageChecker.AddScriptEvent(storage, string.Format(StringTable.Get(2334) + pageName + StringTable.Get(508), addr, z)))
                             return false;
 
                         pLen += z;
@@ -316,7 +316,7 @@ namespace ExchangeProtocol
                 }
             }
 
-            return storageChecker.AddLine(storage, StringTable.Get(1580));
+            return storageChecker.AddScriptEvent(storage, StringTable.Get(1580));
         }
     }
 }

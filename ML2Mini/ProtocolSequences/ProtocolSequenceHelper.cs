@@ -551,7 +551,7 @@ namespace ProtocolSequences
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static bool TryWriteStorage(object e, object o, object @as)
         {
-            return ((StorageChecker)(e)).JnqVQ3ffVE(((CarExchangeStorageLib.IExchangeStorage)(o)), ((string)(@as)));
+            return ((StorageChecker)(e)).AddScriptEvent(((CarExchangeStorageLib.IExchangeStorage)(o)), ((string)(@as)));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -24,10 +24,6 @@ namespace ScriptEvents
 			return true;
 		}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool JnqVQ3ffVE(IExchangeStorage storage, string scriptEvent) { return AddScriptEvent(storage, scriptEvent); }
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool AddLine(IExchangeStorage storage, string scriptEvent) { return AddScriptEvent(storage, scriptEvent); }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool IsNullOrEmptyText(object text) { return string.IsNullOrEmpty((string)text); }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetScriptEventByName(object scriptable, object eventName, object scriptEvent) { ((IScriptableExchangeData)scriptable).SetScriptEventByName((string)eventName, (string)scriptEvent); }
