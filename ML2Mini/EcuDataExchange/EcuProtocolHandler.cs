@@ -68,12 +68,12 @@ internal class EcuProtocolHandler : ECUHelper
         secondAreaAddress = Convert.ToUInt32((string)layout.Attribute("part2Start"), 16);
         secondAreaSize = Convert.ToUInt32((string)layout.Attribute("part2Size"), 16);
         pageCache = new PageCache();
-        SetMessage(pageCache, StringTable.JgXpkBBDV0(64));
-        ConfigureRequest(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(78), true, true, StringTable.JgXpkBBDV0(92));
-        SendRequest(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(104), fullImageAddress, fullImageSize, 0u);
-        ConfigureRequest(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(116), StringTable.JgXpkBBDV0(144), true, true, StringTable.JgXpkBBDV0(170));
-        SendRequest(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(116), StringTable.JgXpkBBDV0(194), firstAreaAddress, firstAreaSize, 0u);
-        SendRequest(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(116), StringTable.JgXpkBBDV0(208), secondAreaAddress, secondAreaSize, 16384u);
+        AddPage(pageCache, StringTable.JgXpkBBDV0(64));
+        Configure(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(78), true, true, StringTable.JgXpkBBDV0(92));
+        ReserveAppend(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(104), fullImageAddress, fullImageSize, 0u);
+        Configure(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(116), StringTable.JgXpkBBDV0(144), true, true, StringTable.JgXpkBBDV0(170));
+        ReserveAppend(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(116), StringTable.JgXpkBBDV0(194), firstAreaAddress, firstAreaSize, 0u);
+        ReserveAppend(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(116), StringTable.JgXpkBBDV0(208), secondAreaAddress, secondAreaSize, 16384u);
         return true;
     }
 
@@ -83,7 +83,7 @@ internal class EcuProtocolHandler : ECUHelper
         {
             return false;
         }
-        SetFlags(pageCache, true, true);
+        SetFlagsForAll(pageCache, true, true);
         bool hasDetails = false;
         uint[] selection = null;
         string[] names = ((PageCache)pageCache).ListNames(ref hasDetails, ref selection);
@@ -93,12 +93,12 @@ internal class EcuProtocolHandler : ECUHelper
             columnWidths = new uint[2] { 70u, 30u };
         }
         CoScriptUtilities utilities = new CoScriptUtilitiesClass();
-        string selected = (string)ShowSelectionList(utilities, StringTable.JgXpkBBDV0(222), StringTable.JgXpkBBDV0(268), columnWidths, names, selection, true, StringTable.JgXpkBBDV0(348));
+        string selected = (string)ShowCheckList(utilities, StringTable.JgXpkBBDV0(222), StringTable.JgXpkBBDV0(268), columnWidths, names, selection, true, StringTable.JgXpkBBDV0(348));
         if (IsEmptyString(selected))
         {
             return true;
         }
-        AddLines(pageCache, SplitString(selected, new char[] { '|' }));
+        RetainKeys(pageCache, SplitString(selected, new char[] { '|' }));
         return AppendReadRequests(ref ioFiles, (PageCache)pageCache, (string)fileToSave, StringTable.JgXpkBBDV0(64), 4096u);
     }
 
@@ -107,19 +107,19 @@ internal class EcuProtocolHandler : ECUHelper
         RangeMerger ranges = null;
         List<ArchiveIndex.PackageEntry> entries = null;
         cache.GetPageDetails(pageName, fileName, out ranges, out entries);
-        if (GetReadBlockCount(ranges.Ranges) <= 0 && GetWriteBlockCount(entries) <= 0)
+        if (GetRangeCount(ranges.Ranges) <= 0 && GetEntryCount(entries) <= 0)
         {
             return true;
         }
         IExchangeStorage storage = new CoExchangeStorageClass();
         ioFiles.Add(storage);
-        if (!ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(354)))
+        if (!AddScriptEvent(storageChecker, storage, StringTable.JgXpkBBDV0(354)))
         {
             return false;
         }
-        if (GetReadBlockCount(ranges.Ranges) > 0)
+        if (GetRangeCount(ranges.Ranges) > 0)
         {
-            if (!ValidateStorage(storageChecker, storage, ConcatPath(StringTable.JgXpkBBDV0(414), pageName, StringTable.JgXpkBBDV0(450))))
+            if (!AddScriptEvent(storageChecker, storage, ConcatThreeStrings(StringTable.JgXpkBBDV0(414), pageName, StringTable.JgXpkBBDV0(450))))
             {
                 return false;
             }
@@ -130,7 +130,7 @@ internal class EcuProtocolHandler : ECUHelper
                 {
                     uint address = segment.Start + offset;
                     uint length = (segment.Length - offset >= blockSize) ? blockSize : (segment.Length - offset);
-                    if (!ValidateStorage(storageChecker, storage, FormatString(ConcatPath(StringTable.JgXpkBBDV0(476), pageName, StringTable.JgXpkBBDV0(508)), address, length)))
+                    if (!AddScriptEvent(storageChecker, storage, FormatString(ConcatThreeStrings(StringTable.JgXpkBBDV0(476), pageName, StringTable.JgXpkBBDV0(508)), address, length)))
                     {
                         return false;
                     }
@@ -138,7 +138,7 @@ internal class EcuProtocolHandler : ECUHelper
                 }
             }
         }
-        if (GetWriteBlockCount(entries) > 0)
+        if (GetEntryCount(entries) > 0)
         {
             foreach (ArchiveIndex.PackageEntry entry in entries)
             {
@@ -149,13 +149,13 @@ internal class EcuProtocolHandler : ECUHelper
                     segmentList = (string)ConcatStrings(segmentList, FormatWithArgs(StringTable.JgXpkBBDV0(976), new object[] { index, segment.Offset, segment.Length, segment.Checksum }));
                     index++;
                 }
-                if (!ValidateStorage(storageChecker, storage, JoinStrings(segmentList, FormatWithArgs(ConcatPath(StringTable.JgXpkBBDV0(414), pageName, StringTable.JgXpkBBDV0(1182)), new object[0]), ReplaceText(entry.OutputPath, StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)), StringTable.JgXpkBBDV0(1526))))
+                if (!AddScriptEvent(storageChecker, storage, JoinStrings(segmentList, FormatWithArgs(ConcatThreeStrings(StringTable.JgXpkBBDV0(414), pageName, StringTable.JgXpkBBDV0(1182)), new object[0]), ReplaceText(entry.OutputPath, StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)), StringTable.JgXpkBBDV0(1526))))
                 {
                     return false;
                 }
             }
         }
-        return ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(1580));
+        return AddScriptEvent(storageChecker, storage, StringTable.JgXpkBBDV0(1580));
     }
 
     public override bool GenerateWriteSequence(ref List<IExchangeStorage> ioFiles, byte[] currentContents, object fileToProgram)
@@ -165,14 +165,14 @@ internal class EcuProtocolHandler : ECUHelper
             return false;
         }
         long fileLength = GetFileLength(new FileInfo((string)fileToProgram));
-        SetFlags(pageCache, false, false);
+        SetFlagsForAll(pageCache, false, false);
         if (fileLength == fullImageSize)
         {
-            SetDataMode(pageCache, StringTable.JgXpkBBDV0(64), true, true);
+            SetFlags(pageCache, StringTable.JgXpkBBDV0(64), true, true);
         }
         else if (fileLength == firstAreaSize + secondAreaSize)
         {
-            SetDataMode(pageCache, StringTable.JgXpkBBDV0(116), true, true);
+            SetFlags(pageCache, StringTable.JgXpkBBDV0(116), true, true);
         }
         else
         {
@@ -188,12 +188,12 @@ internal class EcuProtocolHandler : ECUHelper
             columnWidths = new uint[2] { 70u, 30u };
         }
         CoScriptUtilities utilities = new CoScriptUtilitiesClass();
-        string selected = (string)ShowSelectionList(utilities, StringTable.JgXpkBBDV0(1832), StringTable.JgXpkBBDV0(1878), columnWidths, names, selection, true, StringTable.JgXpkBBDV0(348));
+        string selected = (string)ShowCheckList(utilities, StringTable.JgXpkBBDV0(1832), StringTable.JgXpkBBDV0(1878), columnWidths, names, selection, true, StringTable.JgXpkBBDV0(348));
         if (IsEmptyString(selected))
         {
             return true;
         }
-        AddLines(pageCache, SplitString(selected, new char[] { '|' }));
+        RetainKeys(pageCache, SplitString(selected, new char[] { '|' }));
         return AppendWriteRequests(ref ioFiles, (PageCache)pageCache, (string)fileToProgram, StringTable.JgXpkBBDV0(64), 32768u, 4096u);
     }
 
@@ -202,19 +202,19 @@ internal class EcuProtocolHandler : ECUHelper
         RangeMerger ranges = null;
         List<ArchiveIndex.PackageEntry> entries = null;
         cache.GetPageDetails(pageName, fileName, out ranges, out entries);
-        if (GetReadBlockCount(ranges.Ranges) <= 0 && GetWriteBlockCount(entries) <= 0)
+        if (GetRangeCount(ranges.Ranges) <= 0 && GetEntryCount(entries) <= 0)
         {
             return true;
         }
         IExchangeStorage storage = new CoExchangeStorageClass();
         ioFiles.Add(storage);
-        if (!ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(354)))
+        if (!AddScriptEvent(storageChecker, storage, StringTable.JgXpkBBDV0(354)))
         {
             return false;
         }
-        if (GetWriteBlockCount(entries) > 0)
+        if (GetEntryCount(entries) > 0)
         {
-            if (!ValidateStorage(storageChecker, storage, ConcatPath(StringTable.JgXpkBBDV0(414), pageName, StringTable.JgXpkBBDV0(450))))
+            if (!AddScriptEvent(storageChecker, storage, ConcatThreeStrings(StringTable.JgXpkBBDV0(414), pageName, StringTable.JgXpkBBDV0(450))))
             {
                 return false;
             }
@@ -222,14 +222,14 @@ internal class EcuProtocolHandler : ECUHelper
             {
                 foreach (ArchiveIndex.Segment segment in entry.Segments.Values)
                 {
-                    if (!ValidateStorage(storageChecker, storage, FormatWithArgs(ConcatPath(StringTable.JgXpkBBDV0(414), pageName, StringTable.JgXpkBBDV0(1960)), new object[] { ReplaceText(entry.SourcePath, StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)), segment.Checksum, segment.Length, segment.Offset })))
+                    if (!AddScriptEvent(storageChecker, storage, FormatWithArgs(ConcatThreeStrings(StringTable.JgXpkBBDV0(414), pageName, StringTable.JgXpkBBDV0(1960)), new object[] { ReplaceText(entry.SourcePath, StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)), segment.Checksum, segment.Length, segment.Offset })))
                     {
                         return false;
                     }
                 }
             }
         }
-        if (GetReadBlockCount(ranges.Ranges) > 0)
+        if (GetRangeCount(ranges.Ranges) > 0)
         {
             foreach (RangeMerger.RangeSegment segment in ranges.Ranges)
             {
@@ -247,7 +247,7 @@ internal class EcuProtocolHandler : ECUHelper
                     {
                         uint address = segment.Start + prepareOffset;
                         uint length = (segment.Length - prepareOffset >= prepareBlockSize) ? prepareBlockSize : (segment.Length - prepareOffset);
-                        if (!ValidateStorage(storageChecker, storage, FormatString(ConcatPath(StringTable.JgXpkBBDV0(2300), pageName, StringTable.JgXpkBBDV0(508)), address, length)))
+                        if (!AddScriptEvent(storageChecker, storage, FormatString(ConcatThreeStrings(StringTable.JgXpkBBDV0(2300), pageName, StringTable.JgXpkBBDV0(508)), address, length)))
                         {
                             return false;
                         }
@@ -259,7 +259,7 @@ internal class EcuProtocolHandler : ECUHelper
                 {
                     uint address = segment.Start + dataOffset;
                     uint length = (segment.Length - dataOffset >= dataBlockSize) ? dataBlockSize : (segment.Length - dataOffset);
-                    if (!ValidateStorage(storageChecker, storage, FormatString(ConcatPath(StringTable.JgXpkBBDV0(2334), pageName, StringTable.JgXpkBBDV0(508)), address, length)))
+                    if (!AddScriptEvent(storageChecker, storage, FormatString(ConcatThreeStrings(StringTable.JgXpkBBDV0(2334), pageName, StringTable.JgXpkBBDV0(508)), address, length)))
                     {
                         return false;
                     }
@@ -267,28 +267,28 @@ internal class EcuProtocolHandler : ECUHelper
                 }
             }
         }
-        return ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(1580));
+        return AddScriptEvent(storageChecker, storage, StringTable.JgXpkBBDV0(1580));
     }
 
     private bool AppendFixedAreaRequests(IExchangeStorage storage)
     {
-        if (!ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(22698)))
+        if (!AddScriptEvent(storageChecker, storage, StringTable.JgXpkBBDV0(22698)))
         {
             return false;
         }
-        if (!ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(2644)))
+        if (!AddScriptEvent(storageChecker, storage, StringTable.JgXpkBBDV0(2644)))
         {
             return false;
         }
-        if (!ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(2782)))
+        if (!AddScriptEvent(storageChecker, storage, StringTable.JgXpkBBDV0(2782)))
         {
             return false;
         }
-        if (!ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(22836)))
+        if (!AddScriptEvent(storageChecker, storage, StringTable.JgXpkBBDV0(22836)))
         {
             return false;
         }
-        return ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(22974));
+        return AddScriptEvent(storageChecker, storage, StringTable.JgXpkBBDV0(22974));
     }
 
     internal static object GetProtocolResource()
@@ -296,27 +296,27 @@ internal class EcuProtocolHandler : ECUHelper
         return global::ML2Mini.Properties.Resources.fsHqwQ80b();
     }
 
-    internal static void SetMessage(object cache, object name)
+    internal static void AddPage(object cache, object name)
     {
         ((PageCache)cache).AddPage((string)name);
     }
 
-    internal static void ConfigureRequest(object cache, object group, object page, object title, bool first, bool second, object description)
+    internal static void Configure(object cache, object group, object page, object title, bool first, bool second, object description)
     {
         ((PageCache)cache).Configure((string)group, (string)page, (string)title, first, second, (string)description);
     }
 
-    internal static void SendRequest(object cache, object group, object page, object title, uint address, uint length, uint reserve)
+    internal static void ReserveAppend(object cache, object group, object page, object title, uint address, uint length, uint reserve)
     {
         ((PageCache)cache).ReserveAppend((string)group, (string)page, (string)title, address, length, reserve);
     }
 
-    internal static void SetFlags(object cache, bool first, bool second)
+    internal static void SetFlagsForAll(object cache, bool first, bool second)
     {
         ((PageCache)cache).SetFlagsForAll(first, second);
     }
 
-    internal static object ShowSelectionList(object utilities, object title, object prompt, object columnWidths, object items, object selection, bool multiSelect, object separator)
+    internal static object ShowCheckList(object utilities, object title, object prompt, object columnWidths, object items, object selection, bool multiSelect, object separator)
     {
         return ((IScriptUtilities)utilities).ShowCheckList((string)title, (string)prompt, columnWidths, items, selection, multiSelect, (string)separator);
     }
@@ -331,27 +331,27 @@ internal class EcuProtocolHandler : ECUHelper
         return ((string)text).Split((char[])separators);
     }
 
-    internal static void AddLines(object cache, object keys)
+    internal static void RetainKeys(object cache, object keys)
     {
         ((PageCache)cache).RetainKeys((string[])keys);
     }
 
-    internal static int GetReadBlockCount(object segments)
+    internal static int GetRangeCount(object segments)
     {
         return ((List<RangeMerger.RangeSegment>)segments).Count;
     }
 
-    internal static int GetWriteBlockCount(object entries)
+    internal static int GetEntryCount(object entries)
     {
         return ((List<ArchiveIndex.PackageEntry>)entries).Count;
     }
 
-    internal static bool ValidateStorage(object checker, object storage, object command)
+    internal static bool AddScriptEvent(object checker, object storage, object command)
     {
         return ((StorageChecker)checker).AddScriptEvent((IExchangeStorage)storage, (string)command);
     }
 
-    internal static object ConcatPath(object first, object second, object third)
+    internal static object ConcatThreeStrings(object first, object second, object third)
     {
         return string.Concat((string)first, (string)second, (string)third);
     }
@@ -386,7 +386,7 @@ internal class EcuProtocolHandler : ECUHelper
         return ((FileInfo)file).Length;
     }
 
-    internal static void SetDataMode(object cache, object name, bool first, bool second)
+    internal static void SetFlags(object cache, object name, bool first, bool second)
     {
         ((PageCache)cache).SetFlags((string)name, first, second);
     }

@@ -74,13 +74,13 @@ namespace EcuScriptBridge
             reservedValue6 = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("bootSize"))), 16);
 
             pageCache = new PageCache();
-            NotifyStorageMessage(pageCache, StringTable.JgXpkBBDV0(64));
-            WriteDataRecord(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(78), true, true, StringTable.JgXpkBBDV0(92));
-            WriteDataRange(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(104), reservedValue1, reservedValue2, 0u);
-            WriteDataRecord(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(144), true, true, StringTable.JgXpkBBDV0(170));
-            WriteDataRange(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), reservedValue3, reservedValue4, 0u);
-            WriteDataRecord(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(7504), "Загрузчик", true, true, ".boot.bin");
-            WriteDataRange(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(7504), StringTable.JgXpkBBDV0(8276), reservedValue5, reservedValue6, 0u);
+            AddPage(pageCache, StringTable.JgXpkBBDV0(64));
+            Configure(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(78), true, true, StringTable.JgXpkBBDV0(92));
+            ReserveAppend(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(104), reservedValue1, reservedValue2, 0u);
+            Configure(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(144), true, true, StringTable.JgXpkBBDV0(170));
+            ReserveAppend(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), reservedValue3, reservedValue4, 0u);
+            Configure(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(7504), "Загрузчик", true, true, ".boot.bin");
+            ReserveAppend(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(7504), StringTable.JgXpkBBDV0(8276), reservedValue5, reservedValue6, 0u);
             return true;
         }
 
@@ -90,9 +90,9 @@ namespace EcuScriptBridge
             if (storages == null)
                 return false;
 
-            SetStorageValue(pageCache, StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), 0u);
-            SetStorageFlag(pageCache, StringTable.JgXpkBBDV0(7504), StringTable.JgXpkBBDV0(8276), true);
-            SetStorageOptions(pageCache, true, true);
+            SetOffset(pageCache, StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), 0u);
+            SetLocked(pageCache, StringTable.JgXpkBBDV0(7504), StringTable.JgXpkBBDV0(8276), true);
+            SetFlagsForAll(pageCache, true, true);
 
             bool hasDetails = false;
             uint[] itemValues = null;
@@ -105,11 +105,11 @@ namespace EcuScriptBridge
                 columnWidths = new uint[] { 100u };
 
             ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
-            string selection = (string)ShowScriptChecklist(utilities, StringTable.JgXpkBBDV0(222), StringTable.JgXpkBBDV0(268), columnWidths, items, itemValues, true, StringTable.JgXpkBBDV0(348));
+            string selection = (string)ShowCheckList(utilities, StringTable.JgXpkBBDV0(222), StringTable.JgXpkBBDV0(268), columnWidths, items, itemValues, true, StringTable.JgXpkBBDV0(348));
             if (IsNullOrEmptyString(selection))
                 return true;
 
-            AddStorageKeys(pageCache, SplitString(selection, new char[] { '|' }));
+            RetainKeys(pageCache, SplitString(selection, new char[] { '|' }));
             return AppendReadStorage(ref storages, (PageCache)pageCache, (string)target, StringTable.JgXpkBBDV0(64), 512u);
         }
 
@@ -120,17 +120,17 @@ namespace EcuScriptBridge
                 return false;
 
             long fileLength = GetFileLength(new FileInfo((string)target));
-            SetStorageOptions(pageCache, false, false);
+            SetFlagsForAll(pageCache, false, false);
             if (fileLength == reservedValue2)
             {
-                SetStorageMode(pageCache, StringTable.JgXpkBBDV0(64), true, true);
-                SetStorageMode(pageCache, StringTable.JgXpkBBDV0(8328), true, false);
-                SetStorageValue(pageCache, StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), reservedValue3 - reservedValue1);
+                SetFlags(pageCache, StringTable.JgXpkBBDV0(64), true, true);
+                SetFlags(pageCache, StringTable.JgXpkBBDV0(8328), true, false);
+                SetOffset(pageCache, StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), reservedValue3 - reservedValue1);
             }
             else if (fileLength == reservedValue4)
             {
-                SetStorageMode(pageCache, StringTable.JgXpkBBDV0(8328), true, true);
-                SetStorageValue(pageCache, StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), 0u);
+                SetFlags(pageCache, StringTable.JgXpkBBDV0(8328), true, true);
+                SetOffset(pageCache, StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), 0u);
             }
             else
             {
@@ -149,11 +149,11 @@ namespace EcuScriptBridge
                 columnWidths = new uint[] { 100u };
 
             ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
-            string selection = (string)ShowScriptChecklist(utilities, StringTable.JgXpkBBDV0(1832), StringTable.JgXpkBBDV0(1878), columnWidths, items, itemValues, true, StringTable.JgXpkBBDV0(348));
+            string selection = (string)ShowCheckList(utilities, StringTable.JgXpkBBDV0(1832), StringTable.JgXpkBBDV0(1878), columnWidths, items, itemValues, true, StringTable.JgXpkBBDV0(348));
             if (IsNullOrEmptyString(selection))
                 return true;
 
-            AddStorageKeys(pageCache, SplitString(selection, new char[] { '|' }));
+            RetainKeys(pageCache, SplitString(selection, new char[] { '|' }));
             return AppendWriteStorage(ref storages, (PageCache)pageCache, (string)target, StringTable.JgXpkBBDV0(64), 512u);
         }
 
@@ -164,18 +164,18 @@ namespace EcuScriptBridge
             List<ArchiveIndex.PackageEntry> packages;
             cache.GetPageDetails(sequenceName, target, out addressRanges, out packages);
 
-            if (GetSegmentCount(addressRanges.Ranges) <= 0 && GetRecordCount(packages) <= 0)
+            if (GetRangeCount(addressRanges.Ranges) <= 0 && GetEntryCount(packages) <= 0)
                 return true;
 
             IExchangeStorage storage = new CoExchangeStorageClass();
             storages.Add(storage);
-            SetStorageEvent(storage, StringTable.JgXpkBBDV0(8386), StringTable.JgXpkBBDV0(8422));
-            if (!CheckStorageItem(storageChecker, storage, StringTable.JgXpkBBDV0(8580)))
+            SetScriptEventByName(storage, StringTable.JgXpkBBDV0(8386), StringTable.JgXpkBBDV0(8422));
+            if (!AddScriptEvent(storageChecker, storage, StringTable.JgXpkBBDV0(8580)))
                 return false;
 
-            if (GetSegmentCount(addressRanges.Ranges) > 0)
+            if (GetRangeCount(addressRanges.Ranges) > 0)
             {
-                if (!CheckStorageItem(storageChecker, storage, ConcatThreeStrings(StringTable.JgXpkBBDV0(414), sequenceName, StringTable.JgXpkBBDV0(450))))
+                if (!AddScriptEvent(storageChecker, storage, ConcatThreeStrings(StringTable.JgXpkBBDV0(414), sequenceName, StringTable.JgXpkBBDV0(450))))
                     return false;
 
                 foreach (RangeMerger.RangeSegment range in addressRanges.Ranges)
@@ -192,7 +192,7 @@ namespace EcuScriptBridge
                         (string)FormatWithArgs(StringTable.JgXpkBBDV0(8990), range.Start, range.Length - 1u),
                         StringTable.JgXpkBBDV0(9120)
                     };
-                    if (!CheckStorageItem(storageChecker, storage, ConcatStringArray(header)))
+                    if (!AddScriptEvent(storageChecker, storage, ConcatStringArray(header)))
                         return false;
 
                     uint offset = 0u;
@@ -200,7 +200,7 @@ namespace EcuScriptBridge
                     {
                         uint address = range.Start + offset;
                         uint length = range.Length - offset >= chunkSize ? chunkSize : range.Length - offset;
-                        if (!CheckStorageItem(storageChecker, storage, FormatWithArgs(ConcatThreeStrings(StringTable.JgXpkBBDV0(476), sequenceName, StringTable.JgXpkBBDV0(508)), address, length)))
+                        if (!AddScriptEvent(storageChecker, storage, FormatWithArgs(ConcatThreeStrings(StringTable.JgXpkBBDV0(476), sequenceName, StringTable.JgXpkBBDV0(508)), address, length)))
                             return false;
                         offset += length;
                     }
@@ -217,11 +217,11 @@ namespace EcuScriptBridge
                     index++;
                 }
 
-                if (!CheckStorageItem(storageChecker, storage, ConcatFourStrings(segmentList, FormatWithArray(ConcatThreeStrings(StringTable.JgXpkBBDV0(414), sequenceName, StringTable.JgXpkBBDV0(1182)), new object[0]), ReplaceText(package.OutputPath, StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)), StringTable.JgXpkBBDV0(1526))))
+                if (!AddScriptEvent(storageChecker, storage, ConcatFourStrings(segmentList, FormatWithArray(ConcatThreeStrings(StringTable.JgXpkBBDV0(414), sequenceName, StringTable.JgXpkBBDV0(1182)), new object[0]), ReplaceText(package.OutputPath, StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)), StringTable.JgXpkBBDV0(1526))))
                     return false;
             }
 
-            return CheckStorageItem(storageChecker, storage, StringTable.JgXpkBBDV0(1580));
+            return AddScriptEvent(storageChecker, storage, StringTable.JgXpkBBDV0(1580));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -231,18 +231,18 @@ namespace EcuScriptBridge
             List<ArchiveIndex.PackageEntry> packages;
             cache.GetPageDetails(sequenceName, target, out addressRanges, out packages);
 
-            if (GetSegmentCount(addressRanges.Ranges) <= 0 && GetRecordCount(packages) <= 0)
+            if (GetRangeCount(addressRanges.Ranges) <= 0 && GetEntryCount(packages) <= 0)
                 return true;
 
             IExchangeStorage storage = new CoExchangeStorageClass();
             storages.Add(storage);
-            SetStorageEvent(storage, StringTable.JgXpkBBDV0(8386), StringTable.JgXpkBBDV0(8422));
-            if (!CheckStorageItem(storageChecker, storage, StringTable.JgXpkBBDV0(9474)))
+            SetScriptEventByName(storage, StringTable.JgXpkBBDV0(8386), StringTable.JgXpkBBDV0(8422));
+            if (!AddScriptEvent(storageChecker, storage, StringTable.JgXpkBBDV0(9474)))
                 return false;
 
-            if (GetRecordCount(packages) > 0)
+            if (GetEntryCount(packages) > 0)
             {
-                if (!CheckStorageItem(storageChecker, storage, ConcatThreeStrings(StringTable.JgXpkBBDV0(414), sequenceName, StringTable.JgXpkBBDV0(450))))
+                if (!AddScriptEvent(storageChecker, storage, ConcatThreeStrings(StringTable.JgXpkBBDV0(414), sequenceName, StringTable.JgXpkBBDV0(450))))
                     return false;
 
                 foreach (ArchiveIndex.PackageEntry package in packages)
@@ -250,7 +250,7 @@ namespace EcuScriptBridge
                     foreach (ArchiveIndex.Segment segment in package.Segments.Values)
                     {
                         object[] arguments = new object[] { ReplaceText(package.SourcePath, StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)), segment.Checksum, segment.Length, segment.Offset };
-                        if (!CheckStorageItem(storageChecker, storage, FormatWithArray(ConcatThreeStrings(StringTable.JgXpkBBDV0(414), sequenceName, StringTable.JgXpkBBDV0(9638)), arguments)))
+                        if (!AddScriptEvent(storageChecker, storage, FormatWithArray(ConcatThreeStrings(StringTable.JgXpkBBDV0(414), sequenceName, StringTable.JgXpkBBDV0(9638)), arguments)))
                             return false;
                     }
                 }
@@ -258,7 +258,7 @@ namespace EcuScriptBridge
 
             foreach (RangeMerger.RangeSegment range in addressRanges.Ranges)
             {
-                if (!CheckStorageItem(storageChecker, storage, FormatWithArgs(ConcatThreeStrings(StringTable.JgXpkBBDV0(2300), sequenceName, StringTable.JgXpkBBDV0(508)), range.Start, range.Length)))
+                if (!AddScriptEvent(storageChecker, storage, FormatWithArgs(ConcatThreeStrings(StringTable.JgXpkBBDV0(2300), sequenceName, StringTable.JgXpkBBDV0(508)), range.Start, range.Length)))
                     return false;
 
                 uint offset = 0u;
@@ -266,13 +266,13 @@ namespace EcuScriptBridge
                 {
                     uint address = range.Start + offset;
                     uint length = range.Length - offset >= chunkSize ? chunkSize : range.Length - offset;
-                    if (!CheckStorageItem(storageChecker, storage, FormatWithArgs(ConcatThreeStrings(StringTable.JgXpkBBDV0(2334), sequenceName, StringTable.JgXpkBBDV0(508)), address, length)))
+                    if (!AddScriptEvent(storageChecker, storage, FormatWithArgs(ConcatThreeStrings(StringTable.JgXpkBBDV0(2334), sequenceName, StringTable.JgXpkBBDV0(508)), address, length)))
                         return false;
                     offset += length;
                 }
             }
 
-            return CheckStorageItem(storageChecker, storage, StringTable.JgXpkBBDV0(9812));
+            return AddScriptEvent(storageChecker, storage, StringTable.JgXpkBBDV0(9812));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -372,43 +372,43 @@ namespace EcuScriptBridge
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void NotifyStorageMessage(object cache, object name)
+        internal static void AddPage(object cache, object name)
         {
             ((PageCache)cache).AddPage((string)name);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void WriteDataRecord(object cache, object first, object second, object third, bool flag1, bool flag2, object fourth)
+        internal static void Configure(object cache, object first, object second, object third, bool flag1, bool flag2, object fourth)
         {
             ((PageCache)cache).Configure((string)first, (string)second, (string)third, flag1, flag2, (string)fourth);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void WriteDataRange(object cache, object first, object second, object third, uint value1, uint value2, uint value3)
+        internal static void ReserveAppend(object cache, object first, object second, object third, uint value1, uint value2, uint value3)
         {
             ((PageCache)cache).ReserveAppend((string)first, (string)second, (string)third, value1, value2, value3);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetStorageValue(object cache, object first, object second, uint value)
+        internal static void SetOffset(object cache, object first, object second, uint value)
         {
             ((PageCache)cache).SetOffset((string)first, (string)second, value);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetStorageFlag(object cache, object first, object second, bool value)
+        internal static void SetLocked(object cache, object first, object second, bool value)
         {
             ((PageCache)cache).SetLocked((string)first, (string)second, value);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetStorageOptions(object cache, bool first, bool second)
+        internal static void SetFlagsForAll(object cache, bool first, bool second)
         {
             ((PageCache)cache).SetFlagsForAll(first, second);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ShowScriptChecklist(object utilities, object title, object caption, object widths, object items, object values, bool flag, object heading)
+        internal static object ShowCheckList(object utilities, object title, object caption, object widths, object items, object values, bool flag, object heading)
         {
             return ((ScriptAPILib.IScriptUtilities)utilities).ShowCheckList((string)title, (string)caption, widths, items, values, flag, (string)heading);
         }
@@ -426,31 +426,31 @@ namespace EcuScriptBridge
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void AddStorageKeys(object cache, object keys)
+        internal static void RetainKeys(object cache, object keys)
         {
             ((PageCache)cache).RetainKeys((string[])keys);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static int GetSegmentCount(object ranges)
+        internal static int GetRangeCount(object ranges)
         {
             return ((List<RangeMerger.RangeSegment>)ranges).Count;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static int GetRecordCount(object packages)
+        internal static int GetEntryCount(object packages)
         {
             return ((List<ArchiveIndex.PackageEntry>)packages).Count;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetStorageEvent(object storage, object name, object handler)
+        internal static void SetScriptEventByName(object storage, object name, object handler)
         {
             ((IExchangeStorage)storage).SetScriptEventByName((string)name, (string)handler);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool CheckStorageItem(object checker, object storage, object item)
+        internal static bool AddScriptEvent(object checker, object storage, object item)
         {
             return ((StorageChecker)checker).AddScriptEvent((IExchangeStorage)storage, (string)item);
         }
@@ -498,7 +498,7 @@ namespace EcuScriptBridge
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetStorageMode(object cache, object name, bool first, bool second)
+        internal static void SetFlags(object cache, object name, bool first, bool second)
         {
             ((PageCache)cache).SetFlags((string)name, first, second);
         }

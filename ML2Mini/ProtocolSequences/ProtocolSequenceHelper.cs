@@ -104,14 +104,14 @@ namespace ProtocolSequences
             this.partialImageSize = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("partSize"))), 16);
             this.extensionSize = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("extSize"))), 16);
             this.pageCache = new PageCache();
-            ExecuteCommand(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64));
-            ExecuteWithOptions(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(78), true, true, ResourceStrings.StringTable.JgXpkBBDV0(92));
-            ExecuteWithRanges(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), this.progressStart, this.blockSize, 0u);
-            ExecuteWithRanges(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(104), this.progressStart + this.blockSize, this.fullImageSize - this.blockSize, this.blockSize);
-            ExecuteWithOptions(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(144), true, true, ResourceStrings.StringTable.JgXpkBBDV0(170));
-            ExecuteWithRanges(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), this.progressEnd, this.partialImageSize, 0u);
-            ExecuteWithOptions(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(7504), "Загрузчик", true, true, ".boot.bin");
-            ExecuteWithRanges(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), this.progressStart, this.blockSize, 0u);
+            AddPage(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64));
+            Configure(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(78), true, true, ResourceStrings.StringTable.JgXpkBBDV0(92));
+            ReserveAppend(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), this.progressStart, this.blockSize, 0u);
+            ReserveAppend(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(104), this.progressStart + this.blockSize, this.fullImageSize - this.blockSize, this.blockSize);
+            Configure(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(144), true, true, ResourceStrings.StringTable.JgXpkBBDV0(170));
+            ReserveAppend(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), this.progressEnd, this.partialImageSize, 0u);
+            Configure(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(7504), "Загрузчик", true, true, ".boot.bin");
+            ReserveAppend(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), this.progressStart, this.blockSize, 0u);
             return true;
         }
 
@@ -122,11 +122,11 @@ namespace ProtocolSequences
             {
                 return false;
             }
-            SetFlag(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
-            SetFlag(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
-            SetValue(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), ((UInt32)0));
-            SetOptions(this.pageCache, true, true);
-            SetMode(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), true, false);
+            SetLocked(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
+            SetLocked(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
+            SetOffset(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), ((UInt32)0));
+            SetFlagsForAll(this.pageCache, true, true);
+            SetFlags(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), true, false);
             bool hasDetails = false;
             UInt32[] pageIds = null;
             String[] pageNames = ((PageCache)this.pageCache).ListNames(ref hasDetails, ref pageIds);
@@ -139,8 +139,8 @@ namespace ProtocolSequences
                 columnWidths[1] = ((UInt32)30);
             }
             ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
-            String selection = (String)ShowCheckListDialog(utilities, ResourceStrings.StringTable.JgXpkBBDV0(222), ResourceStrings.StringTable.JgXpkBBDV0(268), columnWidths, pageNames, pageIds, true, ResourceStrings.StringTable.JgXpkBBDV0(348));
-            AddLines(this.pageCache, SplitString(selection, new char[]
+            String selection = (String)ShowCheckList(utilities, ResourceStrings.StringTable.JgXpkBBDV0(222), ResourceStrings.StringTable.JgXpkBBDV0(268), columnWidths, pageNames, pageIds, true, ResourceStrings.StringTable.JgXpkBBDV0(348));
+            RetainKeys(this.pageCache, SplitString(selection, new char[]
                 {
                     '|'
                 }));
@@ -157,19 +157,19 @@ namespace ProtocolSequences
             RangeMerger ranges = null;
             List<ArchiveIndex.PackageEntry> packages = null;
             cache.GetPageDetails(pageKey, filePath, out ranges, out packages);
-            if (0 >= GetBlockCount(ranges.Ranges) && 0 >= GetEntryCount(packages))
+            if (0 >= GetRangeCount(ranges.Ranges) && 0 >= GetEntryCount(packages))
             {
                 return true;
             }
             CarExchangeStorageLib.IExchangeStorage storage = new CarExchangeStorageLib.CoExchangeStorageClass();
             sequences.Add(storage);
-            if (!TryWriteStorage(this.storageChecker, storage, ResourceStrings.StringTable.JgXpkBBDV0(354)))
+            if (!AddScriptEvent(this.storageChecker, storage, ResourceStrings.StringTable.JgXpkBBDV0(354)))
             {
                 return false;
             }
-            if (0 < GetBlockCount(ranges.Ranges))
+            if (0 < GetRangeCount(ranges.Ranges))
             {
-                if (!TryWriteStorage(this.storageChecker, storage, ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(450))))
+                if (!AddScriptEvent(this.storageChecker, storage, ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(450))))
                 {
                     return false;
                 }
@@ -180,7 +180,7 @@ namespace ProtocolSequences
                     {
                         UInt32 address = segment.Start + offset;
                         UInt32 size = ((segment.Length - offset >= chunkSize) ? (chunkSize) : (segment.Length - offset));
-                        if (!TryWriteStorage(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(476), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(508)), address, size)))
+                        if (!AddScriptEvent(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(476), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(508)), address, size)))
                         {
                             return false;
                         }
@@ -199,13 +199,13 @@ namespace ProtocolSequences
                         segmentList = (String)ConcatPair(segmentList, FormatWithArray(ResourceStrings.StringTable.JgXpkBBDV0(7648), new object[] { index, segment.Offset, segment.Length, segment.Checksum }));
                         index++;
                     }
-                    if (!TryWriteStorage(this.storageChecker, storage, ConcatFour(segmentList, FormatWithArray(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(1182)), new object[0]), ReplaceText(package.OutputPath, ResourceStrings.StringTable.JgXpkBBDV0(1512), ResourceStrings.StringTable.JgXpkBBDV0(1518)), ResourceStrings.StringTable.JgXpkBBDV0(1526))))
+                    if (!AddScriptEvent(this.storageChecker, storage, ConcatFour(segmentList, FormatWithArray(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(1182)), new object[0]), ReplaceText(package.OutputPath, ResourceStrings.StringTable.JgXpkBBDV0(1512), ResourceStrings.StringTable.JgXpkBBDV0(1518)), ResourceStrings.StringTable.JgXpkBBDV0(1526))))
                     {
                         return false;
                     }
                 }
             }
-            if (!TryWriteStorage(this.storageChecker, storage, ResourceStrings.StringTable.JgXpkBBDV0(1580)))
+            if (!AddScriptEvent(this.storageChecker, storage, ResourceStrings.StringTable.JgXpkBBDV0(1580)))
             {
                 return false;
             }
@@ -227,15 +227,15 @@ namespace ProtocolSequences
                 case ML2Mini.ECUHelper.ECUType.M75:
                 case ML2Mini.ECUHelper.ECUType.Mikas12:
                 case ML2Mini.ECUHelper.ECUType.M86_Protect:
-                    SetFlag(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), false);
-                    SetFlag(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), false);
+                    SetLocked(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), false);
+                    SetLocked(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), false);
                     break;
                 case ML2Mini.ECUHelper.ECUType.M74_5_Repair:
                 case ML2Mini.ECUHelper.ECUType.M75_Repair:
                 case ML2Mini.ECUHelper.ECUType.Mikas12_Repair:
                 case ML2Mini.ECUHelper.ECUType.M86_Protect_Repair:
-                    SetFlag(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
-                    SetFlag(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
+                    SetLocked(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
+                    SetLocked(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
                     break;
                 default:
                     return false;
@@ -259,22 +259,22 @@ namespace ProtocolSequences
                     }
                     break;
             }
-            SetOptions(this.pageCache, false, false);
-            UInt32 cacheLength = ReadLength(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64));
+            SetFlagsForAll(this.pageCache, false, false);
+            UInt32 cacheLength = GetFreeLength(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64));
             if (fileLength == this.fullImageSize)
             {
-                SetMode(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), true, true);
-                SetMode(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), true, false);
-                SetValue(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), this.progressEnd - this.progressStart);
+                SetFlags(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), true, true);
+                SetFlags(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), true, false);
+                SetOffset(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), this.progressEnd - this.progressStart);
             }
             else if (fileLength == cacheLength)
             {
-                SetMode(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), true, true);
+                SetFlags(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), true, true);
             }
             else if (fileLength == this.partialImageSize)
             {
-                SetMode(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), true, true);
-                SetValue(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), ((UInt32)0));
+                SetFlags(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), true, true);
+                SetOffset(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), ((UInt32)0));
             }
             else
             {
@@ -293,8 +293,8 @@ namespace ProtocolSequences
                 columnWidths[1] = ((UInt32)30);
             }
             ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
-            String selection = (String)ShowCheckListDialog(utilities, ResourceStrings.StringTable.JgXpkBBDV0(1832), ResourceStrings.StringTable.JgXpkBBDV0(1878), columnWidths, pageNames, pageIds, true, ResourceStrings.StringTable.JgXpkBBDV0(348));
-            AddLines(this.pageCache, SplitString(selection, new char[]
+            String selection = (String)ShowCheckList(utilities, ResourceStrings.StringTable.JgXpkBBDV0(1832), ResourceStrings.StringTable.JgXpkBBDV0(1878), columnWidths, pageNames, pageIds, true, ResourceStrings.StringTable.JgXpkBBDV0(348));
+            RetainKeys(this.pageCache, SplitString(selection, new char[]
 				{
 					'|'
 				}));
@@ -311,19 +311,19 @@ namespace ProtocolSequences
             RangeMerger ranges = null;
             List<ArchiveIndex.PackageEntry> packages = null;
             cache.GetPageDetails(pageKey, filePath, out ranges, out packages);
-            if (0 >= GetBlockCount(ranges.Ranges) && 0 >= GetEntryCount(packages))
+            if (0 >= GetRangeCount(ranges.Ranges) && 0 >= GetEntryCount(packages))
             {
                 return true;
             }
             CarExchangeStorageLib.IExchangeStorage storage = new CarExchangeStorageLib.CoExchangeStorageClass();
             sequences.Add(storage);
-            if (!TryWriteStorage(this.storageChecker, storage, ResourceStrings.StringTable.JgXpkBBDV0(354)))
+            if (!AddScriptEvent(this.storageChecker, storage, ResourceStrings.StringTable.JgXpkBBDV0(354)))
             {
                 return false;
             }
 			if (0 < GetEntryCount(packages))
 			{
-				if (!TryWriteStorage(this.storageChecker, storage, ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(450))))
+				if (!AddScriptEvent(this.storageChecker, storage, ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(450))))
 				{
 					return false;
 				}
@@ -331,16 +331,16 @@ namespace ProtocolSequences
 				{
 					foreach (ArchiveIndex.Segment segment in package.Segments.Values)
 					{
-						if (!TryWriteStorage(this.storageChecker, storage, FormatWithArray(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(1960)), new object[] { ReplaceText(package.SourcePath, ResourceStrings.StringTable.JgXpkBBDV0(1512), ResourceStrings.StringTable.JgXpkBBDV0(1518)), segment.Checksum, segment.Length, segment.Offset })))
+						if (!AddScriptEvent(this.storageChecker, storage, FormatWithArray(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(1960)), new object[] { ReplaceText(package.SourcePath, ResourceStrings.StringTable.JgXpkBBDV0(1512), ResourceStrings.StringTable.JgXpkBBDV0(1518)), segment.Checksum, segment.Length, segment.Offset })))
 						{
 							return false;
 						}
 					}
 				}
 			}
-			if (0 < GetBlockCount(ranges.Ranges))
+			if (0 < GetRangeCount(ranges.Ranges))
 			{
-				if (!TryWriteStorage(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(2300), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(508)), 0xC00F00, 128)))
+				if (!AddScriptEvent(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(2300), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(508)), 0xC00F00, 128)))
 				{
 					return false;
 				}
@@ -353,7 +353,7 @@ namespace ProtocolSequences
 						{
 							UInt32 address = segment.Start + offset;
 							UInt32 size = ((segment.Length - offset >= firstPassChunkSize) ? (firstPassChunkSize) : (segment.Length - offset));
-							if (!TryWriteStorage(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(2300), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(508)), address, size)))
+							if (!AddScriptEvent(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(2300), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(508)), address, size)))
 							{
 								return false;
 							}
@@ -365,7 +365,7 @@ namespace ProtocolSequences
 					{
 						UInt32 address = segment.Start + position;
 						UInt32 size = ((segment.Length - position >= secondPassChunkSize) ? (secondPassChunkSize) : (segment.Length - position));
-						if (!TryWriteStorage(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(2334), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(508)), address, size)))
+						if (!AddScriptEvent(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(2334), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(508)), address, size)))
 						{
 							return false;
 						}
@@ -373,7 +373,7 @@ namespace ProtocolSequences
 					}
 				}
 			}
-			if (!TryWriteStorage(this.storageChecker, storage, ResourceStrings.StringTable.JgXpkBBDV0(1580)))
+			if (!AddScriptEvent(this.storageChecker, storage, ResourceStrings.StringTable.JgXpkBBDV0(1580)))
 			{
 				return false;
 			}
@@ -477,49 +477,49 @@ namespace ProtocolSequences
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void ExecuteCommand(object e, object o)
+        internal static void AddPage(object e, object o)
         {
             ((PageCache)(e)).AddPage(((string)(o)));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void ExecuteWithOptions(object e, object o, object @as, object bb, bool bc, bool bd, object be)
+        internal static void Configure(object e, object o, object @as, object bb, bool bc, bool bd, object be)
         {
             ((PageCache)(e)).Configure(((string)(o)), ((string)(@as)), ((string)(bb)), bc, bd, ((string)(be)));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void ExecuteWithRanges(object e, object o, object @as, object bb, uint bc, uint bd, uint be)
+        internal static void ReserveAppend(object e, object o, object @as, object bb, uint bc, uint bd, uint be)
         {
             ((PageCache)(e)).ReserveAppend(((string)(o)), ((string)(@as)), ((string)(bb)), bc, bd, be);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void SetFlag(object e, object o, object @as, bool bb)
+        internal static void SetLocked(object e, object o, object @as, bool bb)
         {
             ((PageCache)(e)).SetLocked(((string)(o)), ((string)(@as)), bb);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void SetValue(object e, object o, object @as, uint bb)
+        internal static void SetOffset(object e, object o, object @as, uint bb)
         {
             ((PageCache)(e)).SetOffset(((string)(o)), ((string)(@as)), bb);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void SetOptions(object e, bool o, bool @as)
+        internal static void SetFlagsForAll(object e, bool o, bool @as)
         {
             ((PageCache)(e)).SetFlagsForAll(o, @as);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void SetMode(object e, object o, bool @as, bool bb)
+        internal static void SetFlags(object e, object o, bool @as, bool bb)
         {
             ((PageCache)(e)).SetFlags(((string)(o)), @as, bb);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object ShowCheckListDialog(object e, object o, object @as, object bb, object bc, object bd, bool be, object bf)
+        internal static object ShowCheckList(object e, object o, object @as, object bb, object bc, object bd, bool be, object bf)
         {
             return ((ScriptAPILib.IScriptUtilities)(e)).ShowCheckList(((string)(o)), ((string)(@as)), bb, bc, bd, be, ((string)(bf)));
         }
@@ -531,13 +531,13 @@ namespace ProtocolSequences
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void AddLines(object e, object o)
+        internal static void RetainKeys(object e, object o)
         {
             ((PageCache)(e)).RetainKeys(((string[])(o)));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static int GetBlockCount(object e)
+        internal static int GetRangeCount(object e)
         {
             return ((System.Collections.Generic.List<RangeMerger.RangeSegment>)(e)).Count;
         }
@@ -549,7 +549,7 @@ namespace ProtocolSequences
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static bool TryWriteStorage(object e, object o, object @as)
+        internal static bool AddScriptEvent(object e, object o, object @as)
         {
             return ((StorageChecker)(e)).AddScriptEvent(((CarExchangeStorageLib.IExchangeStorage)(o)), ((string)(@as)));
         }
@@ -597,7 +597,7 @@ namespace ProtocolSequences
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static uint ReadLength(object e, object o)
+        internal static uint GetFreeLength(object e, object o)
         {
             return ((PageCache)(e)).GetFreeLength(((string)(o)));
         }
