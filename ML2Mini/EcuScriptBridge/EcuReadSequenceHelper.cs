@@ -24,12 +24,12 @@ namespace EcuScriptBridge
         private object storageChecker;
         private object scriptState;
         private object pageCache;
-        private uint reservedValue1;
-        private uint reservedValue2;
-        private uint reservedValue3;
-        private uint reservedValue4;
-        private uint reservedValue5;
-        private uint reservedValue6;
+        private uint fullImageStart;
+        private uint fullImageSize;
+        private uint partialImageStart;
+        private uint partialImageSize;
+        private uint bootStart;
+        private uint bootSize;
         private uint reservedValue7;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -66,21 +66,21 @@ namespace EcuScriptBridge
                 return true;
 
             object layout = GetLayout();
-            reservedValue1 = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("fullStart"))), 16);
-            reservedValue2 = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("fullSize"))), 16);
-            reservedValue3 = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("partStart"))), 16);
-            reservedValue4 = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("partSize"))), 16);
-            reservedValue5 = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("bootStart"))), 16);
-            reservedValue6 = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("bootSize"))), 16);
+            fullImageStart = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("fullStart"))), 16);
+            fullImageSize = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("fullSize"))), 16);
+            partialImageStart = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("partStart"))), 16);
+            partialImageSize = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("partSize"))), 16);
+            bootStart = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("bootStart"))), 16);
+            bootSize = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("bootSize"))), 16);
 
             pageCache = new PageCache();
             AddPage(pageCache, StringTable.JgXpkBBDV0(64));
             Configure(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(78), true, true, StringTable.JgXpkBBDV0(92));
-            ReserveAppend(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(104), reservedValue1, reservedValue2, 0u);
+            ReserveAppend(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(104), fullImageStart, fullImageSize, 0u);
             Configure(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(144), true, true, StringTable.JgXpkBBDV0(170));
-            ReserveAppend(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), reservedValue3, reservedValue4, 0u);
+            ReserveAppend(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), partialImageStart, partialImageSize, 0u);
             Configure(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(7504), "Загрузчик", true, true, ".boot.bin");
-            ReserveAppend(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(7504), StringTable.JgXpkBBDV0(8276), reservedValue5, reservedValue6, 0u);
+            ReserveAppend(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(7504), StringTable.JgXpkBBDV0(8276), bootStart, bootSize, 0u);
             return true;
         }
 
@@ -121,20 +121,20 @@ namespace EcuScriptBridge
 
             long fileLength = GetFileLength(new FileInfo((string)target));
             SetFlagsForAll(pageCache, false, false);
-            if (fileLength == reservedValue2)
+            if (fileLength == fullImageSize)
             {
                 SetFlags(pageCache, StringTable.JgXpkBBDV0(64), true, true);
                 SetFlags(pageCache, StringTable.JgXpkBBDV0(8328), true, false);
-                SetOffset(pageCache, StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), reservedValue3 - reservedValue1);
+                SetOffset(pageCache, StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), partialImageStart - fullImageStart);
             }
-            else if (fileLength == reservedValue4)
+            else if (fileLength == partialImageSize)
             {
                 SetFlags(pageCache, StringTable.JgXpkBBDV0(8328), true, true);
                 SetOffset(pageCache, StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), 0u);
             }
             else
             {
-                ShowMessage(FormatWithArgs(StringTable.JgXpkBBDV0(1664), reservedValue2, reservedValue4));
+                ShowMessage(FormatWithArgs(StringTable.JgXpkBBDV0(1664), fullImageSize, partialImageSize));
                 return false;
             }
 

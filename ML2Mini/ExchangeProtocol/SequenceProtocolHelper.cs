@@ -23,11 +23,11 @@ namespace ExchangeProtocol
         private PageCache pageCache;
         private uint imageSize;
         private uint baseAddress;
-        private uint regionStart;
-        private uint regionEnd;
-        private uint regionSize;
-        private uint writeAddress;
-        private uint alternateImageSize;
+        private uint bootStart;
+        private uint bootEnd;
+        private uint bootSize;
+        private uint partialImageStart;
+        private uint partialImageSize;
 
         public SequenceProtocolHelper(ECUType ecuType) : base(ecuType)
         {
@@ -48,19 +48,19 @@ namespace ExchangeProtocol
             XElement layout = GetLayout();
             baseAddress = Convert.ToUInt32((string)layout.Attribute("fullStart"), 16);
             imageSize = Convert.ToUInt32((string)layout.Attribute("fullSize"), 16);
-            writeAddress = Convert.ToUInt32((string)layout.Attribute("partStart"), 16);
-            alternateImageSize = Convert.ToUInt32((string)layout.Attribute("partSize"), 16);
-            regionStart = Convert.ToUInt32((string)layout.Attribute("bootStart"), 16);
-            regionSize = Convert.ToUInt32((string)layout.Attribute("bootSize"), 16);
+            partialImageStart = Convert.ToUInt32((string)layout.Attribute("partStart"), 16);
+            partialImageSize = Convert.ToUInt32((string)layout.Attribute("partSize"), 16);
+            bootStart = Convert.ToUInt32((string)layout.Attribute("bootStart"), 16);
+            bootSize = Convert.ToUInt32((string)layout.Attribute("bootSize"), 16);
 
             pageCache = new PageCache();
             pageCache.AddPage(StringTable.Get(64));
             pageCache.Configure(StringTable.Get(64), StringTable.Get(64), StringTable.Get(78), true, true, StringTable.Get(92));
             pageCache.ReserveAppend(StringTable.Get(64), StringTable.Get(64), StringTable.Get(104), baseAddress, imageSize, 0);
             pageCache.Configure(StringTable.Get(64), StringTable.Get(116), StringTable.Get(144), true, true, StringTable.Get(170));
-            pageCache.ReserveAppend(StringTable.Get(64), StringTable.Get(116), StringTable.Get(104), writeAddress, alternateImageSize, 0);
+            pageCache.ReserveAppend(StringTable.Get(64), StringTable.Get(116), StringTable.Get(104), partialImageStart, partialImageSize, 0);
             pageCache.Configure(StringTable.Get(64), StringTable.Get(7504), "Загрузчик", true, true, ".boot.bin");
-            pageCache.ReserveAppend(StringTable.Get(64), StringTable.Get(7504), StringTable.Get(8276), regionStart, regionSize, 0);
+            pageCache.ReserveAppend(StringTable.Get(64), StringTable.Get(7504), StringTable.Get(8276), bootStart, bootSize, 0);
             return true;
         }
 
@@ -117,16 +117,16 @@ namespace ExchangeProtocol
             {
                 pageCache.SetFlags(StringTable.Get(64), true, true);
                 pageCache.SetFlags(StringTable.Get(116), true, false);
-                pageCache.SetOffset(StringTable.Get(116), StringTable.Get(104), writeAddress - baseAddress);
+                pageCache.SetOffset(StringTable.Get(116), StringTable.Get(104), partialImageStart - baseAddress);
             }
-            else if (fileSize == alternateImageSize)
+            else if (fileSize == partialImageSize)
             {
                 pageCache.SetFlags(StringTable.Get(116), true, true);
                 pageCache.SetOffset(StringTable.Get(116), StringTable.Get(104), 0u);
             }
             else
             {
-                MessageBox.Show(string.Format(StringTable.Get(21952), imageSize, alternateImageSize, imageSize));
+                MessageBox.Show(string.Format(StringTable.Get(21952), imageSize, partialImageSize, imageSize));
                 return false;
             }
 

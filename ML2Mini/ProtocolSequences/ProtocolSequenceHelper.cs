@@ -20,13 +20,13 @@ namespace ProtocolSequences
         private object pageCache;
         private object extraState;
         private UInt32 fullImageSize;
-        private UInt32 progressStart;
-        private UInt32 blockSize;
+        private UInt32 fullImageStart;
+        private UInt32 bootSize;
         private UInt32 currentOffset;
         private UInt32 parameterA;
         private UInt32 parameterB;
         private UInt32 extensionSize;
-        private UInt32 progressEnd;
+        private UInt32 partialImageStart;
         private UInt32 partialImageSize;
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -97,21 +97,21 @@ namespace ProtocolSequences
                     layout = element;
                 }
             }
-            this.progressStart = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("fullStart"))), 16);
+            this.fullImageStart = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("fullStart"))), 16);
             this.fullImageSize = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("fullSize"))), 16);
-            this.blockSize = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("bootSize"))), 16);
-            this.progressEnd = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("partStart"))), 16);
+            this.bootSize = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("bootSize"))), 16);
+            this.partialImageStart = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("partStart"))), 16);
             this.partialImageSize = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("partSize"))), 16);
             this.extensionSize = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("extSize"))), 16);
             this.pageCache = new PageCache();
             AddPage(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64));
             Configure(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(78), true, true, ResourceStrings.StringTable.JgXpkBBDV0(92));
-            ReserveAppend(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), this.progressStart, this.blockSize, 0u);
-            ReserveAppend(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(104), this.progressStart + this.blockSize, this.fullImageSize - this.blockSize, this.blockSize);
+            ReserveAppend(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), this.fullImageStart, this.bootSize, 0u);
+            ReserveAppend(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(104), this.fullImageStart + this.bootSize, this.fullImageSize - this.bootSize, this.bootSize);
             Configure(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(144), true, true, ResourceStrings.StringTable.JgXpkBBDV0(170));
-            ReserveAppend(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), this.progressEnd, this.partialImageSize, 0u);
+            ReserveAppend(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), this.partialImageStart, this.partialImageSize, 0u);
             Configure(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(7504), "Загрузчик", true, true, ".boot.bin");
-            ReserveAppend(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), this.progressStart, this.blockSize, 0u);
+            ReserveAppend(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), this.fullImageStart, this.bootSize, 0u);
             return true;
         }
 
@@ -265,7 +265,7 @@ namespace ProtocolSequences
             {
                 SetFlags(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), true, true);
                 SetFlags(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), true, false);
-                SetOffset(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), this.progressEnd - this.progressStart);
+                SetOffset(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), this.partialImageStart - this.fullImageStart);
             }
             else if (fileLength == cacheLength)
             {
