@@ -19,7 +19,7 @@ namespace EcuFlashing2
     class EcuFlashHandler : ECUHelper
     {
         StorageChecker _storageChecker;
-        PageCache _api;
+        PageCache _pageCache;
         uint _fullStart;
         uint _fullLength;
         uint _firstPartStart;
@@ -52,7 +52,7 @@ namespace EcuFlashing2
             if (api == null)
                 return false;
 
-            if (_api == null)
+            if (_pageCache == null)
             {
                 XElement layout = GetLayout();
                 _fullStart = Convert.ToUInt32((string)layout.Attribute("fullStart"), 16);
@@ -61,13 +61,13 @@ namespace EcuFlashing2
                 _firstPartLength = Convert.ToUInt32((string)layout.Attribute("part1Size"), 16);
                 _secondPartStart = Convert.ToUInt32((string)layout.Attribute("part2Start"), 16);
                 _secondPartLength = Convert.ToUInt32((string)layout.Attribute("part2Size"), 16);
-                _api = new PageCache();
-                _api.AddPage(StringTable.JgXpkBBDV0(64));
-                _api.Configure(StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(78), true, true, StringTable.JgXpkBBDV0(92));
-                _api.ReserveAppend(StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(104), _fullStart, _fullLength, 0);
-                _api.Configure(StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(116), StringTable.JgXpkBBDV0(144), true, true, StringTable.JgXpkBBDV0(170));
-                _api.ReserveAppend(StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(116), StringTable.JgXpkBBDV0(194), _firstPartStart, _firstPartLength, 0);
-                _api.ReserveAppend(StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(116), StringTable.JgXpkBBDV0(208), _secondPartStart, _secondPartLength, 0x8000);
+                _pageCache = new PageCache();
+                _pageCache.AddPage(StringTable.JgXpkBBDV0(64));
+                _pageCache.Configure(StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(78), true, true, StringTable.JgXpkBBDV0(92));
+                _pageCache.ReserveAppend(StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(104), _fullStart, _fullLength, 0);
+                _pageCache.Configure(StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(116), StringTable.JgXpkBBDV0(144), true, true, StringTable.JgXpkBBDV0(170));
+                _pageCache.ReserveAppend(StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(116), StringTable.JgXpkBBDV0(194), _firstPartStart, _firstPartLength, 0);
+                _pageCache.ReserveAppend(StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(116), StringTable.JgXpkBBDV0(208), _secondPartStart, _secondPartLength, 0x8000);
             }
 
             return true;
@@ -79,23 +79,23 @@ namespace EcuFlashing2
             if (container == null)
                 return false;
 
-            _api.SetFlagsForAll(true, true);
+            _pageCache.SetFlagsForAll(true, true);
 
-            bool hasUtilities = false;
-            uint[] array2Param = null;
-            string[] names = _api.ListNames(ref hasUtilities, ref array2Param);
-            uint[] utilityParam = new uint[] { 0x46, 0x1E };
-            uint[] pollingParam = new uint[] { 0x64 };
-            uint[] checkParam = hasUtilities ? utilityParam : pollingParam;
+            bool hasDetails = false;
+            uint[] selection = null;
+            string[] names = _pageCache.ListNames(ref hasDetails, ref selection);
+            uint[] twoColumnWidths = new uint[] { 0x46, 0x1E };
+            uint[] oneColumnWidth = new uint[] { 0x64 };
+            uint[] columnWidths = hasDetails ? twoColumnWidths : oneColumnWidth;
 
             ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
             string result = (string)utilities.ShowCheckList(StringTable.JgXpkBBDV0(222), StringTable.JgXpkBBDV0(268),
-                            checkParam, names, array2Param, true, StringTable.JgXpkBBDV0(348));
+                            columnWidths, names, selection, true, StringTable.JgXpkBBDV0(348));
             if (string.IsNullOrEmpty(result))
                 return true;
 
-            _api.RetainKeys(result.Split('|'));
-            return BuildReadSequence(ref container, _api, (string)param, StringTable.JgXpkBBDV0(64), 4096);
+            _pageCache.RetainKeys(result.Split('|'));
+            return BuildReadSequence(ref container, _pageCache, (string)param, StringTable.JgXpkBBDV0(64), 4096);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -104,20 +104,20 @@ namespace EcuFlashing2
         {
             RangeMerger ranges = null;
             List<ArchiveIndex.PackageEntry> packages = null;
-            IExchangeStorage exData;
+            IExchangeStorage storage;
 
             cache.GetPageDetails(device, filename, out ranges, out packages);
             if (ranges.Ranges.Count <= 0 && packages.Count <= 0)
                 return true;
 
-            exData = new CoExchangeStorageClass();
-            exchangeData.Add(exData);
-            if (!_storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(354)))
+            storage = new CoExchangeStorageClass();
+            exchangeData.Add(storage);
+            if (!_storageChecker.AddScriptEvent(storage, StringTable.JgXpkBBDV0(354)))
                 return false;
 
             if (ranges.Ranges.Count > 0)
             {
-                if (!_storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(414) + device + StringTable.JgXpkBBDV0(450)))
+                if (!_storageChecker.AddScriptEvent(storage, StringTable.JgXpkBBDV0(414) + device + StringTable.JgXpkBBDV0(450)))
                     return false;
 
                 foreach (RangeMerger.RangeSegment range in ranges.Ranges)
@@ -127,7 +127,7 @@ namespace EcuFlashing2
                     {
                         uint address = range.Start + offset;
                         uint blockLen = range.Length - offset >= maxBlockLen ? maxBlockLen : range.Length - offset;
-                        if (!_storageChecker.AddScriptEvent(exData, string.Format(StringTable.JgXpkBBDV0(476) + device + StringTable.JgXpkBBDV0(508), address, blockLen)))
+                        if (!_storageChecker.AddScriptEvent(storage, string.Format(StringTable.JgXpkBBDV0(476) + device + StringTable.JgXpkBBDV0(508), address, blockLen)))
                             return false;
                         offset += blockLen;
                     }
@@ -146,7 +146,7 @@ namespace EcuFlashing2
                         index++;
                     }
 
-                    if (!_storageChecker.AddScriptEvent(exData, segmentList
+                    if (!_storageChecker.AddScriptEvent(storage, segmentList
                             + string.Format(StringTable.JgXpkBBDV0(414) + device + StringTable.JgXpkBBDV0(1182), new object[0])
                             + package.OutputPath.Replace(StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518))
                             + StringTable.JgXpkBBDV0(1526)))
@@ -154,7 +154,7 @@ namespace EcuFlashing2
                 }
             }
 
-            return _storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(1580));
+            return _storageChecker.AddScriptEvent(storage, StringTable.JgXpkBBDV0(1580));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -164,14 +164,14 @@ namespace EcuFlashing2
                 return false;
 
             long fileLength = new FileInfo((string)param).Length;
-            _api.SetFlagsForAll(false, false);
+            _pageCache.SetFlagsForAll(false, false);
             if (fileLength == _fullLength)
             {
-                _api.SetFlags(StringTable.JgXpkBBDV0(64), true, true);
+                _pageCache.SetFlags(StringTable.JgXpkBBDV0(64), true, true);
             }
             else if (fileLength == _firstPartLength + _secondPartLength)
             {
-                _api.SetFlags(StringTable.JgXpkBBDV0(116), true, true);
+                _pageCache.SetFlags(StringTable.JgXpkBBDV0(116), true, true);
             }
             else
             {
@@ -179,21 +179,21 @@ namespace EcuFlashing2
                 return false;
             }
 
-            bool hasUtilities = false;
-            uint[] array2Param = null;
-            string[] names = _api.ListNames(ref hasUtilities, ref array2Param);
-            uint[] utilityParam = new uint[] { 0x46, 0x1E };
-            uint[] pollingParam = new uint[] { 0x64 };
-            uint[] checkParam = hasUtilities ? utilityParam : pollingParam;
+            bool hasDetails = false;
+            uint[] selection = null;
+            string[] names = _pageCache.ListNames(ref hasDetails, ref selection);
+            uint[] twoColumnWidths = new uint[] { 0x46, 0x1E };
+            uint[] oneColumnWidth = new uint[] { 0x64 };
+            uint[] columnWidths = hasDetails ? twoColumnWidths : oneColumnWidth;
 
             ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
             string result = (string)utilities.ShowCheckList(StringTable.JgXpkBBDV0(1832), StringTable.JgXpkBBDV0(1878),
-                            checkParam, names, array2Param, true, StringTable.JgXpkBBDV0(348));
+                            columnWidths, names, selection, true, StringTable.JgXpkBBDV0(348));
             if (string.IsNullOrEmpty(result))
                 return true;
 
-            _api.RetainKeys(result.Split('|'));
-            return BuildWriteSequence(ref container, _api, (string)param, StringTable.JgXpkBBDV0(64), 0x8000, 4096);
+            _pageCache.RetainKeys(result.Split('|'));
+            return BuildWriteSequence(ref container, _pageCache, (string)param, StringTable.JgXpkBBDV0(64), 0x8000, 4096);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -202,27 +202,27 @@ namespace EcuFlashing2
         {
             RangeMerger ranges = null;
             List<ArchiveIndex.PackageEntry> packages = null;
-            IExchangeStorage exData;
+            IExchangeStorage storage;
 
             cache.GetPageDetails(device, filename, out ranges, out packages);
             if (ranges.Ranges.Count <= 0 && packages.Count <= 0)
                 return true;
 
-            exData = new CoExchangeStorageClass();
-            exchangeData.Add(exData);
-            if (!_storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(354)))
+            storage = new CoExchangeStorageClass();
+            exchangeData.Add(storage);
+            if (!_storageChecker.AddScriptEvent(storage, StringTable.JgXpkBBDV0(354)))
                 return false;
 
             if (packages.Count > 0)
             {
-                if (!_storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(414) + device + StringTable.JgXpkBBDV0(450)))
+                if (!_storageChecker.AddScriptEvent(storage, StringTable.JgXpkBBDV0(414) + device + StringTable.JgXpkBBDV0(450)))
                     return false;
 
                 foreach (ArchiveIndex.PackageEntry package in packages)
                 {
                     foreach (ArchiveIndex.Segment segment in package.Segments.Values)
                     {
-                        if (!_storageChecker.AddScriptEvent(exData, string.Format(StringTable.JgXpkBBDV0(414) + device + StringTable.JgXpkBBDV0(1960),
+                        if (!_storageChecker.AddScriptEvent(storage, string.Format(StringTable.JgXpkBBDV0(414) + device + StringTable.JgXpkBBDV0(1960),
                                 package.SourcePath.Replace(StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)),
                                 segment.Checksum, segment.Length, segment.Offset)))
                             return false;
@@ -230,7 +230,7 @@ namespace EcuFlashing2
                 }
             }
 
-            if (!_storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(2136)))
+            if (!_storageChecker.AddScriptEvent(storage, StringTable.JgXpkBBDV0(2136)))
                 return false;
 
             if (ranges.Ranges.Count > 0)
@@ -239,7 +239,7 @@ namespace EcuFlashing2
                 {
                     if (range.Start == 0xA0000000 && range.Length == 0x180000)
                     {
-                        if (!AppendProtectedRegionSteps(exData))
+                        if (!AppendProtectedRegionSteps(storage))
                             return false;
                     }
                     else if (primaryBlockLen > 0)
@@ -249,7 +249,7 @@ namespace EcuFlashing2
                         {
                             uint address = range.Start + offset;
                             uint blockLen = range.Length - offset >= primaryBlockLen ? primaryBlockLen : range.Length - offset;
-                            if (!_storageChecker.AddScriptEvent(exData, string.Format(StringTable.JgXpkBBDV0(2300) + device + StringTable.JgXpkBBDV0(508), address, blockLen)))
+                            if (!_storageChecker.AddScriptEvent(storage, string.Format(StringTable.JgXpkBBDV0(2300) + device + StringTable.JgXpkBBDV0(508), address, blockLen)))
                                 return false;
                             offset += blockLen;
                         }
@@ -260,27 +260,27 @@ namespace EcuFlashing2
                     {
                         uint address = range.Start + secondaryOffset;
                         uint blockLen = range.Length - secondaryOffset >= secondaryBlockLen ? secondaryBlockLen : range.Length - secondaryOffset;
-                        if (!_storageChecker.AddScriptEvent(exData, string.Format(StringTable.JgXpkBBDV0(2334) + device + StringTable.JgXpkBBDV0(508), address, blockLen)))
+                        if (!_storageChecker.AddScriptEvent(storage, string.Format(StringTable.JgXpkBBDV0(2334) + device + StringTable.JgXpkBBDV0(508), address, blockLen)))
                             return false;
                         secondaryOffset += blockLen;
                     }
                 }
             }
 
-            return _storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(1580));
+            return _storageChecker.AddScriptEvent(storage, StringTable.JgXpkBBDV0(1580));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool AppendProtectedRegionSteps(IExchangeStorage exData)
+        private bool AppendProtectedRegionSteps(IExchangeStorage storage)
         {
-            return _storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(2368))
-                && _storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(2506))
-                && _storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(2644))
-                && _storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(2782))
-                && _storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(2920))
-                && _storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(3058))
-                && _storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(3196))
-                && _storageChecker.AddScriptEvent(exData, StringTable.JgXpkBBDV0(3334));
+            return _storageChecker.AddScriptEvent(storage, StringTable.JgXpkBBDV0(2368))
+                && _storageChecker.AddScriptEvent(storage, StringTable.JgXpkBBDV0(2506))
+                && _storageChecker.AddScriptEvent(storage, StringTable.JgXpkBBDV0(2644))
+                && _storageChecker.AddScriptEvent(storage, StringTable.JgXpkBBDV0(2782))
+                && _storageChecker.AddScriptEvent(storage, StringTable.JgXpkBBDV0(2920))
+                && _storageChecker.AddScriptEvent(storage, StringTable.JgXpkBBDV0(3058))
+                && _storageChecker.AddScriptEvent(storage, StringTable.JgXpkBBDV0(3196))
+                && _storageChecker.AddScriptEvent(storage, StringTable.JgXpkBBDV0(3334));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -289,13 +289,13 @@ namespace EcuFlashing2
             if (container == null)
                 return false;
 
-            uint[] array2Param = null;
+            uint[] selection = null;
             string[] checkItems = new string[] { StringTable.JgXpkBBDV0(3472) };
-            uint[] pollingParam = new uint[] { 0x64 };
+            uint[] oneColumnWidth = new uint[] { 0x64 };
 
             ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
             utilities.ShowCheckList(StringTable.JgXpkBBDV0(3546), StringTable.JgXpkBBDV0(3576),
-                            pollingParam, checkItems, array2Param, true, StringTable.JgXpkBBDV0(348));
+                            oneColumnWidth, checkItems, selection, true, StringTable.JgXpkBBDV0(348));
             return true;
         }
     }
