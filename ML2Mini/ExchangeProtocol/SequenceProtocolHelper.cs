@@ -64,7 +64,7 @@ namespace ExchangeProtocol
             return true;
         }
 
-        public override bool GenerateReadSequence(ref List<IExchangeStorage> list, object iprot)
+        public override bool GenerateReadSequence(ref List<IExchangeStorage> list, object filePath)
         {
             const uint blockSize = 0x1000;
 
@@ -75,33 +75,33 @@ namespace ExchangeProtocol
             pageCache.SetFlagsForAll(true, true);
             pageCache.SetFlags(StringTable.Get(7504), true, false);
 
-            bool flag = false;
-            uint[] bytes = null;
-            string[] responses = pageCache.ListNames(ref flag, ref bytes);
+            bool hasDetails = false;
+            uint[] selection = null;
+            string[] names = pageCache.ListNames(ref hasDetails, ref selection);
 
-            uint[] data = new uint[1];
-            data[0] = 0x64;
+            uint[] columnWidths = new uint[1];
+            columnWidths[0] = 0x64;
 
-            if (flag)
+            if (hasDetails)
             {
-                data = new uint[2];
-                data[0] = 70;
-                data[1] = 30;
+                columnWidths = new uint[2];
+                columnWidths[0] = 70;
+                columnWidths[1] = 30;
             }
 
-            CoScriptUtilities sU = new CoScriptUtilitiesClass();
+            CoScriptUtilities utilities = new CoScriptUtilitiesClass();
 
-            string outputFile = (string)sU.ShowCheckList(StringTable.Get(222), StringTable.Get(268), data, responses, bytes, true, StringTable.Get(348));
+            string selected = (string)utilities.ShowCheckList(StringTable.Get(222), StringTable.Get(268), columnWidths, names, selection, true, StringTable.Get(348));
 
-            if (string.IsNullOrEmpty(outputFile))
+            if (string.IsNullOrEmpty(selected))
                 return true;
 
-            pageCache.RetainKeys(outputFile.Split(new char[] { '|' }));
+            pageCache.RetainKeys(selected.Split(new char[] { '|' }));
 
-            return ReadPages(ref list, pageCache, (string)iprot, StringTable.Get(64), blockSize);
+            return ReadPages(ref list, pageCache, (string)filePath, StringTable.Get(64), blockSize);
         }
 
-        public override bool GenerateWriteSequence(ref List<IExchangeStorage> list, byte[] vData, object iprot)
+        public override bool GenerateWriteSequence(ref List<IExchangeStorage> list, byte[] image, object filePath)
         {
             const uint eraseBlockSize = 0x8000;
             const uint blockSize = 0x1000;
@@ -109,7 +109,7 @@ namespace ExchangeProtocol
             if (list == null)
                 return false;
 
-            long fileSize = new FileInfo((string)iprot).Length;
+            long fileSize = new FileInfo((string)filePath).Length;
 
             pageCache.SetFlagsForAll(false, false);
 
@@ -130,30 +130,30 @@ namespace ExchangeProtocol
                 return false;
             }
 
-            bool isD102 = false;
-            uint[] bytes = null;
-            string[] responses = pageCache.ListNames(ref isD102, ref bytes);
+            bool hasDetails = false;
+            uint[] selection = null;
+            string[] names = pageCache.ListNames(ref hasDetails, ref selection);
 
-            uint[] data = new uint[1];
-            data[0] = 100;
+            uint[] columnWidths = new uint[1];
+            columnWidths[0] = 100;
 
-            if (isD102)
+            if (hasDetails)
             {
-                data = new uint[2];
-                data[0] = 70;
-                data[1] = 30;
+                columnWidths = new uint[2];
+                columnWidths[0] = 70;
+                columnWidths[1] = 30;
             }
 
-            CoScriptUtilities sU = new CoScriptUtilitiesClass();
+            CoScriptUtilities utilities = new CoScriptUtilitiesClass();
 
-            string outputFile = (string)sU.ShowCheckList(StringTable.Get(1832), StringTable.Get(1878), data, responses, bytes, true, StringTable.Get(348));
+            string selected = (string)utilities.ShowCheckList(StringTable.Get(1832), StringTable.Get(1878), columnWidths, names, selection, true, StringTable.Get(348));
 
-            if (string.IsNullOrEmpty(outputFile))
+            if (string.IsNullOrEmpty(selected))
                 return true;
 
-            pageCache.RetainKeys(outputFile.Split(new char[] { '|' }));
+            pageCache.RetainKeys(selected.Split(new char[] { '|' }));
 
-            return WritePages(ref list, pageCache, (string)iprot, StringTable.Get(64), eraseBlockSize, blockSize);
+            return WritePages(ref list, pageCache, (string)filePath, StringTable.Get(64), eraseBlockSize, blockSize);
         }
 
         public override string GetProtocolData()
@@ -176,11 +176,11 @@ namespace ExchangeProtocol
         private bool ReadPages(ref List<IExchangeStorage> list, PageCache cache, string path, string pageName, uint blockSize)
         {
             RangeMerger blocks = null;
-            List<ArchiveIndex.PackageEntry> filecombis = null;
+            List<ArchiveIndex.PackageEntry> packages = null;
 
-            cache.GetPageDetails(pageName, path, out blocks, out filecombis);
+            cache.GetPageDetails(pageName, path, out blocks, out packages);
 
-            if (blocks.Ranges.Count <= 0 && filecombis.Count <= 0)
+            if (blocks.Ranges.Count <= 0 && packages.Count <= 0)
                 return true;
 
             IExchangeStorage storage = new CoExchangeStorageClass();
@@ -194,26 +194,26 @@ namespace ExchangeProtocol
                 if (!storageChecker.AddScriptEvent(storage, StringTable.Get(414) + pageName + StringTable.Get(450)))
                     return false;
 
-                foreach (RangeMerger.RangeSegment pair in blocks.Ranges)
+                foreach (RangeMerger.RangeSegment range in blocks.Ranges)
                 {
-                    uint pLen = 0;
+                    uint offset = 0;
 
-                    while (pLen < pair.Length)
+                    while (offset < range.Length)
                     {
-                        uint addr = pair.Start + pLen;
-                        uint z = pair.Length - pLen >= blockSize ? blockSize : pair.Length - pLen;
+                        uint address = range.Start + offset;
+                        uint length = range.Length - offset >= blockSize ? blockSize : range.Length - offset;
 
-                        if (!storageChecker.AddScriptEvent(storage, string.Format(StringTable.Get(476) + pageName + StringTable.Get(508), addr, z)))
+                        if (!storageChecker.AddScriptEvent(storage, string.Format(StringTable.Get(476) + pageName + StringTable.Get(508), address, length)))
                             return false;
 
-                        pLen += z;
+                        offset += length;
                     }
                 }
             }
 
-            if (filecombis.Count > 0)
+            if (packages.Count > 0)
             {
-                foreach (ArchiveIndex.PackageEntry file in filecombis)
+                foreach (ArchiveIndex.PackageEntry file in packages)
                 {
                     string segments = StringTable.Get(598);
                     int index = 0;
@@ -240,11 +240,11 @@ namespace ExchangeProtocol
         private bool WritePages(ref List<IExchangeStorage> list, PageCache cache, string path, string pageName, uint eraseBlockSize, uint blockSize)
         {
             RangeMerger blocks = null;
-            List<ArchiveIndex.PackageEntry> filecombis = null;
+            List<ArchiveIndex.PackageEntry> packages = null;
 
-            cache.GetPageDetails(pageName, path, out blocks, out filecombis);
+            cache.GetPageDetails(pageName, path, out blocks, out packages);
 
-            if (blocks.Ranges.Count <= 0 && filecombis.Count <= 0)
+            if (blocks.Ranges.Count <= 0 && packages.Count <= 0)
                 return true;
 
             IExchangeStorage storage = new CoExchangeStorageClass();
@@ -253,12 +253,12 @@ namespace ExchangeProtocol
             if (!storageChecker.AddScriptEvent(storage, StringTable.Get(354)))
                 return false;
 
-            if (filecombis.Count > 0)
+            if (packages.Count > 0)
             {
                 if (!storageChecker.AddScriptEvent(storage, StringTable.Get(414) + pageName + StringTable.Get(450)))
                     return false;
 
-                foreach (ArchiveIndex.PackageEntry file in filecombis)
+                foreach (ArchiveIndex.PackageEntry file in packages)
                 {
                     foreach (ArchiveIndex.Segment segment in file.Segments.Values)
                     {
@@ -281,37 +281,37 @@ namespace ExchangeProtocol
 
             if (blocks.Ranges.Count > 0)
             {
-                foreach (RangeMerger.RangeSegment pair in blocks.Ranges)
+                foreach (RangeMerger.RangeSegment range in blocks.Ranges)
                 {
                     // erase pass
                     if (eraseBlockSize > 0)
                     {
-                        uint eLen = 0;
+                        uint eraseOffset = 0;
 
-                        while (eLen < pair.Length)
+                        while (eraseOffset < range.Length)
                         {
-                            uint addr = pair.Start + eLen;
-                            uint z = pair.Length - eLen >= eraseBlockSize ? eraseBlockSize : pair.Length - eLen;
+                            uint address = range.Start + eraseOffset;
+                            uint length = range.Length - eraseOffset >= eraseBlockSize ? eraseBlockSize : range.Length - eraseOffset;
 
-                            if (!storageChecker.AddScriptEvent(storage, string.Format(StringTable.Get(2300) + pageName + StringTable.Get(508), addr, z)))
+                            if (!storageChecker.AddScriptEvent(storage, string.Format(StringTable.Get(2300) + pageName + StringTable.Get(508), address, length)))
                                 return false;
 
-                            eLen += z;
+                            eraseOffset += length;
                         }
                     }
 
                     // write pass
-                    uint pLen = 0;
+                    uint offset = 0;
 
-                    while (pLen < pair.Length)
+                    while (offset < range.Length)
                     {
-                        uint addr = pair.Start + pLen;
-                        uint z = pair.Length - pLen >= blockSize ? blockSize : pair.Length - pLen;
+                        uint address = range.Start + offset;
+                        uint length = range.Length - offset >= blockSize ? blockSize : range.Length - offset;
 
-                        if (!storageChecker.AddScriptEvent(storage, string.Format(StringTable.Get(2334) + pageName + StringTable.Get(508), addr, z)))
+                        if (!storageChecker.AddScriptEvent(storage, string.Format(StringTable.Get(2334) + pageName + StringTable.Get(508), address, length)))
                             return false;
 
-                        pLen += z;
+                        offset += length;
                     }
                 }
             }
