@@ -11,11 +11,11 @@ namespace EcuProtocol
 {
 	class EcuWriteProtocol : ECUHelper
 	{
-		IsoTpPacketBuilder flashService;
+		IsoTpPacketBuilder packetBuilder;
 
 		public EcuWriteProtocol(ECUHelper.ECUType ecuType) : base(ecuType)
 		{
-			flashService = new IsoTpPacketBuilder(ISOTPPacket_PacketType.ISOTPPacket_PacketType_Request, ISOTPPacket_TargetAddressType.ISOTPPacket_TargetAddressType_Physical);
+			packetBuilder = new IsoTpPacketBuilder(ISOTPPacket_PacketType.ISOTPPacket_PacketType_Request, ISOTPPacket_TargetAddressType.ISOTPPacket_TargetAddressType_Physical);
 		}
 
 		public override ECUHelper.ECUFunctions[] ecuFunctions
@@ -95,7 +95,7 @@ namespace EcuProtocol
 				{
 					return false;
 				}
-				if (!ExchangeStorageAddBytes(part, 0x000000, 0x007FFF, message, 0x000000, 0xFE))
+				if (!TransferBlock(part, 0x000000, 0x007FFF, message, 0x000000, 0xFE))
 				{
 					return false;
 				}
@@ -103,7 +103,7 @@ namespace EcuProtocol
 				{
 					return false;
 				}
-				if (!ExchangeStorageAddBytes(part, 0x018000, 0x09FFFF, message, 0x018000, 0xFE))
+				if (!TransferBlock(part, 0x018000, 0x09FFFF, message, 0x018000, 0xFE))
 				{
 					return false;
 				}
@@ -113,7 +113,7 @@ namespace EcuProtocol
 			{
 				return false;
 			}
-			if (!ExchangeStorageAddBytes(part, 0x0A0000, 0x0BFFFF, message, 0x0A0000, 0xFE))
+			if (!TransferBlock(part, 0x0A0000, 0x0BFFFF, message, 0x0A0000, 0xFE))
 			{
 				return false;
 			}
@@ -124,13 +124,13 @@ namespace EcuProtocol
 				{
 					return false;
 				}
-				if (!ExchangeStorageAddBytes(part, 0x0C0000, 0x0CFFFF, message, 0x0C0000, 0xFE))
+				if (!TransferBlock(part, 0x0C0000, 0x0CFFFF, message, 0x0C0000, 0xFE))
 				{
 					return false;
 				}
 			}
 
-			if (!ConnectDisconnect(part))
+			if (!ResetEcu(part))
 			{
 				return false;
 			}
@@ -140,12 +140,12 @@ namespace EcuProtocol
 		bool EraseMemory(IExchangeStorage exchangeStorage, uint startAddress, uint endAddress, double maxDelay)
 		{
 			ushort regionId = 0;
-			if (!AddressConverter(startAddress, endAddress, ref regionId))
+			if (!TryGetRegionId(startAddress, endAddress, ref regionId))
 			{
 				return false;
 			}
 
-			if (!flashService.StoreResponse(exchangeStorage, 0x31,
+			if (!packetBuilder.StoreResponse(exchangeStorage, 0x31,
 				new byte[] {
 					GetByte(regionId, 1),
 					GetByte(regionId, 0)},
@@ -155,31 +155,31 @@ namespace EcuProtocol
 				return false;
 			}
 
-			IScriptableExchangeData dataWrite = (IScriptableExchangeData)exchangeStorage.get_Items(exchangeStorage.count - 1);
-			dataWrite.SetScriptEventByName((string)StringTable.JgXpkBBDV0(4774),
+			IScriptableExchangeData eraseItem = (IScriptableExchangeData)exchangeStorage.get_Items(exchangeStorage.count - 1);
+			eraseItem.SetScriptEventByName(StringTable.JgXpkBBDV0(4774),
 				string.Concat(StringTable.JgXpkBBDV0(6864), maxDelay, StringTable.JgXpkBBDV0(5480)));
 			return true;
 		}
 
-		bool ExchangeStorageAddBytes(IExchangeStorage exchangeStorage, uint startAddress, uint endAddress, byte[] message, uint messageOffset, uint bytesToAdd)
+		bool TransferBlock(IExchangeStorage exchangeStorage, uint startAddress, uint endAddress, byte[] message, uint messageOffset, uint maxPacketSize)
 		{
 			uint count = endAddress - startAddress + 1;
-			ushort value = 0;
-			if (!AddressConverter(startAddress, endAddress, ref value))
+			ushort regionId = 0;
+			if (!TryGetRegionId(startAddress, endAddress, ref regionId))
 			{
 				return false;
 			}
 
-			if (bytesToAdd == 0)
+			if (maxPacketSize == 0)
 			{
 				return false;
 			}
-			if (bytesToAdd > 0xFE)
+			if (maxPacketSize > 0xFE)
 			{
 				return false;
 			}
 
-			if (!flashService.StoreResponse(exchangeStorage, 0x34,
+			if (!packetBuilder.StoreResponse(exchangeStorage, 0x34,
 				new byte[] {
                     GetByte(startAddress, 2),
                     GetByte(startAddress, 1),
@@ -194,28 +194,28 @@ namespace EcuProtocol
 				return false;
 			}
 
-			byte[] m_verify;
-			uint tx_bytesAdded = 0;
-			while (tx_bytesAdded < count)
+			byte[] block;
+			uint bytesAdded = 0;
+			while (bytesAdded < count)
 			{
-				uint chunk = count - tx_bytesAdded;
-				if (bytesToAdd < chunk)
+				uint chunk = count - bytesAdded;
+				if (maxPacketSize < chunk)
 				{
-					chunk = bytesToAdd;
+					chunk = maxPacketSize;
 				}
-				m_verify = new byte[chunk];
-				Array.Copy(message, messageOffset + tx_bytesAdded, m_verify, 0, chunk);
-				if (!flashService.StoreResponse(exchangeStorage, 0x36,
-					m_verify,
+				block = new byte[chunk];
+				Array.Copy(message, messageOffset + bytesAdded, block, 0, chunk);
+				if (!packetBuilder.StoreResponse(exchangeStorage, 0x36,
+					block,
 					new byte[] { },
 					false))
 				{
 					return false;
 				}
-				tx_bytesAdded += chunk;
+				bytesAdded += chunk;
 			}
 
-			if (!flashService.StoreResponse(exchangeStorage, 0x37,
+			if (!packetBuilder.StoreResponse(exchangeStorage, 0x37,
 				new byte[] { },
 				new byte[] { },
 				false))
@@ -225,9 +225,9 @@ namespace EcuProtocol
 			return true;
 		}
 
-		bool ConnectDisconnect(IExchangeStorage exchangeStorage)
+		bool ResetEcu(IExchangeStorage exchangeStorage)
 		{
-			if (!flashService.StoreResponse(exchangeStorage,
+			if (!packetBuilder.StoreResponse(exchangeStorage,
 				0x11,
 				new byte[] { 0x01 },
 				new byte[] { },
@@ -238,29 +238,29 @@ namespace EcuProtocol
 			return true;
 		}
 
-		bool AddressConverter(uint startAddress, uint endAddress, ref ushort m_region_id)
+		bool TryGetRegionId(uint startAddress, uint endAddress, ref ushort regionId)
 		{
 			switch (startAddress)
 			{
 				case 0x000000: 
 					if (0x007FFF != endAddress)
 						return false;
-					m_region_id = 0;
+					regionId = 0;
 					return true;
 				case 0x018000: 
 					if (0x09FFFF != endAddress)
 						return false;
-					m_region_id = 1;
+					regionId = 1;
 					return true;
 				case 0x0C0000: 
 					if (0x0CFFFF != endAddress)
 						return false;
-					m_region_id = 2;
+					regionId = 2;
 					return true;
 				case 0x0A0000: 
 					if (0x0BFFFF != endAddress)
 						return false;
-					m_region_id = 256;
+					regionId = 256;
 					return true;
 			}
 			return false;
