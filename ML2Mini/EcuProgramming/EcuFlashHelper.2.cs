@@ -28,15 +28,15 @@ namespace EcuProgramming
 		/// <summary>
 		/// Writes the program area, then the calibration area with its check routine and a cleared configuration block
 		/// </summary>
-		public override bool GenerateWriteSequence(ref List<IExchangeStorage> eCUConfiguration, byte[] data, object obj)
+		public override bool GenerateWriteSequence(ref List<IExchangeStorage> sequences, byte[] data, object obj)
 		{
-			if (eCUConfiguration == null)
+			if (sequences == null)
 				return false;
 
-			if (!ReadBlockSequence(ref eCUConfiguration, data, obj))
+			if (!WriteProgramSequence(ref sequences, data, obj))
 				return false;
 
-			return ReadExtendedSequence(ref eCUConfiguration, data, obj);
+			return WriteCalibrationSequence(ref sequences, data, obj);
 		}
 
 		/// <summary>

@@ -31,9 +31,9 @@ namespace EcuProgramming
 			return ML2Mini.Properties.Resources.wf0HpT2Q4;
 		}
 
-		public override bool OnECUConnected(out string negID)
+		public override bool OnECUConnected(out string errorMsg)
 		{
-			negID = null;
+			errorMsg = null;
 			if (api == null)
 				return false;
 
@@ -63,15 +63,15 @@ namespace EcuProgramming
 			return true;
 		}
 
-		public bool PrepareWriteFrame(ref List<IExchangeStorage> eCUConfiguration, object data)
+		public bool ReadFlashBlocks(ref List<IExchangeStorage> sequences, object data)
 		{
-			if (eCUConfiguration == null)
+			if (sequences == null)
 				return false;
 
 			IExchangeStorage tmp = new CoExchangeStorageClass();
 
 			//Add to Exchange storage
-			eCUConfiguration.Add(tmp);
+			sequences.Add(tmp);
 
 			for (UInt32 currentAddress = 0; currentAddress < 0x17FFFF; currentAddress += 0x1000)
 			{
@@ -96,15 +96,15 @@ namespace EcuProgramming
 		/// <summary>
 		/// Generates an exchange storage sequence that reads the memory space of the ECU
 		/// </summary>
-		public override bool GenerateReadSequence(ref List<IExchangeStorage> eCUConfiguration, object data)
+		public override bool GenerateReadSequence(ref List<IExchangeStorage> sequences, object data)
 		{
-			if (eCUConfiguration == null)
+			if (sequences == null)
 				return false;
 
 			IExchangeStorage tmp = new CoExchangeStorageClass();
 
 			//Add to Exchange storage
-			eCUConfiguration.Add(tmp);
+			sequences.Add(tmp);
 
 			string[] rangeParts = new string[5];
 			rangeParts[0] = StringTable.GetString(4614);
@@ -191,12 +191,12 @@ namespace EcuProgramming
 			return true;
 		}
 
-		public bool ReadBlockSequence(ref List<IExchangeStorage> eCUConfiguration, byte[] data, object obj)
+		public bool WriteProgramSequence(ref List<IExchangeStorage> sequences, byte[] data, object obj)
 		{
 			IExchangeStorage tmp = new CoExchangeStorageClass();
 
 			//Add to Exchange storage
-			eCUConfiguration.Add(tmp);
+			sequences.Add(tmp);
 
 			if (!UnlockSecurityAccess(tmp, ProtocolCommand.Program, 45000))
 				return false;
@@ -207,12 +207,12 @@ namespace EcuProgramming
 			return true;
 		}
 
-		public bool ReadExtendedSequence(ref List<IExchangeStorage> eCUConfiguration, byte[] data, object obj)
+		public bool WriteCalibrationSequence(ref List<IExchangeStorage> sequences, byte[] data, object obj)
 		{
 			IExchangeStorage tmp = new CoExchangeStorageClass();
 
 			//Add to Exchange storage
-			eCUConfiguration.Add(tmp);
+			sequences.Add(tmp);
 
 			if (!UnlockSecurityAccess(tmp, ProtocolCommand.Calibration, 45000))
 				return false;
@@ -246,9 +246,9 @@ namespace EcuProgramming
 
 		private bool ClearConfigurationBlock(IExchangeStorage file)
 		{
-			byte[] adata = new byte[48];
+			byte[] emptyConfiguration = new byte[48];
 
-			if (!WriteMemory(file, ProtocolCommand.Configuration, 0, 47, adata, 0, 48, true, false))
+			if (!WriteMemory(file, ProtocolCommand.Configuration, 0, 47, emptyConfiguration, 0, 48, true, false))
 				return false;
 
 			IScriptableExchangeData script = (IScriptableExchangeData)file.get_Items(file.count - 1);
@@ -259,7 +259,7 @@ namespace EcuProgramming
 			return true;
 		}
 
-		private bool WriteMemory(IExchangeStorage e, ProtocolCommand command, UInt32 startAddress, UInt32 endAddress, byte[] byteContainer, UInt32 byteContainerOffset, UInt32 blockSize, bool checkResponse, bool skipEmptyBlocks)
+		private bool WriteMemory(IExchangeStorage storage, ProtocolCommand command, UInt32 startAddress, UInt32 endAddress, byte[] byteContainer, UInt32 byteContainerOffset, UInt32 blockSize, bool checkResponse, bool skipEmptyBlocks)
 		{
 			UInt32 totalLength = endAddress - startAddress + 1;
 			UInt32 sendBytesPartIndex = 0;
@@ -303,7 +303,7 @@ namespace EcuProgramming
 					sendBytes[sendBytes.Length - 2] = GetByte(crc, 0);
 					sendBytes[sendBytes.Length - 1] = GetByte(crc, 1);
 
-					if (!packetBuilder.StoreResponse(e, 0x34, sendBytes, new byte[] { 0x02 }, checkResponse))
+					if (!packetBuilder.StoreResponse(storage, 0x34, sendBytes, new byte[] { 0x02 }, checkResponse))
 						return false;
 				}
 

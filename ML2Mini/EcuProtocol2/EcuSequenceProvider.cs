@@ -11,9 +11,9 @@ namespace EcuProtocol2
 		{
 		}
 
-		public override bool OnECUConnected(out string negID)
+		public override bool OnECUConnected(out string errorMsg)
 		{
-			if (!base.OnECUConnected(out negID))
+			if (!base.OnECUConnected(out errorMsg))
 				return false;
 
 			SetMemoryMap(0x200000, 0x40000, 0x40000, 0x80000, 0x17FE00);
