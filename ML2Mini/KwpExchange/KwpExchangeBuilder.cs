@@ -7,7 +7,7 @@ namespace KwpExchange
     class KwpExchangeBuilder
     {
         private KWP2000Packet_PacketType _type;
-        private bool _encProtByteOffset;
+        private bool _useAdditionalLength;
 
         public KwpExchangeBuilder(KWP2000Packet_PacketType type)
         {
@@ -17,7 +17,7 @@ namespace KwpExchange
         public KwpExchangeBuilder(KWP2000Packet_PacketType type, bool useAdditionalLength)
         {
             _type = type;
-            _encProtByteOffset = useAdditionalLength;
+            _useAdditionalLength = useAdditionalLength;
         }
 
         public bool BuildExchange(IExchangeStorage storage, byte sid, byte[] requestData, byte[] responseData, bool scriptable)
@@ -29,9 +29,9 @@ namespace KwpExchange
         {
             if (scriptable == true)
             {
-                CoScriptableExchangeData _addParam = new CoScriptableExchangeDataClass();
-                _addParam.exchangeData = CreateExchangeData(sid, requestData, responseData, verificationMask);
-                storage.AddItem((IExchangeData)_addParam);
+                CoScriptableExchangeData _scriptableData = new CoScriptableExchangeDataClass();
+                _scriptableData.exchangeData = CreateExchangeData(sid, requestData, responseData, verificationMask);
+                storage.AddItem((IExchangeData)_scriptableData);
             }
             else
             {
@@ -43,13 +43,13 @@ namespace KwpExchange
 
         public IExchangeData CreateExchangeData(byte sid, byte[] requestData, byte[] responseData, byte[] verificationMask)
         {
-            CoExchangeData _Packet = new CoExchangeDataClass();
+            CoExchangeData _exchangeData = new CoExchangeDataClass();
             CoKWP2000Packet _KWP2000PacketRequest = new CoKWP2000PacketClass();
 
             _KWP2000PacketRequest.KWP2000Type = _type;
             _KWP2000PacketRequest.SID = sid;
 
-            if (_encProtByteOffset == true)
+            if (_useAdditionalLength == true)
             {
                 _KWP2000PacketRequest.UseAdditionalLength = true;
             }
@@ -57,7 +57,7 @@ namespace KwpExchange
             if (requestData != null)
             {
                 _KWP2000PacketRequest.data = requestData;
-                _Packet.Request = _KWP2000PacketRequest;
+                _exchangeData.Request = _KWP2000PacketRequest;
             }
 
             if (responseData != null)
@@ -70,10 +70,10 @@ namespace KwpExchange
                     _KWP2000PacketResponse.IsEqualOption_DataVerificationMask = verificationMask;
                 }
 
-                _Packet.Response = _KWP2000PacketResponse;
+                _exchangeData.Response = _KWP2000PacketResponse;
             }
 
-            return _Packet;
+            return _exchangeData;
         }
     }
 }
