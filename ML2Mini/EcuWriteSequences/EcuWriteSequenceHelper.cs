@@ -240,24 +240,24 @@ namespace EcuWriteSequences
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool AddExchange(CarExchangeStorageLib.IExchangeStorage storage, byte messageID, byte[] Data, byte[] Data2, bool addScriptable)
+        private bool AddExchange(CarExchangeStorageLib.IExchangeStorage storage, byte messageID, byte[] requestData, byte[] responseData, bool addScriptable)
         {
             if (addScriptable)
             {
-                CarExchangeStorageLib.CoScriptableExchangeData csed = new CarExchangeStorageLib.CoScriptableExchangeData();
-                SetExchangeData(csed, DataFormatter(messageID, Data, Data2));
-                AddExchangeItem(storage, csed);
+                CarExchangeStorageLib.CoScriptableExchangeData scriptableData = new CarExchangeStorageLib.CoScriptableExchangeData();
+                SetExchangeData(scriptableData, CreateExchangeData(messageID, requestData, responseData));
+                AddExchangeItem(storage, scriptableData);
             }
             else
             {
-                AddExchangeItem(storage, DataFormatter(messageID, Data, Data2));
+                AddExchangeItem(storage, CreateExchangeData(messageID, requestData, responseData));
             }
 
             return true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private CarExchangeStorageLib.IExchangeData DataFormatter(byte messageID, byte[] Data, byte[] Data2)
+        private CarExchangeStorageLib.IExchangeData CreateExchangeData(byte messageID, byte[] requestData, byte[] responseData)
         {
             CarExchangeStorageLib.CoExchangeData exchangeData = new CarExchangeStorageLib.CoExchangeData();
 
@@ -266,17 +266,17 @@ namespace EcuWriteSequences
             request.KWP2000Type = CarExchangeStorageLib.KWP2000Packet_PacketType.KWP2000Packet_PacketType_Request;
             request.SID = messageID;
             
-            if (Data != null)
+            if (requestData != null)
             {
-                request.data = Data;
+                request.data = requestData;
                 exchangeData.Request = request;
             }
 
-            if (Data2 != null)
+            if (responseData != null)
             {
                 CarExchangeStorageLib.CoKWP2000Packet response = (CarExchangeStorageLib.CoKWP2000Packet)request.CreateEmptyPositiveResponse();
 
-                response.data = Data2;
+                response.data = responseData;
 
                 exchangeData.Response = response;
             }
@@ -487,7 +487,7 @@ namespace EcuWriteSequences
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static /*CarExchangeStorageLib.IPacket*/object CreateEmptyPositiveResponse2(
+        internal static /*CarExchangeStorageLib.IPacket*/object CreateEmptyPositiveResponse(
             /*CarExchangeStorageLib.IKWP2000Packet*/object e)
         {
             return ((CarExchangeStorageLib.IKWP2000Packet)e).CreateEmptyPositiveResponse();
