@@ -228,9 +228,9 @@ namespace EcuFlashing
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void RaiseError(object e, object o)
+		internal static void RaiseError(object helper, object args)
 		{
-			((ML2Mini.ECUHelper)e).FireOnError((ML2Mini.ErrorEventArgs)o);
+			((ML2Mini.ECUHelper)helper).FireOnError((ML2Mini.ErrorEventArgs)args);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -240,21 +240,21 @@ namespace EcuFlashing
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static bool ExecuteExchange(object e, object o, byte @as, object bb, object bc, bool bd)
+		internal static bool ExecuteExchange(object builder, object storage, byte serviceId, object requestData, object responseData, bool scriptable)
 		{
-			return ((KwpExchangeBuilder)e).BuildExchange((IExchangeStorage)o, @as, (byte[])bb, (byte[])bc, bd);
+			return ((KwpExchangeBuilder)builder).BuildExchange((IExchangeStorage)storage, serviceId, (byte[])requestData, (byte[])responseData, scriptable);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static uint GetItemCount(object e)
+		internal static uint GetItemCount(object storage)
 		{
-			return ((IExchangeStorage)e).count;
+			return ((IExchangeStorage)storage).count;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object GetItem(object e, uint o)
+		internal static object GetItem(object storage, uint index)
 		{
-			return ((IExchangeStorage)e).get_Items(o);
+			return ((IExchangeStorage)storage).get_Items(index);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -264,27 +264,27 @@ namespace EcuFlashing
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void SetScriptEvent(object e, object o, object @as)
+		internal static void SetScriptEvent(object item, object eventName, object script)
 		{
-			((IScriptableExchangeData)e).SetScriptEventByName((string)o, (string)@as);
+			((IScriptableExchangeData)item).SetScriptEventByName((string)eventName, (string)script);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void CopyArray(object e, long o, object @as, long bb, long bc)
+		internal static void CopyArray(object source, long sourceIndex, object destination, long destinationIndex, long length)
 		{
-			Array.Copy((Array)e, o, (Array)@as, bb, bc);
+			Array.Copy((Array)source, sourceIndex, (Array)destination, destinationIndex, length);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static uint ComputeCrc(object e, uint o, uint @as)
+		internal static uint ComputeCrc(object data, uint offset, uint length)
 		{
-			return ComputeCrc32(e, o, @as);
+			return ComputeCrc32(data, offset, length);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void WriteTrace(object e)
+		internal static void WriteTrace(object message)
 		{
-			Trace.WriteLine((string)e);
+			Trace.WriteLine((string)message);
 		}
 	}
 }
