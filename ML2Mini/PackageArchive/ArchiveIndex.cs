@@ -48,17 +48,15 @@ namespace PackageArchive
 		private uint revision;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object ChangeExtension(object e, object o)
+		internal static object ChangeExtension(object path, object extension)
 		{
-			string path = (string)e;
-			string extension = (string)o;
-			return Path.ChangeExtension(path, extension);
+			return Path.ChangeExtension((string)path, (string)extension);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void WriteSegment(object e, uint o, uint length, uint address, bool encrypted)
+		internal static void InsertRange(object ranges, uint start, uint length, uint address, bool encrypted)
 		{
-			((RangeMerger)e).InsertRange(o, length, address, encrypted);
+			((RangeMerger)ranges).InsertRange(start, length, address, encrypted);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -80,9 +78,9 @@ namespace PackageArchive
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void SetVersion(uint e)
+		private void SetVersion(uint value)
 		{
-			version = e;
+			version = value;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -92,9 +90,9 @@ namespace PackageArchive
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void SetRevision(uint e)
+		private void SetRevision(uint value)
 		{
-			revision = e;
+			revision = value;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -168,7 +166,7 @@ namespace PackageArchive
 					Segment segment = segments[j];
 					if (segment.IsCompressed)
 					{
-						WriteSegment(ranges, segment.Offset, segment.Length, segment.Offset, segment.IsEncrypted);
+						InsertRange(ranges, segment.Offset, segment.Length, segment.Offset, segment.IsEncrypted);
 					}
 				}
 				selected.Add(entry);
