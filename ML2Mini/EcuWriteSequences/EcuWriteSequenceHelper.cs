@@ -302,11 +302,11 @@ namespace EcuWriteSequences
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void RaiseErrorEvent(
-            Object e,
-            Object o)
+            Object helper,
+            Object args)
         {
-            ((ML2Mini.ECUHelper)e).FireOnError(
-                (ML2Mini.ErrorEventArgs)o);
+            ((ML2Mini.ECUHelper)helper).FireOnError(
+                (ML2Mini.ErrorEventArgs)args);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -316,196 +316,196 @@ namespace EcuWriteSequences
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static /*System.Resources.ResourceManager*/object GetProtocolResource()
+        internal static object GetProtocolResource()
         {
             return ML2Mini.Properties.Resources.GetProtocolDefinition();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static /*CarAPILib.IPrioritySender*/object GetPrioritySender(
-            object e)
+        internal static object GetPrioritySender(
+            object protocolManager)
         {
-            return ((CarAPILib.IProtocolManager)e).PrioritySender;
+            return ((CarAPILib.IProtocolManager)protocolManager).PrioritySender;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static /*CarAPILib.IConnectionControl*/object GetConnectionControl(
-            object e)
+        internal static object GetConnectionControl(
+            object prioritySender)
         {
-            return ((CarAPILib.IPrioritySender)e).ConnectionControl;
+            return ((CarAPILib.IPrioritySender)prioritySender).ConnectionControl;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static /*CarAPILib.IExchange*/object GetExchange(
-            object e)
+        internal static object GetExchange(
+            object connectionControl)
         {
-            return ((CarAPILib.IConnectionControl)e).Exchange;
+            return ((CarAPILib.IConnectionControl)connectionControl).Exchange;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static /*CarAPILib.ISequenceExecutor*/object GetSequenceExecutor(
-            object e)
+        internal static object GetSequenceExecutor(
+            object exchange)
         {
-            return ((CarAPILib.IExchange)e).SequenceExecutor;
+            return ((CarAPILib.IExchange)exchange).SequenceExecutor;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static /*ScriptAPILib.IScriptHost*/object GetScriptHost(
-            object e)
+        internal static object GetScriptHost(
+            object sequenceExecutor)
         {
-            return ((CarAPILib.ISequenceExecutor)e).ScriptHost;
+            return ((CarAPILib.ISequenceExecutor)sequenceExecutor).ScriptHost;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static /*System.Object*/object EvaluateScript(
-            /*ScriptAPILib.IScriptHost*/object e,
-            /*System.String*/object o,
-            /*System.Double*/double @as)
+        internal static object EvaluateScript(
+            object scriptHost,
+            object expression,
+            double value)
         {
-            return ((ScriptAPILib.IScriptHost)e).Evaluate((string)o, @as);
+            return ((ScriptAPILib.IScriptHost)scriptHost).Evaluate((string)expression, value);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static /*System.UInt32*/uint GetItemCount(
-            /*CarExchangeStorageLib.IExchangeStorage*/object e)
+        internal static uint GetItemCount(
+            object storage)
         {
-            return ((CarExchangeStorageLib.IExchangeStorage)e).count;
+            return ((CarExchangeStorageLib.IExchangeStorage)storage).count;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static /*CarExchangeStorageLib.IExchangeData*/object GetExchangeItem(
-            /*CarExchangeStorageLib.IExchangeStorage*/object e,
-            /*System.UInt32*/uint o)
+        internal static object GetExchangeItem(
+            object storage,
+            uint index)
         {
-            return ((CarExchangeStorageLib.IExchangeStorage)e).get_Items(o);
+            return ((CarExchangeStorageLib.IExchangeStorage)storage).get_Items(index);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static /*System.String*/object ConcatStrings(
-            /*System.Object*/object e,
-            /*System.Object*/object o,
-            /*System.Object*/object @as)
+        internal static object ConcatStrings(
+            object first,
+            object second,
+            object third)
         {
-            return string.Concat(e, o, @as);
+            return string.Concat(first, second, third);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetScriptEvent(
-            /*CarExchangeStorageLib.IScriptableExchangeData*/object e,
-            /*System.String*/object o,
-            /*System.String*/object @as)
+            object item,
+            object eventName,
+            object script)
         {
-            ((CarExchangeStorageLib.IScriptableExchangeData)e).SetScriptEventByName((string)o, (string)@as);
+            ((CarExchangeStorageLib.IScriptableExchangeData)item).SetScriptEventByName((string)eventName, (string)script);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void CopyArrayData(
-            /*System.Array*/object e,
-            /*System.Int64*/long o,
-            /*System.Array*/object @as,
-            /*System.Int64*/long bb,
-            /*System.Int64*/long bc)
+            object source,
+            long sourceIndex,
+            object destination,
+            long destinationIndex,
+            long length)
         {
             System.Array.Copy(
-                (System.Array)e,
-                o,
-                (System.Array)@as,
-                bb,
-                bc);
+                (System.Array)source,
+                sourceIndex,
+                (System.Array)destination,
+                destinationIndex,
+                length);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static /*System.Object*/object GetExchangeData(
-            /*CarExchangeStorageLib.IScriptableExchangeData*/object e)
+        internal static object GetExchangeData(
+            object scriptable)
         {
-            return ((CarExchangeStorageLib.IScriptableExchangeData)e).exchangeData;
+            return ((CarExchangeStorageLib.IScriptableExchangeData)scriptable).exchangeData;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static /*CarExchangeStorageLib.IPacket*/object GetResponse(
-            /*CarExchangeStorageLib.IExchangeData*/object e)
+        internal static object GetResponse(
+            object exchangeData)
         {
-            return ((CarExchangeStorageLib.IGeneralExchangeData)e).Response;
+            return ((CarExchangeStorageLib.IGeneralExchangeData)exchangeData).Response;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetDataVerificationMask(
-            /*CarExchangeStorageLib.IKWP2000Packet*/object e,
-            /*CarExchangeStorageLib.IOption*/object o)
+            object packet,
+            object mask)
         {
-            ((CarExchangeStorageLib.IKWP2000Packet)e).IsEqualOption_DataVerificationMask = o;
+            ((CarExchangeStorageLib.IKWP2000Packet)packet).IsEqualOption_DataVerificationMask = mask;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void AddExchangeItem(
-            /*CarExchangeStorageLib.IExchangeStorage*/object e,
-            /*CarExchangeStorageLib.IExchangeData*/object o)
+            object storage,
+            object item)
         {
-            ((CarExchangeStorageLib.IExchangeStorage)e).AddItem(
-                (CarExchangeStorageLib.IExchangeData)o);
+            ((CarExchangeStorageLib.IExchangeStorage)storage).AddItem(
+                (CarExchangeStorageLib.IExchangeData)item);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetExchangeData(
-            /*CarExchangeStorageLib.CoScriptableExchangeData*/object e,
-            /*CarExchangeStorageLib.IExchangeData*/object o)
+            object scriptable,
+            object exchangeData)
         {
-            ((CarExchangeStorageLib.IScriptableExchangeData)e).exchangeData =
-                (CarExchangeStorageLib.IExchangeData)o;
+            ((CarExchangeStorageLib.IScriptableExchangeData)scriptable).exchangeData =
+                (CarExchangeStorageLib.IExchangeData)exchangeData;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetPacketType(
-            /*CarExchangeStorageLib.IKWP2000Packet*/object e,
-            CarExchangeStorageLib.KWP2000Packet_PacketType o)
+            object packet,
+            CarExchangeStorageLib.KWP2000Packet_PacketType packetType)
         {
-            ((CarExchangeStorageLib.IKWP2000Packet)e).KWP2000Type = o;
+            ((CarExchangeStorageLib.IKWP2000Packet)packet).KWP2000Type = packetType;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetServiceId(
-            /*CarExchangeStorageLib.IKWP2000Packet*/object e,
-            /*System.Byte*/byte o)
+            object packet,
+            byte serviceId)
         {
-            ((CarExchangeStorageLib.IKWP2000Packet)e).SID = o;
+            ((CarExchangeStorageLib.IKWP2000Packet)packet).SID = serviceId;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetPacketData(
-            /*CarExchangeStorageLib.IKWP2000Packet*/object e,
-            /*System.Object*/object o)
+            object packet,
+            object data)
         {
-            ((CarExchangeStorageLib.IKWP2000Packet)e).data = o;
+            ((CarExchangeStorageLib.IKWP2000Packet)packet).data = data;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetRequest(
-            /*CarExchangeStorageLib.IGeneralExchangeData*/object e,
-            /*CarExchangeStorageLib.IPacket*/object o)
+            object exchangeData,
+            object packet)
         {
-            ((CarExchangeStorageLib.IGeneralExchangeData)e).Request = (CarExchangeStorageLib.IPacket)o;
+            ((CarExchangeStorageLib.IGeneralExchangeData)exchangeData).Request = (CarExchangeStorageLib.IPacket)packet;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static /*CarExchangeStorageLib.IPacket*/object CreateEmptyPositiveResponse(
-            /*CarExchangeStorageLib.IKWP2000Packet*/object e)
+        internal static object CreateEmptyPositiveResponse(
+            object packet)
         {
-            return ((CarExchangeStorageLib.IKWP2000Packet)e).CreateEmptyPositiveResponse();
+            return ((CarExchangeStorageLib.IKWP2000Packet)packet).CreateEmptyPositiveResponse();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetResponse(
-            /*CarExchangeStorageLib.IGeneralExchangeData*/object e,
-            /*CarExchangeStorageLib.IPacket*/object o)
+            object exchangeData,
+            object packet)
         {
-            ((CarExchangeStorageLib.IGeneralExchangeData)e).Response = (CarExchangeStorageLib.IPacket)o;
+            ((CarExchangeStorageLib.IGeneralExchangeData)exchangeData).Response = (CarExchangeStorageLib.IPacket)packet;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void WriteTrace(
-            object e)
+            object message)
         {
-            System.Diagnostics.Trace.WriteLine((string)e);
+            System.Diagnostics.Trace.WriteLine((string)message);
         }
     }
 }
