@@ -43,7 +43,7 @@ namespace EcuFlashing
 			{
 				return false;
 			}
-			sequences.Add((IExchangeStorage)new CoExchangeStorageClass());
+			sequences.Add(new CoExchangeStorageClass());
 			IExchangeStorage storage = sequences[0];
 			if (!EraseRange(storage, 0u, 851967u, 15000.0))
 			{
@@ -198,7 +198,7 @@ namespace EcuFlashing
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static uint ComputeCrc32(object data, uint offset, uint length)
 		{
-			if (((Array)data).Length < (long)(ulong)(offset + length))
+			if (((Array)data).Length < offset + length)
 			{
 				throw new Exception(StringTable.JgXpkBBDV0(7378));
 			}

@@ -165,7 +165,7 @@ namespace EcuWriteSequences
                 return false;
 
             CarExchangeStorageLib.IScriptableExchangeData eraseItem = (CarExchangeStorageLib.IScriptableExchangeData)GetExchangeItem(storage, GetItemCount(storage) - 1);
-            SetScriptEvent(eraseItem, ResourceStrings.StringTable.Get(4774), ConcatStrings(ResourceStrings.StringTable.Get(6864), (object)timeout, ResourceStrings.StringTable.Get(5480)));
+            SetScriptEvent(eraseItem, ResourceStrings.StringTable.Get(4774), ConcatStrings(ResourceStrings.StringTable.Get(6864), timeout, ResourceStrings.StringTable.Get(5480)));
             SetScriptEvent(eraseItem, ResourceStrings.StringTable.Get(4426), ResourceStrings.StringTable.Get(12192));
 
             if (!AddExchange(storage, 51, new byte[] { 2 }, new byte[] { 2 }, true))

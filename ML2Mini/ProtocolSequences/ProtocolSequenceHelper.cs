@@ -124,19 +124,19 @@ namespace ProtocolSequences
             }
             SetLocked(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
             SetLocked(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
-            SetOffset(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), ((UInt32)0));
+            SetOffset(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), 0u);
             SetFlagsForAll(this.pageCache, true, true);
             SetFlags(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), true, false);
             bool hasDetails = false;
             UInt32[] pageIds = null;
             String[] pageNames = ((PageCache)this.pageCache).ListNames(ref hasDetails, ref pageIds);
             UInt32[] columnWidths = new UInt32[1];
-            columnWidths[0] = ((UInt32)100);
+            columnWidths[0] = 100u;
             if (hasDetails)
             {
                 columnWidths = new UInt32[2];
-                columnWidths[0] = ((UInt32)70);
-                columnWidths[1] = ((UInt32)30);
+                columnWidths[0] = 70u;
+                columnWidths[1] = 30u;
             }
             ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
             String selection = (String)ShowCheckList(utilities, ResourceStrings.StringTable.JgXpkBBDV0(222), ResourceStrings.StringTable.JgXpkBBDV0(268), columnWidths, pageNames, pageIds, true, ResourceStrings.StringTable.JgXpkBBDV0(348));
@@ -144,7 +144,7 @@ namespace ProtocolSequences
                 {
                     '|'
                 }));
-            if (!this.BuildReadSequence(ref sequences, (PageCache)this.pageCache, (string)filePath, ResourceStrings.StringTable.JgXpkBBDV0(64), ((UInt32)4096)))
+            if (!this.BuildReadSequence(ref sequences, (PageCache)this.pageCache, (string)filePath, ResourceStrings.StringTable.JgXpkBBDV0(64), 4096u))
             {
                 return false;
             }
@@ -274,7 +274,7 @@ namespace ProtocolSequences
             else if (fileLength == this.partialImageSize)
             {
                 SetFlags(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), true, true);
-                SetOffset(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), ((UInt32)0));
+                SetOffset(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), 0u);
             }
             else
             {
@@ -285,12 +285,12 @@ namespace ProtocolSequences
             UInt32[] pageIds = null;
             String[] pageNames = ((PageCache)this.pageCache).ListNames(ref hasDetails, ref pageIds);
             UInt32[] columnWidths = new UInt32[1];
-            columnWidths[0] = ((UInt32)100);
+            columnWidths[0] = 100u;
             if (hasDetails)
             {
                 columnWidths = new UInt32[2];
-                columnWidths[0] = ((UInt32)70);
-                columnWidths[1] = ((UInt32)30);
+                columnWidths[0] = 70u;
+                columnWidths[1] = 30u;
             }
             ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
             String selection = (String)ShowCheckList(utilities, ResourceStrings.StringTable.JgXpkBBDV0(1832), ResourceStrings.StringTable.JgXpkBBDV0(1878), columnWidths, pageNames, pageIds, true, ResourceStrings.StringTable.JgXpkBBDV0(348));
@@ -298,7 +298,7 @@ namespace ProtocolSequences
 				{
 					'|'
 				}));
-			if (!this.BuildWriteSequence(ref sequences, (PageCache)this.pageCache, (string)filePath, ResourceStrings.StringTable.JgXpkBBDV0(64), ((UInt32)32768), ((UInt32)4096)))
+			if (!this.BuildWriteSequence(ref sequences, (PageCache)this.pageCache, (string)filePath, ResourceStrings.StringTable.JgXpkBBDV0(64), 32768u, 4096u))
 			{
 				return false;
 			}
