@@ -423,15 +423,15 @@ namespace ProtocolSequences
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object ConcatStrings(object e, object o, object @as)
+        internal static object ConcatStrings(object first, object second, object third)
         {
-            return ((string)(e)) + ((string)(o)) + ((string)(@as));
+            return (string)first + (string)second + (string)third;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object EvaluateScript(object e, object o, double @as)
+        internal static object EvaluateScript(object scriptHost, object expression, double value)
         {
-            return ((ScriptAPILib.IScriptHost)(e)).Evaluate(((string)(o)), @as);
+            return ((ScriptAPILib.IScriptHost)scriptHost).Evaluate((string)expression, value);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -483,45 +483,45 @@ namespace ProtocolSequences
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void Configure(object e, object o, object @as, object bb, bool bc, bool bd, object be)
+        internal static void Configure(object cache, object page, object entry, object label, bool available, bool selected, object extension)
         {
-            ((PageCache)(e)).Configure(((string)(o)), ((string)(@as)), ((string)(bb)), bc, bd, ((string)(be)));
+            ((PageCache)cache).Configure((string)page, (string)entry, (string)label, available, selected, (string)extension);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void ReserveAppend(object e, object o, object @as, object bb, uint bc, uint bd, uint be)
+        internal static void ReserveAppend(object cache, object page, object entry, object segment, uint address, uint length, uint fileOffset)
         {
-            ((PageCache)(e)).ReserveAppend(((string)(o)), ((string)(@as)), ((string)(bb)), bc, bd, be);
+            ((PageCache)cache).ReserveAppend((string)page, (string)entry, (string)segment, address, length, fileOffset);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void SetLocked(object e, object o, object @as, bool bb)
+        internal static void SetLocked(object cache, object entry, object segment, bool transfer)
         {
-            ((PageCache)(e)).SetLocked(((string)(o)), ((string)(@as)), bb);
+            ((PageCache)cache).SetLocked((string)entry, (string)segment, transfer);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void SetOffset(object e, object o, object @as, uint bb)
+        internal static void SetOffset(object cache, object entry, object segment, uint fileOffset)
         {
-            ((PageCache)(e)).SetOffset(((string)(o)), ((string)(@as)), bb);
+            ((PageCache)cache).SetOffset((string)entry, (string)segment, fileOffset);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void SetFlagsForAll(object e, bool o, bool @as)
+        internal static void SetFlagsForAll(object cache, bool available, bool selected)
         {
-            ((PageCache)(e)).SetFlagsForAll(o, @as);
+            ((PageCache)cache).SetFlagsForAll(available, selected);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void SetFlags(object e, object o, bool @as, bool bb)
+        internal static void SetFlags(object cache, object entry, bool available, bool selected)
         {
-            ((PageCache)(e)).SetFlags(((string)(o)), @as, bb);
+            ((PageCache)cache).SetFlags((string)entry, available, selected);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object ShowCheckList(object e, object o, object @as, object bb, object bc, object bd, bool be, object bf)
+        internal static object ShowCheckList(object utilities, object title, object caption, object columnWidths, object items, object checkedStates, bool multiSelect, object separator)
         {
-            return ((ScriptAPILib.IScriptUtilities)(e)).ShowCheckList(((string)(o)), ((string)(@as)), bb, bc, bd, be, ((string)(bf)));
+            return ((ScriptAPILib.IScriptUtilities)utilities).ShowCheckList((string)title, (string)caption, columnWidths, items, checkedStates, multiSelect, (string)separator);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -549,15 +549,15 @@ namespace ProtocolSequences
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static bool AddScriptEvent(object e, object o, object @as)
+        internal static bool AddScriptEvent(object checker, object storage, object scriptEvent)
         {
-            return ((StorageChecker)(e)).AddScriptEvent(((CarExchangeStorageLib.IExchangeStorage)(o)), ((string)(@as)));
+            return ((StorageChecker)checker).AddScriptEvent((CarExchangeStorageLib.IExchangeStorage)storage, (string)scriptEvent);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object FormatString(object e, object o, object @as)
+        internal static object FormatString(object format, object first, object second)
         {
-            return string.Format((string)e, (object)o, (object)@as);
+            return string.Format((string)format, first, second);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -573,15 +573,15 @@ namespace ProtocolSequences
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object ReplaceText(object e, object o, object @as)
+        internal static object ReplaceText(object text, object oldValue, object newValue)
         {
-            return ((string)(e)).Replace(((string)(o)), ((string)(@as)));
+            return ((string)text).Replace((string)oldValue, (string)newValue);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object ConcatFour(object e, object o, object @as, object bb)
+        internal static object ConcatFour(object first, object second, object third, object fourth)
         {
-            return ((string)(e)) + ((string)(o)) + ((string)(@as)) + ((string)(bb));
+            return (string)first + (string)second + (string)third + (string)fourth;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -603,9 +603,9 @@ namespace ProtocolSequences
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object FormatMessage(object e, object o, object @as, object bb)
+        internal static object FormatMessage(object format, object first, object second, object third)
         {
-            return string.Format((string)e, (object)o, (object)@as, (object)bb);
+            return string.Format((string)format, first, second, third);
         }
     }
 }
