@@ -146,7 +146,7 @@ internal class EcuProtocolHandler : ECUHelper
                 int index = 0;
                 foreach (ArchiveIndex.Segment segment in entry.Segments.Values)
                 {
-                    segmentList = (string)ConcatStrings(segmentList, FormatWithArgs(StringTable.JgXpkBBDV0(976), new object[] { index, segment.Offset, segment.Length, segment.Checksum }));
+                    segmentList = (string)ConcatStrings(segmentList, FormatWithArgs(StringTable.JgXpkBBDV0(976), new object[] { index, segment.Offset, segment.Length, segment.FileOffset }));
                     index++;
                 }
                 if (!AddScriptEvent(storageChecker, storage, JoinStrings(segmentList, FormatWithArgs(ConcatThreeStrings(StringTable.JgXpkBBDV0(414), pageName, StringTable.JgXpkBBDV0(1182)), new object[0]), ReplaceText(entry.OutputPath, StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)), StringTable.JgXpkBBDV0(1526))))
@@ -222,7 +222,7 @@ internal class EcuProtocolHandler : ECUHelper
             {
                 foreach (ArchiveIndex.Segment segment in entry.Segments.Values)
                 {
-                    if (!AddScriptEvent(storageChecker, storage, FormatWithArgs(ConcatThreeStrings(StringTable.JgXpkBBDV0(414), pageName, StringTable.JgXpkBBDV0(1960)), new object[] { ReplaceText(entry.SourcePath, StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)), segment.Checksum, segment.Length, segment.Offset })))
+                    if (!AddScriptEvent(storageChecker, storage, FormatWithArgs(ConcatThreeStrings(StringTable.JgXpkBBDV0(414), pageName, StringTable.JgXpkBBDV0(1960)), new object[] { ReplaceText(entry.SourcePath, StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)), segment.FileOffset, segment.Length, segment.Offset })))
                     {
                         return false;
                     }

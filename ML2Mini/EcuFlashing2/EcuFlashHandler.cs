@@ -142,7 +142,7 @@ namespace EcuFlashing2
                     int index = 0;
                     foreach (ArchiveIndex.Segment segment in package.Segments.Values)
                     {
-                        segmentList = segmentList + string.Format(StringTable.JgXpkBBDV0(976), index, segment.Offset, segment.Length, segment.Checksum);
+                        segmentList = segmentList + string.Format(StringTable.JgXpkBBDV0(976), index, segment.Offset, segment.Length, segment.FileOffset);
                         index++;
                     }
 
@@ -224,7 +224,7 @@ namespace EcuFlashing2
                     {
                         if (!_storageChecker.AddScriptEvent(storage, string.Format(StringTable.JgXpkBBDV0(414) + device + StringTable.JgXpkBBDV0(1960),
                                 package.SourcePath.Replace(StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)),
-                                segment.Checksum, segment.Length, segment.Offset)))
+                                segment.FileOffset, segment.Length, segment.Offset)))
                             return false;
                     }
                 }

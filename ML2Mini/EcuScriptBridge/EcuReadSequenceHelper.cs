@@ -91,7 +91,7 @@ namespace EcuScriptBridge
                 return false;
 
             SetOffset(pageCache, StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), 0u);
-            SetLocked(pageCache, StringTable.JgXpkBBDV0(7504), StringTable.JgXpkBBDV0(8276), true);
+            SetTransferred(pageCache, StringTable.JgXpkBBDV0(7504), StringTable.JgXpkBBDV0(8276), true);
             SetFlagsForAll(pageCache, true, true);
 
             bool hasDetails = false;
@@ -213,7 +213,7 @@ namespace EcuScriptBridge
                 int index = 0;
                 foreach (ArchiveIndex.Segment segment in package.Segments.Values)
                 {
-                    segmentList = (string)ConcatStrings(segmentList, FormatWithArray(StringTable.JgXpkBBDV0(7648), new object[] { index, segment.Offset, segment.Length, segment.Checksum }));
+                    segmentList = (string)ConcatStrings(segmentList, FormatWithArray(StringTable.JgXpkBBDV0(7648), new object[] { index, segment.Offset, segment.Length, segment.FileOffset }));
                     index++;
                 }
 
@@ -249,7 +249,7 @@ namespace EcuScriptBridge
                 {
                     foreach (ArchiveIndex.Segment segment in package.Segments.Values)
                     {
-                        object[] arguments = new object[] { ReplaceText(package.SourcePath, StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)), segment.Checksum, segment.Length, segment.Offset };
+                        object[] arguments = new object[] { ReplaceText(package.SourcePath, StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)), segment.FileOffset, segment.Length, segment.Offset };
                         if (!AddScriptEvent(storageChecker, storage, FormatWithArray(ConcatThreeStrings(StringTable.JgXpkBBDV0(414), sequenceName, StringTable.JgXpkBBDV0(9638)), arguments)))
                             return false;
                     }
@@ -396,9 +396,9 @@ namespace EcuScriptBridge
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetLocked(object cache, object first, object second, bool value)
+        internal static void SetTransferred(object cache, object first, object second, bool value)
         {
-            ((PageCache)cache).SetLocked((string)first, (string)second, value);
+            ((PageCache)cache).SetTransferred((string)first, (string)second, value);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

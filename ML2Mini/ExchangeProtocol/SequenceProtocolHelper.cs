@@ -220,7 +220,7 @@ namespace ExchangeProtocol
 
                     foreach (ArchiveIndex.Segment segment in file.Segments.Values)
                     {
-                        segments += string.Format(StringTable.Get(7648), index, segment.Offset, segment.Length, segment.Checksum);
+                        segments += string.Format(StringTable.Get(7648), index, segment.Offset, segment.Length, segment.FileOffset);
                         index++;
                     }
 
@@ -265,7 +265,7 @@ namespace ExchangeProtocol
                         string command = string.Format(StringTable.Get(414) + pageName + StringTable.Get(1960), new object[]
                         {
                             file.SourcePath.Replace(StringTable.Get(1512), StringTable.Get(1518)),
-                            segment.Checksum,
+                            segment.FileOffset,
                             segment.Length,
                             segment.Offset
                         });

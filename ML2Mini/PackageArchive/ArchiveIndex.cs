@@ -11,13 +11,13 @@ namespace PackageArchive
 	{
 		public struct Segment
 		{
-			public bool IsCompressed;
+			public bool IsTransferred;
 
 			public uint Offset;
 
 			public uint Length;
 
-			public uint Checksum;
+			public uint FileOffset;
 
 			public bool IsEncrypted;
 		}
@@ -28,9 +28,9 @@ namespace PackageArchive
 
 			public string Label;
 
-			public bool IsDeleted;
+			public bool IsAvailable;
 
-			public bool IsLocked;
+			public bool IsSelected;
 
 			public Dictionary<string, Segment> Segments;
 
@@ -102,7 +102,7 @@ namespace PackageArchive
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void AddEntry(string name, string label, bool isDeleted, bool isLocked, string extension)
+		public void AddEntry(string name, string label, bool isAvailable, bool isSelected, string extension)
 		{
 			if (GetEntries().ContainsKey(name))
 			{
@@ -111,8 +111,8 @@ namespace PackageArchive
 			PackageEntry entry = default(PackageEntry);
 			entry.Name = name;
 			entry.Label = label;
-			entry.IsDeleted = isDeleted;
-			entry.IsLocked = isLocked;
+			entry.IsAvailable = isAvailable;
+			entry.IsSelected = isSelected;
 			entry.Segments = new Dictionary<string, Segment>();
 			entry.SourcePath = null;
 			entry.OutputPath = null;
@@ -121,7 +121,7 @@ namespace PackageArchive
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public bool AddSegment(string entryName, string segmentName, uint offset, uint length, uint checksum, bool isCompressed, bool isEncrypted)
+		public bool AddSegment(string entryName, string segmentName, uint offset, uint length, uint fileOffset, bool isTransferred, bool isEncrypted)
 		{
 			if (!GetEntries().ContainsKey(entryName))
 			{
@@ -134,8 +134,8 @@ namespace PackageArchive
 			Segment segment = default(Segment);
 			segment.Offset = offset;
 			segment.Length = length;
-			segment.Checksum = checksum;
-			segment.IsCompressed = isCompressed;
+			segment.FileOffset = fileOffset;
+			segment.IsTransferred = isTransferred;
 			segment.IsEncrypted = isEncrypted;
 			GetEntries()[entryName].Segments.Add(segmentName, segment);
 			return true;
@@ -149,11 +149,11 @@ namespace PackageArchive
 			PackageEntry[] all = GetEntries().Values.ToArray();
 			for (int i = 0; i < all.Length; i++)
 			{
-				if (all[i].IsLocked && !all[i].IsDeleted)
+				if (all[i].IsSelected && !all[i].IsAvailable)
 				{
 					throw new Exception();
 				}
-				if (!all[i].IsLocked)
+				if (!all[i].IsSelected)
 				{
 					continue;
 				}
@@ -164,7 +164,7 @@ namespace PackageArchive
 				for (int j = 0; j < segments.Length; j++)
 				{
 					Segment segment = segments[j];
-					if (segment.IsCompressed)
+					if (segment.IsTransferred)
 					{
 						InsertRange(ranges, segment.Offset, segment.Length, segment.Offset, segment.IsEncrypted);
 					}

@@ -122,8 +122,8 @@ namespace ProtocolSequences
             {
                 return false;
             }
-            SetLocked(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
-            SetLocked(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
+            SetTransferred(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
+            SetTransferred(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
             SetOffset(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), 0u);
             SetFlagsForAll(this.pageCache, true, true);
             SetFlags(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), true, false);
@@ -196,7 +196,7 @@ namespace ProtocolSequences
                     int index = 0;
                     foreach (ArchiveIndex.Segment segment in package.Segments.Values)
                     {
-                        segmentList = (String)ConcatPair(segmentList, FormatWithArray(ResourceStrings.StringTable.JgXpkBBDV0(7648), new object[] { index, segment.Offset, segment.Length, segment.Checksum }));
+                        segmentList = (String)ConcatPair(segmentList, FormatWithArray(ResourceStrings.StringTable.JgXpkBBDV0(7648), new object[] { index, segment.Offset, segment.Length, segment.FileOffset }));
                         index++;
                     }
                     if (!AddScriptEvent(this.storageChecker, storage, ConcatFour(segmentList, FormatWithArray(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(1182)), new object[0]), ReplaceText(package.OutputPath, ResourceStrings.StringTable.JgXpkBBDV0(1512), ResourceStrings.StringTable.JgXpkBBDV0(1518)), ResourceStrings.StringTable.JgXpkBBDV0(1526))))
@@ -227,15 +227,15 @@ namespace ProtocolSequences
                 case ML2Mini.ECUHelper.ECUType.M75:
                 case ML2Mini.ECUHelper.ECUType.Mikas12:
                 case ML2Mini.ECUHelper.ECUType.M86_Protect:
-                    SetLocked(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), false);
-                    SetLocked(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), false);
+                    SetTransferred(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), false);
+                    SetTransferred(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), false);
                     break;
                 case ML2Mini.ECUHelper.ECUType.M74_5_Repair:
                 case ML2Mini.ECUHelper.ECUType.M75_Repair:
                 case ML2Mini.ECUHelper.ECUType.Mikas12_Repair:
                 case ML2Mini.ECUHelper.ECUType.M86_Protect_Repair:
-                    SetLocked(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
-                    SetLocked(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
+                    SetTransferred(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
+                    SetTransferred(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
                     break;
                 default:
                     return false;
@@ -260,7 +260,7 @@ namespace ProtocolSequences
                     break;
             }
             SetFlagsForAll(this.pageCache, false, false);
-            UInt32 cacheLength = GetFreeLength(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64));
+            UInt32 cacheLength = GetEntryLength(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64));
             if (fileLength == this.fullImageSize)
             {
                 SetFlags(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), true, true);
@@ -331,7 +331,7 @@ namespace ProtocolSequences
 				{
 					foreach (ArchiveIndex.Segment segment in package.Segments.Values)
 					{
-						if (!AddScriptEvent(this.storageChecker, storage, FormatWithArray(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(1960)), new object[] { ReplaceText(package.SourcePath, ResourceStrings.StringTable.JgXpkBBDV0(1512), ResourceStrings.StringTable.JgXpkBBDV0(1518)), segment.Checksum, segment.Length, segment.Offset })))
+						if (!AddScriptEvent(this.storageChecker, storage, FormatWithArray(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(1960)), new object[] { ReplaceText(package.SourcePath, ResourceStrings.StringTable.JgXpkBBDV0(1512), ResourceStrings.StringTable.JgXpkBBDV0(1518)), segment.FileOffset, segment.Length, segment.Offset })))
 						{
 							return false;
 						}
@@ -495,9 +495,9 @@ namespace ProtocolSequences
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void SetLocked(object cache, object entry, object segment, bool transfer)
+        internal static void SetTransferred(object cache, object entry, object segment, bool transfer)
         {
-            ((PageCache)cache).SetLocked((string)entry, (string)segment, transfer);
+            ((PageCache)cache).SetTransferred((string)entry, (string)segment, transfer);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -597,9 +597,9 @@ namespace ProtocolSequences
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static uint GetFreeLength(object e, object o)
+        internal static uint GetEntryLength(object e, object o)
         {
-            return ((PageCache)(e)).GetFreeLength(((string)(o)));
+            return ((PageCache)(e)).GetEntryLength(((string)(o)));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -9,8 +9,8 @@ namespace App.Caching
     /// <summary>
     /// Страницы памяти ЭБУ: на каждую страницу — указатель архива (ArchiveIndex) её записей.
     /// Запись — файл, который читается или пишется (полная прошивка, калибровки ...): доступна ли она для выбора
-    /// (IsDeleted), выбрана ли (IsLocked), расширение файла. Сегмент записи — область памяти: адрес (Offset),
-    /// длина, смещение в файле (Checksum) и передаётся ли она по адресам (IsCompressed).
+    /// (IsAvailable), выбрана ли (IsSelected), расширение файла. Сегмент записи — область памяти: адрес (Offset),
+    /// длина, смещение в файле (FileOffset) и передаётся ли она по адресам (IsTransferred).
     /// </summary>
     internal class PageCache
     {
@@ -33,12 +33,12 @@ namespace App.Caching
 
         public void SetOffset(string entry, string segment, uint fileOffset)
         {
-            ChangeSegment(entry, segment, s => { s.Checksum = fileOffset; return s; });
+            ChangeSegment(entry, segment, s => { s.FileOffset = fileOffset; return s; });
         }
 
-        public void SetLocked(string entry, string segment, bool transfer)
+        public void SetTransferred(string entry, string segment, bool transfer)
         {
-            ChangeSegment(entry, segment, s => { s.IsCompressed = transfer; return s; });
+            ChangeSegment(entry, segment, s => { s.IsTransferred = transfer; return s; });
         }
 
         public void SetFlagsForAll(bool available, bool selected)
@@ -54,7 +54,7 @@ namespace App.Caching
 
         public void SetFlags(string entry, bool available, bool selected)
         {
-            ChangeEntry(entry, e => { e.IsDeleted = available; e.IsLocked = selected; return e; });
+            ChangeEntry(entry, e => { e.IsAvailable = available; e.IsSelected = selected; return e; });
         }
 
         /// <summary>Записи, доступные для выбора ("имя\tописание"), и выбраны ли они (1/0).</summary>
@@ -64,11 +64,11 @@ namespace App.Caching
             List<uint> states = new List<uint>();
             foreach (ArchiveIndex index in pages.Values)
             {
-                foreach (ArchiveIndex.PackageEntry entry in index.GetEntries().Values.Where(e => e.IsDeleted))
+                foreach (ArchiveIndex.PackageEntry entry in index.GetEntries().Values.Where(e => e.IsAvailable))
                 {
                     hasDetails |= !string.IsNullOrEmpty(entry.Label);
                     names.Add(string.IsNullOrEmpty(entry.Label) ? entry.Name : entry.Name + "\t" + entry.Label);
-                    states.Add(entry.IsLocked ? 1u : 0u);
+                    states.Add(entry.IsSelected ? 1u : 0u);
                 }
             }
             selected = states.ToArray();
@@ -82,7 +82,7 @@ namespace App.Caching
             {
                 foreach (string entry in index.GetEntries().Keys.ToArray())
                 {
-                    ChangeEntry(entry, e => { e.IsLocked = e.IsDeleted && keys.Contains(e.Name); return e; });
+                    ChangeEntry(entry, e => { e.IsSelected = e.IsAvailable && keys.Contains(e.Name); return e; });
                 }
             }
         }
@@ -94,14 +94,14 @@ namespace App.Caching
         }
 
         /// <summary>Длина файла записи: до конца её последнего сегмента в файле.</summary>
-        public uint GetFreeLength(string entry)
+        public uint GetEntryLength(string entry)
         {
             uint length = 0;
             foreach (ArchiveIndex index in pages.Values.Where(i => i.GetEntries().ContainsKey(entry)))
             {
                 foreach (ArchiveIndex.Segment segment in index.GetEntries()[entry].Segments.Values)
                 {
-                    length = Math.Max(length, segment.Checksum + segment.Length);
+                    length = Math.Max(length, segment.FileOffset + segment.Length);
                 }
             }
             return length;
