@@ -301,14 +301,14 @@ internal class EcuProtocolHandler : ECUHelper
         ((PageCache)cache).AddPage((string)name);
     }
 
-    internal static void Configure(object cache, object group, object page, object title, bool first, bool second, object description)
+    internal static void Configure(object cache, object page, object entry, object label, bool available, bool selected, object extension)
     {
-        ((PageCache)cache).Configure((string)group, (string)page, (string)title, first, second, (string)description);
+        ((PageCache)cache).Configure((string)page, (string)entry, (string)label, available, selected, (string)extension);
     }
 
-    internal static void ReserveAppend(object cache, object group, object page, object title, uint address, uint length, uint reserve)
+    internal static void ReserveAppend(object cache, object page, object entry, object segment, uint address, uint length, uint fileOffset)
     {
-        ((PageCache)cache).ReserveAppend((string)group, (string)page, (string)title, address, length, reserve);
+        ((PageCache)cache).ReserveAppend((string)page, (string)entry, (string)segment, address, length, fileOffset);
     }
 
     internal static void SetFlagsForAll(object cache, bool first, bool second)

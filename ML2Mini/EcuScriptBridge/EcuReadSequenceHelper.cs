@@ -378,39 +378,39 @@ namespace EcuScriptBridge
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void Configure(object cache, object first, object second, object third, bool flag1, bool flag2, object fourth)
+        internal static void Configure(object cache, object page, object entry, object label, bool available, bool selected, object extension)
         {
-            ((PageCache)cache).Configure((string)first, (string)second, (string)third, flag1, flag2, (string)fourth);
+            ((PageCache)cache).Configure((string)page, (string)entry, (string)label, available, selected, (string)extension);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void ReserveAppend(object cache, object first, object second, object third, uint value1, uint value2, uint value3)
+        internal static void ReserveAppend(object cache, object page, object entry, object segment, uint address, uint length, uint fileOffset)
         {
-            ((PageCache)cache).ReserveAppend((string)first, (string)second, (string)third, value1, value2, value3);
+            ((PageCache)cache).ReserveAppend((string)page, (string)entry, (string)segment, address, length, fileOffset);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetOffset(object cache, object first, object second, uint value)
+        internal static void SetOffset(object cache, object entry, object segment, uint fileOffset)
         {
-            ((PageCache)cache).SetOffset((string)first, (string)second, value);
+            ((PageCache)cache).SetOffset((string)entry, (string)segment, fileOffset);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetTransferred(object cache, object first, object second, bool value)
+        internal static void SetTransferred(object cache, object entry, object segment, bool transfer)
         {
-            ((PageCache)cache).SetTransferred((string)first, (string)second, value);
+            ((PageCache)cache).SetTransferred((string)entry, (string)segment, transfer);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetFlagsForAll(object cache, bool first, bool second)
+        internal static void SetFlagsForAll(object cache, bool available, bool selected)
         {
-            ((PageCache)cache).SetFlagsForAll(first, second);
+            ((PageCache)cache).SetFlagsForAll(available, selected);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ShowCheckList(object utilities, object title, object caption, object widths, object items, object values, bool flag, object heading)
+        internal static object ShowCheckList(object utilities, object title, object caption, object columnWidths, object items, object checkedStates, bool multiSelect, object separator)
         {
-            return ((ScriptAPILib.IScriptUtilities)utilities).ShowCheckList((string)title, (string)caption, widths, items, values, flag, (string)heading);
+            return ((ScriptAPILib.IScriptUtilities)utilities).ShowCheckList((string)title, (string)caption, columnWidths, items, checkedStates, multiSelect, (string)separator);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -498,9 +498,9 @@ namespace EcuScriptBridge
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetFlags(object cache, object name, bool first, bool second)
+        internal static void SetFlags(object cache, object entry, bool available, bool selected)
         {
-            ((PageCache)cache).SetFlags((string)name, first, second);
+            ((PageCache)cache).SetFlags((string)entry, available, selected);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
