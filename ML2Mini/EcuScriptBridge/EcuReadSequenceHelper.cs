@@ -24,12 +24,12 @@ namespace EcuScriptBridge
         private object storageChecker;
         private object scriptState;
         private object pageCache;
-        private uint reservedValue1;
-        private uint reservedValue2;
-        private uint reservedValue3;
-        private uint reservedValue4;
-        private uint reservedValue5;
-        private uint reservedValue6;
+        private uint fullImageStart;
+        private uint fullImageSize;
+        private uint partialImageStart;
+        private uint partialImageSize;
+        private uint bootStart;
+        private uint bootSize;
         private uint reservedValue7;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -66,21 +66,21 @@ namespace EcuScriptBridge
                 return true;
 
             object layout = GetLayout();
-            reservedValue1 = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("fullStart"))), 16);
-            reservedValue2 = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("fullSize"))), 16);
-            reservedValue3 = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("partStart"))), 16);
-            reservedValue4 = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("partSize"))), 16);
-            reservedValue5 = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("bootStart"))), 16);
-            reservedValue6 = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("bootSize"))), 16);
+            fullImageStart = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("fullStart"))), 16);
+            fullImageSize = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("fullSize"))), 16);
+            partialImageStart = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("partStart"))), 16);
+            partialImageSize = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("partSize"))), 16);
+            bootStart = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("bootStart"))), 16);
+            bootSize = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("bootSize"))), 16);
 
             pageCache = new PageCache();
-            NotifyStorageMessage(pageCache, StringTable.JgXpkBBDV0(64));
-            WriteDataRecord(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(78), true, true, StringTable.JgXpkBBDV0(92));
-            WriteDataRange(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(104), reservedValue1, reservedValue2, 0u);
-            WriteDataRecord(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(144), true, true, StringTable.JgXpkBBDV0(170));
-            WriteDataRange(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), reservedValue3, reservedValue4, 0u);
-            WriteDataRecord(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(7504), "Загрузчик", true, true, ".boot.bin");
-            WriteDataRange(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(7504), StringTable.JgXpkBBDV0(8276), reservedValue5, reservedValue6, 0u);
+            AddPage(pageCache, StringTable.JgXpkBBDV0(64));
+            Configure(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(78), true, true, StringTable.JgXpkBBDV0(92));
+            ReserveAppend(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(104), fullImageStart, fullImageSize, 0u);
+            Configure(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(144), true, true, StringTable.JgXpkBBDV0(170));
+            ReserveAppend(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), partialImageStart, partialImageSize, 0u);
+            Configure(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(7504), "Загрузчик", true, true, ".boot.bin");
+            ReserveAppend(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(7504), StringTable.JgXpkBBDV0(8276), bootStart, bootSize, 0u);
             return true;
         }
 
@@ -90,9 +90,9 @@ namespace EcuScriptBridge
             if (storages == null)
                 return false;
 
-            SetStorageValue(pageCache, StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), 0u);
-            SetStorageFlag(pageCache, StringTable.JgXpkBBDV0(7504), StringTable.JgXpkBBDV0(8276), true);
-            SetStorageOptions(pageCache, true, true);
+            SetOffset(pageCache, StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), 0u);
+            SetTransferred(pageCache, StringTable.JgXpkBBDV0(7504), StringTable.JgXpkBBDV0(8276), true);
+            SetFlagsForAll(pageCache, true, true);
 
             bool hasDetails = false;
             uint[] itemValues = null;
@@ -105,11 +105,11 @@ namespace EcuScriptBridge
                 columnWidths = new uint[] { 100u };
 
             ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
-            string selection = (string)ShowScriptChecklist(utilities, StringTable.JgXpkBBDV0(222), StringTable.JgXpkBBDV0(268), columnWidths, items, itemValues, true, StringTable.JgXpkBBDV0(348));
+            string selection = (string)ShowCheckList(utilities, StringTable.JgXpkBBDV0(222), StringTable.JgXpkBBDV0(268), columnWidths, items, itemValues, true, StringTable.JgXpkBBDV0(348));
             if (IsNullOrEmptyString(selection))
                 return true;
 
-            AddStorageKeys(pageCache, SplitString(selection, new char[] { '|' }));
+            RetainKeys(pageCache, SplitString(selection, new char[] { '|' }));
             return AppendReadStorage(ref storages, (PageCache)pageCache, (string)target, StringTable.JgXpkBBDV0(64), 512u);
         }
 
@@ -120,21 +120,21 @@ namespace EcuScriptBridge
                 return false;
 
             long fileLength = GetFileLength(new FileInfo((string)target));
-            SetStorageOptions(pageCache, false, false);
-            if (fileLength == reservedValue2)
+            SetFlagsForAll(pageCache, false, false);
+            if (fileLength == fullImageSize)
             {
-                SetStorageMode(pageCache, StringTable.JgXpkBBDV0(64), true, true);
-                SetStorageMode(pageCache, StringTable.JgXpkBBDV0(8328), true, false);
-                SetStorageValue(pageCache, StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), reservedValue3 - reservedValue1);
+                SetFlags(pageCache, StringTable.JgXpkBBDV0(64), true, true);
+                SetFlags(pageCache, StringTable.JgXpkBBDV0(8328), true, false);
+                SetOffset(pageCache, StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), partialImageStart - fullImageStart);
             }
-            else if (fileLength == reservedValue4)
+            else if (fileLength == partialImageSize)
             {
-                SetStorageMode(pageCache, StringTable.JgXpkBBDV0(8328), true, true);
-                SetStorageValue(pageCache, StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), 0u);
+                SetFlags(pageCache, StringTable.JgXpkBBDV0(8328), true, true);
+                SetOffset(pageCache, StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), 0u);
             }
             else
             {
-                ShowMessage(FormatWithArgs(StringTable.JgXpkBBDV0(1664), reservedValue2, reservedValue4));
+                ShowMessage(FormatWithArgs(StringTable.JgXpkBBDV0(1664), fullImageSize, partialImageSize));
                 return false;
             }
 
@@ -149,11 +149,11 @@ namespace EcuScriptBridge
                 columnWidths = new uint[] { 100u };
 
             ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
-            string selection = (string)ShowScriptChecklist(utilities, StringTable.JgXpkBBDV0(1832), StringTable.JgXpkBBDV0(1878), columnWidths, items, itemValues, true, StringTable.JgXpkBBDV0(348));
+            string selection = (string)ShowCheckList(utilities, StringTable.JgXpkBBDV0(1832), StringTable.JgXpkBBDV0(1878), columnWidths, items, itemValues, true, StringTable.JgXpkBBDV0(348));
             if (IsNullOrEmptyString(selection))
                 return true;
 
-            AddStorageKeys(pageCache, SplitString(selection, new char[] { '|' }));
+            RetainKeys(pageCache, SplitString(selection, new char[] { '|' }));
             return AppendWriteStorage(ref storages, (PageCache)pageCache, (string)target, StringTable.JgXpkBBDV0(64), 512u);
         }
 
@@ -164,18 +164,18 @@ namespace EcuScriptBridge
             List<ArchiveIndex.PackageEntry> packages;
             cache.GetPageDetails(sequenceName, target, out addressRanges, out packages);
 
-            if (GetSegmentCount(addressRanges.Ranges) <= 0 && GetRecordCount(packages) <= 0)
+            if (GetRangeCount(addressRanges.Ranges) <= 0 && GetEntryCount(packages) <= 0)
                 return true;
 
             IExchangeStorage storage = new CoExchangeStorageClass();
             storages.Add(storage);
-            SetStorageEvent(storage, StringTable.JgXpkBBDV0(8386), StringTable.JgXpkBBDV0(8422));
-            if (!CheckStorageItem(storageChecker, storage, StringTable.JgXpkBBDV0(8580)))
+            SetScriptEventByName(storage, StringTable.JgXpkBBDV0(8386), StringTable.JgXpkBBDV0(8422));
+            if (!AddScriptEvent(storageChecker, storage, StringTable.JgXpkBBDV0(8580)))
                 return false;
 
-            if (GetSegmentCount(addressRanges.Ranges) > 0)
+            if (GetRangeCount(addressRanges.Ranges) > 0)
             {
-                if (!CheckStorageItem(storageChecker, storage, ConcatThreeStrings(StringTable.JgXpkBBDV0(414), sequenceName, StringTable.JgXpkBBDV0(450))))
+                if (!AddScriptEvent(storageChecker, storage, ConcatThreeStrings(StringTable.JgXpkBBDV0(414), sequenceName, StringTable.JgXpkBBDV0(450))))
                     return false;
 
                 foreach (RangeMerger.RangeSegment range in addressRanges.Ranges)
@@ -192,7 +192,7 @@ namespace EcuScriptBridge
                         (string)FormatWithArgs(StringTable.JgXpkBBDV0(8990), range.Start, range.Length - 1u),
                         StringTable.JgXpkBBDV0(9120)
                     };
-                    if (!CheckStorageItem(storageChecker, storage, ConcatStringArray(header)))
+                    if (!AddScriptEvent(storageChecker, storage, ConcatStringArray(header)))
                         return false;
 
                     uint offset = 0u;
@@ -200,7 +200,7 @@ namespace EcuScriptBridge
                     {
                         uint address = range.Start + offset;
                         uint length = range.Length - offset >= chunkSize ? chunkSize : range.Length - offset;
-                        if (!CheckStorageItem(storageChecker, storage, FormatWithArgs(ConcatThreeStrings(StringTable.JgXpkBBDV0(476), sequenceName, StringTable.JgXpkBBDV0(508)), address, length)))
+                        if (!AddScriptEvent(storageChecker, storage, FormatWithArgs(ConcatThreeStrings(StringTable.JgXpkBBDV0(476), sequenceName, StringTable.JgXpkBBDV0(508)), address, length)))
                             return false;
                         offset += length;
                     }
@@ -213,15 +213,15 @@ namespace EcuScriptBridge
                 int index = 0;
                 foreach (ArchiveIndex.Segment segment in package.Segments.Values)
                 {
-                    segmentList = (string)ConcatStrings(segmentList, FormatWithArray(StringTable.JgXpkBBDV0(7648), new object[] { index, segment.Offset, segment.Length, segment.Checksum }));
+                    segmentList = (string)ConcatStrings(segmentList, FormatWithArray(StringTable.JgXpkBBDV0(7648), new object[] { index, segment.Offset, segment.Length, segment.FileOffset }));
                     index++;
                 }
 
-                if (!CheckStorageItem(storageChecker, storage, ConcatFourStrings(segmentList, FormatWithArray(ConcatThreeStrings(StringTable.JgXpkBBDV0(414), sequenceName, StringTable.JgXpkBBDV0(1182)), new object[0]), ReplaceText(package.OutputPath, StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)), StringTable.JgXpkBBDV0(1526))))
+                if (!AddScriptEvent(storageChecker, storage, ConcatFourStrings(segmentList, FormatWithArray(ConcatThreeStrings(StringTable.JgXpkBBDV0(414), sequenceName, StringTable.JgXpkBBDV0(1182)), new object[0]), ReplaceText(package.OutputPath, StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)), StringTable.JgXpkBBDV0(1526))))
                     return false;
             }
 
-            return CheckStorageItem(storageChecker, storage, StringTable.JgXpkBBDV0(1580));
+            return AddScriptEvent(storageChecker, storage, StringTable.JgXpkBBDV0(1580));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -231,26 +231,26 @@ namespace EcuScriptBridge
             List<ArchiveIndex.PackageEntry> packages;
             cache.GetPageDetails(sequenceName, target, out addressRanges, out packages);
 
-            if (GetSegmentCount(addressRanges.Ranges) <= 0 && GetRecordCount(packages) <= 0)
+            if (GetRangeCount(addressRanges.Ranges) <= 0 && GetEntryCount(packages) <= 0)
                 return true;
 
             IExchangeStorage storage = new CoExchangeStorageClass();
             storages.Add(storage);
-            SetStorageEvent(storage, StringTable.JgXpkBBDV0(8386), StringTable.JgXpkBBDV0(8422));
-            if (!CheckStorageItem(storageChecker, storage, StringTable.JgXpkBBDV0(9474)))
+            SetScriptEventByName(storage, StringTable.JgXpkBBDV0(8386), StringTable.JgXpkBBDV0(8422));
+            if (!AddScriptEvent(storageChecker, storage, StringTable.JgXpkBBDV0(9474)))
                 return false;
 
-            if (GetRecordCount(packages) > 0)
+            if (GetEntryCount(packages) > 0)
             {
-                if (!CheckStorageItem(storageChecker, storage, ConcatThreeStrings(StringTable.JgXpkBBDV0(414), sequenceName, StringTable.JgXpkBBDV0(450))))
+                if (!AddScriptEvent(storageChecker, storage, ConcatThreeStrings(StringTable.JgXpkBBDV0(414), sequenceName, StringTable.JgXpkBBDV0(450))))
                     return false;
 
                 foreach (ArchiveIndex.PackageEntry package in packages)
                 {
                     foreach (ArchiveIndex.Segment segment in package.Segments.Values)
                     {
-                        object[] arguments = new object[] { ReplaceText(package.SourcePath, StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)), segment.Checksum, segment.Length, segment.Offset };
-                        if (!CheckStorageItem(storageChecker, storage, FormatWithArray(ConcatThreeStrings(StringTable.JgXpkBBDV0(414), sequenceName, StringTable.JgXpkBBDV0(9638)), arguments)))
+                        object[] arguments = new object[] { ReplaceText(package.SourcePath, StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)), segment.FileOffset, segment.Length, segment.Offset };
+                        if (!AddScriptEvent(storageChecker, storage, FormatWithArray(ConcatThreeStrings(StringTable.JgXpkBBDV0(414), sequenceName, StringTable.JgXpkBBDV0(9638)), arguments)))
                             return false;
                     }
                 }
@@ -258,7 +258,7 @@ namespace EcuScriptBridge
 
             foreach (RangeMerger.RangeSegment range in addressRanges.Ranges)
             {
-                if (!CheckStorageItem(storageChecker, storage, FormatWithArgs(ConcatThreeStrings(StringTable.JgXpkBBDV0(2300), sequenceName, StringTable.JgXpkBBDV0(508)), range.Start, range.Length)))
+                if (!AddScriptEvent(storageChecker, storage, FormatWithArgs(ConcatThreeStrings(StringTable.JgXpkBBDV0(2300), sequenceName, StringTable.JgXpkBBDV0(508)), range.Start, range.Length)))
                     return false;
 
                 uint offset = 0u;
@@ -266,19 +266,13 @@ namespace EcuScriptBridge
                 {
                     uint address = range.Start + offset;
                     uint length = range.Length - offset >= chunkSize ? chunkSize : range.Length - offset;
-                    if (!CheckStorageItem(storageChecker, storage, FormatWithArgs(ConcatThreeStrings(StringTable.JgXpkBBDV0(2334), sequenceName, StringTable.JgXpkBBDV0(508)), address, length)))
+                    if (!AddScriptEvent(storageChecker, storage, FormatWithArgs(ConcatThreeStrings(StringTable.JgXpkBBDV0(2334), sequenceName, StringTable.JgXpkBBDV0(508)), address, length)))
                         return false;
                     offset += length;
                 }
             }
 
-            return CheckStorageItem(storageChecker, storage, StringTable.JgXpkBBDV0(9812));
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void InitializeLibraries()
-        {
-            Bootstrap.DiagnosticLog.Fr6PE1qz4WEm0();
+            return AddScriptEvent(storageChecker, storage, StringTable.JgXpkBBDV0(9812));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -378,45 +372,45 @@ namespace EcuScriptBridge
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void NotifyStorageMessage(object cache, object name)
+        internal static void AddPage(object cache, object name)
         {
             ((PageCache)cache).AddPage((string)name);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void WriteDataRecord(object cache, object first, object second, object third, bool flag1, bool flag2, object fourth)
+        internal static void Configure(object cache, object page, object entry, object label, bool available, bool selected, object extension)
         {
-            ((PageCache)cache).Configure((string)first, (string)second, (string)third, flag1, flag2, (string)fourth);
+            ((PageCache)cache).Configure((string)page, (string)entry, (string)label, available, selected, (string)extension);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void WriteDataRange(object cache, object first, object second, object third, uint value1, uint value2, uint value3)
+        internal static void ReserveAppend(object cache, object page, object entry, object segment, uint address, uint length, uint fileOffset)
         {
-            ((PageCache)cache).ReserveAppend((string)first, (string)second, (string)third, value1, value2, value3);
+            ((PageCache)cache).ReserveAppend((string)page, (string)entry, (string)segment, address, length, fileOffset);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetStorageValue(object cache, object first, object second, uint value)
+        internal static void SetOffset(object cache, object entry, object segment, uint fileOffset)
         {
-            ((PageCache)cache).SetOffset((string)first, (string)second, value);
+            ((PageCache)cache).SetOffset((string)entry, (string)segment, fileOffset);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetStorageFlag(object cache, object first, object second, bool value)
+        internal static void SetTransferred(object cache, object entry, object segment, bool transfer)
         {
-            ((PageCache)cache).SetLocked((string)first, (string)second, value);
+            ((PageCache)cache).SetTransferred((string)entry, (string)segment, transfer);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetStorageOptions(object cache, bool first, bool second)
+        internal static void SetFlagsForAll(object cache, bool available, bool selected)
         {
-            ((PageCache)cache).SetFlagsForAll(first, second);
+            ((PageCache)cache).SetFlagsForAll(available, selected);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ShowScriptChecklist(object utilities, object title, object caption, object widths, object items, object values, bool flag, object heading)
+        internal static object ShowCheckList(object utilities, object title, object caption, object columnWidths, object items, object checkedStates, bool multiSelect, object separator)
         {
-            return ((ScriptAPILib.IScriptUtilities)utilities).ShowCheckList((string)title, (string)caption, widths, items, values, flag, (string)heading);
+            return ((ScriptAPILib.IScriptUtilities)utilities).ShowCheckList((string)title, (string)caption, columnWidths, items, checkedStates, multiSelect, (string)separator);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -432,33 +426,33 @@ namespace EcuScriptBridge
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void AddStorageKeys(object cache, object keys)
+        internal static void RetainKeys(object cache, object keys)
         {
             ((PageCache)cache).RetainKeys((string[])keys);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static int GetSegmentCount(object ranges)
+        internal static int GetRangeCount(object ranges)
         {
             return ((List<RangeMerger.RangeSegment>)ranges).Count;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static int GetRecordCount(object packages)
+        internal static int GetEntryCount(object packages)
         {
             return ((List<ArchiveIndex.PackageEntry>)packages).Count;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetStorageEvent(object storage, object name, object handler)
+        internal static void SetScriptEventByName(object storage, object name, object handler)
         {
             ((IExchangeStorage)storage).SetScriptEventByName((string)name, (string)handler);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool CheckStorageItem(object checker, object storage, object item)
+        internal static bool AddScriptEvent(object checker, object storage, object item)
         {
-            return ((StorageChecker)checker).JnqVQ3ffVE((IExchangeStorage)storage, (string)item);
+            return ((StorageChecker)checker).AddScriptEvent((IExchangeStorage)storage, (string)item);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -504,9 +498,9 @@ namespace EcuScriptBridge
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetStorageMode(object cache, object name, bool first, bool second)
+        internal static void SetFlags(object cache, object entry, bool available, bool selected)
         {
-            ((PageCache)cache).SetFlags((string)name, first, second);
+            ((PageCache)cache).SetFlags((string)entry, available, selected);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -20,13 +20,13 @@ namespace ProtocolSequences
         private object pageCache;
         private object extraState;
         private UInt32 fullImageSize;
-        private UInt32 progressStart;
-        private UInt32 blockSize;
+        private UInt32 fullImageStart;
+        private UInt32 bootSize;
         private UInt32 currentOffset;
         private UInt32 parameterA;
         private UInt32 parameterB;
         private UInt32 extensionSize;
-        private UInt32 progressEnd;
+        private UInt32 partialImageStart;
         private UInt32 partialImageSize;
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -97,21 +97,21 @@ namespace ProtocolSequences
                     layout = element;
                 }
             }
-            this.progressStart = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("fullStart"))), 16);
+            this.fullImageStart = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("fullStart"))), 16);
             this.fullImageSize = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("fullSize"))), 16);
-            this.blockSize = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("bootSize"))), 16);
-            this.progressEnd = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("partStart"))), 16);
+            this.bootSize = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("bootSize"))), 16);
+            this.partialImageStart = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("partStart"))), 16);
             this.partialImageSize = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("partSize"))), 16);
             this.extensionSize = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("extSize"))), 16);
             this.pageCache = new PageCache();
-            ExecuteCommand(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64));
-            ExecuteWithOptions(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(78), true, true, ResourceStrings.StringTable.JgXpkBBDV0(92));
-            ExecuteWithRanges(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), this.progressStart, this.blockSize, 0u);
-            ExecuteWithRanges(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(104), this.progressStart + this.blockSize, this.fullImageSize - this.blockSize, this.blockSize);
-            ExecuteWithOptions(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(144), true, true, ResourceStrings.StringTable.JgXpkBBDV0(170));
-            ExecuteWithRanges(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), this.progressEnd, this.partialImageSize, 0u);
-            ExecuteWithOptions(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(7504), "Загрузчик", true, true, ".boot.bin");
-            ExecuteWithRanges(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), this.progressStart, this.blockSize, 0u);
+            AddPage(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64));
+            Configure(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(78), true, true, ResourceStrings.StringTable.JgXpkBBDV0(92));
+            ReserveAppend(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), this.fullImageStart, this.bootSize, 0u);
+            ReserveAppend(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(104), this.fullImageStart + this.bootSize, this.fullImageSize - this.bootSize, this.bootSize);
+            Configure(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(144), true, true, ResourceStrings.StringTable.JgXpkBBDV0(170));
+            ReserveAppend(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), this.partialImageStart, this.partialImageSize, 0u);
+            Configure(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(7504), "Загрузчик", true, true, ".boot.bin");
+            ReserveAppend(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), this.fullImageStart, this.bootSize, 0u);
             return true;
         }
 
@@ -122,29 +122,29 @@ namespace ProtocolSequences
             {
                 return false;
             }
-            SetFlag(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
-            SetFlag(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
-            SetValue(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), ((UInt32)0));
-            SetOptions(this.pageCache, true, true);
-            SetMode(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), true, false);
+            SetTransferred(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
+            SetTransferred(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
+            SetOffset(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), 0u);
+            SetFlagsForAll(this.pageCache, true, true);
+            SetFlags(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), true, false);
             bool hasDetails = false;
             UInt32[] pageIds = null;
             String[] pageNames = ((PageCache)this.pageCache).ListNames(ref hasDetails, ref pageIds);
             UInt32[] columnWidths = new UInt32[1];
-            columnWidths[0] = ((UInt32)100);
+            columnWidths[0] = 100u;
             if (hasDetails)
             {
                 columnWidths = new UInt32[2];
-                columnWidths[0] = ((UInt32)70);
-                columnWidths[1] = ((UInt32)30);
+                columnWidths[0] = 70u;
+                columnWidths[1] = 30u;
             }
             ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
-            String selection = (String)ShowCheckListDialog(utilities, ResourceStrings.StringTable.JgXpkBBDV0(222), ResourceStrings.StringTable.JgXpkBBDV0(268), columnWidths, pageNames, pageIds, true, ResourceStrings.StringTable.JgXpkBBDV0(348));
-            AddLines(this.pageCache, SplitString(selection, new char[]
+            String selection = (String)ShowCheckList(utilities, ResourceStrings.StringTable.JgXpkBBDV0(222), ResourceStrings.StringTable.JgXpkBBDV0(268), columnWidths, pageNames, pageIds, true, ResourceStrings.StringTable.JgXpkBBDV0(348));
+            RetainKeys(this.pageCache, SplitString(selection, new char[]
                 {
                     '|'
                 }));
-            if (!this.BuildReadSequence(ref sequences, (PageCache)this.pageCache, (string)filePath, ResourceStrings.StringTable.JgXpkBBDV0(64), ((UInt32)4096)))
+            if (!this.BuildReadSequence(ref sequences, (PageCache)this.pageCache, (string)filePath, ResourceStrings.StringTable.JgXpkBBDV0(64), 4096u))
             {
                 return false;
             }
@@ -157,19 +157,19 @@ namespace ProtocolSequences
             RangeMerger ranges = null;
             List<ArchiveIndex.PackageEntry> packages = null;
             cache.GetPageDetails(pageKey, filePath, out ranges, out packages);
-            if (0 >= GetBlockCount(ranges.Ranges) && 0 >= GetEntryCount(packages))
+            if (0 >= GetRangeCount(ranges.Ranges) && 0 >= GetEntryCount(packages))
             {
                 return true;
             }
             CarExchangeStorageLib.IExchangeStorage storage = new CarExchangeStorageLib.CoExchangeStorageClass();
             sequences.Add(storage);
-            if (!TryWriteStorage(this.storageChecker, storage, ResourceStrings.StringTable.JgXpkBBDV0(354)))
+            if (!AddScriptEvent(this.storageChecker, storage, ResourceStrings.StringTable.JgXpkBBDV0(354)))
             {
                 return false;
             }
-            if (0 < GetBlockCount(ranges.Ranges))
+            if (0 < GetRangeCount(ranges.Ranges))
             {
-                if (!TryWriteStorage(this.storageChecker, storage, ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(450))))
+                if (!AddScriptEvent(this.storageChecker, storage, ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(450))))
                 {
                     return false;
                 }
@@ -180,7 +180,7 @@ namespace ProtocolSequences
                     {
                         UInt32 address = segment.Start + offset;
                         UInt32 size = ((segment.Length - offset >= chunkSize) ? (chunkSize) : (segment.Length - offset));
-                        if (!TryWriteStorage(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(476), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(508)), address, size)))
+                        if (!AddScriptEvent(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(476), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(508)), address, size)))
                         {
                             return false;
                         }
@@ -196,16 +196,16 @@ namespace ProtocolSequences
                     int index = 0;
                     foreach (ArchiveIndex.Segment segment in package.Segments.Values)
                     {
-                        segmentList = (String)ConcatPair(segmentList, FormatWithArray(ResourceStrings.StringTable.JgXpkBBDV0(7648), new object[] { index, segment.Offset, segment.Length, segment.Checksum }));
+                        segmentList = (String)ConcatPair(segmentList, FormatWithArray(ResourceStrings.StringTable.JgXpkBBDV0(7648), new object[] { index, segment.Offset, segment.Length, segment.FileOffset }));
                         index++;
                     }
-                    if (!TryWriteStorage(this.storageChecker, storage, ConcatFour(segmentList, FormatWithArray(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(1182)), new object[0]), ReplaceText(package.OutputPath, ResourceStrings.StringTable.JgXpkBBDV0(1512), ResourceStrings.StringTable.JgXpkBBDV0(1518)), ResourceStrings.StringTable.JgXpkBBDV0(1526))))
+                    if (!AddScriptEvent(this.storageChecker, storage, ConcatFour(segmentList, FormatWithArray(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(1182)), new object[0]), ReplaceText(package.OutputPath, ResourceStrings.StringTable.JgXpkBBDV0(1512), ResourceStrings.StringTable.JgXpkBBDV0(1518)), ResourceStrings.StringTable.JgXpkBBDV0(1526))))
                     {
                         return false;
                     }
                 }
             }
-            if (!TryWriteStorage(this.storageChecker, storage, ResourceStrings.StringTable.JgXpkBBDV0(1580)))
+            if (!AddScriptEvent(this.storageChecker, storage, ResourceStrings.StringTable.JgXpkBBDV0(1580)))
             {
                 return false;
             }
@@ -227,15 +227,15 @@ namespace ProtocolSequences
                 case ML2Mini.ECUHelper.ECUType.M75:
                 case ML2Mini.ECUHelper.ECUType.Mikas12:
                 case ML2Mini.ECUHelper.ECUType.M86_Protect:
-                    SetFlag(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), false);
-                    SetFlag(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), false);
+                    SetTransferred(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), false);
+                    SetTransferred(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), false);
                     break;
                 case ML2Mini.ECUHelper.ECUType.M74_5_Repair:
                 case ML2Mini.ECUHelper.ECUType.M75_Repair:
                 case ML2Mini.ECUHelper.ECUType.Mikas12_Repair:
                 case ML2Mini.ECUHelper.ECUType.M86_Protect_Repair:
-                    SetFlag(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
-                    SetFlag(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
+                    SetTransferred(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
+                    SetTransferred(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
                     break;
                 default:
                     return false;
@@ -259,22 +259,22 @@ namespace ProtocolSequences
                     }
                     break;
             }
-            SetOptions(this.pageCache, false, false);
-            UInt32 cacheLength = ReadLength(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64));
+            SetFlagsForAll(this.pageCache, false, false);
+            UInt32 cacheLength = GetEntryLength(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64));
             if (fileLength == this.fullImageSize)
             {
-                SetMode(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), true, true);
-                SetMode(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), true, false);
-                SetValue(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), this.progressEnd - this.progressStart);
+                SetFlags(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), true, true);
+                SetFlags(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), true, false);
+                SetOffset(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), this.partialImageStart - this.fullImageStart);
             }
             else if (fileLength == cacheLength)
             {
-                SetMode(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), true, true);
+                SetFlags(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), true, true);
             }
             else if (fileLength == this.partialImageSize)
             {
-                SetMode(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), true, true);
-                SetValue(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), ((UInt32)0));
+                SetFlags(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), true, true);
+                SetOffset(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), 0u);
             }
             else
             {
@@ -285,20 +285,20 @@ namespace ProtocolSequences
             UInt32[] pageIds = null;
             String[] pageNames = ((PageCache)this.pageCache).ListNames(ref hasDetails, ref pageIds);
             UInt32[] columnWidths = new UInt32[1];
-            columnWidths[0] = ((UInt32)100);
+            columnWidths[0] = 100u;
             if (hasDetails)
             {
                 columnWidths = new UInt32[2];
-                columnWidths[0] = ((UInt32)70);
-                columnWidths[1] = ((UInt32)30);
+                columnWidths[0] = 70u;
+                columnWidths[1] = 30u;
             }
             ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
-            String selection = (String)ShowCheckListDialog(utilities, ResourceStrings.StringTable.JgXpkBBDV0(1832), ResourceStrings.StringTable.JgXpkBBDV0(1878), columnWidths, pageNames, pageIds, true, ResourceStrings.StringTable.JgXpkBBDV0(348));
-            AddLines(this.pageCache, SplitString(selection, new char[]
+            String selection = (String)ShowCheckList(utilities, ResourceStrings.StringTable.JgXpkBBDV0(1832), ResourceStrings.StringTable.JgXpkBBDV0(1878), columnWidths, pageNames, pageIds, true, ResourceStrings.StringTable.JgXpkBBDV0(348));
+            RetainKeys(this.pageCache, SplitString(selection, new char[]
 				{
 					'|'
 				}));
-			if (!this.BuildWriteSequence(ref sequences, (PageCache)this.pageCache, (string)filePath, ResourceStrings.StringTable.JgXpkBBDV0(64), ((UInt32)32768), ((UInt32)4096)))
+			if (!this.BuildWriteSequence(ref sequences, (PageCache)this.pageCache, (string)filePath, ResourceStrings.StringTable.JgXpkBBDV0(64), 32768u, 4096u))
 			{
 				return false;
 			}
@@ -311,19 +311,19 @@ namespace ProtocolSequences
             RangeMerger ranges = null;
             List<ArchiveIndex.PackageEntry> packages = null;
             cache.GetPageDetails(pageKey, filePath, out ranges, out packages);
-            if (0 >= GetBlockCount(ranges.Ranges) && 0 >= GetEntryCount(packages))
+            if (0 >= GetRangeCount(ranges.Ranges) && 0 >= GetEntryCount(packages))
             {
                 return true;
             }
             CarExchangeStorageLib.IExchangeStorage storage = new CarExchangeStorageLib.CoExchangeStorageClass();
             sequences.Add(storage);
-            if (!TryWriteStorage(this.storageChecker, storage, ResourceStrings.StringTable.JgXpkBBDV0(354)))
+            if (!AddScriptEvent(this.storageChecker, storage, ResourceStrings.StringTable.JgXpkBBDV0(354)))
             {
                 return false;
             }
 			if (0 < GetEntryCount(packages))
 			{
-				if (!TryWriteStorage(this.storageChecker, storage, ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(450))))
+				if (!AddScriptEvent(this.storageChecker, storage, ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(450))))
 				{
 					return false;
 				}
@@ -331,16 +331,16 @@ namespace ProtocolSequences
 				{
 					foreach (ArchiveIndex.Segment segment in package.Segments.Values)
 					{
-						if (!TryWriteStorage(this.storageChecker, storage, FormatWithArray(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(1960)), new object[] { ReplaceText(package.SourcePath, ResourceStrings.StringTable.JgXpkBBDV0(1512), ResourceStrings.StringTable.JgXpkBBDV0(1518)), segment.Checksum, segment.Length, segment.Offset })))
+						if (!AddScriptEvent(this.storageChecker, storage, FormatWithArray(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(1960)), new object[] { ReplaceText(package.SourcePath, ResourceStrings.StringTable.JgXpkBBDV0(1512), ResourceStrings.StringTable.JgXpkBBDV0(1518)), segment.FileOffset, segment.Length, segment.Offset })))
 						{
 							return false;
 						}
 					}
 				}
 			}
-			if (0 < GetBlockCount(ranges.Ranges))
+			if (0 < GetRangeCount(ranges.Ranges))
 			{
-				if (!TryWriteStorage(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(2300), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(508)), 0xC00F00, 128)))
+				if (!AddScriptEvent(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(2300), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(508)), 0xC00F00, 128)))
 				{
 					return false;
 				}
@@ -353,7 +353,7 @@ namespace ProtocolSequences
 						{
 							UInt32 address = segment.Start + offset;
 							UInt32 size = ((segment.Length - offset >= firstPassChunkSize) ? (firstPassChunkSize) : (segment.Length - offset));
-							if (!TryWriteStorage(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(2300), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(508)), address, size)))
+							if (!AddScriptEvent(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(2300), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(508)), address, size)))
 							{
 								return false;
 							}
@@ -365,7 +365,7 @@ namespace ProtocolSequences
 					{
 						UInt32 address = segment.Start + position;
 						UInt32 size = ((segment.Length - position >= secondPassChunkSize) ? (secondPassChunkSize) : (segment.Length - position));
-						if (!TryWriteStorage(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(2334), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(508)), address, size)))
+						if (!AddScriptEvent(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(2334), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(508)), address, size)))
 						{
 							return false;
 						}
@@ -373,18 +373,12 @@ namespace ProtocolSequences
 					}
 				}
 			}
-			if (!TryWriteStorage(this.storageChecker, storage, ResourceStrings.StringTable.JgXpkBBDV0(1580)))
+			if (!AddScriptEvent(this.storageChecker, storage, ResourceStrings.StringTable.JgXpkBBDV0(1580)))
 			{
 				return false;
 			}
 			return true;
         }
-
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void RunStartupInitialization()
-        {
-            Bootstrap.DiagnosticLog.Fr6PE1qz4WEm0();
-		}
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void RaiseError(object e, object o)
@@ -429,15 +423,15 @@ namespace ProtocolSequences
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object ConcatStrings(object e, object o, object @as)
+        internal static object ConcatStrings(object first, object second, object third)
         {
-            return ((string)(e)) + ((string)(o)) + ((string)(@as));
+            return (string)first + (string)second + (string)third;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object EvaluateScript(object e, object o, double @as)
+        internal static object EvaluateScript(object scriptHost, object expression, double value)
         {
-            return ((ScriptAPILib.IScriptHost)(e)).Evaluate(((string)(o)), @as);
+            return ((ScriptAPILib.IScriptHost)scriptHost).Evaluate((string)expression, value);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -483,51 +477,51 @@ namespace ProtocolSequences
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void ExecuteCommand(object e, object o)
+        internal static void AddPage(object e, object o)
         {
             ((PageCache)(e)).AddPage(((string)(o)));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void ExecuteWithOptions(object e, object o, object @as, object bb, bool bc, bool bd, object be)
+        internal static void Configure(object cache, object page, object entry, object label, bool available, bool selected, object extension)
         {
-            ((PageCache)(e)).Configure(((string)(o)), ((string)(@as)), ((string)(bb)), bc, bd, ((string)(be)));
+            ((PageCache)cache).Configure((string)page, (string)entry, (string)label, available, selected, (string)extension);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void ExecuteWithRanges(object e, object o, object @as, object bb, uint bc, uint bd, uint be)
+        internal static void ReserveAppend(object cache, object page, object entry, object segment, uint address, uint length, uint fileOffset)
         {
-            ((PageCache)(e)).ReserveAppend(((string)(o)), ((string)(@as)), ((string)(bb)), bc, bd, be);
+            ((PageCache)cache).ReserveAppend((string)page, (string)entry, (string)segment, address, length, fileOffset);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void SetFlag(object e, object o, object @as, bool bb)
+        internal static void SetTransferred(object cache, object entry, object segment, bool transfer)
         {
-            ((PageCache)(e)).SetLocked(((string)(o)), ((string)(@as)), bb);
+            ((PageCache)cache).SetTransferred((string)entry, (string)segment, transfer);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void SetValue(object e, object o, object @as, uint bb)
+        internal static void SetOffset(object cache, object entry, object segment, uint fileOffset)
         {
-            ((PageCache)(e)).SetOffset(((string)(o)), ((string)(@as)), bb);
+            ((PageCache)cache).SetOffset((string)entry, (string)segment, fileOffset);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void SetOptions(object e, bool o, bool @as)
+        internal static void SetFlagsForAll(object cache, bool available, bool selected)
         {
-            ((PageCache)(e)).SetFlagsForAll(o, @as);
+            ((PageCache)cache).SetFlagsForAll(available, selected);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void SetMode(object e, object o, bool @as, bool bb)
+        internal static void SetFlags(object cache, object entry, bool available, bool selected)
         {
-            ((PageCache)(e)).SetFlags(((string)(o)), @as, bb);
+            ((PageCache)cache).SetFlags((string)entry, available, selected);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object ShowCheckListDialog(object e, object o, object @as, object bb, object bc, object bd, bool be, object bf)
+        internal static object ShowCheckList(object utilities, object title, object caption, object columnWidths, object items, object checkedStates, bool multiSelect, object separator)
         {
-            return ((ScriptAPILib.IScriptUtilities)(e)).ShowCheckList(((string)(o)), ((string)(@as)), bb, bc, bd, be, ((string)(bf)));
+            return ((ScriptAPILib.IScriptUtilities)utilities).ShowCheckList((string)title, (string)caption, columnWidths, items, checkedStates, multiSelect, (string)separator);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -537,13 +531,13 @@ namespace ProtocolSequences
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void AddLines(object e, object o)
+        internal static void RetainKeys(object e, object o)
         {
             ((PageCache)(e)).RetainKeys(((string[])(o)));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static int GetBlockCount(object e)
+        internal static int GetRangeCount(object e)
         {
             return ((System.Collections.Generic.List<RangeMerger.RangeSegment>)(e)).Count;
         }
@@ -555,15 +549,15 @@ namespace ProtocolSequences
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static bool TryWriteStorage(object e, object o, object @as)
+        internal static bool AddScriptEvent(object checker, object storage, object scriptEvent)
         {
-            return ((StorageChecker)(e)).JnqVQ3ffVE(((CarExchangeStorageLib.IExchangeStorage)(o)), ((string)(@as)));
+            return ((StorageChecker)checker).AddScriptEvent((CarExchangeStorageLib.IExchangeStorage)storage, (string)scriptEvent);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object FormatString(object e, object o, object @as)
+        internal static object FormatString(object format, object first, object second)
         {
-            return string.Format((string)e, (object)o, (object)@as);
+            return string.Format((string)format, first, second);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -579,15 +573,15 @@ namespace ProtocolSequences
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object ReplaceText(object e, object o, object @as)
+        internal static object ReplaceText(object text, object oldValue, object newValue)
         {
-            return ((string)(e)).Replace(((string)(o)), ((string)(@as)));
+            return ((string)text).Replace((string)oldValue, (string)newValue);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object ConcatFour(object e, object o, object @as, object bb)
+        internal static object ConcatFour(object first, object second, object third, object fourth)
         {
-            return ((string)(e)) + ((string)(o)) + ((string)(@as)) + ((string)(bb));
+            return (string)first + (string)second + (string)third + (string)fourth;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -603,15 +597,15 @@ namespace ProtocolSequences
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static uint ReadLength(object e, object o)
+        internal static uint GetEntryLength(object e, object o)
         {
-            return ((PageCache)(e)).GetFreeLength(((string)(o)));
+            return ((PageCache)(e)).GetEntryLength(((string)(o)));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object FormatMessage(object e, object o, object @as, object bb)
+        internal static object FormatMessage(object format, object first, object second, object third)
         {
-            return string.Format((string)e, (object)o, (object)@as, (object)bb);
+            return string.Format((string)format, first, second, third);
         }
     }
 }

@@ -10,7 +10,7 @@ namespace ScriptEvents
 	internal partial class StorageChecker
 	{
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public StorageChecker() { eqjKMGdrNeggjleZ0C7(this); }
+        public StorageChecker() { }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool AddScriptEvent(IExchangeStorage storage, string scriptEvent)
 		{
@@ -23,10 +23,6 @@ namespace ScriptEvents
             AddExchangeItem(storage, item);
 			return true;
 		}
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool JnqVQ3ffVE(IExchangeStorage storage, string scriptEvent) { return AddScriptEvent(storage, scriptEvent); }
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool AddLine(IExchangeStorage storage, string scriptEvent) { return AddScriptEvent(storage, scriptEvent); }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool IsNullOrEmptyText(object text) { return string.IsNullOrEmpty((string)text); }
         [MethodImpl(MethodImplOptions.NoInlining)]
