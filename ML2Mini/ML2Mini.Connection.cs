@@ -18,7 +18,7 @@ namespace ML2Mini
                 elapsedLabel.Text = "";
                 if (iEpQXNl2bSNaBZmo3BZ(ecuComboBox) == null)
                 {
-                    MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(16758));
+                    MessageBox.Show(ResourceStrings.StringTable.GetString(16758));
                 }
                 else if (!o6yXqHlmVpmurX9Uajn(oCarAPIUtilities))
                 {
@@ -38,8 +38,8 @@ namespace ML2Mini
         private bool ConnectEcu(ECUHelper.ECUType ecuType)
         {
             DiscoAPILib.IDevice device = new CoDiscoAPIClass();
-            string deviceName = ResourceStrings.StringTable.JgXpkBBDV0(16318);
-            string deviceOptions = ResourceStrings.StringTable.JgXpkBBDV0(16332);
+            string deviceName = ResourceStrings.StringTable.GetString(16318);
+            string deviceOptions = ResourceStrings.StringTable.GetString(16332);
             if (device.InitEx(ref deviceName, ref deviceOptions, (DiscoAPILib.DeviceOpenMode)2, (DiscoAPILib.DeviceUpdateMode)0))
             {
                 byte[] deviceId = (byte[])BIjFFolEgl2oaXJ2HC0(device);
@@ -49,13 +49,13 @@ namespace ML2Mini
                 {
                     if (!siqGo2lSJHbvY5kyy7s(senselock, deviceId))
                     {
-                        rd6ZwLlrCO1LF9Ki3pj(ResourceStrings.StringTable.JgXpkBBDV0(16338));
+                        rd6ZwLlrCO1LF9Ki3pj(ResourceStrings.StringTable.GetString(16338));
                         return false;
                     }
                 }
                 catch (Exception)
                 {
-                    rd6ZwLlrCO1LF9Ki3pj(ResourceStrings.StringTable.JgXpkBBDV0(16560));
+                    rd6ZwLlrCO1LF9Ki3pj(ResourceStrings.StringTable.GetString(16560));
                     return false;
                 }
                 rrp5nmlCmJ8xLRJXBpb(senselock);
@@ -63,19 +63,19 @@ namespace ML2Mini
             ecuHelper = CreateEcuHelper(ecuType);
             if (ecuHelper == null)
             {
-                rd6ZwLlrCO1LF9Ki3pj(ResourceStrings.StringTable.JgXpkBBDV0(16814));
+                rd6ZwLlrCO1LF9Ki3pj(ResourceStrings.StringTable.GetString(16814));
                 return false;
             }
-            if (!Smy164ls3AaRTtmHbQF(oCarAPIUtilities, (CarAPILib.DeviceType)5, ResourceStrings.StringTable.JgXpkBBDV0(16318), ResourceStrings.StringTable.JgXpkBBDV0(16332)))
+            if (!Smy164ls3AaRTtmHbQF(oCarAPIUtilities, (CarAPILib.DeviceType)5, ResourceStrings.StringTable.GetString(16318), ResourceStrings.StringTable.GetString(16332)))
             {
-                rd6ZwLlrCO1LF9Ki3pj(ResourceStrings.StringTable.JgXpkBBDV0(16876));
+                rd6ZwLlrCO1LF9Ki3pj(ResourceStrings.StringTable.GetString(16876));
                 return false;
             }
             try
             {
                 if (!KPF8nKlieneIR038xki(ecuHelper, oCarAPIUtilities))
                 {
-                    rd6ZwLlrCO1LF9Ki3pj(ResourceStrings.StringTable.JgXpkBBDV0(16928));
+                    rd6ZwLlrCO1LF9Ki3pj(ResourceStrings.StringTable.GetString(16928));
                     UIOGvBlxQ9X4hJOdemW(oCarAPIUtilities);
                     return false;
                 }
@@ -90,7 +90,7 @@ namespace ML2Mini
             }
             catch (Exception)
             {
-                rd6ZwLlrCO1LF9Ki3pj(ResourceStrings.StringTable.JgXpkBBDV0(17004));
+                rd6ZwLlrCO1LF9Ki3pj(ResourceStrings.StringTable.GetString(17004));
                 UIOGvBlxQ9X4hJOdemW(oCarAPIUtilities);
                 return false;
             }
@@ -174,7 +174,7 @@ namespace ML2Mini
             {
                 int key = keys[index];
                 ResponseEntry entry = ecuSessions[key];
-                aIGQxWl0nwcVBDlkZmo(entry.response, ResourceStrings.StringTable.JgXpkBBDV0(17124));
+                aIGQxWl0nwcVBDlkZmo(entry.response, ResourceStrings.StringTable.GetString(17124));
                 entry.data = null;
                 ecuSessions[key] = entry;
             }
@@ -184,7 +184,7 @@ namespace ML2Mini
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ExportEntries()
         {
-            string text = ResourceStrings.StringTable.JgXpkBBDV0(17134);
+            string text = ResourceStrings.StringTable.GetString(17134);
             ResponseEntry[] entries = ecuSessions.Values.ToArray();
             for (int index = 0; index < entries.Length; index++)
             {
@@ -195,28 +195,28 @@ namespace ML2Mini
                 }
                 if (IhtSOmlqEq0Bu87D74Q(entry.response))
                 {
-                    JZB3xal8dVhtx9SH95W(entry.response, ResourceStrings.StringTable.JgXpkBBDV0(17124));
+                    JZB3xal8dVhtx9SH95W(entry.response, ResourceStrings.StringTable.GetString(17124));
                 }
                 string value = entry.data.ToString();
-                if (R67MhhlptTtN3K7Rnhh(value, ResourceStrings.StringTable.JgXpkBBDV0(17174)) == 0)
+                if (R67MhhlptTtN3K7Rnhh(value, ResourceStrings.StringTable.GetString(17174)) == 0)
                 {
                     object[] parts = new object[4];
                     parts[0] = THQvcQlPCH8PGtTdkiN(ahq7QXlIekKyr6ZEOAl(value, 2), 16);
-                    parts[1] = ResourceStrings.StringTable.JgXpkBBDV0(17182);
+                    parts[1] = ResourceStrings.StringTable.GetString(17182);
                     parts[2] = value;
-                    parts[3] = ResourceStrings.StringTable.JgXpkBBDV0(17190);
+                    parts[3] = ResourceStrings.StringTable.GetString(17190);
                     value = string.Concat(parts);
                 }
                 string[] line = new string[6];
                 line[0] = text;
-                line[1] = ResourceStrings.StringTable.JgXpkBBDV0(17196);
+                line[1] = ResourceStrings.StringTable.GetString(17196);
                 line[2] = (string)wlxfyJl52l3gr0t3Vfq(entry.response);
-                line[3] = ResourceStrings.StringTable.JgXpkBBDV0(17216);
+                line[3] = ResourceStrings.StringTable.GetString(17216);
                 line[4] = value;
-                line[5] = ResourceStrings.StringTable.JgXpkBBDV0(17238);
+                line[5] = ResourceStrings.StringTable.GetString(17238);
                 text = string.Concat(line);
             }
-            text = text + ResourceStrings.StringTable.JgXpkBBDV0(17262);
+            text = text + ResourceStrings.StringTable.GetString(17262);
             SetFormField(text);
         }
 

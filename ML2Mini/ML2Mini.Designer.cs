@@ -35,10 +35,10 @@ namespace ML2Mini
             // BrowseButton
             // 
             this.BrowseButton.Location = new System.Drawing.Point(12, 46);
-            this.BrowseButton.Name = ResourceStrings.StringTable.JgXpkBBDV0(18366);
+            this.BrowseButton.Name = ResourceStrings.StringTable.GetString(18366);
             this.BrowseButton.Size = new System.Drawing.Size(78, 23);
             this.BrowseButton.TabIndex = 1;
-            this.BrowseButton.Text = ResourceStrings.StringTable.JgXpkBBDV0(18402);
+            this.BrowseButton.Text = ResourceStrings.StringTable.GetString(18402);
             this.BrowseButton.UseVisualStyleBackColor = true;
             this.BrowseButton.Click += new System.EventHandler(this.OnConnectClick);
             // 
@@ -46,32 +46,32 @@ namespace ML2Mini
             // 
             this.statusLabel.AutoSize = true;
             this.statusLabel.Location = new System.Drawing.Point(202, 51);
-            this.statusLabel.Name = ResourceStrings.StringTable.JgXpkBBDV0(18430);
+            this.statusLabel.Name = ResourceStrings.StringTable.GetString(18430);
             this.statusLabel.Size = new System.Drawing.Size(63, 13);
             this.statusLabel.TabIndex = 4;
-            this.statusLabel.Text = ResourceStrings.StringTable.JgXpkBBDV0(17460);
+            this.statusLabel.Text = ResourceStrings.StringTable.GetString(17460);
             // 
             // progressBar
             // 
             this.progressBar.Location = new System.Drawing.Point(96, 46);
-            this.progressBar.Name = ResourceStrings.StringTable.JgXpkBBDV0(18470);
+            this.progressBar.Name = ResourceStrings.StringTable.GetString(18470);
             this.progressBar.Size = new System.Drawing.Size(100, 23);
             this.progressBar.TabIndex = 3;
             // 
             // WriteButton
             // 
             this.WriteButton.Location = new System.Drawing.Point(83, 80);
-            this.WriteButton.Name = ResourceStrings.StringTable.JgXpkBBDV0(18526);
+            this.WriteButton.Name = ResourceStrings.StringTable.GetString(18526);
             this.WriteButton.Size = new System.Drawing.Size(65, 23);
             this.WriteButton.TabIndex = 2;
-            this.WriteButton.Text = ResourceStrings.StringTable.JgXpkBBDV0(18562);
+            this.WriteButton.Text = ResourceStrings.StringTable.GetString(18562);
             this.WriteButton.UseVisualStyleBackColor = true;
             this.WriteButton.Click += new System.EventHandler(this.HandleWriteClick);
             // 
             // OpenDialog
             // 
-            this.OpenDialog.DefaultExt = ResourceStrings.StringTable.JgXpkBBDV0(18578);
-            this.OpenDialog.Filter = ResourceStrings.StringTable.JgXpkBBDV0(18588);
+            this.OpenDialog.DefaultExt = ResourceStrings.StringTable.GetString(18578);
+            this.OpenDialog.Filter = ResourceStrings.StringTable.GetString(18588);
             // 
             // ecuComboBox
             // 
@@ -81,12 +81,12 @@ namespace ML2Mini
             this.ecuComboBox.FormattingEnabled = true;
             this.ecuComboBox.ItemHeight = 13;
             this.ecuComboBox.Items.AddRange(new object[] {
-            ResourceStrings.StringTable.JgXpkBBDV0(18720),
-            ResourceStrings.StringTable.JgXpkBBDV0(18752),
-            ResourceStrings.StringTable.JgXpkBBDV0(18788),
-            ResourceStrings.StringTable.JgXpkBBDV0(18826)});
+            ResourceStrings.StringTable.GetString(18720),
+            ResourceStrings.StringTable.GetString(18752),
+            ResourceStrings.StringTable.GetString(18788),
+            ResourceStrings.StringTable.GetString(18826)});
             this.ecuComboBox.Location = new System.Drawing.Point(96, 12);
-            this.ecuComboBox.Name = ResourceStrings.StringTable.JgXpkBBDV0(18868);
+            this.ecuComboBox.Name = ResourceStrings.StringTable.GetString(18868);
             this.ecuComboBox.Size = new System.Drawing.Size(169, 19);
             this.ecuComboBox.TabIndex = 0;
             this.ecuComboBox.DrawItem += new System.Windows.Forms.DrawItemEventHandler(this.HandleDrawItem);
@@ -98,16 +98,16 @@ namespace ML2Mini
             // 
             this.titleLabel.AutoSize = true;
             this.titleLabel.Location = new System.Drawing.Point(36, 20);
-            this.titleLabel.Name = ResourceStrings.StringTable.JgXpkBBDV0(18902);
+            this.titleLabel.Name = ResourceStrings.StringTable.GetString(18902);
             this.titleLabel.Size = new System.Drawing.Size(54, 13);
             this.titleLabel.TabIndex = 5;
-            this.titleLabel.Text = ResourceStrings.StringTable.JgXpkBBDV0(18918);
+            this.titleLabel.Text = ResourceStrings.StringTable.GetString(18918);
             // 
             // detailLabel
             // 
             this.detailLabel.AutoSize = true;
             this.detailLabel.Location = new System.Drawing.Point(203, 64);
-            this.detailLabel.Name = ResourceStrings.StringTable.JgXpkBBDV0(18938);
+            this.detailLabel.Name = ResourceStrings.StringTable.GetString(18938);
             this.detailLabel.Size = new System.Drawing.Size(0, 13);
             this.detailLabel.TabIndex = 6;
             // 
@@ -115,10 +115,10 @@ namespace ML2Mini
             // 
             this.autoDetectCheckBox.AutoSize = true;
             this.autoDetectCheckBox.Location = new System.Drawing.Point(12, 113);
-            this.autoDetectCheckBox.Name = ResourceStrings.StringTable.JgXpkBBDV0(18976);
+            this.autoDetectCheckBox.Name = ResourceStrings.StringTable.GetString(18976);
             this.autoDetectCheckBox.Size = new System.Drawing.Size(89, 17);
             this.autoDetectCheckBox.TabIndex = 7;
-            this.autoDetectCheckBox.Text = ResourceStrings.StringTable.JgXpkBBDV0(19010);
+            this.autoDetectCheckBox.Text = ResourceStrings.StringTable.GetString(19010);
             this.autoDetectCheckBox.UseVisualStyleBackColor = true;
             this.autoDetectCheckBox.CheckedChanged += new System.EventHandler(this.HandleCheckChanged);
             // 
@@ -126,11 +126,11 @@ namespace ML2Mini
             // 
             this.helpLinkLabel.AutoSize = true;
             this.helpLinkLabel.Location = new System.Drawing.Point(166, 113);
-            this.helpLinkLabel.Name = ResourceStrings.StringTable.JgXpkBBDV0(19036);
+            this.helpLinkLabel.Name = ResourceStrings.StringTable.GetString(19036);
             this.helpLinkLabel.Size = new System.Drawing.Size(44, 13);
             this.helpLinkLabel.TabIndex = 8;
             this.helpLinkLabel.TabStop = true;
-            this.helpLinkLabel.Text = ResourceStrings.StringTable.JgXpkBBDV0(19074);
+            this.helpLinkLabel.Text = ResourceStrings.StringTable.GetString(19074);
             this.helpLinkLabel.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.HandleLinkClicked);
             // 
             // HelpBrowser
@@ -140,7 +140,7 @@ namespace ML2Mini
             | System.Windows.Forms.AnchorStyles.Right)));
             this.HelpBrowser.Location = new System.Drawing.Point(12, 136);
             this.HelpBrowser.MinimumSize = new System.Drawing.Size(20, 20);
-            this.HelpBrowser.Name = ResourceStrings.StringTable.JgXpkBBDV0(19090);
+            this.HelpBrowser.Name = ResourceStrings.StringTable.GetString(19090);
             this.HelpBrowser.Size = new System.Drawing.Size(689, 623);
             this.HelpBrowser.TabIndex = 9;
             this.HelpBrowser.WebBrowserShortcutsEnabled = false;
@@ -149,33 +149,33 @@ namespace ML2Mini
             // 
             this.siteLinkLabel.AutoSize = true;
             this.siteLinkLabel.Location = new System.Drawing.Point(216, 113);
-            this.siteLinkLabel.Name = ResourceStrings.StringTable.JgXpkBBDV0(19122);
+            this.siteLinkLabel.Name = ResourceStrings.StringTable.GetString(19122);
             this.siteLinkLabel.Size = new System.Drawing.Size(73, 13);
             this.siteLinkLabel.TabIndex = 10;
             this.siteLinkLabel.TabStop = true;
-            this.siteLinkLabel.Text = ResourceStrings.StringTable.JgXpkBBDV0(18154);
+            this.siteLinkLabel.Text = ResourceStrings.StringTable.GetString(18154);
             this.siteLinkLabel.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.HandleHelpLinkClicked);
             // 
             // ReadButton
             // 
             this.ReadButton.Location = new System.Drawing.Point(12, 80);
-            this.ReadButton.Name = ResourceStrings.StringTable.JgXpkBBDV0(19152);
+            this.ReadButton.Name = ResourceStrings.StringTable.GetString(19152);
             this.ReadButton.Size = new System.Drawing.Size(65, 23);
             this.ReadButton.TabIndex = 11;
-            this.ReadButton.Text = ResourceStrings.StringTable.JgXpkBBDV0(19186);
+            this.ReadButton.Text = ResourceStrings.StringTable.GetString(19186);
             this.ReadButton.UseVisualStyleBackColor = true;
             this.ReadButton.Click += new System.EventHandler(this.HandleReadClick);
             // 
             // SaveDialog
             // 
-            this.SaveDialog.DefaultExt = ResourceStrings.StringTable.JgXpkBBDV0(18578);
-            this.SaveDialog.Filter = ResourceStrings.StringTable.JgXpkBBDV0(19202);
+            this.SaveDialog.DefaultExt = ResourceStrings.StringTable.GetString(18578);
+            this.SaveDialog.Filter = ResourceStrings.StringTable.GetString(19202);
             // 
             // elapsedLabel
             // 
             this.elapsedLabel.AutoSize = true;
             this.elapsedLabel.Location = new System.Drawing.Point(234, 85);
-            this.elapsedLabel.Name = ResourceStrings.StringTable.JgXpkBBDV0(19296);
+            this.elapsedLabel.Name = ResourceStrings.StringTable.GetString(19296);
             this.elapsedLabel.Size = new System.Drawing.Size(0, 13);
             this.elapsedLabel.TabIndex = 12;
             // 
@@ -187,10 +187,10 @@ namespace ML2Mini
             // UtilitiesButton
             // 
             this.UtilitiesButton.Location = new System.Drawing.Point(154, 80);
-            this.UtilitiesButton.Name = ResourceStrings.StringTable.JgXpkBBDV0(19328);
+            this.UtilitiesButton.Name = ResourceStrings.StringTable.GetString(19328);
             this.UtilitiesButton.Size = new System.Drawing.Size(65, 23);
             this.UtilitiesButton.TabIndex = 13;
-            this.UtilitiesButton.Text = ResourceStrings.StringTable.JgXpkBBDV0(19362);
+            this.UtilitiesButton.Text = ResourceStrings.StringTable.GetString(19362);
             this.UtilitiesButton.UseVisualStyleBackColor = true;
             this.UtilitiesButton.Click += new System.EventHandler(this.HandleUtilitiesClick);
             // 
@@ -216,8 +216,8 @@ namespace ML2Mini
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
-            this.Name = ResourceStrings.StringTable.JgXpkBBDV0(19380);
-            this.Text = ResourceStrings.StringTable.JgXpkBBDV0(19380);
+            this.Name = ResourceStrings.StringTable.GetString(19380);
+            this.Text = ResourceStrings.StringTable.GetString(19380);
             this.ResumeLayout(false);
             this.PerformLayout();
         }

@@ -17,7 +17,7 @@ namespace ML2Mini
             {
                 case ConnectionState.cnsConnected:
                     this.statusLabel.Text = "Connected to a VEC";
-                    this.BrowseButton.Text = ResourceStrings.StringTable.JgXpkBBDV0(17332);
+                    this.BrowseButton.Text = ResourceStrings.StringTable.GetString(17332);
                     this.ecuComboBox.Enabled = false;
                     if (this.ecuHelper != null && !this.ecuHelper.OnECUConnected(out errorText))
                     {
@@ -44,7 +44,7 @@ namespace ML2Mini
                     break;
                 case ConnectionState.cnsDisconnected:
                     this.statusLabel.Text = "Disconnected";
-                    this.BrowseButton.Text = ResourceStrings.StringTable.JgXpkBBDV0(18402);
+                    this.BrowseButton.Text = ResourceStrings.StringTable.GetString(18402);
                     this.ecuComboBox.Enabled = true;
                     break;
                 case ConnectionState.cnsFailed:
@@ -140,7 +140,7 @@ namespace ML2Mini
             errorMessage = (string)oCarAPIUtilities.GetErrorDescription();
 
             debugMessage = new object[5];
-            debugMessage[0] = ResourceStrings.StringTable.JgXpkBBDV0(17506);
+            debugMessage[0] = ResourceStrings.StringTable.GetString(17506);
             debugMessage[1] = this.StepIndex + 1;
             debugMessage[2] = "/";
             debugMessage[3] = this.exchangeStorages.Count;
@@ -253,7 +253,7 @@ namespace ML2Mini
                     this.IsBusy = false;
                     this.detailLabel.Text = "";
                     this.StopPolling();
-                    Console.WriteLine(ResourceStrings.StringTable.JgXpkBBDV0(17732));
+                    Console.WriteLine(ResourceStrings.StringTable.GetString(17732));
                     return;
                 }
 
@@ -270,7 +270,7 @@ namespace ML2Mini
                 this.loadStopwatch.Stop();
                 this.pollTimer.Enabled = false;
                 this.StopPolling();
-                Console.WriteLine(ResourceStrings.StringTable.JgXpkBBDV0(17732));
+                Console.WriteLine(ResourceStrings.StringTable.GetString(17732));
                 return;
             }
 
@@ -279,19 +279,19 @@ namespace ML2Mini
 
             if (this.exchangeStorages == null)
             {
-                Console.WriteLine(ResourceStrings.StringTable.JgXpkBBDV0(17676) + ("" == errorMessage ? "" : " : " + errorMessage));
+                Console.WriteLine(ResourceStrings.StringTable.GetString(17676) + ("" == errorMessage ? "" : " : " + errorMessage));
             }
             else if (DialogResult.Yes == MessageBox.Show(
                 String.Concat(new object[]
                 {
-                    ResourceStrings.StringTable.JgXpkBBDV0(17506),
+                    ResourceStrings.StringTable.GetString(17506),
                     this.StepIndex + 1,
                     "/",
                     this.exchangeStorages.Count,
                     "" == errorMessage ? "" : " : " + errorMessage,
-                    ResourceStrings.StringTable.JgXpkBBDV0(17616)
+                    ResourceStrings.StringTable.GetString(17616)
                 }),
-                ResourceStrings.StringTable.JgXpkBBDV0(6652),
+                ResourceStrings.StringTable.GetString(6652),
                 MessageBoxButtons.YesNo))
             {
                 service = new Service(true, connectionControl);

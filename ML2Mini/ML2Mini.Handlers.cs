@@ -21,18 +21,18 @@ namespace ML2Mini
 
 			if (ecuHelper == null)
 			{
-				MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(17788), ResourceStrings.StringTable.JgXpkBBDV0(6652));
+				MessageBox.Show(ResourceStrings.StringTable.GetString(17788), ResourceStrings.StringTable.GetString(6652));
 				return;
 			}
 
-			this.SaveDialog.FileName = this.ecuComboBox.Text + ResourceStrings.StringTable.JgXpkBBDV0(17868) + DateTime.Now.ToString(ResourceStrings.StringTable.JgXpkBBDV0(17874));
+			this.SaveDialog.FileName = this.ecuComboBox.Text + ResourceStrings.StringTable.GetString(17868) + DateTime.Now.ToString(ResourceStrings.StringTable.GetString(17874));
 
 			if (this.SaveDialog.ShowDialog() != DialogResult.OK)
 			{
 				return;
 			}
 
-			this.Logger.Log(ServiceAPILib.LogStringType.lstSeparator, this.ecuComboBox.SelectedItem.ToString() + ResourceStrings.StringTable.JgXpkBBDV0(17908) + this.SaveDialog.FileName);
+			this.Logger.Log(ServiceAPILib.LogStringType.lstSeparator, this.ecuComboBox.SelectedItem.ToString() + ResourceStrings.StringTable.GetString(17908) + this.SaveDialog.FileName);
 
 			list = new List<IExchangeStorage>();
 
@@ -44,7 +44,7 @@ namespace ML2Mini
 				return;
 			}
 
-			MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(17930));
+			MessageBox.Show(ResourceStrings.StringTable.GetString(17930));
 		}
 
 		private void HandleWriteClick(object e, EventArgs o)
@@ -54,7 +54,7 @@ namespace ML2Mini
 
 			if (ecuHelper == null)
 			{
-				MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(17788), ResourceStrings.StringTable.JgXpkBBDV0(6652));
+				MessageBox.Show(ResourceStrings.StringTable.GetString(17788), ResourceStrings.StringTable.GetString(6652));
 				return;
 			}
 
@@ -63,7 +63,7 @@ namespace ML2Mini
 				return;
 			}
 
-			this.Logger.Log(ServiceAPILib.LogStringType.lstSeparator, this.ecuComboBox.SelectedItem.ToString() + ResourceStrings.StringTable.JgXpkBBDV0(17978) + this.OpenDialog.FileName);
+			this.Logger.Log(ServiceAPILib.LogStringType.lstSeparator, this.ecuComboBox.SelectedItem.ToString() + ResourceStrings.StringTable.GetString(17978) + this.OpenDialog.FileName);
 
 			BinaryReader binaryReader = new BinaryReader(new FileStream(this.OpenDialog.FileName, FileMode.Open, FileAccess.Read), Encoding.Default);
 			array = binaryReader.ReadBytes(Convert.ToInt32(binaryReader.BaseStream.Length));
@@ -75,13 +75,13 @@ namespace ML2Mini
 			{
 				if (!ecuHelper.GenerateWriteSequence(ref list, array, this.OpenDialog.FileName))
 				{
-					MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(17930));
+					MessageBox.Show(ResourceStrings.StringTable.GetString(17930));
 					return;
 				}
 			}
 			catch (Exception ex)
 			{
-				this.Logger.Log(ServiceAPILib.LogStringType.lstError, ResourceStrings.StringTable.JgXpkBBDV0(18006) + ex.Message);
+				this.Logger.Log(ServiceAPILib.LogStringType.lstError, ResourceStrings.StringTable.GetString(18006) + ex.Message);
 
 				this.Logger.LogFile(this.OpenDialog.FileName, array);
 				return;
@@ -98,11 +98,11 @@ namespace ML2Mini
 
 			if (ecuHelper == null)
 			{
-				MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(17788), ResourceStrings.StringTable.JgXpkBBDV0(6652));
+				MessageBox.Show(ResourceStrings.StringTable.GetString(17788), ResourceStrings.StringTable.GetString(6652));
 				return;
 			}
 
-			this.Logger.Log(ServiceAPILib.LogStringType.lstSeparator, this.ecuComboBox.SelectedItem.ToString() + ResourceStrings.StringTable.JgXpkBBDV0(18072));
+			this.Logger.Log(ServiceAPILib.LogStringType.lstSeparator, this.ecuComboBox.SelectedItem.ToString() + ResourceStrings.StringTable.GetString(18072));
 
 			list = new List<IExchangeStorage>();
 
@@ -114,7 +114,7 @@ namespace ML2Mini
 			}
 			else
 			{
-				MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(17930));
+				MessageBox.Show(ResourceStrings.StringTable.GetString(17930));
 			}
 		}
 
@@ -125,7 +125,7 @@ namespace ML2Mini
 
 			doMDocument = new DOMDocumentClass();
 
-			if (!doMDocument.loadXML(ResourceStrings.StringTable.JgXpkBBDV0(18096)))
+			if (!doMDocument.loadXML(ResourceStrings.StringTable.GetString(18096)))
 			{
 				return;
 			}

@@ -77,13 +77,13 @@ namespace ML2Mini
             // 
             // openFileDialog1
             // 
-            this.openFileDialog1.FileName = ResourceStrings.StringTable.JgXpkBBDV0(19398);
-            this.openFileDialog1.Filter = ResourceStrings.StringTable.JgXpkBBDV0(19432);
+            this.openFileDialog1.FileName = ResourceStrings.StringTable.GetString(19398);
+            this.openFileDialog1.Filter = ResourceStrings.StringTable.GetString(19432);
             // 
             // saveFileDialog1
             // 
-            this.saveFileDialog1.DefaultExt = ResourceStrings.StringTable.JgXpkBBDV0(19500);
-            this.saveFileDialog1.Filter = ResourceStrings.StringTable.JgXpkBBDV0(19510);
+            this.saveFileDialog1.DefaultExt = ResourceStrings.StringTable.GetString(19500);
+            this.saveFileDialog1.Filter = ResourceStrings.StringTable.GetString(19510);
             // 
             // tabControl1
             // 
@@ -91,7 +91,7 @@ namespace ML2Mini
             this.tabControl1.Controls.Add(this.tabpage2);
             this.tabControl1.Dock = System.Windows.Forms.DockStyle.Fill;
             this.tabControl1.Location = new System.Drawing.Point(0, 0);
-            this.tabControl1.Name = ResourceStrings.StringTable.JgXpkBBDV0(19566);
+            this.tabControl1.Name = ResourceStrings.StringTable.GetString(19566);
             this.tabControl1.SelectedIndex = 0;
             this.tabControl1.Size = new System.Drawing.Size(486, 126);
             this.tabControl1.TabIndex = 7;
@@ -100,11 +100,11 @@ namespace ML2Mini
             // 
             this.tabpage1.Controls.Add(this.panel1);
             this.tabpage1.Location = new System.Drawing.Point(4, 22);
-            this.tabpage1.Name = ResourceStrings.StringTable.JgXpkBBDV0(19604);
+            this.tabpage1.Name = ResourceStrings.StringTable.GetString(19604);
             this.tabpage1.Padding = new System.Windows.Forms.Padding(3);
             this.tabpage1.Size = new System.Drawing.Size(478, 100);
             this.tabpage1.TabIndex = 0;
-            this.tabpage1.Text = ResourceStrings.StringTable.JgXpkBBDV0(19640);
+            this.tabpage1.Text = ResourceStrings.StringTable.GetString(19640);
             this.tabpage1.UseVisualStyleBackColor = true;
             // 
             // panel1
@@ -117,7 +117,7 @@ namespace ML2Mini
             this.panel1.Controls.Add(this.lblSerialNumber);
             this.panel1.Dock = System.Windows.Forms.DockStyle.Fill;
             this.panel1.Location = new System.Drawing.Point(3, 3);
-            this.panel1.Name = ResourceStrings.StringTable.JgXpkBBDV0(19672);
+            this.panel1.Name = ResourceStrings.StringTable.GetString(19672);
             this.panel1.Size = new System.Drawing.Size(472, 94);
             this.panel1.TabIndex = 0;
             // 
@@ -125,89 +125,89 @@ namespace ML2Mini
             // 
             this.lblSerialNumberCaption.AutoSize = true;
             this.lblSerialNumberCaption.Location = new System.Drawing.Point(5, 9);
-            this.lblSerialNumberCaption.Name = ResourceStrings.StringTable.JgXpkBBDV0(19704);
+            this.lblSerialNumberCaption.Name = ResourceStrings.StringTable.GetString(19704);
             this.lblSerialNumberCaption.Size = new System.Drawing.Size(150, 13);
             this.lblSerialNumberCaption.TabIndex = 8;
-            this.lblSerialNumberCaption.Text = ResourceStrings.StringTable.JgXpkBBDV0(19720);
+            this.lblSerialNumberCaption.Text = ResourceStrings.StringTable.GetString(19720);
             // 
             // llblcheckForUpdates
             // 
             this.llblcheckForUpdates.AutoSize = true;
             this.llblcheckForUpdates.Location = new System.Drawing.Point(166, 55);
-            this.llblcheckForUpdates.Name = ResourceStrings.StringTable.JgXpkBBDV0(19774);
+            this.llblcheckForUpdates.Name = ResourceStrings.StringTable.GetString(19774);
             this.llblcheckForUpdates.Size = new System.Drawing.Size(147, 13);
             this.llblcheckForUpdates.TabIndex = 11;
             this.llblcheckForUpdates.TabStop = true;
-            this.llblcheckForUpdates.Text = ResourceStrings.StringTable.JgXpkBBDV0(19830);
+            this.llblcheckForUpdates.Text = ResourceStrings.StringTable.GetString(19830);
             this.llblcheckForUpdates.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.llblcheckForUpdates_Click);
             // 
             // lblLicenseStatusCaption
             // 
             this.lblLicenseStatusCaption.AutoSize = true;
             this.lblLicenseStatusCaption.Location = new System.Drawing.Point(5, 31);
-            this.lblLicenseStatusCaption.Name = ResourceStrings.StringTable.JgXpkBBDV0(18902);
+            this.lblLicenseStatusCaption.Name = ResourceStrings.StringTable.GetString(18902);
             this.lblLicenseStatusCaption.Size = new System.Drawing.Size(150, 13);
             this.lblLicenseStatusCaption.TabIndex = 6;
-            this.lblLicenseStatusCaption.Text = ResourceStrings.StringTable.JgXpkBBDV0(19882);
+            this.lblLicenseStatusCaption.Text = ResourceStrings.StringTable.GetString(19882);
             // 
             // llblCopySerialNumber
             // 
             this.llblCopySerialNumber.AutoSize = true;
             this.llblCopySerialNumber.Location = new System.Drawing.Point(5, 55);
-            this.llblCopySerialNumber.Name = ResourceStrings.StringTable.JgXpkBBDV0(19936);
+            this.llblCopySerialNumber.Name = ResourceStrings.StringTable.GetString(19936);
             this.llblCopySerialNumber.Size = new System.Drawing.Size(148, 13);
             this.llblCopySerialNumber.TabIndex = 10;
             this.llblCopySerialNumber.TabStop = true;
-            this.llblCopySerialNumber.Text = ResourceStrings.StringTable.JgXpkBBDV0(19970);
+            this.llblCopySerialNumber.Text = ResourceStrings.StringTable.GetString(19970);
             this.llblCopySerialNumber.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.llblCopySerialNumber_LinkClicked);
             // 
             // lblLibServerStatus
             // 
             this.lblLibServerStatus.AutoSize = true;
             this.lblLibServerStatus.Location = new System.Drawing.Point(161, 31);
-            this.lblLibServerStatus.Name = ResourceStrings.StringTable.JgXpkBBDV0(20022);
+            this.lblLibServerStatus.Name = ResourceStrings.StringTable.GetString(20022);
             this.lblLibServerStatus.Size = new System.Drawing.Size(10, 13);
             this.lblLibServerStatus.TabIndex = 7;
-            this.lblLibServerStatus.Text = ResourceStrings.StringTable.JgXpkBBDV0(20068);
+            this.lblLibServerStatus.Text = ResourceStrings.StringTable.GetString(20068);
             // 
             // lblSerialNumber
             // 
             this.lblSerialNumber.AutoSize = true;
             this.lblSerialNumber.Location = new System.Drawing.Point(161, 9);
-            this.lblSerialNumber.Name = ResourceStrings.StringTable.JgXpkBBDV0(20074);
+            this.lblSerialNumber.Name = ResourceStrings.StringTable.GetString(20074);
             this.lblSerialNumber.Size = new System.Drawing.Size(10, 13);
             this.lblSerialNumber.TabIndex = 9;
-            this.lblSerialNumber.Text = ResourceStrings.StringTable.JgXpkBBDV0(20068);
+            this.lblSerialNumber.Text = ResourceStrings.StringTable.GetString(20068);
             // 
             // tabpage2
             // 
             this.tabpage2.Controls.Add(this.statusStrip1);
             this.tabpage2.Controls.Add(this.llblSaveLog);
             this.tabpage2.Location = new System.Drawing.Point(4, 22);
-            this.tabpage2.Name = ResourceStrings.StringTable.JgXpkBBDV0(20104);
+            this.tabpage2.Name = ResourceStrings.StringTable.GetString(20104);
             this.tabpage2.Padding = new System.Windows.Forms.Padding(3);
             this.tabpage2.Size = new System.Drawing.Size(478, 100);
             this.tabpage2.TabIndex = 1;
-            this.tabpage2.Text = ResourceStrings.StringTable.JgXpkBBDV0(20128);
+            this.tabpage2.Text = ResourceStrings.StringTable.GetString(20128);
             this.tabpage2.UseVisualStyleBackColor = true;
             // 
             // statusStrip1
             // 
             this.statusStrip1.Location = new System.Drawing.Point(3, 75);
-            this.statusStrip1.Name = ResourceStrings.StringTable.JgXpkBBDV0(20152);
+            this.statusStrip1.Name = ResourceStrings.StringTable.GetString(20152);
             this.statusStrip1.Size = new System.Drawing.Size(472, 22);
             this.statusStrip1.TabIndex = 8;
-            this.statusStrip1.Text = ResourceStrings.StringTable.JgXpkBBDV0(20152);
+            this.statusStrip1.Text = ResourceStrings.StringTable.GetString(20152);
             // 
             // llblSaveLog
             // 
             this.llblSaveLog.AutoSize = true;
             this.llblSaveLog.Location = new System.Drawing.Point(170, 35);
-            this.llblSaveLog.Name = ResourceStrings.StringTable.JgXpkBBDV0(20180);
+            this.llblSaveLog.Name = ResourceStrings.StringTable.GetString(20180);
             this.llblSaveLog.Size = new System.Drawing.Size(120, 13);
             this.llblSaveLog.TabIndex = 7;
             this.llblSaveLog.TabStop = true;
-            this.llblSaveLog.Text = ResourceStrings.StringTable.JgXpkBBDV0(20216);
+            this.llblSaveLog.Text = ResourceStrings.StringTable.GetString(20216);
             this.llblSaveLog.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.llblSaveLog_LinkClicked);
             // 
             // Service
@@ -216,8 +216,8 @@ namespace ML2Mini
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(486, 126);
             this.Controls.Add(this.tabControl1);
-            this.Name = ResourceStrings.StringTable.JgXpkBBDV0(20260);
-            this.Text = ResourceStrings.StringTable.JgXpkBBDV0(19074);
+            this.Name = ResourceStrings.StringTable.GetString(20260);
+            this.Text = ResourceStrings.StringTable.GetString(19074);
             this.Load += new System.EventHandler(this.Service_FormLoad);
             this.tabControl1.ResumeLayout(false);
             this.tabpage1.ResumeLayout(false);
@@ -247,14 +247,14 @@ namespace ML2Mini
         {
             DiscoAPILib.IDevice device = new DiscoAPILib.CoDiscoAPIClass();
 
-            string type = ResourceStrings.StringTable.JgXpkBBDV0(16318);
-            string mode = ResourceStrings.StringTable.JgXpkBBDV0(16332);
+            string type = ResourceStrings.StringTable.GetString(16318);
+            string mode = ResourceStrings.StringTable.GetString(16332);
 
             bool callOk = device.InitEx(ref type, ref mode, DeviceOpenMode.DeviceModeGetLicense, DeviceUpdateMode.DeviceUpdateModeCheckForUpdate);
 
             if (!callOk)
             {
-                MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(20278) + type + ResourceStrings.StringTable.JgXpkBBDV0(20342), ResourceStrings.StringTable.JgXpkBBDV0(6652), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(ResourceStrings.StringTable.GetString(20278) + type + ResourceStrings.StringTable.GetString(20342), ResourceStrings.StringTable.GetString(6652), MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
@@ -283,28 +283,28 @@ namespace ML2Mini
             switch (senseLck.LicenseFileState)
             {
                 case LicenseFileStateInfo.LicenseFileStateInvalid:
-                    this.lblLibServerStatus.Text = ResourceStrings.StringTable.JgXpkBBDV0(20408);
+                    this.lblLibServerStatus.Text = ResourceStrings.StringTable.GetString(20408);
                     licenseFound = true;
                     break;
 
                 case LicenseFileStateInfo.LicenseFileStateEmpty:
-                    this.lblLibServerStatus.Text = ResourceStrings.StringTable.JgXpkBBDV0(20544);
+                    this.lblLibServerStatus.Text = ResourceStrings.StringTable.GetString(20544);
                     licenseFound = true;
                     break;
 
                 case LicenseFileStateInfo.LicenseFileStateValid:
-                    this.lblLibServerStatus.Text = ResourceStrings.StringTable.JgXpkBBDV0(20598);
-                    versionNumber = ResourceStrings.StringTable.JgXpkBBDV0(20658) + senseLck.LicenseFileUpdateIndex;
+                    this.lblLibServerStatus.Text = ResourceStrings.StringTable.GetString(20598);
+                    versionNumber = ResourceStrings.StringTable.GetString(20658) + senseLck.LicenseFileUpdateIndex;
                     licenseFound = true;
                     break;
 
                 case LicenseFileStateInfo.LicenseFileStateExpired:
-                    this.lblLibServerStatus.Text = ResourceStrings.StringTable.JgXpkBBDV0(20480);
+                    this.lblLibServerStatus.Text = ResourceStrings.StringTable.GetString(20480);
                     licenseFound = true;
                     break;
 
                 default:
-                    this.lblLibServerStatus.Text = ResourceStrings.StringTable.JgXpkBBDV0(20664);
+                    this.lblLibServerStatus.Text = ResourceStrings.StringTable.GetString(20664);
                     licenseFound = false;
                     break;
             }
@@ -312,11 +312,11 @@ namespace ML2Mini
             if (licenseFound)
             {
                 byte[] serial = (byte[])senseLck.deviceSerial;
-                this.lblSerialNumber.Text = string.Join(string.Empty, System.Array.ConvertAll(serial, b => b.ToString(ResourceStrings.StringTable.JgXpkBBDV0(21800)))) + versionNumber;
+                this.lblSerialNumber.Text = string.Join(string.Empty, System.Array.ConvertAll(serial, b => b.ToString(ResourceStrings.StringTable.GetString(21800)))) + versionNumber;
             }
             else
             {
-                this.lblSerialNumber.Text = ResourceStrings.StringTable.JgXpkBBDV0(20068);
+                this.lblSerialNumber.Text = ResourceStrings.StringTable.GetString(20068);
             }
 
             senseLck.Close();
@@ -324,15 +324,15 @@ namespace ML2Mini
 
         private void llblCopySerialNumber_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            if (this.lblSerialNumber.Text == ResourceStrings.StringTable.JgXpkBBDV0(20068))
+            if (this.lblSerialNumber.Text == ResourceStrings.StringTable.GetString(20068))
             {
-                MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(20710));
+                MessageBox.Show(ResourceStrings.StringTable.GetString(20710));
                 return;
             }
 
-            string serialNumber = ResourceStrings.StringTable.JgXpkBBDV0(20794) + this.lblSerialNumber.Text + ResourceStrings.StringTable.JgXpkBBDV0(20818);
+            string serialNumber = ResourceStrings.StringTable.GetString(20794) + this.lblSerialNumber.Text + ResourceStrings.StringTable.GetString(20818);
             Clipboard.SetText(serialNumber);
-            MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(20824) + serialNumber);
+            MessageBox.Show(ResourceStrings.StringTable.GetString(20824) + serialNumber);
         }
 
         private void llblcheckForUpdates_Click(object sender, LinkLabelLinkClickedEventArgs e)
@@ -342,14 +342,14 @@ namespace ML2Mini
 
             DiscoAPILib.IDevice device = new DiscoAPILib.CoDiscoAPIClass();
 
-            string type = ResourceStrings.StringTable.JgXpkBBDV0(16318);
-            string mode = ResourceStrings.StringTable.JgXpkBBDV0(16332);
+            string type = ResourceStrings.StringTable.GetString(16318);
+            string mode = ResourceStrings.StringTable.GetString(16332);
 
             bool callOk = device.InitEx(ref type, ref mode, DeviceOpenMode.DeviceModeGetLicense, DeviceUpdateMode.DeviceUpdateModeCheckForUpdate);
 
             if (!callOk)
             {
-                MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(20278) + type + ResourceStrings.StringTable.JgXpkBBDV0(20342), ResourceStrings.StringTable.JgXpkBBDV0(6652), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(ResourceStrings.StringTable.GetString(20278) + type + ResourceStrings.StringTable.GetString(20342), ResourceStrings.StringTable.GetString(6652), MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
@@ -393,23 +393,23 @@ namespace ML2Mini
                     senseLck.UploadUpdate((ServiceAPILib.IXMLDOMNode)bomDocPTemp.firstChild);
                     senseLck.Close();
                     Service_FormLoad(null, null);
-                    MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(21480));
+                    MessageBox.Show(ResourceStrings.StringTable.GetString(21480));
                     return;
 
                 case LicenseFileStateInfo.LicenseFileStateEmpty:
-                    MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(21140));
+                    MessageBox.Show(ResourceStrings.StringTable.GetString(21140));
                     break;
 
                 case LicenseFileStateInfo.LicenseFileStateInvalid:
-                    MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(21232));
+                    MessageBox.Show(ResourceStrings.StringTable.GetString(21232));
                     break;
 
                 case LicenseFileStateInfo.LicenseFileStateCorrupted:
-                    MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(21326));
+                    MessageBox.Show(ResourceStrings.StringTable.GetString(21326));
                     break;
 
                 default:
-                    MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(21402));
+                    MessageBox.Show(ResourceStrings.StringTable.GetString(21402));
                     break;
             }
 
@@ -431,7 +431,7 @@ namespace ML2Mini
 
             WriteLog(fileName);
 
-            MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(21540) + fileName, ResourceStrings.StringTable.JgXpkBBDV0(21620));
+            MessageBox.Show(ResourceStrings.StringTable.GetString(21540) + fileName, ResourceStrings.StringTable.GetString(21620));
         }
 
         public void SaveAndOpenLogFile()
@@ -454,7 +454,7 @@ namespace ML2Mini
 
                 UTF8Encoding enc = new UTF8Encoding(true);
 
-                lHelper.PostData(ResourceStrings.StringTable.JgXpkBBDV0(21680), enc.GetBytes(ResourceStrings.StringTable.JgXpkBBDV0(21716) + xmlDocument.xml));
+                lHelper.PostData(ResourceStrings.StringTable.GetString(21680), enc.GetBytes(ResourceStrings.StringTable.GetString(21716) + xmlDocument.xml));
             }
 
             lHelper.ExportToFile(fileName);

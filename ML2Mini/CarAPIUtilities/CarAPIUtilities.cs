@@ -105,7 +105,7 @@ namespace CarAPIUtilities
             }
 
             double _fBattValue = (double)_adcValue;
-            result = (string)ConcatStrings(_fBattValue.ToString(ResourceStrings.StringTable.JgXpkBBDV0(25706)), ResourceStrings.StringTable.JgXpkBBDV0(25714));
+            result = (string)ConcatStrings(_fBattValue.ToString(ResourceStrings.StringTable.GetString(25706)), ResourceStrings.StringTable.GetString(25714));
 
             if ((0.2 < AbsoluteValue(_fBattValue - fPrevBattValue)))
             {
@@ -125,7 +125,7 @@ namespace CarAPIUtilities
                 }
                 else
                 {
-                    result = (string)ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(25910), result);
+                    result = (string)ConcatStrings(ResourceStrings.StringTable.GetString(25910), result);
                 }
             }
             
@@ -202,10 +202,10 @@ namespace CarAPIUtilities
                 if (securityDiagDevice == null)
                 {
                     securityDiagDevice = new CoDiagnosticsDevice_SMClass();
-                    if (CallAttachDevice(securityDiagDevice, DeviceType.dvSMCAN, ResourceStrings.StringTable.JgXpkBBDV0(16332), ResourceStrings.StringTable.JgXpkBBDV0(16332)) == false)
+                    if (CallAttachDevice(securityDiagDevice, DeviceType.dvSMCAN, ResourceStrings.StringTable.GetString(16332), ResourceStrings.StringTable.GetString(16332)) == false)
                     {
                         securityDiagDevice = null;
-                        ShowMessage(ResourceStrings.StringTable.JgXpkBBDV0(25564));
+                        ShowMessage(ResourceStrings.StringTable.GetString(25564));
                         return false;
                     }
                 }
@@ -242,10 +242,10 @@ namespace CarAPIUtilities
                 if (securityDiagDevice == null)
                 {
                     securityDiagDevice = new CoDiagnosticsDevice_SMClass();
-                    if (CallAttachDevice(securityDiagDevice, DeviceType.dvSMCAN, ResourceStrings.StringTable.JgXpkBBDV0(16332), ResourceStrings.StringTable.JgXpkBBDV0(16332)) == false)
+                    if (CallAttachDevice(securityDiagDevice, DeviceType.dvSMCAN, ResourceStrings.StringTable.GetString(16332), ResourceStrings.StringTable.GetString(16332)) == false)
                     {
                         securityDiagDevice = null;
-                        ShowMessage(ResourceStrings.StringTable.JgXpkBBDV0(25564));
+                        ShowMessage(ResourceStrings.StringTable.GetString(25564));
                         return false;
                     }
                 }
@@ -279,7 +279,7 @@ namespace CarAPIUtilities
         {
             try
             {
-                if (AreStringsDifferent(ResourceStrings.StringTable.JgXpkBBDV0(16318), deviceName))
+                if (AreStringsDifferent(ResourceStrings.StringTable.GetString(16318), deviceName))
                 {
                     return false;
                 }

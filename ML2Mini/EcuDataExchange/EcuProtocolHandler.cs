@@ -68,12 +68,12 @@ internal class EcuProtocolHandler : ECUHelper
         secondAreaAddress = Convert.ToUInt32((string)layout.Attribute("part2Start"), 16);
         secondAreaSize = Convert.ToUInt32((string)layout.Attribute("part2Size"), 16);
         pageCache = new PageCache();
-        SetMessage(pageCache, StringTable.JgXpkBBDV0(64));
-        ConfigureRequest(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(78), true, true, StringTable.JgXpkBBDV0(92));
-        SendRequest(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(104), fullImageAddress, fullImageSize, 0u);
-        ConfigureRequest(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(116), StringTable.JgXpkBBDV0(144), true, true, StringTable.JgXpkBBDV0(170));
-        SendRequest(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(116), StringTable.JgXpkBBDV0(194), firstAreaAddress, firstAreaSize, 0u);
-        SendRequest(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(116), StringTable.JgXpkBBDV0(208), secondAreaAddress, secondAreaSize, 16384u);
+        SetMessage(pageCache, StringTable.GetString(64));
+        ConfigureRequest(pageCache, StringTable.GetString(64), StringTable.GetString(64), StringTable.GetString(78), true, true, StringTable.GetString(92));
+        SendRequest(pageCache, StringTable.GetString(64), StringTable.GetString(64), StringTable.GetString(104), fullImageAddress, fullImageSize, 0u);
+        ConfigureRequest(pageCache, StringTable.GetString(64), StringTable.GetString(116), StringTable.GetString(144), true, true, StringTable.GetString(170));
+        SendRequest(pageCache, StringTable.GetString(64), StringTable.GetString(116), StringTable.GetString(194), firstAreaAddress, firstAreaSize, 0u);
+        SendRequest(pageCache, StringTable.GetString(64), StringTable.GetString(116), StringTable.GetString(208), secondAreaAddress, secondAreaSize, 16384u);
         return true;
     }
 
@@ -93,13 +93,13 @@ internal class EcuProtocolHandler : ECUHelper
             columnWidths = new uint[2] { 70u, 30u };
         }
         CoScriptUtilities utilities = new CoScriptUtilitiesClass();
-        string selected = (string)ShowSelectionList(utilities, StringTable.JgXpkBBDV0(222), StringTable.JgXpkBBDV0(268), columnWidths, names, selection, true, StringTable.JgXpkBBDV0(348));
+        string selected = (string)ShowSelectionList(utilities, StringTable.GetString(222), StringTable.GetString(268), columnWidths, names, selection, true, StringTable.GetString(348));
         if (IsEmptyString(selected))
         {
             return true;
         }
         AddLines(pageCache, SplitString(selected, new char[] { '|' }));
-        return AppendReadRequests(ref ioFiles, (PageCache)pageCache, (string)fileToSave, StringTable.JgXpkBBDV0(64), 4096u);
+        return AppendReadRequests(ref ioFiles, (PageCache)pageCache, (string)fileToSave, StringTable.GetString(64), 4096u);
     }
 
     private bool AppendReadRequests(ref List<IExchangeStorage> ioFiles, PageCache cache, string fileName, string pageName, uint blockSize)
@@ -113,13 +113,13 @@ internal class EcuProtocolHandler : ECUHelper
         }
         IExchangeStorage storage = new CoExchangeStorageClass();
         ioFiles.Add(storage);
-        if (!ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(354)))
+        if (!ValidateStorage(storageChecker, storage, StringTable.GetString(354)))
         {
             return false;
         }
         if (GetReadBlockCount(ranges.Ranges) > 0)
         {
-            if (!ValidateStorage(storageChecker, storage, ConcatPath(StringTable.JgXpkBBDV0(414), pageName, StringTable.JgXpkBBDV0(450))))
+            if (!ValidateStorage(storageChecker, storage, ConcatPath(StringTable.GetString(414), pageName, StringTable.GetString(450))))
             {
                 return false;
             }
@@ -130,7 +130,7 @@ internal class EcuProtocolHandler : ECUHelper
                 {
                     uint address = segment.Start + offset;
                     uint length = (segment.Length - offset >= blockSize) ? blockSize : (segment.Length - offset);
-                    if (!ValidateStorage(storageChecker, storage, FormatString(ConcatPath(StringTable.JgXpkBBDV0(476), pageName, StringTable.JgXpkBBDV0(508)), address, length)))
+                    if (!ValidateStorage(storageChecker, storage, FormatString(ConcatPath(StringTable.GetString(476), pageName, StringTable.GetString(508)), address, length)))
                     {
                         return false;
                     }
@@ -142,20 +142,20 @@ internal class EcuProtocolHandler : ECUHelper
         {
             foreach (ArchiveIndex.PackageEntry entry in entries)
             {
-                string segmentList = StringTable.JgXpkBBDV0(598);
+                string segmentList = StringTable.GetString(598);
                 int index = 0;
                 foreach (ArchiveIndex.Segment segment in entry.Segments.Values)
                 {
-                    segmentList = (string)ConcatStrings(segmentList, FormatWithArgs(StringTable.JgXpkBBDV0(976), new object[] { index, segment.Offset, segment.Length, segment.Checksum }));
+                    segmentList = (string)ConcatStrings(segmentList, FormatWithArgs(StringTable.GetString(976), new object[] { index, segment.Offset, segment.Length, segment.Checksum }));
                     index++;
                 }
-                if (!ValidateStorage(storageChecker, storage, JoinStrings(segmentList, FormatWithArgs(ConcatPath(StringTable.JgXpkBBDV0(414), pageName, StringTable.JgXpkBBDV0(1182)), new object[0]), ReplaceText(entry.OutputPath, StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)), StringTable.JgXpkBBDV0(1526))))
+                if (!ValidateStorage(storageChecker, storage, JoinStrings(segmentList, FormatWithArgs(ConcatPath(StringTable.GetString(414), pageName, StringTable.GetString(1182)), new object[0]), ReplaceText(entry.OutputPath, StringTable.GetString(1512), StringTable.GetString(1518)), StringTable.GetString(1526))))
                 {
                     return false;
                 }
             }
         }
-        return ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(1580));
+        return ValidateStorage(storageChecker, storage, StringTable.GetString(1580));
     }
 
     public override bool GenerateWriteSequence(ref List<IExchangeStorage> ioFiles, byte[] currentContents, object fileToProgram)
@@ -168,15 +168,15 @@ internal class EcuProtocolHandler : ECUHelper
         SetFlags(pageCache, false, false);
         if (fileLength == fullImageSize)
         {
-            SetDataMode(pageCache, StringTable.JgXpkBBDV0(64), true, true);
+            SetDataMode(pageCache, StringTable.GetString(64), true, true);
         }
         else if (fileLength == firstAreaSize + secondAreaSize)
         {
-            SetDataMode(pageCache, StringTable.JgXpkBBDV0(116), true, true);
+            SetDataMode(pageCache, StringTable.GetString(116), true, true);
         }
         else
         {
-            ShowMessage(FormatString(StringTable.JgXpkBBDV0(1664), fullImageSize, firstAreaSize + secondAreaSize));
+            ShowMessage(FormatString(StringTable.GetString(1664), fullImageSize, firstAreaSize + secondAreaSize));
             return false;
         }
         bool hasDetails = false;
@@ -188,13 +188,13 @@ internal class EcuProtocolHandler : ECUHelper
             columnWidths = new uint[2] { 70u, 30u };
         }
         CoScriptUtilities utilities = new CoScriptUtilitiesClass();
-        string selected = (string)ShowSelectionList(utilities, StringTable.JgXpkBBDV0(1832), StringTable.JgXpkBBDV0(1878), columnWidths, names, selection, true, StringTable.JgXpkBBDV0(348));
+        string selected = (string)ShowSelectionList(utilities, StringTable.GetString(1832), StringTable.GetString(1878), columnWidths, names, selection, true, StringTable.GetString(348));
         if (IsEmptyString(selected))
         {
             return true;
         }
         AddLines(pageCache, SplitString(selected, new char[] { '|' }));
-        return AppendWriteRequests(ref ioFiles, (PageCache)pageCache, (string)fileToProgram, StringTable.JgXpkBBDV0(64), 32768u, 4096u);
+        return AppendWriteRequests(ref ioFiles, (PageCache)pageCache, (string)fileToProgram, StringTable.GetString(64), 32768u, 4096u);
     }
 
     private bool AppendWriteRequests(ref List<IExchangeStorage> ioFiles, PageCache cache, string fileName, string pageName, uint prepareBlockSize, uint dataBlockSize)
@@ -208,13 +208,13 @@ internal class EcuProtocolHandler : ECUHelper
         }
         IExchangeStorage storage = new CoExchangeStorageClass();
         ioFiles.Add(storage);
-        if (!ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(354)))
+        if (!ValidateStorage(storageChecker, storage, StringTable.GetString(354)))
         {
             return false;
         }
         if (GetWriteBlockCount(entries) > 0)
         {
-            if (!ValidateStorage(storageChecker, storage, ConcatPath(StringTable.JgXpkBBDV0(414), pageName, StringTable.JgXpkBBDV0(450))))
+            if (!ValidateStorage(storageChecker, storage, ConcatPath(StringTable.GetString(414), pageName, StringTable.GetString(450))))
             {
                 return false;
             }
@@ -222,7 +222,7 @@ internal class EcuProtocolHandler : ECUHelper
             {
                 foreach (ArchiveIndex.Segment segment in entry.Segments.Values)
                 {
-                    if (!ValidateStorage(storageChecker, storage, FormatWithArgs(ConcatPath(StringTable.JgXpkBBDV0(414), pageName, StringTable.JgXpkBBDV0(1960)), new object[] { ReplaceText(entry.SourcePath, StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)), segment.Checksum, segment.Length, segment.Offset })))
+                    if (!ValidateStorage(storageChecker, storage, FormatWithArgs(ConcatPath(StringTable.GetString(414), pageName, StringTable.GetString(1960)), new object[] { ReplaceText(entry.SourcePath, StringTable.GetString(1512), StringTable.GetString(1518)), segment.Checksum, segment.Length, segment.Offset })))
                     {
                         return false;
                     }
@@ -247,7 +247,7 @@ internal class EcuProtocolHandler : ECUHelper
                     {
                         uint address = segment.Start + prepareOffset;
                         uint length = (segment.Length - prepareOffset >= prepareBlockSize) ? prepareBlockSize : (segment.Length - prepareOffset);
-                        if (!ValidateStorage(storageChecker, storage, FormatString(ConcatPath(StringTable.JgXpkBBDV0(2300), pageName, StringTable.JgXpkBBDV0(508)), address, length)))
+                        if (!ValidateStorage(storageChecker, storage, FormatString(ConcatPath(StringTable.GetString(2300), pageName, StringTable.GetString(508)), address, length)))
                         {
                             return false;
                         }
@@ -259,7 +259,7 @@ internal class EcuProtocolHandler : ECUHelper
                 {
                     uint address = segment.Start + dataOffset;
                     uint length = (segment.Length - dataOffset >= dataBlockSize) ? dataBlockSize : (segment.Length - dataOffset);
-                    if (!ValidateStorage(storageChecker, storage, FormatString(ConcatPath(StringTable.JgXpkBBDV0(2334), pageName, StringTable.JgXpkBBDV0(508)), address, length)))
+                    if (!ValidateStorage(storageChecker, storage, FormatString(ConcatPath(StringTable.GetString(2334), pageName, StringTable.GetString(508)), address, length)))
                     {
                         return false;
                     }
@@ -267,28 +267,28 @@ internal class EcuProtocolHandler : ECUHelper
                 }
             }
         }
-        return ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(1580));
+        return ValidateStorage(storageChecker, storage, StringTable.GetString(1580));
     }
 
     private bool AppendFixedAreaRequests(IExchangeStorage storage)
     {
-        if (!ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(22698)))
+        if (!ValidateStorage(storageChecker, storage, StringTable.GetString(22698)))
         {
             return false;
         }
-        if (!ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(2644)))
+        if (!ValidateStorage(storageChecker, storage, StringTable.GetString(2644)))
         {
             return false;
         }
-        if (!ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(2782)))
+        if (!ValidateStorage(storageChecker, storage, StringTable.GetString(2782)))
         {
             return false;
         }
-        if (!ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(22836)))
+        if (!ValidateStorage(storageChecker, storage, StringTable.GetString(22836)))
         {
             return false;
         }
-        return ValidateStorage(storageChecker, storage, StringTable.JgXpkBBDV0(22974));
+        return ValidateStorage(storageChecker, storage, StringTable.GetString(22974));
     }
 
     internal static object GetProtocolResource()

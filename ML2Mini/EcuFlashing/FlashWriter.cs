@@ -91,13 +91,13 @@ namespace EcuFlashing
 				return false;
 			}
 			IScriptableExchangeData exchangeData = (IScriptableExchangeData)GetItem(storage, GetItemCount(storage) - 1);
-			SetScriptEvent(exchangeData, StringTable.JgXpkBBDV0(4774), (string)ConcatText(StringTable.JgXpkBBDV0(6864), timeout, StringTable.JgXpkBBDV0(5480)));
+			SetScriptEvent(exchangeData, StringTable.GetString(4774), (string)ConcatText(StringTable.GetString(6864), timeout, StringTable.GetString(5480)));
 			if (!ExecuteExchange(exchangeBuilder, storage, 51, new byte[1] { 2 }, new byte[1] { 2 }, true))
 			{
 				return false;
 			}
 			exchangeData = (IScriptableExchangeData)GetItem(storage, GetItemCount(storage) - 1);
-			SetScriptEvent(exchangeData, StringTable.JgXpkBBDV0(4508), StringTable.JgXpkBBDV0(7268));
+			SetScriptEvent(exchangeData, StringTable.GetString(4508), StringTable.GetString(7268));
 			return true;
 		}
 
@@ -178,7 +178,7 @@ namespace EcuFlashing
 				return false;
 			}
 			IScriptableExchangeData exchangeData = (IScriptableExchangeData)GetItem(storage, GetItemCount(storage) - 1);
-			SetScriptEvent(exchangeData, StringTable.JgXpkBBDV0(4508), StringTable.JgXpkBBDV0(7268));
+			SetScriptEvent(exchangeData, StringTable.GetString(4508), StringTable.GetString(7268));
 			return true;
 		}
 
@@ -191,7 +191,7 @@ namespace EcuFlashing
 				&& (endAddress < 32768u || endAddress >= 98304u);
 			if (!valid)
 			{
-				WriteTrace(StringTable.JgXpkBBDV0(7344));
+				WriteTrace(StringTable.GetString(7344));
 			}
 			return valid;
 		}
@@ -201,7 +201,7 @@ namespace EcuFlashing
 		{
 			if (((Array)data).Length < (long)(ulong)(offset + length))
 			{
-				throw new Exception(StringTable.JgXpkBBDV0(7378));
+				throw new Exception(StringTable.GetString(7378));
 			}
 			uint[] table = new uint[256];
 			for (uint n = 0u; n < 256u; n++)

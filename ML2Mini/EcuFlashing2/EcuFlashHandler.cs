@@ -62,12 +62,12 @@ namespace EcuFlashing2
                 _secondPartStart = Convert.ToUInt32((string)layout.Attribute("part2Start"), 16);
                 _secondPartLength = Convert.ToUInt32((string)layout.Attribute("part2Size"), 16);
                 _api = new PageCache();
-                _api.AddPage(StringTable.JgXpkBBDV0(64));
-                _api.Configure(StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(78), true, true, StringTable.JgXpkBBDV0(92));
-                _api.ReserveAppend(StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(104), _fullStart, _fullLength, 0);
-                _api.Configure(StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(116), StringTable.JgXpkBBDV0(144), true, true, StringTable.JgXpkBBDV0(170));
-                _api.ReserveAppend(StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(116), StringTable.JgXpkBBDV0(194), _firstPartStart, _firstPartLength, 0);
-                _api.ReserveAppend(StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(116), StringTable.JgXpkBBDV0(208), _secondPartStart, _secondPartLength, 0x8000);
+                _api.AddPage(StringTable.GetString(64));
+                _api.Configure(StringTable.GetString(64), StringTable.GetString(64), StringTable.GetString(78), true, true, StringTable.GetString(92));
+                _api.ReserveAppend(StringTable.GetString(64), StringTable.GetString(64), StringTable.GetString(104), _fullStart, _fullLength, 0);
+                _api.Configure(StringTable.GetString(64), StringTable.GetString(116), StringTable.GetString(144), true, true, StringTable.GetString(170));
+                _api.ReserveAppend(StringTable.GetString(64), StringTable.GetString(116), StringTable.GetString(194), _firstPartStart, _firstPartLength, 0);
+                _api.ReserveAppend(StringTable.GetString(64), StringTable.GetString(116), StringTable.GetString(208), _secondPartStart, _secondPartLength, 0x8000);
             }
 
             return true;
@@ -89,13 +89,13 @@ namespace EcuFlashing2
             uint[] checkParam = hasUtilities ? utilityParam : pollingParam;
 
             ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
-            string result = (string)utilities.ShowCheckList(StringTable.JgXpkBBDV0(222), StringTable.JgXpkBBDV0(268),
-                            checkParam, names, array2Param, true, StringTable.JgXpkBBDV0(348));
+            string result = (string)utilities.ShowCheckList(StringTable.GetString(222), StringTable.GetString(268),
+                            checkParam, names, array2Param, true, StringTable.GetString(348));
             if (string.IsNullOrEmpty(result))
                 return true;
 
             _api.RetainKeys(result.Split('|'));
-            return BuildReadSequence(ref container, _api, (string)param, StringTable.JgXpkBBDV0(64), 4096);
+            return BuildReadSequence(ref container, _api, (string)param, StringTable.GetString(64), 4096);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -112,12 +112,12 @@ namespace EcuFlashing2
 
             exData = new CoExchangeStorageClass();
             exchangeData.Add(exData);
-            if (!_storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(354)))
+            if (!_storageChecker.JnqVQ3ffVE(exData, StringTable.GetString(354)))
                 return false;
 
             if (ranges.Ranges.Count > 0)
             {
-                if (!_storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(414) + device + StringTable.JgXpkBBDV0(450)))
+                if (!_storageChecker.JnqVQ3ffVE(exData, StringTable.GetString(414) + device + StringTable.GetString(450)))
                     return false;
 
                 foreach (RangeMerger.RangeSegment range in ranges.Ranges)
@@ -127,7 +127,7 @@ namespace EcuFlashing2
                     {
                         uint address = range.Start + offset;
                         uint blockLen = range.Length - offset >= maxBlockLen ? maxBlockLen : range.Length - offset;
-                        if (!_storageChecker.JnqVQ3ffVE(exData, string.Format(StringTable.JgXpkBBDV0(476) + device + StringTable.JgXpkBBDV0(508), address, blockLen)))
+                        if (!_storageChecker.JnqVQ3ffVE(exData, string.Format(StringTable.GetString(476) + device + StringTable.GetString(508), address, blockLen)))
                             return false;
                         offset += blockLen;
                     }
@@ -138,23 +138,23 @@ namespace EcuFlashing2
             {
                 foreach (ArchiveIndex.PackageEntry package in packages)
                 {
-                    string segmentList = StringTable.JgXpkBBDV0(598);
+                    string segmentList = StringTable.GetString(598);
                     int index = 0;
                     foreach (ArchiveIndex.Segment segment in package.Segments.Values)
                     {
-                        segmentList = segmentList + string.Format(StringTable.JgXpkBBDV0(976), index, segment.Offset, segment.Length, segment.Checksum);
+                        segmentList = segmentList + string.Format(StringTable.GetString(976), index, segment.Offset, segment.Length, segment.Checksum);
                         index++;
                     }
 
                     if (!_storageChecker.JnqVQ3ffVE(exData, segmentList
-                            + string.Format(StringTable.JgXpkBBDV0(414) + device + StringTable.JgXpkBBDV0(1182), new object[0])
-                            + package.OutputPath.Replace(StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518))
-                            + StringTable.JgXpkBBDV0(1526)))
+                            + string.Format(StringTable.GetString(414) + device + StringTable.GetString(1182), new object[0])
+                            + package.OutputPath.Replace(StringTable.GetString(1512), StringTable.GetString(1518))
+                            + StringTable.GetString(1526)))
                         return false;
                 }
             }
 
-            return _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(1580));
+            return _storageChecker.JnqVQ3ffVE(exData, StringTable.GetString(1580));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -167,15 +167,15 @@ namespace EcuFlashing2
             _api.SetFlagsForAll(false, false);
             if (fileLength == _fullLength)
             {
-                _api.SetFlags(StringTable.JgXpkBBDV0(64), true, true);
+                _api.SetFlags(StringTable.GetString(64), true, true);
             }
             else if (fileLength == _firstPartLength + _secondPartLength)
             {
-                _api.SetFlags(StringTable.JgXpkBBDV0(116), true, true);
+                _api.SetFlags(StringTable.GetString(116), true, true);
             }
             else
             {
-                MessageBox.Show(string.Format(StringTable.JgXpkBBDV0(1664), _fullLength, _firstPartLength + _secondPartLength));
+                MessageBox.Show(string.Format(StringTable.GetString(1664), _fullLength, _firstPartLength + _secondPartLength));
                 return false;
             }
 
@@ -187,13 +187,13 @@ namespace EcuFlashing2
             uint[] checkParam = hasUtilities ? utilityParam : pollingParam;
 
             ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
-            string result = (string)utilities.ShowCheckList(StringTable.JgXpkBBDV0(1832), StringTable.JgXpkBBDV0(1878),
-                            checkParam, names, array2Param, true, StringTable.JgXpkBBDV0(348));
+            string result = (string)utilities.ShowCheckList(StringTable.GetString(1832), StringTable.GetString(1878),
+                            checkParam, names, array2Param, true, StringTable.GetString(348));
             if (string.IsNullOrEmpty(result))
                 return true;
 
             _api.RetainKeys(result.Split('|'));
-            return BuildWriteSequence(ref container, _api, (string)param, StringTable.JgXpkBBDV0(64), 0x8000, 4096);
+            return BuildWriteSequence(ref container, _api, (string)param, StringTable.GetString(64), 0x8000, 4096);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -210,27 +210,27 @@ namespace EcuFlashing2
 
             exData = new CoExchangeStorageClass();
             exchangeData.Add(exData);
-            if (!_storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(354)))
+            if (!_storageChecker.JnqVQ3ffVE(exData, StringTable.GetString(354)))
                 return false;
 
             if (packages.Count > 0)
             {
-                if (!_storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(414) + device + StringTable.JgXpkBBDV0(450)))
+                if (!_storageChecker.JnqVQ3ffVE(exData, StringTable.GetString(414) + device + StringTable.GetString(450)))
                     return false;
 
                 foreach (ArchiveIndex.PackageEntry package in packages)
                 {
                     foreach (ArchiveIndex.Segment segment in package.Segments.Values)
                     {
-                        if (!_storageChecker.JnqVQ3ffVE(exData, string.Format(StringTable.JgXpkBBDV0(414) + device + StringTable.JgXpkBBDV0(1960),
-                                package.SourcePath.Replace(StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)),
+                        if (!_storageChecker.JnqVQ3ffVE(exData, string.Format(StringTable.GetString(414) + device + StringTable.GetString(1960),
+                                package.SourcePath.Replace(StringTable.GetString(1512), StringTable.GetString(1518)),
                                 segment.Checksum, segment.Length, segment.Offset)))
                             return false;
                     }
                 }
             }
 
-            if (!_storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(2136)))
+            if (!_storageChecker.JnqVQ3ffVE(exData, StringTable.GetString(2136)))
                 return false;
 
             if (ranges.Ranges.Count > 0)
@@ -249,7 +249,7 @@ namespace EcuFlashing2
                         {
                             uint address = range.Start + offset;
                             uint blockLen = range.Length - offset >= primaryBlockLen ? primaryBlockLen : range.Length - offset;
-                            if (!_storageChecker.JnqVQ3ffVE(exData, string.Format(StringTable.JgXpkBBDV0(2300) + device + StringTable.JgXpkBBDV0(508), address, blockLen)))
+                            if (!_storageChecker.JnqVQ3ffVE(exData, string.Format(StringTable.GetString(2300) + device + StringTable.GetString(508), address, blockLen)))
                                 return false;
                             offset += blockLen;
                         }
@@ -260,27 +260,27 @@ namespace EcuFlashing2
                     {
                         uint address = range.Start + secondaryOffset;
                         uint blockLen = range.Length - secondaryOffset >= secondaryBlockLen ? secondaryBlockLen : range.Length - secondaryOffset;
-                        if (!_storageChecker.JnqVQ3ffVE(exData, string.Format(StringTable.JgXpkBBDV0(2334) + device + StringTable.JgXpkBBDV0(508), address, blockLen)))
+                        if (!_storageChecker.JnqVQ3ffVE(exData, string.Format(StringTable.GetString(2334) + device + StringTable.GetString(508), address, blockLen)))
                             return false;
                         secondaryOffset += blockLen;
                     }
                 }
             }
 
-            return _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(1580));
+            return _storageChecker.JnqVQ3ffVE(exData, StringTable.GetString(1580));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool AppendProtectedRegionSteps(IExchangeStorage exData)
         {
-            return _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(2368))
-                && _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(2506))
-                && _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(2644))
-                && _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(2782))
-                && _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(2920))
-                && _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(3058))
-                && _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(3196))
-                && _storageChecker.JnqVQ3ffVE(exData, StringTable.JgXpkBBDV0(3334));
+            return _storageChecker.JnqVQ3ffVE(exData, StringTable.GetString(2368))
+                && _storageChecker.JnqVQ3ffVE(exData, StringTable.GetString(2506))
+                && _storageChecker.JnqVQ3ffVE(exData, StringTable.GetString(2644))
+                && _storageChecker.JnqVQ3ffVE(exData, StringTable.GetString(2782))
+                && _storageChecker.JnqVQ3ffVE(exData, StringTable.GetString(2920))
+                && _storageChecker.JnqVQ3ffVE(exData, StringTable.GetString(3058))
+                && _storageChecker.JnqVQ3ffVE(exData, StringTable.GetString(3196))
+                && _storageChecker.JnqVQ3ffVE(exData, StringTable.GetString(3334));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -290,12 +290,12 @@ namespace EcuFlashing2
                 return false;
 
             uint[] array2Param = null;
-            string[] checkItems = new string[] { StringTable.JgXpkBBDV0(3472) };
+            string[] checkItems = new string[] { StringTable.GetString(3472) };
             uint[] pollingParam = new uint[] { 0x64 };
 
             ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
-            utilities.ShowCheckList(StringTable.JgXpkBBDV0(3546), StringTable.JgXpkBBDV0(3576),
-                            pollingParam, checkItems, array2Param, true, StringTable.JgXpkBBDV0(348));
+            utilities.ShowCheckList(StringTable.GetString(3546), StringTable.GetString(3576),
+                            pollingParam, checkItems, array2Param, true, StringTable.GetString(348));
             return true;
         }
     }

@@ -156,8 +156,8 @@ namespace EcuProtocol
 			}
 
 			IScriptableExchangeData dataWrite = (IScriptableExchangeData)exchangeStorage.get_Items(exchangeStorage.count - 1);
-			dataWrite.SetScriptEventByName((string)StringTable.JgXpkBBDV0(4774),
-				string.Concat(StringTable.JgXpkBBDV0(6864), maxDelay, StringTable.JgXpkBBDV0(5480)));
+			dataWrite.SetScriptEventByName((string)StringTable.GetString(4774),
+				string.Concat(StringTable.GetString(6864), maxDelay, StringTable.GetString(5480)));
 			return true;
 		}
 

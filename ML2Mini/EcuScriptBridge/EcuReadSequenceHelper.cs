@@ -74,13 +74,13 @@ namespace EcuScriptBridge
             reservedValue6 = ParseUInt32(GetAttributeValue(GetXmlAttribute(layout, ToXName("bootSize"))), 16);
 
             pageCache = new PageCache();
-            NotifyStorageMessage(pageCache, StringTable.JgXpkBBDV0(64));
-            WriteDataRecord(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(78), true, true, StringTable.JgXpkBBDV0(92));
-            WriteDataRange(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(104), reservedValue1, reservedValue2, 0u);
-            WriteDataRecord(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(144), true, true, StringTable.JgXpkBBDV0(170));
-            WriteDataRange(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), reservedValue3, reservedValue4, 0u);
-            WriteDataRecord(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(7504), "Загрузчик", true, true, ".boot.bin");
-            WriteDataRange(pageCache, StringTable.JgXpkBBDV0(64), StringTable.JgXpkBBDV0(7504), StringTable.JgXpkBBDV0(8276), reservedValue5, reservedValue6, 0u);
+            NotifyStorageMessage(pageCache, StringTable.GetString(64));
+            WriteDataRecord(pageCache, StringTable.GetString(64), StringTable.GetString(64), StringTable.GetString(78), true, true, StringTable.GetString(92));
+            WriteDataRange(pageCache, StringTable.GetString(64), StringTable.GetString(64), StringTable.GetString(104), reservedValue1, reservedValue2, 0u);
+            WriteDataRecord(pageCache, StringTable.GetString(64), StringTable.GetString(8328), StringTable.GetString(144), true, true, StringTable.GetString(170));
+            WriteDataRange(pageCache, StringTable.GetString(64), StringTable.GetString(8328), StringTable.GetString(104), reservedValue3, reservedValue4, 0u);
+            WriteDataRecord(pageCache, StringTable.GetString(64), StringTable.GetString(7504), "Загрузчик", true, true, ".boot.bin");
+            WriteDataRange(pageCache, StringTable.GetString(64), StringTable.GetString(7504), StringTable.GetString(8276), reservedValue5, reservedValue6, 0u);
             return true;
         }
 
@@ -90,8 +90,8 @@ namespace EcuScriptBridge
             if (storages == null)
                 return false;
 
-            SetStorageValue(pageCache, StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), 0u);
-            SetStorageFlag(pageCache, StringTable.JgXpkBBDV0(7504), StringTable.JgXpkBBDV0(8276), true);
+            SetStorageValue(pageCache, StringTable.GetString(8328), StringTable.GetString(104), 0u);
+            SetStorageFlag(pageCache, StringTable.GetString(7504), StringTable.GetString(8276), true);
             SetStorageOptions(pageCache, true, true);
 
             bool hasDetails = false;
@@ -105,12 +105,12 @@ namespace EcuScriptBridge
                 columnWidths = new uint[] { 100u };
 
             ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
-            string selection = (string)ShowScriptChecklist(utilities, StringTable.JgXpkBBDV0(222), StringTable.JgXpkBBDV0(268), columnWidths, items, itemValues, true, StringTable.JgXpkBBDV0(348));
+            string selection = (string)ShowScriptChecklist(utilities, StringTable.GetString(222), StringTable.GetString(268), columnWidths, items, itemValues, true, StringTable.GetString(348));
             if (IsNullOrEmptyString(selection))
                 return true;
 
             AddStorageKeys(pageCache, SplitString(selection, new char[] { '|' }));
-            return AppendReadStorage(ref storages, (PageCache)pageCache, (string)target, StringTable.JgXpkBBDV0(64), 512u);
+            return AppendReadStorage(ref storages, (PageCache)pageCache, (string)target, StringTable.GetString(64), 512u);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -123,18 +123,18 @@ namespace EcuScriptBridge
             SetStorageOptions(pageCache, false, false);
             if (fileLength == reservedValue2)
             {
-                SetStorageMode(pageCache, StringTable.JgXpkBBDV0(64), true, true);
-                SetStorageMode(pageCache, StringTable.JgXpkBBDV0(8328), true, false);
-                SetStorageValue(pageCache, StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), reservedValue3 - reservedValue1);
+                SetStorageMode(pageCache, StringTable.GetString(64), true, true);
+                SetStorageMode(pageCache, StringTable.GetString(8328), true, false);
+                SetStorageValue(pageCache, StringTable.GetString(8328), StringTable.GetString(104), reservedValue3 - reservedValue1);
             }
             else if (fileLength == reservedValue4)
             {
-                SetStorageMode(pageCache, StringTable.JgXpkBBDV0(8328), true, true);
-                SetStorageValue(pageCache, StringTable.JgXpkBBDV0(8328), StringTable.JgXpkBBDV0(104), 0u);
+                SetStorageMode(pageCache, StringTable.GetString(8328), true, true);
+                SetStorageValue(pageCache, StringTable.GetString(8328), StringTable.GetString(104), 0u);
             }
             else
             {
-                ShowMessage(FormatWithArgs(StringTable.JgXpkBBDV0(1664), reservedValue2, reservedValue4));
+                ShowMessage(FormatWithArgs(StringTable.GetString(1664), reservedValue2, reservedValue4));
                 return false;
             }
 
@@ -149,12 +149,12 @@ namespace EcuScriptBridge
                 columnWidths = new uint[] { 100u };
 
             ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
-            string selection = (string)ShowScriptChecklist(utilities, StringTable.JgXpkBBDV0(1832), StringTable.JgXpkBBDV0(1878), columnWidths, items, itemValues, true, StringTable.JgXpkBBDV0(348));
+            string selection = (string)ShowScriptChecklist(utilities, StringTable.GetString(1832), StringTable.GetString(1878), columnWidths, items, itemValues, true, StringTable.GetString(348));
             if (IsNullOrEmptyString(selection))
                 return true;
 
             AddStorageKeys(pageCache, SplitString(selection, new char[] { '|' }));
-            return AppendWriteStorage(ref storages, (PageCache)pageCache, (string)target, StringTable.JgXpkBBDV0(64), 512u);
+            return AppendWriteStorage(ref storages, (PageCache)pageCache, (string)target, StringTable.GetString(64), 512u);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -169,28 +169,28 @@ namespace EcuScriptBridge
 
             IExchangeStorage storage = new CoExchangeStorageClass();
             storages.Add(storage);
-            SetStorageEvent(storage, StringTable.JgXpkBBDV0(8386), StringTable.JgXpkBBDV0(8422));
-            if (!CheckStorageItem(storageChecker, storage, StringTable.JgXpkBBDV0(8580)))
+            SetStorageEvent(storage, StringTable.GetString(8386), StringTable.GetString(8422));
+            if (!CheckStorageItem(storageChecker, storage, StringTable.GetString(8580)))
                 return false;
 
             if (GetSegmentCount(addressRanges.Ranges) > 0)
             {
-                if (!CheckStorageItem(storageChecker, storage, ConcatThreeStrings(StringTable.JgXpkBBDV0(414), sequenceName, StringTable.JgXpkBBDV0(450))))
+                if (!CheckStorageItem(storageChecker, storage, ConcatThreeStrings(StringTable.GetString(414), sequenceName, StringTable.GetString(450))))
                     return false;
 
                 foreach (RangeMerger.RangeSegment range in addressRanges.Ranges)
                 {
                     string[] header = new string[]
                     {
-                        StringTable.JgXpkBBDV0(8638),
+                        StringTable.GetString(8638),
                         sequenceName,
-                        StringTable.JgXpkBBDV0(8684),
-                        (string)FormatWithArgs(StringTable.JgXpkBBDV0(8732), range.Start, range.Length),
-                        StringTable.JgXpkBBDV0(8768),
+                        StringTable.GetString(8684),
+                        (string)FormatWithArgs(StringTable.GetString(8732), range.Start, range.Length),
+                        StringTable.GetString(8768),
                         sequenceName,
-                        StringTable.JgXpkBBDV0(8958),
-                        (string)FormatWithArgs(StringTable.JgXpkBBDV0(8990), range.Start, range.Length - 1u),
-                        StringTable.JgXpkBBDV0(9120)
+                        StringTable.GetString(8958),
+                        (string)FormatWithArgs(StringTable.GetString(8990), range.Start, range.Length - 1u),
+                        StringTable.GetString(9120)
                     };
                     if (!CheckStorageItem(storageChecker, storage, ConcatStringArray(header)))
                         return false;
@@ -200,7 +200,7 @@ namespace EcuScriptBridge
                     {
                         uint address = range.Start + offset;
                         uint length = range.Length - offset >= chunkSize ? chunkSize : range.Length - offset;
-                        if (!CheckStorageItem(storageChecker, storage, FormatWithArgs(ConcatThreeStrings(StringTable.JgXpkBBDV0(476), sequenceName, StringTable.JgXpkBBDV0(508)), address, length)))
+                        if (!CheckStorageItem(storageChecker, storage, FormatWithArgs(ConcatThreeStrings(StringTable.GetString(476), sequenceName, StringTable.GetString(508)), address, length)))
                             return false;
                         offset += length;
                     }
@@ -209,19 +209,19 @@ namespace EcuScriptBridge
 
             foreach (ArchiveIndex.PackageEntry package in packages)
             {
-                string segmentList = StringTable.JgXpkBBDV0(598);
+                string segmentList = StringTable.GetString(598);
                 int index = 0;
                 foreach (ArchiveIndex.Segment segment in package.Segments.Values)
                 {
-                    segmentList = (string)ConcatStrings(segmentList, FormatWithArray(StringTable.JgXpkBBDV0(7648), new object[] { index, segment.Offset, segment.Length, segment.Checksum }));
+                    segmentList = (string)ConcatStrings(segmentList, FormatWithArray(StringTable.GetString(7648), new object[] { index, segment.Offset, segment.Length, segment.Checksum }));
                     index++;
                 }
 
-                if (!CheckStorageItem(storageChecker, storage, ConcatFourStrings(segmentList, FormatWithArray(ConcatThreeStrings(StringTable.JgXpkBBDV0(414), sequenceName, StringTable.JgXpkBBDV0(1182)), new object[0]), ReplaceText(package.OutputPath, StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)), StringTable.JgXpkBBDV0(1526))))
+                if (!CheckStorageItem(storageChecker, storage, ConcatFourStrings(segmentList, FormatWithArray(ConcatThreeStrings(StringTable.GetString(414), sequenceName, StringTable.GetString(1182)), new object[0]), ReplaceText(package.OutputPath, StringTable.GetString(1512), StringTable.GetString(1518)), StringTable.GetString(1526))))
                     return false;
             }
 
-            return CheckStorageItem(storageChecker, storage, StringTable.JgXpkBBDV0(1580));
+            return CheckStorageItem(storageChecker, storage, StringTable.GetString(1580));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -236,21 +236,21 @@ namespace EcuScriptBridge
 
             IExchangeStorage storage = new CoExchangeStorageClass();
             storages.Add(storage);
-            SetStorageEvent(storage, StringTable.JgXpkBBDV0(8386), StringTable.JgXpkBBDV0(8422));
-            if (!CheckStorageItem(storageChecker, storage, StringTable.JgXpkBBDV0(9474)))
+            SetStorageEvent(storage, StringTable.GetString(8386), StringTable.GetString(8422));
+            if (!CheckStorageItem(storageChecker, storage, StringTable.GetString(9474)))
                 return false;
 
             if (GetRecordCount(packages) > 0)
             {
-                if (!CheckStorageItem(storageChecker, storage, ConcatThreeStrings(StringTable.JgXpkBBDV0(414), sequenceName, StringTable.JgXpkBBDV0(450))))
+                if (!CheckStorageItem(storageChecker, storage, ConcatThreeStrings(StringTable.GetString(414), sequenceName, StringTable.GetString(450))))
                     return false;
 
                 foreach (ArchiveIndex.PackageEntry package in packages)
                 {
                     foreach (ArchiveIndex.Segment segment in package.Segments.Values)
                     {
-                        object[] arguments = new object[] { ReplaceText(package.SourcePath, StringTable.JgXpkBBDV0(1512), StringTable.JgXpkBBDV0(1518)), segment.Checksum, segment.Length, segment.Offset };
-                        if (!CheckStorageItem(storageChecker, storage, FormatWithArray(ConcatThreeStrings(StringTable.JgXpkBBDV0(414), sequenceName, StringTable.JgXpkBBDV0(9638)), arguments)))
+                        object[] arguments = new object[] { ReplaceText(package.SourcePath, StringTable.GetString(1512), StringTable.GetString(1518)), segment.Checksum, segment.Length, segment.Offset };
+                        if (!CheckStorageItem(storageChecker, storage, FormatWithArray(ConcatThreeStrings(StringTable.GetString(414), sequenceName, StringTable.GetString(9638)), arguments)))
                             return false;
                     }
                 }
@@ -258,7 +258,7 @@ namespace EcuScriptBridge
 
             foreach (RangeMerger.RangeSegment range in addressRanges.Ranges)
             {
-                if (!CheckStorageItem(storageChecker, storage, FormatWithArgs(ConcatThreeStrings(StringTable.JgXpkBBDV0(2300), sequenceName, StringTable.JgXpkBBDV0(508)), range.Start, range.Length)))
+                if (!CheckStorageItem(storageChecker, storage, FormatWithArgs(ConcatThreeStrings(StringTable.GetString(2300), sequenceName, StringTable.GetString(508)), range.Start, range.Length)))
                     return false;
 
                 uint offset = 0u;
@@ -266,13 +266,13 @@ namespace EcuScriptBridge
                 {
                     uint address = range.Start + offset;
                     uint length = range.Length - offset >= chunkSize ? chunkSize : range.Length - offset;
-                    if (!CheckStorageItem(storageChecker, storage, FormatWithArgs(ConcatThreeStrings(StringTable.JgXpkBBDV0(2334), sequenceName, StringTable.JgXpkBBDV0(508)), address, length)))
+                    if (!CheckStorageItem(storageChecker, storage, FormatWithArgs(ConcatThreeStrings(StringTable.GetString(2334), sequenceName, StringTable.GetString(508)), address, length)))
                         return false;
                     offset += length;
                 }
             }
 
-            return CheckStorageItem(storageChecker, storage, StringTable.JgXpkBBDV0(9812));
+            return CheckStorageItem(storageChecker, storage, StringTable.GetString(9812));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -104,14 +104,14 @@ namespace ProtocolSequences
             this.partialImageSize = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("partSize"))), 16);
             this.extensionSize = ParseUnsignedInt(GetAttributeValue(GetXmlAttribute(layout, ToXName("extSize"))), 16);
             this.pageCache = new PageCache();
-            ExecuteCommand(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64));
-            ExecuteWithOptions(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(78), true, true, ResourceStrings.StringTable.JgXpkBBDV0(92));
-            ExecuteWithRanges(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), this.progressStart, this.blockSize, 0u);
-            ExecuteWithRanges(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(104), this.progressStart + this.blockSize, this.fullImageSize - this.blockSize, this.blockSize);
-            ExecuteWithOptions(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(144), true, true, ResourceStrings.StringTable.JgXpkBBDV0(170));
-            ExecuteWithRanges(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), this.progressEnd, this.partialImageSize, 0u);
-            ExecuteWithOptions(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(7504), "Загрузчик", true, true, ".boot.bin");
-            ExecuteWithRanges(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), this.progressStart, this.blockSize, 0u);
+            ExecuteCommand(this.pageCache, ResourceStrings.StringTable.GetString(64));
+            ExecuteWithOptions(this.pageCache, ResourceStrings.StringTable.GetString(64), ResourceStrings.StringTable.GetString(64), ResourceStrings.StringTable.GetString(78), true, true, ResourceStrings.StringTable.GetString(92));
+            ExecuteWithRanges(this.pageCache, ResourceStrings.StringTable.GetString(64), ResourceStrings.StringTable.GetString(64), ResourceStrings.StringTable.GetString(8276), this.progressStart, this.blockSize, 0u);
+            ExecuteWithRanges(this.pageCache, ResourceStrings.StringTable.GetString(64), ResourceStrings.StringTable.GetString(64), ResourceStrings.StringTable.GetString(104), this.progressStart + this.blockSize, this.fullImageSize - this.blockSize, this.blockSize);
+            ExecuteWithOptions(this.pageCache, ResourceStrings.StringTable.GetString(64), ResourceStrings.StringTable.GetString(116), ResourceStrings.StringTable.GetString(144), true, true, ResourceStrings.StringTable.GetString(170));
+            ExecuteWithRanges(this.pageCache, ResourceStrings.StringTable.GetString(64), ResourceStrings.StringTable.GetString(116), ResourceStrings.StringTable.GetString(104), this.progressEnd, this.partialImageSize, 0u);
+            ExecuteWithOptions(this.pageCache, ResourceStrings.StringTable.GetString(64), ResourceStrings.StringTable.GetString(7504), "Загрузчик", true, true, ".boot.bin");
+            ExecuteWithRanges(this.pageCache, ResourceStrings.StringTable.GetString(64), ResourceStrings.StringTable.GetString(7504), ResourceStrings.StringTable.GetString(8276), this.progressStart, this.blockSize, 0u);
             return true;
         }
 
@@ -122,11 +122,11 @@ namespace ProtocolSequences
             {
                 return false;
             }
-            SetFlag(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
-            SetFlag(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
-            SetValue(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), ((UInt32)0));
+            SetFlag(this.pageCache, ResourceStrings.StringTable.GetString(64), ResourceStrings.StringTable.GetString(8276), true);
+            SetFlag(this.pageCache, ResourceStrings.StringTable.GetString(7504), ResourceStrings.StringTable.GetString(8276), true);
+            SetValue(this.pageCache, ResourceStrings.StringTable.GetString(116), ResourceStrings.StringTable.GetString(104), ((UInt32)0));
             SetOptions(this.pageCache, true, true);
-            SetMode(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), true, false);
+            SetMode(this.pageCache, ResourceStrings.StringTable.GetString(7504), true, false);
             bool hasDetails = false;
             UInt32[] pageIds = null;
             String[] pageNames = ((PageCache)this.pageCache).ListNames(ref hasDetails, ref pageIds);
@@ -139,12 +139,12 @@ namespace ProtocolSequences
                 columnWidths[1] = ((UInt32)30);
             }
             ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
-            String selection = (String)ShowCheckListDialog(utilities, ResourceStrings.StringTable.JgXpkBBDV0(222), ResourceStrings.StringTable.JgXpkBBDV0(268), columnWidths, pageNames, pageIds, true, ResourceStrings.StringTable.JgXpkBBDV0(348));
+            String selection = (String)ShowCheckListDialog(utilities, ResourceStrings.StringTable.GetString(222), ResourceStrings.StringTable.GetString(268), columnWidths, pageNames, pageIds, true, ResourceStrings.StringTable.GetString(348));
             AddLines(this.pageCache, SplitString(selection, new char[]
                 {
                     '|'
                 }));
-            if (!this.BuildReadSequence(ref sequences, (PageCache)this.pageCache, (string)filePath, ResourceStrings.StringTable.JgXpkBBDV0(64), ((UInt32)4096)))
+            if (!this.BuildReadSequence(ref sequences, (PageCache)this.pageCache, (string)filePath, ResourceStrings.StringTable.GetString(64), ((UInt32)4096)))
             {
                 return false;
             }
@@ -163,13 +163,13 @@ namespace ProtocolSequences
             }
             CarExchangeStorageLib.IExchangeStorage storage = new CarExchangeStorageLib.CoExchangeStorageClass();
             sequences.Add(storage);
-            if (!TryWriteStorage(this.storageChecker, storage, ResourceStrings.StringTable.JgXpkBBDV0(354)))
+            if (!TryWriteStorage(this.storageChecker, storage, ResourceStrings.StringTable.GetString(354)))
             {
                 return false;
             }
             if (0 < GetBlockCount(ranges.Ranges))
             {
-                if (!TryWriteStorage(this.storageChecker, storage, ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(450))))
+                if (!TryWriteStorage(this.storageChecker, storage, ConcatStrings(ResourceStrings.StringTable.GetString(414), pageKey, ResourceStrings.StringTable.GetString(450))))
                 {
                     return false;
                 }
@@ -180,7 +180,7 @@ namespace ProtocolSequences
                     {
                         UInt32 address = segment.Start + offset;
                         UInt32 size = ((segment.Length - offset >= chunkSize) ? (chunkSize) : (segment.Length - offset));
-                        if (!TryWriteStorage(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(476), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(508)), address, size)))
+                        if (!TryWriteStorage(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.GetString(476), pageKey, ResourceStrings.StringTable.GetString(508)), address, size)))
                         {
                             return false;
                         }
@@ -192,20 +192,20 @@ namespace ProtocolSequences
             {
                 foreach (ArchiveIndex.PackageEntry package in packages)
                 {
-                    String segmentList = ResourceStrings.StringTable.JgXpkBBDV0(598);
+                    String segmentList = ResourceStrings.StringTable.GetString(598);
                     int index = 0;
                     foreach (ArchiveIndex.Segment segment in package.Segments.Values)
                     {
-                        segmentList = (String)ConcatPair(segmentList, FormatWithArray(ResourceStrings.StringTable.JgXpkBBDV0(7648), new object[] { index, segment.Offset, segment.Length, segment.Checksum }));
+                        segmentList = (String)ConcatPair(segmentList, FormatWithArray(ResourceStrings.StringTable.GetString(7648), new object[] { index, segment.Offset, segment.Length, segment.Checksum }));
                         index++;
                     }
-                    if (!TryWriteStorage(this.storageChecker, storage, ConcatFour(segmentList, FormatWithArray(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(1182)), new object[0]), ReplaceText(package.OutputPath, ResourceStrings.StringTable.JgXpkBBDV0(1512), ResourceStrings.StringTable.JgXpkBBDV0(1518)), ResourceStrings.StringTable.JgXpkBBDV0(1526))))
+                    if (!TryWriteStorage(this.storageChecker, storage, ConcatFour(segmentList, FormatWithArray(ConcatStrings(ResourceStrings.StringTable.GetString(414), pageKey, ResourceStrings.StringTable.GetString(1182)), new object[0]), ReplaceText(package.OutputPath, ResourceStrings.StringTable.GetString(1512), ResourceStrings.StringTable.GetString(1518)), ResourceStrings.StringTable.GetString(1526))))
                     {
                         return false;
                     }
                 }
             }
-            if (!TryWriteStorage(this.storageChecker, storage, ResourceStrings.StringTable.JgXpkBBDV0(1580)))
+            if (!TryWriteStorage(this.storageChecker, storage, ResourceStrings.StringTable.GetString(1580)))
             {
                 return false;
             }
@@ -227,15 +227,15 @@ namespace ProtocolSequences
                 case ML2Mini.ECUHelper.ECUType.M75:
                 case ML2Mini.ECUHelper.ECUType.Mikas12:
                 case ML2Mini.ECUHelper.ECUType.M86_Protect:
-                    SetFlag(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), false);
-                    SetFlag(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), false);
+                    SetFlag(this.pageCache, ResourceStrings.StringTable.GetString(64), ResourceStrings.StringTable.GetString(8276), false);
+                    SetFlag(this.pageCache, ResourceStrings.StringTable.GetString(7504), ResourceStrings.StringTable.GetString(8276), false);
                     break;
                 case ML2Mini.ECUHelper.ECUType.M74_5_Repair:
                 case ML2Mini.ECUHelper.ECUType.M75_Repair:
                 case ML2Mini.ECUHelper.ECUType.Mikas12_Repair:
                 case ML2Mini.ECUHelper.ECUType.M86_Protect_Repair:
-                    SetFlag(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
-                    SetFlag(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(7504), ResourceStrings.StringTable.JgXpkBBDV0(8276), true);
+                    SetFlag(this.pageCache, ResourceStrings.StringTable.GetString(64), ResourceStrings.StringTable.GetString(8276), true);
+                    SetFlag(this.pageCache, ResourceStrings.StringTable.GetString(7504), ResourceStrings.StringTable.GetString(8276), true);
                     break;
                 default:
                     return false;
@@ -249,36 +249,36 @@ namespace ProtocolSequences
                 case ML2Mini.ECUHelper.ECUType.M74_5_Repair:
                     if (fileLength > this.fullImageSize)
                     {
-                        ShowMessage(FormatString(ResourceStrings.StringTable.JgXpkBBDV0(13060), fileLength, this.fullImageSize));
+                        ShowMessage(FormatString(ResourceStrings.StringTable.GetString(13060), fileLength, this.fullImageSize));
                         fileLength = this.fullImageSize;
                     }
                     if (fileLength == this.partialImageSize + this.extensionSize)
                     {
-                        ShowMessage(FormatString(ResourceStrings.StringTable.JgXpkBBDV0(13060), fileLength, this.partialImageSize));
+                        ShowMessage(FormatString(ResourceStrings.StringTable.GetString(13060), fileLength, this.partialImageSize));
                         fileLength = this.partialImageSize;
                     }
                     break;
             }
             SetOptions(this.pageCache, false, false);
-            UInt32 cacheLength = ReadLength(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64));
+            UInt32 cacheLength = ReadLength(this.pageCache, ResourceStrings.StringTable.GetString(64));
             if (fileLength == this.fullImageSize)
             {
-                SetMode(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), true, true);
-                SetMode(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), true, false);
-                SetValue(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), this.progressEnd - this.progressStart);
+                SetMode(this.pageCache, ResourceStrings.StringTable.GetString(64), true, true);
+                SetMode(this.pageCache, ResourceStrings.StringTable.GetString(116), true, false);
+                SetValue(this.pageCache, ResourceStrings.StringTable.GetString(116), ResourceStrings.StringTable.GetString(104), this.progressEnd - this.progressStart);
             }
             else if (fileLength == cacheLength)
             {
-                SetMode(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(64), true, true);
+                SetMode(this.pageCache, ResourceStrings.StringTable.GetString(64), true, true);
             }
             else if (fileLength == this.partialImageSize)
             {
-                SetMode(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), true, true);
-                SetValue(this.pageCache, ResourceStrings.StringTable.JgXpkBBDV0(116), ResourceStrings.StringTable.JgXpkBBDV0(104), ((UInt32)0));
+                SetMode(this.pageCache, ResourceStrings.StringTable.GetString(116), true, true);
+                SetValue(this.pageCache, ResourceStrings.StringTable.GetString(116), ResourceStrings.StringTable.GetString(104), ((UInt32)0));
             }
             else
             {
-                ShowMessage(FormatMessage(ResourceStrings.StringTable.JgXpkBBDV0(13154), this.fullImageSize, cacheLength, this.partialImageSize));
+                ShowMessage(FormatMessage(ResourceStrings.StringTable.GetString(13154), this.fullImageSize, cacheLength, this.partialImageSize));
                 return false;
             }
             bool hasDetails = false;
@@ -293,12 +293,12 @@ namespace ProtocolSequences
                 columnWidths[1] = ((UInt32)30);
             }
             ScriptAPILib.CoScriptUtilities utilities = new ScriptAPILib.CoScriptUtilitiesClass();
-            String selection = (String)ShowCheckListDialog(utilities, ResourceStrings.StringTable.JgXpkBBDV0(1832), ResourceStrings.StringTable.JgXpkBBDV0(1878), columnWidths, pageNames, pageIds, true, ResourceStrings.StringTable.JgXpkBBDV0(348));
+            String selection = (String)ShowCheckListDialog(utilities, ResourceStrings.StringTable.GetString(1832), ResourceStrings.StringTable.GetString(1878), columnWidths, pageNames, pageIds, true, ResourceStrings.StringTable.GetString(348));
             AddLines(this.pageCache, SplitString(selection, new char[]
 				{
 					'|'
 				}));
-			if (!this.BuildWriteSequence(ref sequences, (PageCache)this.pageCache, (string)filePath, ResourceStrings.StringTable.JgXpkBBDV0(64), ((UInt32)32768), ((UInt32)4096)))
+			if (!this.BuildWriteSequence(ref sequences, (PageCache)this.pageCache, (string)filePath, ResourceStrings.StringTable.GetString(64), ((UInt32)32768), ((UInt32)4096)))
 			{
 				return false;
 			}
@@ -317,13 +317,13 @@ namespace ProtocolSequences
             }
             CarExchangeStorageLib.IExchangeStorage storage = new CarExchangeStorageLib.CoExchangeStorageClass();
             sequences.Add(storage);
-            if (!TryWriteStorage(this.storageChecker, storage, ResourceStrings.StringTable.JgXpkBBDV0(354)))
+            if (!TryWriteStorage(this.storageChecker, storage, ResourceStrings.StringTable.GetString(354)))
             {
                 return false;
             }
 			if (0 < GetEntryCount(packages))
 			{
-				if (!TryWriteStorage(this.storageChecker, storage, ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(450))))
+				if (!TryWriteStorage(this.storageChecker, storage, ConcatStrings(ResourceStrings.StringTable.GetString(414), pageKey, ResourceStrings.StringTable.GetString(450))))
 				{
 					return false;
 				}
@@ -331,7 +331,7 @@ namespace ProtocolSequences
 				{
 					foreach (ArchiveIndex.Segment segment in package.Segments.Values)
 					{
-						if (!TryWriteStorage(this.storageChecker, storage, FormatWithArray(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(414), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(1960)), new object[] { ReplaceText(package.SourcePath, ResourceStrings.StringTable.JgXpkBBDV0(1512), ResourceStrings.StringTable.JgXpkBBDV0(1518)), segment.Checksum, segment.Length, segment.Offset })))
+						if (!TryWriteStorage(this.storageChecker, storage, FormatWithArray(ConcatStrings(ResourceStrings.StringTable.GetString(414), pageKey, ResourceStrings.StringTable.GetString(1960)), new object[] { ReplaceText(package.SourcePath, ResourceStrings.StringTable.GetString(1512), ResourceStrings.StringTable.GetString(1518)), segment.Checksum, segment.Length, segment.Offset })))
 						{
 							return false;
 						}
@@ -340,7 +340,7 @@ namespace ProtocolSequences
 			}
 			if (0 < GetBlockCount(ranges.Ranges))
 			{
-				if (!TryWriteStorage(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(2300), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(508)), 0xC00F00, 128)))
+				if (!TryWriteStorage(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.GetString(2300), pageKey, ResourceStrings.StringTable.GetString(508)), 0xC00F00, 128)))
 				{
 					return false;
 				}
@@ -353,7 +353,7 @@ namespace ProtocolSequences
 						{
 							UInt32 address = segment.Start + offset;
 							UInt32 size = ((segment.Length - offset >= firstPassChunkSize) ? (firstPassChunkSize) : (segment.Length - offset));
-							if (!TryWriteStorage(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(2300), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(508)), address, size)))
+							if (!TryWriteStorage(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.GetString(2300), pageKey, ResourceStrings.StringTable.GetString(508)), address, size)))
 							{
 								return false;
 							}
@@ -365,7 +365,7 @@ namespace ProtocolSequences
 					{
 						UInt32 address = segment.Start + position;
 						UInt32 size = ((segment.Length - position >= secondPassChunkSize) ? (secondPassChunkSize) : (segment.Length - position));
-						if (!TryWriteStorage(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.JgXpkBBDV0(2334), pageKey, ResourceStrings.StringTable.JgXpkBBDV0(508)), address, size)))
+						if (!TryWriteStorage(this.storageChecker, storage, FormatString(ConcatStrings(ResourceStrings.StringTable.GetString(2334), pageKey, ResourceStrings.StringTable.GetString(508)), address, size)))
 						{
 							return false;
 						}
@@ -373,7 +373,7 @@ namespace ProtocolSequences
 					}
 				}
 			}
-			if (!TryWriteStorage(this.storageChecker, storage, ResourceStrings.StringTable.JgXpkBBDV0(1580)))
+			if (!TryWriteStorage(this.storageChecker, storage, ResourceStrings.StringTable.GetString(1580)))
 			{
 				return false;
 			}

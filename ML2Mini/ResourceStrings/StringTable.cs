@@ -254,19 +254,14 @@ namespace ResourceStrings
             { 6652, "ML2Mini" },
         };
 
-        internal static string JgXpkBBDV0(int id)
+        internal static string GetString(int id)
         {
             return strings[id];
         }
 
         internal static string Get(int id)
         {
-            return JgXpkBBDV0(id);
-        }
-
-        internal static string GetString(int id)
-        {
-            return JgXpkBBDV0(id);
+            return GetString(id);
         }
     }
 }

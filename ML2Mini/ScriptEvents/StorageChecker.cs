@@ -18,7 +18,7 @@ namespace ScriptEvents
             item = new CoScriptableExchangeDataClass();
             if (!IsNullOrEmptyText(scriptEvent))
 			{
-				SetScriptEventByName(item, ResourceStrings.StringTable.JgXpkBBDV0(4774), scriptEvent);
+				SetScriptEventByName(item, ResourceStrings.StringTable.GetString(4774), scriptEvent);
 			}
             AddExchangeItem(storage, item);
 			return true;

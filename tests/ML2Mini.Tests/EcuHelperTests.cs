@@ -71,7 +71,7 @@ namespace ML2Mini.Tests
         /// <summary>Runs the storages in turn, each to its end, through the adapter connected to the stand-in ECU.</summary>
         static void RunOnEcu(CarAPIUtilities.CarAPIUtilities api, IEnumerable<IExchangeStorage> list)
         {
-            Assert.True(api.OpenDevice(CarAPILib.DeviceType.dvScanMasterCAN, ResourceStrings.StringTable.JgXpkBBDV0(16318), ResourceStrings.StringTable.JgXpkBBDV0(16332)));
+            Assert.True(api.OpenDevice(CarAPILib.DeviceType.dvScanMasterCAN, ResourceStrings.StringTable.GetString(16318), ResourceStrings.StringTable.GetString(16332)));
             CarAPILib.IConnectionControl connection = api.protocolManager.PrioritySender.ConnectionControl;
             Assert.True(connection.Connect());
             while (connection.state != CarAPILib.ConnectionState.cnsConnected)

@@ -77,7 +77,7 @@ namespace ML2Mini.Tests
             w.Show();
             ECUHelper helper = (ECUHelper)Call(w, "CreateEcuHelper", type);
             Set(w, "ecuHelper", helper);
-            Assert.True(ML2Mini.Smy164ls3AaRTtmHbQF(Api, (DeviceType)5, ST.JgXpkBBDV0(16318), ST.JgXpkBBDV0(16332)));
+            Assert.True(ML2Mini.Smy164ls3AaRTtmHbQF(Api, (DeviceType)5, ST.GetString(16318), ST.GetString(16332)));
             Assert.True(ML2Mini.KPF8nKlieneIR038xki(helper, Api));
             object connection = ML2Mini.WrrrYVloRUUhHpsmO2j(ML2Mini.fB7QF6lfhoNpVtRoNlM(Api.protocolManager));
             Set(null, "connectionControl", connection);
@@ -93,7 +93,7 @@ namespace ML2Mini.Tests
         static void Close(ML2Mini w)
         {
             Call(w, "Disconnect");
-            Assert.Equal(("Disconnected", ST.JgXpkBBDV0(18402), true), (Ctl<Label>(w, "statusLabel").Text, Ctl<Button>(w, "BrowseButton").Text, Ctl<ComboBox>(w, "ecuComboBox").Enabled));
+            Assert.Equal(("Disconnected", ST.GetString(18402), true), (Ctl<Label>(w, "statusLabel").Text, Ctl<Button>(w, "BrowseButton").Text, Ctl<ComboBox>(w, "ecuComboBox").Enabled));
             Assert.False(Api.IsConnected);
             w.Close();
         }
@@ -157,7 +157,7 @@ namespace ML2Mini.Tests
                 list.SelectedIndex = 6;
                 List<string> messages = new List<string>();
                 Run(() => Call(w, "HandleKeyPress", list, new KeyPressEventArgs('\r')), Answer(DialogResult.OK, messages));
-                Assert.Equal(new[] { ST.JgXpkBBDV0(16338) }, messages);
+                Assert.Equal(new[] { ST.GetString(16338) }, messages);
                 Assert.Null(Get(w, "ecuHelper"));
                 Assert.False(Api.IsConnected);
                 Assert.All(list.Items.Cast<ML2Mini.ComboBoxItem>(), i => Assert.False(i.IsEcu));
@@ -202,8 +202,8 @@ namespace ML2Mini.Tests
                 TabControl tabs = null;
                 Run(() => { Call(w, "HandleReadClick", null, EventArgs.Empty); Until(() => Idle(w)); }, File(Path.Combine(dir, "gone", "x.bin")), Answer(DialogResult.OK),
                     Answer(DialogResult.Yes, messages), f => { tabs = Ctl<TabControl>(f, "tabControl1"); f.Close(); });
-                Assert.StartsWith(ST.JgXpkBBDV0(17506) + "1/1 : item 387: ", messages.Single());
-                Assert.Equal(ST.JgXpkBBDV0(20104), tabs.SelectedTab.Name);
+                Assert.StartsWith(ST.GetString(17506) + "1/1 : item 387: ", messages.Single());
+                Assert.Equal(ST.GetString(20104), tabs.SelectedTab.Name);
 
                 // a file the helper cannot take (ME17.9.7, too short): the error is logged and nothing runs
                 Set(w, "ecuHelper", Call(w, "CreateEcuHelper", T.ME17_9_7_VAZ));
@@ -235,7 +235,7 @@ namespace ML2Mini.Tests
                     Run(() => Call(service, "llblcheckForUpdates_Click", null, click), File(log), Answer(DialogResult.OK, messages));
                     Run(() => Call(service, "llblSaveLog_LinkClicked", null, click), File(log + ".log"), Answer(DialogResult.OK, messages));
                 }
-                Assert.Equal(new[] { "Unable to connect to SenseLock Service\n", ST.JgXpkBBDV0(20710), "Unable to connect to SenseLock Service\n", ST.JgXpkBBDV0(21540) + log + ".log" }, messages);
+                Assert.Equal(new[] { "Unable to connect to SenseLock Service\n", ST.GetString(20710), "Unable to connect to SenseLock Service\n", ST.GetString(21540) + log + ".log" }, messages);
                 Assert.Contains("ExchangeData.xml", System.IO.File.ReadAllText(log + ".log"));   // with the connection's last exchange
             }
             finally
@@ -257,9 +257,9 @@ namespace ML2Mini.Tests
                 LinkLabel site = Ctl<LinkLabel>(w, "siteLinkLabel");
                 Call(w, "HandleHelpLinkClicked", site, null);
                 Assert.True(Ctl<WebBrowser>(w, "HelpBrowser").Visible);
-                Assert.Equal(ST.JgXpkBBDV0(18116), site.Text);
+                Assert.Equal(ST.GetString(18116), site.Text);
                 Call(w, "HandleHelpLinkClicked", site, null);
-                Assert.Equal((false, ST.JgXpkBBDV0(18154)), (Ctl<WebBrowser>(w, "HelpBrowser").Visible, site.Text));
+                Assert.Equal((false, ST.GetString(18154)), (Ctl<WebBrowser>(w, "HelpBrowser").Visible, site.Text));
             }
         }
 
@@ -268,11 +268,11 @@ namespace ML2Mini.Tests
         {
             CarAPIUtilities.CarAPIUtilities u = new CarAPIUtilities.CarAPIUtilities();
             Assert.Equal("", u.CheckPowerSupply());   // no adapter
-            Assert.True(u.OpenDevice(DeviceType.dvScanMasterCAN, ST.JgXpkBBDV0(16318), ST.JgXpkBBDV0(16332)));
+            Assert.True(u.OpenDevice(DeviceType.dvScanMasterCAN, ST.GetString(16318), ST.GetString(16332)));
             PowerManagement power = (PowerManagement)u.powerManager;
             string Check(double volts) { power.Voltage = volts; return u.CheckPowerSupply(); }
             Assert.StartsWith("Power Supply Problem : VMEASURE2(battery terminals)<12V", Check(11.5));
-            Assert.StartsWith(ST.JgXpkBBDV0(25910), Check(12.0));
+            Assert.StartsWith(ST.GetString(25910), Check(12.0));
             Assert.StartsWith("Power Supply Problem : VMEASURE2(battery terminals)>14V", Check(14.5));
             u.CloseDevice();
             Assert.Null(u.powerManager);
