@@ -293,7 +293,7 @@ internal class EcuProtocolHandler : ECUHelper
 
     internal static object GetProtocolResource()
     {
-        return global::ML2Mini.Properties.Resources.fsHqwQ80b();
+        return global::ML2Mini.Properties.Resources.GetME17_9_7RepairProtocol();
     }
 
     internal static void SetMessage(object cache, object name)

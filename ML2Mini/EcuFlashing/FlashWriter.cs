@@ -243,7 +243,7 @@ namespace EcuFlashing
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object GetProtocolResource()
 		{
-			return ML2Mini.Properties.Resources.MbCnfYHQO();
+			return ML2Mini.Properties.Resources.GetM7_9_7Protocol();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -42,7 +42,7 @@ namespace EcuFlashing2
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override string GetProtocolData()
         {
-            return (string)Resources.xFJrdctvU();
+            return (string)Resources.GetME17_9_71Protocol();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -28,7 +28,7 @@ namespace EcuProgramming
 
 		public override string GetProtocolData()
 		{
-			return ML2Mini.Properties.Resources.wf0HpT2Q4;
+			return ML2Mini.Properties.Resources.EMS31xx_PROT;
 		}
 
 		public override bool OnECUConnected(out string negID)

@@ -302,7 +302,7 @@ namespace EcuScriptBridge
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetProtocolResource()
         {
-            return Resources.sN7STuXSo();
+            return Resources.GetDelphiProtocol();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -395,19 +395,19 @@ namespace ProtocolSequences
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetStandardProtocolData()
         {
-            return ML2Mini.Properties.Resources.D7A55AXWu();
+            return ML2Mini.Properties.Resources.GetM7xProtocol();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetCanProtocolData()
         {
-            return ML2Mini.Properties.Resources.tNqdN8RLy();
+            return ML2Mini.Properties.Resources.GetM7xCanProtocol();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetRepairProtocolData()
         {
-            return ML2Mini.Properties.Resources.oZaLBtfNs();
+            return ML2Mini.Properties.Resources.GetM7xRepairProtocol();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
