@@ -16,13 +16,13 @@ namespace ML2Mini
             try
             {
                 elapsedLabel.Text = "";
-                if (iEpQXNl2bSNaBZmo3BZ(ecuComboBox) == null)
+                if (GetSelectedItem(ecuComboBox) == null)
                 {
                     MessageBox.Show(ResourceStrings.StringTable.GetString(16758));
                 }
-                else if (!o6yXqHlmVpmurX9Uajn(oCarAPIUtilities))
+                else if (!IsDeviceConnected(oCarAPIUtilities))
                 {
-                    ConnectEcu((ECUHelper.ECUType)Qw6x0EluRyjG2KL4lsx((ComboBoxItem)iEpQXNl2bSNaBZmo3BZ(ecuComboBox)));
+                    ConnectEcu((ECUHelper.ECUType)GetItemValue((ComboBoxItem)GetSelectedItem(ecuComboBox)));
                 }
                 else
                 {
@@ -66,24 +66,24 @@ namespace ML2Mini
                 rd6ZwLlrCO1LF9Ki3pj(ResourceStrings.StringTable.GetString(16814));
                 return false;
             }
-            if (!Smy164ls3AaRTtmHbQF(oCarAPIUtilities, (CarAPILib.DeviceType)5, ResourceStrings.StringTable.GetString(16318), ResourceStrings.StringTable.GetString(16332)))
+            if (!OpenDevice(oCarAPIUtilities, (CarAPILib.DeviceType)5, ResourceStrings.StringTable.GetString(16318), ResourceStrings.StringTable.GetString(16332)))
             {
                 rd6ZwLlrCO1LF9Ki3pj(ResourceStrings.StringTable.GetString(16876));
                 return false;
             }
             try
             {
-                if (!KPF8nKlieneIR038xki(ecuHelper, oCarAPIUtilities))
+                if (!InitializeHelper(ecuHelper, oCarAPIUtilities))
                 {
                     rd6ZwLlrCO1LF9Ki3pj(ResourceStrings.StringTable.GetString(16928));
-                    UIOGvBlxQ9X4hJOdemW(oCarAPIUtilities);
+                    CloseDevice(oCarAPIUtilities);
                     return false;
                 }
-                connectionControl = (CarAPILib.IConnectionControl)WrrrYVloRUUhHpsmO2j(fB7QF6lfhoNpVtRoNlM(oCarAPIUtilities.protocolManager));
-                sequenceExecutor = (CarAPILib.CoSequenceExecutor)wgr66LlnbIi3ypyhKLV(uDhDEylHc8WH9A4Vp2E(connectionControl));
-                uiLZn2QeBR();
-                L1pZkoJBle();
-                if (!hlpVUmlclD8UB5Hu7id(connectionControl))
+                connectionControl = (CarAPILib.IConnectionControl)GetConnectionControl(GetPrioritySender(oCarAPIUtilities.protocolManager));
+                sequenceExecutor = (CarAPILib.CoSequenceExecutor)GetSequenceExecutor(GetExchange(connectionControl));
+                SubscribeConnectionEvents();
+                SubscribeResponseValues();
+                if (!ConnectControl(connectionControl))
                 {
                     return false;
                 }
@@ -91,7 +91,7 @@ namespace ML2Mini
             catch (Exception)
             {
                 rd6ZwLlrCO1LF9Ki3pj(ResourceStrings.StringTable.GetString(17004));
-                UIOGvBlxQ9X4hJOdemW(oCarAPIUtilities);
+                CloseDevice(oCarAPIUtilities);
                 return false;
             }
             return true;
@@ -153,16 +153,16 @@ namespace ML2Mini
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool Disconnect()
         {
-            oUpcnylNLdFxOLXiMqk(WrrrYVloRUUhHpsmO2j(fB7QF6lfhoNpVtRoNlM(oCarAPIUtilities.protocolManager)));
-            while (Kwln3clLCMLDbTsL1bW(connectionControl) != (CarAPILib.ConnectionState)6)
+            DisconnectControl(GetConnectionControl(GetPrioritySender(oCarAPIUtilities.protocolManager)));
+            while (GetConnectionState(connectionControl) != (CarAPILib.ConnectionState)6)
             {
-                E49EnllV8tD6n2uTLUF(10);
+                Sleep(10);
             }
-            CvkZLQ436a();
-            lmCZ7Hmq6K();
+            UnsubscribeConnectionEvents();
+            UnsubscribeResponseValues();
             connectionControl = null;
             ecuHelper = null;
-            UIOGvBlxQ9X4hJOdemW(oCarAPIUtilities);
+            CloseDevice(oCarAPIUtilities);
             return true;
         }
 
@@ -174,7 +174,7 @@ namespace ML2Mini
             {
                 int key = keys[index];
                 ResponseEntry entry = ecuSessions[key];
-                aIGQxWl0nwcVBDlkZmo(entry.response, ResourceStrings.StringTable.GetString(17124));
+                ResetResponseValue(entry.response, ResourceStrings.StringTable.GetString(17124));
                 entry.data = null;
                 ecuSessions[key] = entry;
             }
@@ -193,15 +193,15 @@ namespace ML2Mini
                 {
                     continue;
                 }
-                if (IhtSOmlqEq0Bu87D74Q(entry.response))
+                if (IsResponseEmpty(entry.response))
                 {
-                    JZB3xal8dVhtx9SH95W(entry.response, ResourceStrings.StringTable.GetString(17124));
+                    SetResponseValue(entry.response, ResourceStrings.StringTable.GetString(17124));
                 }
                 string value = entry.data.ToString();
-                if (R67MhhlptTtN3K7Rnhh(value, ResourceStrings.StringTable.GetString(17174)) == 0)
+                if (IndexOf(value, ResourceStrings.StringTable.GetString(17174)) == 0)
                 {
                     object[] parts = new object[4];
-                    parts[0] = THQvcQlPCH8PGtTdkiN(ahq7QXlIekKyr6ZEOAl(value, 2), 16);
+                    parts[0] = ToInt64(Substring(value, 2), 16);
                     parts[1] = ResourceStrings.StringTable.GetString(17182);
                     parts[2] = value;
                     parts[3] = ResourceStrings.StringTable.GetString(17190);
@@ -210,7 +210,7 @@ namespace ML2Mini
                 string[] line = new string[6];
                 line[0] = text;
                 line[1] = ResourceStrings.StringTable.GetString(17196);
-                line[2] = (string)wlxfyJl52l3gr0t3Vfq(entry.response);
+                line[2] = (string)GetResponseName(entry.response);
                 line[3] = ResourceStrings.StringTable.GetString(17216);
                 line[4] = value;
                 line[5] = ResourceStrings.StringTable.GetString(17238);
@@ -230,7 +230,7 @@ namespace ML2Mini
             ResponseEntry entry = ecuSessions[key];
             entry.data = value;
             ecuSessions[key] = entry;
-            this.Invoke(new MethodInvoker(MNquVhXLN0));
+            this.Invoke(new MethodInvoker(RefreshEntries));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -243,38 +243,38 @@ namespace ML2Mini
             this.Invoke(new MethodInvoker(handler.ReportProgress));
         }
 
-        #region proxies
-        private void uiLZn2QeBR() { connectionControl.OnConnectionStateChanged += UpdateProgress; connectionControl.Exchange.OnExchangeStep += UpdateStepProgress; connectionControl.Exchange.OnExchangeComplete += ReportCompletion; }
-        private void L1pZkoJBle() { foreach (ECUConfiguratorLib.CoResponseParameter p in oCarAPIUtilities.protocolManager.Protocol.ResponseParameters) ecuSessions[p.Id] = new ResponseEntry { response = p }; sequenceExecutor.OnValueChanged += SetEntryValue; }
-        private void CvkZLQ436a() { connectionControl.OnConnectionStateChanged -= UpdateProgress; connectionControl.Exchange.OnExchangeStep -= UpdateStepProgress; connectionControl.Exchange.OnExchangeComplete -= ReportCompletion; }
-        private void lmCZ7Hmq6K() { sequenceExecutor.OnValueChanged -= SetEntryValue; ecuSessions.Clear(); }
-        private void MNquVhXLN0() => ExportEntries();
-        internal static object iEpQXNl2bSNaBZmo3BZ(object comboBox) => ((ComboBox)comboBox).SelectedItem;
-        internal static object Qw6x0EluRyjG2KL4lsx(object item) => ((ComboBoxItem)item).Value;
-        internal static bool o6yXqHlmVpmurX9Uajn(object utilities) => ((CarAPIUtilities.CarAPIUtilities)utilities).IsConnected;
-        internal static void UIOGvBlxQ9X4hJOdemW(object utilities) => ((CarAPIUtilities.CarAPIUtilities)utilities).CloseDevice();
-        internal static bool Smy164ls3AaRTtmHbQF(object utilities, CarAPILib.DeviceType type, object name, object parameter) => ((CarAPIUtilities.CarAPIUtilities)utilities).OpenDevice(type, (string)name, (string)parameter);
+        #region event wiring and call wrappers
+        private void SubscribeConnectionEvents() { connectionControl.OnConnectionStateChanged += UpdateProgress; connectionControl.Exchange.OnExchangeStep += UpdateStepProgress; connectionControl.Exchange.OnExchangeComplete += ReportCompletion; }
+        private void SubscribeResponseValues() { foreach (ECUConfiguratorLib.CoResponseParameter p in oCarAPIUtilities.protocolManager.Protocol.ResponseParameters) ecuSessions[p.Id] = new ResponseEntry { response = p }; sequenceExecutor.OnValueChanged += SetEntryValue; }
+        private void UnsubscribeConnectionEvents() { connectionControl.OnConnectionStateChanged -= UpdateProgress; connectionControl.Exchange.OnExchangeStep -= UpdateStepProgress; connectionControl.Exchange.OnExchangeComplete -= ReportCompletion; }
+        private void UnsubscribeResponseValues() { sequenceExecutor.OnValueChanged -= SetEntryValue; ecuSessions.Clear(); }
+        private void RefreshEntries() => ExportEntries();
+        internal static object GetSelectedItem(object comboBox) => ((ComboBox)comboBox).SelectedItem;
+        internal static object GetItemValue(object item) => ((ComboBoxItem)item).Value;
+        internal static bool IsDeviceConnected(object utilities) => ((CarAPIUtilities.CarAPIUtilities)utilities).IsConnected;
+        internal static void CloseDevice(object utilities) => ((CarAPIUtilities.CarAPIUtilities)utilities).CloseDevice();
+        internal static bool OpenDevice(object utilities, CarAPILib.DeviceType type, object name, object parameter) => ((CarAPIUtilities.CarAPIUtilities)utilities).OpenDevice(type, (string)name, (string)parameter);
         internal static object BIjFFolEgl2oaXJ2HC0(object device) => ((DiscoAPILib.IDevice)device).GUID;
         internal static void ojOgDXldtTCnjljAJF8(object device) => ((DiscoAPILib.IDevice)device).Uninit();
         internal static bool siqGo2lSJHbvY5kyy7s(object senselock, object deviceId) => ((CoSenselockUtilityClass)senselock).Open(deviceId);
         internal static void rrp5nmlCmJ8xLRJXBpb(object senselock) => ((CoSenselockUtilityClass)senselock).Close();
         internal static DialogResult rd6ZwLlrCO1LF9Ki3pj(object text) => MessageBox.Show((string)text);
-        internal static bool KPF8nKlieneIR038xki(object helper, object utilities) => ((ECUHelper)helper).Initialize((CarAPIUtilities.CarAPIUtilities)utilities);
-        internal static object fB7QF6lfhoNpVtRoNlM(object manager) => ((CarAPILib.IProtocolManager)manager).PrioritySender;
-        internal static object WrrrYVloRUUhHpsmO2j(object sender) => ((CarAPILib.IPrioritySender)sender).ConnectionControl;
-        internal static object uDhDEylHc8WH9A4Vp2E(object connection) => ((CarAPILib.IConnectionControl)connection).Exchange;
-        internal static object wgr66LlnbIi3ypyhKLV(object exchange) => ((CarAPILib.IExchange)exchange).SequenceExecutor;
-        internal static bool hlpVUmlclD8UB5Hu7id(object connection) => ((CarAPILib.IConnectionControl)connection).Connect();
-        internal static void oUpcnylNLdFxOLXiMqk(object connection) => ((CarAPILib.IConnectionControl)connection).Disconnect();
-        internal static CarAPILib.ConnectionState Kwln3clLCMLDbTsL1bW(object connection) => ((CarAPILib.IConnectionControl)connection).state;
-        internal static void E49EnllV8tD6n2uTLUF(int milliseconds) => System.Threading.Thread.Sleep(milliseconds);
-        internal static void aIGQxWl0nwcVBDlkZmo(object response, object text) => ((ECUConfiguratorLib.CoResponseParameter)response).Value = (string)text;
-        internal static void JZB3xal8dVhtx9SH95W(object response, object text) => ((ECUConfiguratorLib.CoResponseParameter)response).Value = (string)text;
-        internal static bool IhtSOmlqEq0Bu87D74Q(object response) => ((ECUConfiguratorLib.CoResponseParameter)response).IsEmpty;
-        internal static object wlxfyJl52l3gr0t3Vfq(object response) => ((ECUConfiguratorLib.CoResponseParameter)response).Name;
-        internal static int R67MhhlptTtN3K7Rnhh(object text, object value) => ((string)text).IndexOf((string)value);
-        internal static object ahq7QXlIekKyr6ZEOAl(object text, int start) => ((string)text).Substring(start);
-        internal static long THQvcQlPCH8PGtTdkiN(object text, int fromBase) => Convert.ToInt64((string)text, fromBase);
+        internal static bool InitializeHelper(object helper, object utilities) => ((ECUHelper)helper).Initialize((CarAPIUtilities.CarAPIUtilities)utilities);
+        internal static object GetPrioritySender(object manager) => ((CarAPILib.IProtocolManager)manager).PrioritySender;
+        internal static object GetConnectionControl(object sender) => ((CarAPILib.IPrioritySender)sender).ConnectionControl;
+        internal static object GetExchange(object connection) => ((CarAPILib.IConnectionControl)connection).Exchange;
+        internal static object GetSequenceExecutor(object exchange) => ((CarAPILib.IExchange)exchange).SequenceExecutor;
+        internal static bool ConnectControl(object connection) => ((CarAPILib.IConnectionControl)connection).Connect();
+        internal static void DisconnectControl(object connection) => ((CarAPILib.IConnectionControl)connection).Disconnect();
+        internal static CarAPILib.ConnectionState GetConnectionState(object connection) => ((CarAPILib.IConnectionControl)connection).state;
+        internal static void Sleep(int milliseconds) => System.Threading.Thread.Sleep(milliseconds);
+        internal static void ResetResponseValue(object response, object text) => ((ECUConfiguratorLib.CoResponseParameter)response).Value = (string)text;
+        internal static void SetResponseValue(object response, object text) => ((ECUConfiguratorLib.CoResponseParameter)response).Value = (string)text;
+        internal static bool IsResponseEmpty(object response) => ((ECUConfiguratorLib.CoResponseParameter)response).IsEmpty;
+        internal static object GetResponseName(object response) => ((ECUConfiguratorLib.CoResponseParameter)response).Name;
+        internal static int IndexOf(object text, object value) => ((string)text).IndexOf((string)value);
+        internal static object Substring(object text, int start) => ((string)text).Substring(start);
+        internal static long ToInt64(object text, int fromBase) => Convert.ToInt64((string)text, fromBase);
         #endregion
     }
 }
