@@ -89,12 +89,12 @@ namespace ML2Mini
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 get
                 {
-                    return this.A5Uu7a2rCU;
+                    return this.value;
                 }
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 set
                 {
-                    this.A5Uu7a2rCU = value;
+                    this.value = value;
                 }
             }
 
@@ -145,12 +145,12 @@ namespace ML2Mini
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 get
                 {
-                    return this.jatu0qGYwD;
+                    return this.permanentlyAvailable;
                 }
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 set
                 {
-                    this.jatu0qGYwD = value;
+                    this.permanentlyAvailable = value;
                 }
             }
 
@@ -188,11 +188,11 @@ namespace ML2Mini
                 return this.Text;
             }
 
-            private object A5Uu7a2rCU;
+            private object value;
             private string helpPath;
             private ushort licenseIndex;
             private bool available;
-            private bool jatu0qGYwD;
+            private bool permanentlyAvailable;
             private ML2Mini.ComboBoxItem parent;
             private bool groupItem;
 
