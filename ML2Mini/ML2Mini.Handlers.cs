@@ -167,7 +167,7 @@ namespace ML2Mini
 			if (!flag)
 			{
 				PopulateEcuList();
-				fSVZHPVFi0();
+				ApplyLicenses();
 			}
 		}
 
@@ -323,6 +323,6 @@ namespace ML2Mini
 			RefreshView(!this.HelpBrowser.Visible);
 		}
 
-		private void fSVZHPVFi0() { CoSenselockUtilityClass senselock = new CoSenselockUtilityClass(); foreach (ComboBoxItem item in this.ecuComboBox.Items) item.Available = senselock.CheckLicense(item.LicenseIndex); }
+		private void ApplyLicenses() { CoSenselockUtilityClass senselock = new CoSenselockUtilityClass(); foreach (ComboBoxItem item in this.ecuComboBox.Items) item.Available = senselock.CheckLicense(item.LicenseIndex); }
     }
 }
