@@ -15,7 +15,7 @@ namespace ML2Mini
 {
     public partial class ML2Mini : Form
     {
-		private void HandleReadClick(object e, EventArgs o)
+		private void HandleReadClick(object sender, EventArgs e)
 		{
 			List<IExchangeStorage> list = null;
 
@@ -47,7 +47,7 @@ namespace ML2Mini
 			MessageBox.Show(ResourceStrings.StringTable.GetString(17930));
 		}
 
-		private void HandleWriteClick(object e, EventArgs o)
+		private void HandleWriteClick(object sender, EventArgs e)
 		{
 			List<IExchangeStorage> list = null;
 			byte [] array = null;
@@ -92,7 +92,7 @@ namespace ML2Mini
 			exchangeStorages = list;
 		}
 
-		private void HandleUtilitiesClick(object e, EventArgs o)
+		private void HandleUtilitiesClick(object sender, EventArgs e)
 		{
 			List<IExchangeStorage> list = null;
 
@@ -141,17 +141,17 @@ namespace ML2Mini
 			doMDocument.save(fileName);
 		}
 
-		private void HandleCheckChanged(object e, EventArgs o)
+		private void HandleCheckChanged(object sender, EventArgs e)
 		{
-			this.TopMost = ((CheckBox)e).Checked;
+			this.TopMost = ((CheckBox)sender).Checked;
 		}
 
-		private void HandleLinkClicked(object e, LinkLabelLinkClickedEventArgs o)
+		private void HandleLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
 		{
 			bool flag;
 			Service service;
 
-			if (o.Button == MouseButtons.Right)
+			if (e.Button == MouseButtons.Right)
 			{
 				service = new Service(true, ML2Mini.connectionControl);
 				service.ShowDialog();
@@ -171,7 +171,7 @@ namespace ML2Mini
 			}
 		}
 
-		private void HandleDrawItem(object e, DrawItemEventArgs o)
+		private void HandleDrawItem(object sender, DrawItemEventArgs e)
 		{
 			ComboBoxItem comboBoxItem;
 			ComboBoxItem parentItem;
@@ -180,14 +180,14 @@ namespace ML2Mini
 			Brush brush;
 			float num;
 
-			if (0 > o.Index)
+			if (0 > e.Index)
 			{
 				return;
 			}
 
-			comboBoxItem = (ComboBoxItem)((ComboBox)e).Items[o.Index];
+			comboBoxItem = (ComboBoxItem)((ComboBox)sender).Items[e.Index];
 
-			font = ((ComboBox)e).Font;
+			font = ((ComboBox)sender).Font;
 
 			if (comboBoxItem.IsEcu)
 			{
@@ -205,7 +205,7 @@ namespace ML2Mini
 				font2 = new Font(font, FontStyle.Regular);
 			}
 
-			o.DrawBackground();
+			e.DrawBackground();
 
 			num = 0f;
 
@@ -217,12 +217,12 @@ namespace ML2Mini
 				parentItem = parentItem.Parent;
 			}
 
-			o.Graphics.DrawString(comboBoxItem.ToString(), font2, brush, new RectangleF(o.Bounds.X + num, o.Bounds.Y, o.Bounds.Width - num, (float)o.Bounds.Height));
+			e.Graphics.DrawString(comboBoxItem.ToString(), font2, brush, new RectangleF(e.Bounds.X + num, e.Bounds.Y, e.Bounds.Width - num, (float)e.Bounds.Height));
 
-			o.DrawFocusRectangle();
+			e.DrawFocusRectangle();
 		}
 
-		private void HandleFunctionChanged(object e, EventArgs o)
+		private void HandleFunctionChanged(object sender, EventArgs e)
 		{
 			ComboBoxItem comboBoxItem;
 			ECUHelper eCUHelper;
@@ -231,7 +231,7 @@ namespace ML2Mini
 
 			ECUHelper.ECUFunctions eCUFunctions;
 
-			comboBoxItem = ((ComboBoxItem)((ComboBox)e).SelectedItem);
+			comboBoxItem = ((ComboBoxItem)((ComboBox)sender).SelectedItem);
 
 			if (comboBoxItem != null && comboBoxItem.IsEcu)
 			{
@@ -281,14 +281,14 @@ namespace ML2Mini
 			OnPageChosen(comboBoxItem);
 		}
 
-		private void HandleInvokeAction(object e, EventArgs o)
+		private void HandleInvokeAction(object sender, EventArgs e)
 		{
 			ComboSelectionHandler handler = new ComboSelectionHandler();
-			handler.sender = e;
+			handler.sender = sender;
 			Invoke(new Action(handler.ApplySelection));
 		}
 
-		private void HandleKeyPress(object e, KeyPressEventArgs o)
+		private void HandleKeyPress(object sender, KeyPressEventArgs e)
 		{
 			char keyChar;
 
@@ -297,7 +297,7 @@ namespace ML2Mini
 				return;
 			}
 
-			keyChar = o.KeyChar;
+			keyChar = e.KeyChar;
 
 			switch (keyChar)
 			{
@@ -318,7 +318,7 @@ namespace ML2Mini
 			}
 		}
 
-		private void HandleHelpLinkClicked(object e, LinkLabelLinkClickedEventArgs o)
+		private void HandleHelpLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
 		{
 			RefreshView(!this.HelpBrowser.Visible);
 		}
