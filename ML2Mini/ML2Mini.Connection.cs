@@ -66,7 +66,7 @@ namespace ML2Mini
                 rd6ZwLlrCO1LF9Ki3pj(ResourceStrings.StringTable.GetString(16814));
                 return false;
             }
-            if (!OpenDevice(oCarAPIUtilities, (CarAPILib.DeviceType)5, ResourceStrings.StringTable.GetString(16318), ResourceStrings.StringTable.GetString(16332)))
+            if (!OpenDevice(oCarAPIUtilities, CarAPILib.DeviceType.dvScanMasterCAN, ResourceStrings.StringTable.GetString(16318), ResourceStrings.StringTable.GetString(16332)))
             {
                 rd6ZwLlrCO1LF9Ki3pj(ResourceStrings.StringTable.GetString(16876));
                 return false;
@@ -154,7 +154,7 @@ namespace ML2Mini
         private bool Disconnect()
         {
             DisconnectControl(GetConnectionControl(GetPrioritySender(oCarAPIUtilities.protocolManager)));
-            while (GetConnectionState(connectionControl) != (CarAPILib.ConnectionState)6)
+            while (GetConnectionState(connectionControl) != CarAPILib.ConnectionState.cnsDisconnected)
             {
                 Sleep(10);
             }

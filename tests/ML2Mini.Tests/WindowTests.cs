@@ -77,7 +77,7 @@ namespace ML2Mini.Tests
             w.Show();
             ECUHelper helper = (ECUHelper)Call(w, "CreateEcuHelper", type);
             Set(w, "ecuHelper", helper);
-            Assert.True(ML2Mini.OpenDevice(Api, (DeviceType)5, ST.GetString(16318), ST.GetString(16332)));
+            Assert.True(ML2Mini.OpenDevice(Api, DeviceType.dvScanMasterCAN, ST.GetString(16318), ST.GetString(16332)));
             Assert.True(ML2Mini.InitializeHelper(helper, Api));
             object connection = ML2Mini.GetConnectionControl(ML2Mini.GetPrioritySender(Api.protocolManager));
             Set(null, "connectionControl", connection);
