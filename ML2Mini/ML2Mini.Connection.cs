@@ -22,7 +22,7 @@ namespace ML2Mini
                 }
                 else if (!IsDeviceConnected(oCarAPIUtilities))
                 {
-                    ConnectEcu((ECUHelper.ECUType)GetItemValue((ComboBoxItem)GetSelectedItem(ecuComboBox)));
+                    ConnectEcu((ECUHelper.ECUType)GetItemValue(GetSelectedItem(ecuComboBox)));
                 }
                 else
                 {

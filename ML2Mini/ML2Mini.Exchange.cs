@@ -95,7 +95,7 @@ namespace ML2Mini
 
             this.pollTimer.Enabled = true;
 
-            exchangeData = (CarExchangeStorageLib.IExchangeData)this.exchangeStorages[this.StepIndex].get_Items(0u);
+            exchangeData = this.exchangeStorages[this.StepIndex].get_Items(0u);
             if (exchangeData.PacketType == CarExchangeStorageLib.Packet_PacketType.ptScript)
             {
                 exchangeData = (CarExchangeStorageLib.IExchangeData)(exchangeData as CarExchangeStorageLib.IScriptableExchangeData).GetExchangeData();
@@ -159,7 +159,7 @@ namespace ML2Mini
 
             kwp = (IKWP2000)connectionControl;
             kwp2000Exchange = (IKWP2000Exchange)connectionControl.CreateDefaultExchange();
-            if (kwp2000Exchange.SendKWP2000ECUIdentificationRequest((CarExchangeStorageLib.IExchangeStorage)this.exchangeStorages[this.StepIndex], "identifier.ecu", false, kwp.FunctionalExchangeID, kwp.PhysicalExchangeID))
+            if (kwp2000Exchange.SendKWP2000ECUIdentificationRequest(this.exchangeStorages[this.StepIndex], "identifier.ecu", false, kwp.FunctionalExchangeID, kwp.PhysicalExchangeID))
             {
                 return true;
             }
@@ -175,7 +175,7 @@ namespace ML2Mini
 
             iso15765 = (IISO15765)connectionControl;
             iSOTransportProtocol = (IISOTP)connectionControl.CreateDefaultExchange();
-            if (iSOTransportProtocol.SendISO15765DataByIncidentIdentifierRequest((CarExchangeStorageLib.IExchangeStorage)this.exchangeStorages[this.StepIndex], "identifier.ecu", false, iso15765.FunctionalExchangeID, iso15765.PhysicalExchangeID))
+            if (iSOTransportProtocol.SendISO15765DataByIncidentIdentifierRequest(this.exchangeStorages[this.StepIndex], "identifier.ecu", false, iso15765.FunctionalExchangeID, iso15765.PhysicalExchangeID))
             {
                 return true;
             }
@@ -190,7 +190,7 @@ namespace ML2Mini
 
             _ = (IScript)connectionControl;
             scriptExc = (IScriptExchange)connectionControl.CreateDefaultExchange();
-            if (scriptExc.SendScriptDataByIdentifier((CarExchangeStorageLib.IExchangeStorage)this.exchangeStorages[this.StepIndex], "identifier.ecu", false))
+            if (scriptExc.SendScriptDataByIdentifier(this.exchangeStorages[this.StepIndex], "identifier.ecu", false))
             {
                 return true;
             }

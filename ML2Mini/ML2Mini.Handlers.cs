@@ -135,7 +135,7 @@ namespace ML2Mini
 			foreach (IExchangeStorage exchangeStorage in storages)
 			{
 				CarExchangeStorageLib.IXMLDOMNode xMLDOMNode = exchangeStorage.GetXMLNode();
-				rootNode.appendChild((MSXML2.IXMLDOMNode)(object)xMLDOMNode);
+				rootNode.appendChild((MSXML2.IXMLDOMNode)xMLDOMNode);
 			}
 
 			doMDocument.save(fileName);
@@ -217,7 +217,7 @@ namespace ML2Mini
 				parentItem = parentItem.Parent;
 			}
 
-			e.Graphics.DrawString(comboBoxItem.ToString(), font2, brush, new RectangleF(e.Bounds.X + num, e.Bounds.Y, e.Bounds.Width - num, (float)e.Bounds.Height));
+			e.Graphics.DrawString(comboBoxItem.ToString(), font2, brush, new RectangleF(e.Bounds.X + num, e.Bounds.Y, e.Bounds.Width - num, e.Bounds.Height));
 
 			e.DrawFocusRectangle();
 		}

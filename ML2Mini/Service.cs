@@ -427,7 +427,7 @@ namespace ML2Mini
             if (System.Windows.Forms.DialogResult.OK != this.saveFileDialog1.ShowDialog())
                 return;
 
-            string fileName = (string)this.saveFileDialog1.FileName;
+            string fileName = this.saveFileDialog1.FileName;
 
             WriteLog(fileName);
 

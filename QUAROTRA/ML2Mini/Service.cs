@@ -41,7 +41,7 @@ namespace ML2Mini
         {
             if (string.Empty != labelDeviceSN.Text)
             {
-                string serial = (string)("SN " + labelDeviceSN.Text + " - CoMFI_ML2");
+                string serial = "SN " + labelDeviceSN.Text + " - CoMFI_ML2";
                 Clipboard.SetText(serial);
                 MessageBox.Show("Copied the following string into the clipboard:\n" + serial);
             }
