@@ -13,34 +13,34 @@ namespace ML2Mini
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            this.BrowseButton = new System.Windows.Forms.Button();
+            this.ConnectButton = new System.Windows.Forms.Button();
             this.statusLabel = new System.Windows.Forms.Label();
             this.progressBar = new System.Windows.Forms.ProgressBar();
             this.WriteButton = new System.Windows.Forms.Button();
             this.OpenDialog = new System.Windows.Forms.OpenFileDialog();
             this.ecuComboBox = new System.Windows.Forms.ComboBox();
-            this.titleLabel = new System.Windows.Forms.Label();
-            this.detailLabel = new System.Windows.Forms.Label();
-            this.autoDetectCheckBox = new System.Windows.Forms.CheckBox();
-            this.helpLinkLabel = new System.Windows.Forms.LinkLabel();
+            this.ecuTypeLabel = new System.Windows.Forms.Label();
+            this.stepProgressLabel = new System.Windows.Forms.Label();
+            this.topMostCheckBox = new System.Windows.Forms.CheckBox();
+            this.serviceLinkLabel = new System.Windows.Forms.LinkLabel();
             this.HelpBrowser = new System.Windows.Forms.WebBrowser();
-            this.siteLinkLabel = new System.Windows.Forms.LinkLabel();
+            this.helpLinkLabel = new System.Windows.Forms.LinkLabel();
             this.ReadButton = new System.Windows.Forms.Button();
             this.SaveDialog = new System.Windows.Forms.SaveFileDialog();
             this.elapsedLabel = new System.Windows.Forms.Label();
-            this.pollTimer = new System.Windows.Forms.Timer(this.components);
+            this.elapsedTimer = new System.Windows.Forms.Timer(this.components);
             this.UtilitiesButton = new System.Windows.Forms.Button();
             this.SuspendLayout();
             // 
-            // BrowseButton
+            // ConnectButton
             // 
-            this.BrowseButton.Location = new System.Drawing.Point(12, 46);
-            this.BrowseButton.Name = ResourceStrings.StringTable.GetString(18366);
-            this.BrowseButton.Size = new System.Drawing.Size(78, 23);
-            this.BrowseButton.TabIndex = 1;
-            this.BrowseButton.Text = ResourceStrings.StringTable.GetString(18402);
-            this.BrowseButton.UseVisualStyleBackColor = true;
-            this.BrowseButton.Click += new System.EventHandler(this.OnConnectClick);
+            this.ConnectButton.Location = new System.Drawing.Point(12, 46);
+            this.ConnectButton.Name = ResourceStrings.StringTable.GetString(18366);
+            this.ConnectButton.Size = new System.Drawing.Size(78, 23);
+            this.ConnectButton.TabIndex = 1;
+            this.ConnectButton.Text = ResourceStrings.StringTable.GetString(18402);
+            this.ConnectButton.UseVisualStyleBackColor = true;
+            this.ConnectButton.Click += new System.EventHandler(this.OnConnectClick);
             // 
             // statusLabel
             // 
@@ -92,46 +92,46 @@ namespace ML2Mini
             this.ecuComboBox.DrawItem += new System.Windows.Forms.DrawItemEventHandler(this.HandleDrawItem);
             this.ecuComboBox.SelectedIndexChanged += new System.EventHandler(this.HandleFunctionChanged);
             this.ecuComboBox.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.HandleKeyPress);
-            this.ecuComboBox.SelectionChangeCommitted += new System.EventHandler(this.HandleInvokeAction);
+            this.ecuComboBox.SelectionChangeCommitted += new System.EventHandler(this.HandleSelectionCommitted);
             // 
-            // titleLabel
+            // ecuTypeLabel
             // 
-            this.titleLabel.AutoSize = true;
-            this.titleLabel.Location = new System.Drawing.Point(36, 20);
-            this.titleLabel.Name = ResourceStrings.StringTable.GetString(18902);
-            this.titleLabel.Size = new System.Drawing.Size(54, 13);
-            this.titleLabel.TabIndex = 5;
-            this.titleLabel.Text = ResourceStrings.StringTable.GetString(18918);
+            this.ecuTypeLabel.AutoSize = true;
+            this.ecuTypeLabel.Location = new System.Drawing.Point(36, 20);
+            this.ecuTypeLabel.Name = ResourceStrings.StringTable.GetString(18902);
+            this.ecuTypeLabel.Size = new System.Drawing.Size(54, 13);
+            this.ecuTypeLabel.TabIndex = 5;
+            this.ecuTypeLabel.Text = ResourceStrings.StringTable.GetString(18918);
             // 
-            // detailLabel
+            // stepProgressLabel
             // 
-            this.detailLabel.AutoSize = true;
-            this.detailLabel.Location = new System.Drawing.Point(203, 64);
-            this.detailLabel.Name = ResourceStrings.StringTable.GetString(18938);
-            this.detailLabel.Size = new System.Drawing.Size(0, 13);
-            this.detailLabel.TabIndex = 6;
+            this.stepProgressLabel.AutoSize = true;
+            this.stepProgressLabel.Location = new System.Drawing.Point(203, 64);
+            this.stepProgressLabel.Name = ResourceStrings.StringTable.GetString(18938);
+            this.stepProgressLabel.Size = new System.Drawing.Size(0, 13);
+            this.stepProgressLabel.TabIndex = 6;
             // 
-            // autoDetectCheckBox
+            // topMostCheckBox
             // 
-            this.autoDetectCheckBox.AutoSize = true;
-            this.autoDetectCheckBox.Location = new System.Drawing.Point(12, 113);
-            this.autoDetectCheckBox.Name = ResourceStrings.StringTable.GetString(18976);
-            this.autoDetectCheckBox.Size = new System.Drawing.Size(89, 17);
-            this.autoDetectCheckBox.TabIndex = 7;
-            this.autoDetectCheckBox.Text = ResourceStrings.StringTable.GetString(19010);
-            this.autoDetectCheckBox.UseVisualStyleBackColor = true;
-            this.autoDetectCheckBox.CheckedChanged += new System.EventHandler(this.HandleCheckChanged);
+            this.topMostCheckBox.AutoSize = true;
+            this.topMostCheckBox.Location = new System.Drawing.Point(12, 113);
+            this.topMostCheckBox.Name = ResourceStrings.StringTable.GetString(18976);
+            this.topMostCheckBox.Size = new System.Drawing.Size(89, 17);
+            this.topMostCheckBox.TabIndex = 7;
+            this.topMostCheckBox.Text = ResourceStrings.StringTable.GetString(19010);
+            this.topMostCheckBox.UseVisualStyleBackColor = true;
+            this.topMostCheckBox.CheckedChanged += new System.EventHandler(this.HandleTopMostChanged);
             // 
-            // helpLinkLabel
+            // serviceLinkLabel
             // 
-            this.helpLinkLabel.AutoSize = true;
-            this.helpLinkLabel.Location = new System.Drawing.Point(166, 113);
-            this.helpLinkLabel.Name = ResourceStrings.StringTable.GetString(19036);
-            this.helpLinkLabel.Size = new System.Drawing.Size(44, 13);
-            this.helpLinkLabel.TabIndex = 8;
-            this.helpLinkLabel.TabStop = true;
-            this.helpLinkLabel.Text = ResourceStrings.StringTable.GetString(19074);
-            this.helpLinkLabel.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.HandleLinkClicked);
+            this.serviceLinkLabel.AutoSize = true;
+            this.serviceLinkLabel.Location = new System.Drawing.Point(166, 113);
+            this.serviceLinkLabel.Name = ResourceStrings.StringTable.GetString(19036);
+            this.serviceLinkLabel.Size = new System.Drawing.Size(44, 13);
+            this.serviceLinkLabel.TabIndex = 8;
+            this.serviceLinkLabel.TabStop = true;
+            this.serviceLinkLabel.Text = ResourceStrings.StringTable.GetString(19074);
+            this.serviceLinkLabel.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.HandleServiceLinkClicked);
             // 
             // HelpBrowser
             // 
@@ -145,16 +145,16 @@ namespace ML2Mini
             this.HelpBrowser.TabIndex = 9;
             this.HelpBrowser.WebBrowserShortcutsEnabled = false;
             // 
-            // siteLinkLabel
+            // helpLinkLabel
             // 
-            this.siteLinkLabel.AutoSize = true;
-            this.siteLinkLabel.Location = new System.Drawing.Point(216, 113);
-            this.siteLinkLabel.Name = ResourceStrings.StringTable.GetString(19122);
-            this.siteLinkLabel.Size = new System.Drawing.Size(73, 13);
-            this.siteLinkLabel.TabIndex = 10;
-            this.siteLinkLabel.TabStop = true;
-            this.siteLinkLabel.Text = ResourceStrings.StringTable.GetString(18154);
-            this.siteLinkLabel.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.HandleHelpLinkClicked);
+            this.helpLinkLabel.AutoSize = true;
+            this.helpLinkLabel.Location = new System.Drawing.Point(216, 113);
+            this.helpLinkLabel.Name = ResourceStrings.StringTable.GetString(19122);
+            this.helpLinkLabel.Size = new System.Drawing.Size(73, 13);
+            this.helpLinkLabel.TabIndex = 10;
+            this.helpLinkLabel.TabStop = true;
+            this.helpLinkLabel.Text = ResourceStrings.StringTable.GetString(18154);
+            this.helpLinkLabel.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.HandleHelpLinkClicked);
             // 
             // ReadButton
             // 
@@ -179,10 +179,10 @@ namespace ML2Mini
             this.elapsedLabel.Size = new System.Drawing.Size(0, 13);
             this.elapsedLabel.TabIndex = 12;
             // 
-            // pollTimer
+            // elapsedTimer
             // 
-            this.pollTimer.Interval = 10;
-            this.pollTimer.Tick += new System.EventHandler(this.UpdateApplyTime);
+            this.elapsedTimer.Interval = 10;
+            this.elapsedTimer.Tick += new System.EventHandler(this.UpdateElapsedTime);
             // 
             // UtilitiesButton
             // 
@@ -202,17 +202,17 @@ namespace ML2Mini
             this.Controls.Add(this.UtilitiesButton);
             this.Controls.Add(this.elapsedLabel);
             this.Controls.Add(this.ReadButton);
-            this.Controls.Add(this.siteLinkLabel);
-            this.Controls.Add(this.HelpBrowser);
             this.Controls.Add(this.helpLinkLabel);
-            this.Controls.Add(this.autoDetectCheckBox);
-            this.Controls.Add(this.detailLabel);
-            this.Controls.Add(this.titleLabel);
+            this.Controls.Add(this.HelpBrowser);
+            this.Controls.Add(this.serviceLinkLabel);
+            this.Controls.Add(this.topMostCheckBox);
+            this.Controls.Add(this.stepProgressLabel);
+            this.Controls.Add(this.ecuTypeLabel);
             this.Controls.Add(this.ecuComboBox);
             this.Controls.Add(this.WriteButton);
             this.Controls.Add(this.progressBar);
             this.Controls.Add(this.statusLabel);
-            this.Controls.Add(this.BrowseButton);
+            this.Controls.Add(this.ConnectButton);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.MinimizeBox = false;

@@ -17,7 +17,7 @@ namespace ML2Mini
             {
                 case ConnectionState.cnsConnected:
                     this.statusLabel.Text = "Connected to a VEC";
-                    this.BrowseButton.Text = ResourceStrings.StringTable.GetString(17332);
+                    this.ConnectButton.Text = ResourceStrings.StringTable.GetString(17332);
                     this.ecuComboBox.Enabled = false;
                     if (this.ecuHelper != null && !this.ecuHelper.OnECUConnected(out errorText))
                     {
@@ -44,12 +44,12 @@ namespace ML2Mini
                     break;
                 case ConnectionState.cnsDisconnected:
                     this.statusLabel.Text = "Disconnected";
-                    this.BrowseButton.Text = ResourceStrings.StringTable.GetString(18402);
+                    this.ConnectButton.Text = ResourceStrings.StringTable.GetString(18402);
                     this.ecuComboBox.Enabled = true;
                     break;
                 case ConnectionState.cnsFailed:
                     this.statusLabel.Text = "Fail to connect";
-                    this.BrowseButton.Text = "Retry";
+                    this.ConnectButton.Text = "Retry";
                     this.ecuComboBox.Enabled = true;
                     break;
                 case ConnectionState.cnsNotAvailable:
@@ -93,7 +93,7 @@ namespace ML2Mini
                 this.loadStopwatch.Start();
             }
 
-            this.pollTimer.Enabled = true;
+            this.elapsedTimer.Enabled = true;
 
             exchangeData = this.exchangeStorages[this.StepIndex].get_Items(0u);
             if (exchangeData.PacketType == CarExchangeStorageLib.Packet_PacketType.ptScript)
@@ -132,7 +132,7 @@ namespace ML2Mini
 
             if (started)
             {
-                this.detailLabel.Text = String.Concat(this.StepIndex + 1, "/", this.exchangeStorages.Count);
+                this.stepProgressLabel.Text = String.Concat(this.StepIndex + 1, "/", this.exchangeStorages.Count);
                 this.IsBusy = true;
                 return;
             }
@@ -251,7 +251,7 @@ namespace ML2Mini
                 if (this.exchangeStorages == null)
                 {
                     this.IsBusy = false;
-                    this.detailLabel.Text = "";
+                    this.stepProgressLabel.Text = "";
                     this.StopPolling();
                     Console.WriteLine(ResourceStrings.StringTable.GetString(17732));
                     return;
@@ -266,9 +266,9 @@ namespace ML2Mini
 
                 this.exchangeStorages = null;
                 this.IsBusy = false;
-                this.detailLabel.Text = "";
+                this.stepProgressLabel.Text = "";
                 this.loadStopwatch.Stop();
-                this.pollTimer.Enabled = false;
+                this.elapsedTimer.Enabled = false;
                 this.StopPolling();
                 Console.WriteLine(ResourceStrings.StringTable.GetString(17732));
                 return;
@@ -300,14 +300,14 @@ namespace ML2Mini
 
             this.exchangeStorages = null;
             this.IsBusy = false;
-            this.detailLabel.Text = "";
+            this.stepProgressLabel.Text = "";
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void StopPolling()
         {
             this.loadStopwatch.Stop();
-            this.pollTimer.Enabled = false;
+            this.elapsedTimer.Enabled = false;
         }
     }
 }

@@ -141,12 +141,12 @@ namespace ML2Mini
 			doMDocument.save(fileName);
 		}
 
-		private void HandleCheckChanged(object sender, EventArgs e)
+		private void HandleTopMostChanged(object sender, EventArgs e)
 		{
 			this.TopMost = ((CheckBox)sender).Checked;
 		}
 
-		private void HandleLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+		private void HandleServiceLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
 		{
 			bool flag;
 			Service service;
@@ -235,7 +235,7 @@ namespace ML2Mini
 
 			if (comboBoxItem != null && comboBoxItem.IsEcu)
 			{
-				BrowseButton.Enabled = true;
+				ConnectButton.Enabled = true;
 
 				eCUHelper = CreateEcuHelper((ECUHelper.ECUType)comboBoxItem.Value);
 
@@ -271,7 +271,7 @@ namespace ML2Mini
 			}
 			else
 			{
-				BrowseButton.Enabled = false;
+				ConnectButton.Enabled = false;
 				WriteButton.Enabled = false;
 				ReadButton.Enabled = false;
 				UtilitiesButton.Enabled = false;
@@ -281,7 +281,7 @@ namespace ML2Mini
 			OnPageChosen(comboBoxItem);
 		}
 
-		private void HandleInvokeAction(object sender, EventArgs e)
+		private void HandleSelectionCommitted(object sender, EventArgs e)
 		{
 			ComboSelectionHandler handler = new ComboSelectionHandler();
 			handler.sender = sender;
@@ -306,14 +306,14 @@ namespace ML2Mini
 					{
 						ConnectEcu((ECUHelper.ECUType)((ComboBoxItem)this.ecuComboBox.SelectedItem).Value);
 					}
-					this.BrowseButton.Focus();
+					this.ConnectButton.Focus();
 					break;
 				case '\u001b':
 					if (ML2Mini.oCarAPIUtilities.IsConnected)
 					{
 						Disconnect();
 					}
-					this.BrowseButton.Focus();
+					this.ConnectButton.Focus();
 					break;
 			}
 		}

@@ -12,7 +12,7 @@ namespace ML2Mini {
             {
                 HelpBrowser.Visible = false;
                 Size = new Size(300, 165);
-                siteLinkLabel.Text = ResourceStrings.StringTable.Get(18154);
+                helpLinkLabel.Text = ResourceStrings.StringTable.Get(18154);
                 return;
             }
             HelpBrowser.Visible = true;
@@ -24,7 +24,7 @@ namespace ML2Mini {
             if (ecuComboBox.SelectedItem != null)
                 NavigateToItem((ComboBoxItem)ecuComboBox.SelectedItem);
             ExportEntries();
-            siteLinkLabel.Text = ResourceStrings.StringTable.Get(18116);
+            helpLinkLabel.Text = ResourceStrings.StringTable.Get(18116);
         }
 
         private void NavigateToItem(ComboBoxItem item) {
@@ -68,7 +68,7 @@ namespace ML2Mini {
             }
         }
 
-        private void UpdateApplyTime(object s,EventArgs e) {
+        private void UpdateElapsedTime(object s,EventArgs e) {
             TimeSpan ts = loadStopwatch.Elapsed;
             elapsedLabel.Text = string.Format("{0:00}:{1:00}:{2:00}",
                 ts.Hours, ts.Minutes, ts.Seconds);

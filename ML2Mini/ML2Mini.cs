@@ -31,22 +31,22 @@ namespace ML2Mini
     private bool IsBusy;
 
     private System.ComponentModel.IContainer components;
-    private Button BrowseButton;
+    private Button ConnectButton;
     private Label statusLabel;
     private ProgressBar progressBar;
     private Button WriteButton;
     private OpenFileDialog OpenDialog;
     private ComboBox ecuComboBox;
-    private Label titleLabel;
-    private Label detailLabel;
-    private CheckBox autoDetectCheckBox;
-    private LinkLabel helpLinkLabel;
+    private Label ecuTypeLabel;
+    private Label stepProgressLabel;
+    private CheckBox topMostCheckBox;
+    private LinkLabel serviceLinkLabel;
     private WebBrowser HelpBrowser;
-    private LinkLabel siteLinkLabel;
+    private LinkLabel helpLinkLabel;
     private Button ReadButton;
     private SaveFileDialog SaveDialog;
     private Label elapsedLabel;
-    private Timer pollTimer;
+    private Timer elapsedTimer;
     private Button UtilitiesButton;
 
     public ML2Mini()

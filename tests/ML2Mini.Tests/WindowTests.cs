@@ -93,7 +93,7 @@ namespace ML2Mini.Tests
         static void Close(ML2Mini w)
         {
             Call(w, "Disconnect");
-            Assert.Equal(("Disconnected", ST.GetString(18402), true), (Ctl<Label>(w, "statusLabel").Text, Ctl<Button>(w, "BrowseButton").Text, Ctl<ComboBox>(w, "ecuComboBox").Enabled));
+            Assert.Equal(("Disconnected", ST.GetString(18402), true), (Ctl<Label>(w, "statusLabel").Text, Ctl<Button>(w, "ConnectButton").Text, Ctl<ComboBox>(w, "ecuComboBox").Enabled));
             Assert.False(Api.IsConnected);
             w.Close();
         }
@@ -135,7 +135,7 @@ namespace ML2Mini.Tests
                 ComboBox list = Ctl<ComboBox>(w, "ecuComboBox");
                 list.SelectedIndex = 1;
                 list.SelectedIndex = 6;   // ME17.9.71: greyed, its buttons stay off; the choice is kept
-                Assert.All(new[] { "BrowseButton", "ReadButton", "WriteButton", "UtilitiesButton" }, b => Assert.False(Ctl<Button>(w, b).Enabled));
+                Assert.All(new[] { "ConnectButton", "ReadButton", "WriteButton", "UtilitiesButton" }, b => Assert.False(Ctl<Button>(w, b).Enabled));
                 Assert.Equal((int)T.ME17_9_71, Properties.Settings.Default.Web);
 
                 list.SelectedIndex = 37;  // MT05.2 repair: its own type, so a new window comes back to it
@@ -191,7 +191,7 @@ namespace ML2Mini.Tests
                 Assert.Equal(0x180000, flash.Length);
                 Assert.Equal(image, flash.Skip(0x18000).Take(0x28000));
                 Assert.All(flash.Take(0x18000), b => Assert.Equal(0xFF, b));
-                Assert.Equal("", Ctl<Label>(w, "detailLabel").Text);
+                Assert.Equal("", Ctl<Label>(w, "stepProgressLabel").Text);
 
                 // utilities: the helper's choice list, nothing to send
                 Run(() => Call(w, "HandleUtilitiesClick", null, EventArgs.Empty), Answer(DialogResult.OK));
@@ -246,20 +246,20 @@ namespace ML2Mini.Tests
         }
 
         [Fact]
-        public void AlwaysOnTopAndSiteLink()
+        public void AlwaysOnTopAndHelpLink()
         {
             using (ML2Mini w = new ML2Mini())
             {
                 w.Show();
-                CheckBox onTop = Ctl<CheckBox>(w, "autoDetectCheckBox");
+                CheckBox onTop = Ctl<CheckBox>(w, "topMostCheckBox");
                 onTop.Checked = true;
                 Assert.True(w.TopMost);
-                LinkLabel site = Ctl<LinkLabel>(w, "siteLinkLabel");
-                Call(w, "HandleHelpLinkClicked", site, null);
+                LinkLabel help = Ctl<LinkLabel>(w, "helpLinkLabel");
+                Call(w, "HandleHelpLinkClicked", help, null);
                 Assert.True(Ctl<WebBrowser>(w, "HelpBrowser").Visible);
-                Assert.Equal(ST.GetString(18116), site.Text);
-                Call(w, "HandleHelpLinkClicked", site, null);
-                Assert.Equal((false, ST.GetString(18154)), (Ctl<WebBrowser>(w, "HelpBrowser").Visible, site.Text));
+                Assert.Equal(ST.GetString(18116), help.Text);
+                Call(w, "HandleHelpLinkClicked", help, null);
+                Assert.Equal((false, ST.GetString(18154)), (Ctl<WebBrowser>(w, "HelpBrowser").Visible, help.Text));
             }
         }
 
