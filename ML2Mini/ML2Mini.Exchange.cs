@@ -171,11 +171,11 @@ namespace ML2Mini
         private bool TryStartIso15765()
         {
             IISO15765 iso15765;
-            IISOTP iSOTransportProtocol;
+            IISOTP isoTpExchange;
 
             iso15765 = (IISO15765)connectionControl;
-            iSOTransportProtocol = (IISOTP)connectionControl.CreateDefaultExchange();
-            if (iSOTransportProtocol.SendISO15765DataByIncidentIdentifierRequest(this.exchangeStorages[this.StepIndex], "identifier.ecu", false, iso15765.FunctionalExchangeID, iso15765.PhysicalExchangeID))
+            isoTpExchange = (IISOTP)connectionControl.CreateDefaultExchange();
+            if (isoTpExchange.SendISO15765DataByIncidentIdentifierRequest(this.exchangeStorages[this.StepIndex], "identifier.ecu", false, iso15765.FunctionalExchangeID, iso15765.PhysicalExchangeID))
             {
                 return true;
             }

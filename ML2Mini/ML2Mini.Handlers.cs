@@ -120,25 +120,25 @@ namespace ML2Mini
 
 		private void SaveExchangeXml(ref List<IExchangeStorage> storages, string fileName)
 		{
-			MSXML2.IXMLDOMDocument doMDocument;
+			MSXML2.IXMLDOMDocument document;
 			MSXML2.IXMLDOMNode rootNode;
 
-			doMDocument = new DOMDocumentClass();
+			document = new DOMDocumentClass();
 
-			if (!doMDocument.loadXML(ResourceStrings.StringTable.GetString(18096)))
+			if (!document.loadXML(ResourceStrings.StringTable.GetString(18096)))
 			{
 				return;
 			}
 
-			rootNode = doMDocument.documentElement;
+			rootNode = document.documentElement;
 
 			foreach (IExchangeStorage exchangeStorage in storages)
 			{
-				CarExchangeStorageLib.IXMLDOMNode xMLDOMNode = exchangeStorage.GetXMLNode();
-				rootNode.appendChild((MSXML2.IXMLDOMNode)xMLDOMNode);
+				CarExchangeStorageLib.IXMLDOMNode storageNode = exchangeStorage.GetXMLNode();
+				rootNode.appendChild((MSXML2.IXMLDOMNode)storageNode);
 			}
 
-			doMDocument.save(fileName);
+			document.save(fileName);
 		}
 
 		private void HandleTopMostChanged(object sender, EventArgs e)
@@ -148,7 +148,7 @@ namespace ML2Mini
 
 		private void HandleServiceLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
 		{
-			bool flag;
+			bool connected;
 			Service service;
 
 			if (e.Button == MouseButtons.Right)
@@ -158,13 +158,13 @@ namespace ML2Mini
 				return;
 			}
 
-			flag = ML2Mini.oCarAPIUtilities.IsConnected;
+			connected = ML2Mini.oCarAPIUtilities.IsConnected;
 
-			service = new Service(flag, ML2Mini.connectionControl);
+			service = new Service(connected, ML2Mini.connectionControl);
 
 			service.ShowDialog();
 
-			if (!flag)
+			if (!connected)
 			{
 				PopulateEcuList();
 				ApplyLicenses();
@@ -176,9 +176,9 @@ namespace ML2Mini
 			ComboBoxItem comboBoxItem;
 			ComboBoxItem parentItem;
 			Font font;
-			Font font2;
+			Font itemFont;
 			Brush brush;
-			float num;
+			float indent;
 
 			if (0 > e.Index)
 			{
@@ -192,32 +192,32 @@ namespace ML2Mini
 			if (comboBoxItem.IsEcu)
 			{
 				brush = SystemBrushes.ControlText;
-				font2 = new Font(font, FontStyle.Regular);
+				itemFont = new Font(font, FontStyle.Regular);
 			}
 			else if (comboBoxItem.IsSeparator)
 			{
 				brush = SystemBrushes.ControlText;
-				font2 = new Font(font, FontStyle.Bold);
+				itemFont = new Font(font, FontStyle.Bold);
 			}
 			else
 			{
 				brush = SystemBrushes.GrayText;
-				font2 = new Font(font, FontStyle.Regular);
+				itemFont = new Font(font, FontStyle.Regular);
 			}
 
 			e.DrawBackground();
 
-			num = 0f;
+			indent = 0f;
 
 			parentItem = comboBoxItem.Parent;
 
 			while (parentItem != null)
 			{
-				num += 15f;
+				indent += 15f;
 				parentItem = parentItem.Parent;
 			}
 
-			e.Graphics.DrawString(comboBoxItem.ToString(), font2, brush, new RectangleF(e.Bounds.X + num, e.Bounds.Y, e.Bounds.Width - num, e.Bounds.Height));
+			e.Graphics.DrawString(comboBoxItem.ToString(), itemFont, brush, new RectangleF(e.Bounds.X + indent, e.Bounds.Y, e.Bounds.Width - indent, e.Bounds.Height));
 
 			e.DrawFocusRectangle();
 		}
@@ -225,11 +225,11 @@ namespace ML2Mini
 		private void HandleFunctionChanged(object sender, EventArgs e)
 		{
 			ComboBoxItem comboBoxItem;
-			ECUHelper eCUHelper;
+			ECUHelper helper;
 			ECUHelper.ECUFunctions[] array;
-			int num;
+			int index;
 
-			ECUHelper.ECUFunctions eCUFunctions;
+			ECUHelper.ECUFunctions function;
 
 			comboBoxItem = ((ComboBoxItem)((ComboBox)sender).SelectedItem);
 
@@ -237,22 +237,22 @@ namespace ML2Mini
 			{
 				ConnectButton.Enabled = true;
 
-				eCUHelper = CreateEcuHelper((ECUHelper.ECUType)comboBoxItem.Value);
+				helper = CreateEcuHelper((ECUHelper.ECUType)comboBoxItem.Value);
 
-				if (eCUHelper != null)
+				if (helper != null)
 				{
 					WriteButton.Enabled = false;
 					ReadButton.Enabled = false;
 					UtilitiesButton.Enabled = false;
 
-					array = eCUHelper.AllowedECUFunctions;
-					num = 0;
+					array = helper.AllowedECUFunctions;
+					index = 0;
 
-					while (num < array.Length)
+					while (index < array.Length)
 					{
-						eCUFunctions = array[num];
+						function = array[index];
 
-						switch (eCUFunctions)
+						switch (function)
 						{
 							case ECUHelper.ECUFunctions.Read:
 								ReadButton.Enabled = true;
@@ -265,7 +265,7 @@ namespace ML2Mini
 								break;
 						}
 
-						num++;
+						index++;
 					}
 				}
 			}

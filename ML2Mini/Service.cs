@@ -436,16 +436,16 @@ namespace ML2Mini
 
         public void SaveAndOpenLogFile()
         {
-            string configPath = Environment.GetEnvironmentVariable("CAR_API") + @"\LogBin.Log";
+            string logPath = Environment.GetEnvironmentVariable("CAR_API") + @"\LogBin.Log";
 
-            WriteLog(configPath);
+            WriteLog(logPath);
 
-            System.Diagnostics.Process.Start(configPath);
+            System.Diagnostics.Process.Start(logPath);
         }
 
         private void WriteLog(string fileName)
         {
-            var lHelper = new CoLogHelperClass();
+            var logHelper = new CoLogHelperClass();
 
             if (_connectionControl != null)
             {
@@ -454,10 +454,10 @@ namespace ML2Mini
 
                 UTF8Encoding enc = new UTF8Encoding(true);
 
-                lHelper.PostData(ResourceStrings.StringTable.GetString(21680), enc.GetBytes(ResourceStrings.StringTable.GetString(21716) + xmlDocument.xml));
+                logHelper.PostData(ResourceStrings.StringTable.GetString(21680), enc.GetBytes(ResourceStrings.StringTable.GetString(21716) + xmlDocument.xml));
             }
 
-            lHelper.ExportToFile(fileName);
+            logHelper.ExportToFile(fileName);
         }
     }
 }
