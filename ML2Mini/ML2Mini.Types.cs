@@ -72,14 +72,14 @@ namespace ML2Mini
         public partial class ComboBoxItem
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public ComboBoxItem(string text, object value, ushort licenseIndex, [Optional] [DefaultParameterValue(true)] bool available, [Optional] [DefaultParameterValue(null)] string helpPath, ML2Mini.ComboBoxItem parent)
+            public ComboBoxItem(string text, object value, ushort licenseIndex, [Optional] [DefaultParameterValue(true)] bool permanentlyAvailable, [Optional] [DefaultParameterValue(null)] string helpPath, ML2Mini.ComboBoxItem parent)
             {
                 this.Text = text;
                 this.Value = value;
                 this.HelpPath = helpPath;
                 this.LicenseIndex = licenseIndex;
                 this.Available = false;
-                this.PermanentlyAvailable = available;
+                this.PermanentlyAvailable = permanentlyAvailable;
                 this.Parent = parent;
                 this.GroupItem = false;
             }
