@@ -167,25 +167,25 @@ namespace ML2Mini
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void SyncEntries()
+        private void ResetEntries()
         {
-            int[] keys = ecuSessions.Keys.ToArray();
+            int[] keys = responseEntries.Keys.ToArray();
             for (int index = 0; index < keys.Length; index++)
             {
                 int key = keys[index];
-                ResponseEntry entry = ecuSessions[key];
+                ResponseEntry entry = responseEntries[key];
                 ResetResponseValue(entry.response, ResourceStrings.StringTable.GetString(17124));
                 entry.data = null;
-                ecuSessions[key] = entry;
+                responseEntries[key] = entry;
             }
-            SetFormField("");
+            SetEcuInformation("");
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ExportEntries()
         {
             string text = ResourceStrings.StringTable.GetString(17134);
-            ResponseEntry[] entries = ecuSessions.Values.ToArray();
+            ResponseEntry[] entries = responseEntries.Values.ToArray();
             for (int index = 0; index < entries.Length; index++)
             {
                 ResponseEntry entry = entries[index];
@@ -217,19 +217,19 @@ namespace ML2Mini
                 text = string.Concat(line);
             }
             text = text + ResourceStrings.StringTable.GetString(17262);
-            SetFormField(text);
+            SetEcuInformation(text);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void SetEntryValue(int key, object value, double time)
         {
-            if (ecuSessions[key].data == value)
+            if (responseEntries[key].data == value)
             {
                 return;
             }
-            ResponseEntry entry = ecuSessions[key];
+            ResponseEntry entry = responseEntries[key];
             entry.data = value;
-            ecuSessions[key] = entry;
+            responseEntries[key] = entry;
             this.Invoke(new MethodInvoker(RefreshEntries));
         }
 
@@ -245,9 +245,9 @@ namespace ML2Mini
 
         #region event wiring and call wrappers
         private void SubscribeConnectionEvents() { connectionControl.OnConnectionStateChanged += UpdateProgress; connectionControl.Exchange.OnExchangeStep += UpdateStepProgress; connectionControl.Exchange.OnExchangeComplete += ReportCompletion; }
-        private void SubscribeResponseValues() { foreach (ECUConfiguratorLib.CoResponseParameter p in oCarAPIUtilities.protocolManager.Protocol.ResponseParameters) ecuSessions[p.Id] = new ResponseEntry { response = p }; sequenceExecutor.OnValueChanged += SetEntryValue; }
+        private void SubscribeResponseValues() { foreach (ECUConfiguratorLib.CoResponseParameter p in oCarAPIUtilities.protocolManager.Protocol.ResponseParameters) responseEntries[p.Id] = new ResponseEntry { response = p }; sequenceExecutor.OnValueChanged += SetEntryValue; }
         private void UnsubscribeConnectionEvents() { connectionControl.OnConnectionStateChanged -= UpdateProgress; connectionControl.Exchange.OnExchangeStep -= UpdateStepProgress; connectionControl.Exchange.OnExchangeComplete -= ReportCompletion; }
-        private void UnsubscribeResponseValues() { sequenceExecutor.OnValueChanged -= SetEntryValue; ecuSessions.Clear(); }
+        private void UnsubscribeResponseValues() { sequenceExecutor.OnValueChanged -= SetEntryValue; responseEntries.Clear(); }
         private void RefreshEntries() => ExportEntries();
         internal static object GetSelectedItem(object comboBox) => ((ComboBox)comboBox).SelectedItem;
         internal static object GetItemValue(object item) => ((ComboBoxItem)item).Value;

@@ -40,7 +40,7 @@ namespace ML2Mini
                     break;
                 case ConnectionState.cnsDisaster:
                     this.statusLabel.Text = "Disaster occurred";
-                    this.SyncEntries();
+                    this.ResetEntries();
                     break;
                 case ConnectionState.cnsDisconnected:
                     this.statusLabel.Text = "Disconnected";

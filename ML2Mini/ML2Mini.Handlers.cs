@@ -278,7 +278,7 @@ namespace ML2Mini
 			}
 
 			NavigateToItem(comboBoxItem);
-			OnPageChosen(comboBoxItem);
+			SaveSelectedItem(comboBoxItem);
 		}
 
 		private void HandleSelectionCommitted(object sender, EventArgs e)

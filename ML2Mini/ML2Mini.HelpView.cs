@@ -44,7 +44,7 @@ namespace ML2Mini {
             }
         }
 
-        private void SetFormField(string value) {
+        private void SetEcuInformation(string value) {
             if (HelpBrowser.Document == null) return;
             var element = HelpBrowser.Document.GetElementById(
                 ResourceStrings.StringTable.Get(18308));
@@ -53,7 +53,7 @@ namespace ML2Mini {
             }
         }
 
-        private void OnPageChosen(object s) {
+        private void SaveSelectedItem(object s) {
             Properties.Settings.Default.Web = (int)((ComboBoxItem)s).Id;
             Properties.Settings.Default.Save();
         }

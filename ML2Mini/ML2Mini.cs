@@ -25,7 +25,7 @@ namespace ML2Mini
 
     #endregion
 
-    private Dictionary<int, ResponseEntry> ecuSessions = new Dictionary<int, ResponseEntry>();
+    private Dictionary<int, ResponseEntry> responseEntries = new Dictionary<int, ResponseEntry>();
     private List<CarExchangeStorageLib.IExchangeStorage> exchangeStorages;
     private int StepIndex;
     private bool IsBusy;
