@@ -13,65 +13,65 @@ namespace ML2Mini
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            this.BrowseButton = new System.Windows.Forms.Button();
+            this.ConnectButton = new System.Windows.Forms.Button();
             this.statusLabel = new System.Windows.Forms.Label();
             this.progressBar = new System.Windows.Forms.ProgressBar();
             this.WriteButton = new System.Windows.Forms.Button();
             this.OpenDialog = new System.Windows.Forms.OpenFileDialog();
             this.ecuComboBox = new System.Windows.Forms.ComboBox();
-            this.titleLabel = new System.Windows.Forms.Label();
-            this.detailLabel = new System.Windows.Forms.Label();
-            this.autoDetectCheckBox = new System.Windows.Forms.CheckBox();
-            this.helpLinkLabel = new System.Windows.Forms.LinkLabel();
+            this.ecuTypeLabel = new System.Windows.Forms.Label();
+            this.stepProgressLabel = new System.Windows.Forms.Label();
+            this.topMostCheckBox = new System.Windows.Forms.CheckBox();
+            this.serviceLinkLabel = new System.Windows.Forms.LinkLabel();
             this.HelpBrowser = new System.Windows.Forms.WebBrowser();
-            this.siteLinkLabel = new System.Windows.Forms.LinkLabel();
+            this.helpLinkLabel = new System.Windows.Forms.LinkLabel();
             this.ReadButton = new System.Windows.Forms.Button();
             this.SaveDialog = new System.Windows.Forms.SaveFileDialog();
             this.elapsedLabel = new System.Windows.Forms.Label();
-            this.pollTimer = new System.Windows.Forms.Timer(this.components);
+            this.elapsedTimer = new System.Windows.Forms.Timer(this.components);
             this.UtilitiesButton = new System.Windows.Forms.Button();
             this.SuspendLayout();
             // 
-            // BrowseButton
+            // ConnectButton
             // 
-            this.BrowseButton.Location = new System.Drawing.Point(12, 46);
-            this.BrowseButton.Name = ResourceStrings.StringTable.JgXpkBBDV0(18366);
-            this.BrowseButton.Size = new System.Drawing.Size(78, 23);
-            this.BrowseButton.TabIndex = 1;
-            this.BrowseButton.Text = ResourceStrings.StringTable.JgXpkBBDV0(18402);
-            this.BrowseButton.UseVisualStyleBackColor = true;
-            this.BrowseButton.Click += new System.EventHandler(this.OnConnectClick);
+            this.ConnectButton.Location = new System.Drawing.Point(12, 46);
+            this.ConnectButton.Name = ResourceStrings.StringTable.GetString(18366);
+            this.ConnectButton.Size = new System.Drawing.Size(78, 23);
+            this.ConnectButton.TabIndex = 1;
+            this.ConnectButton.Text = ResourceStrings.StringTable.GetString(18402);
+            this.ConnectButton.UseVisualStyleBackColor = true;
+            this.ConnectButton.Click += new System.EventHandler(this.OnConnectClick);
             // 
             // statusLabel
             // 
             this.statusLabel.AutoSize = true;
             this.statusLabel.Location = new System.Drawing.Point(202, 51);
-            this.statusLabel.Name = ResourceStrings.StringTable.JgXpkBBDV0(18430);
+            this.statusLabel.Name = ResourceStrings.StringTable.GetString(18430);
             this.statusLabel.Size = new System.Drawing.Size(63, 13);
             this.statusLabel.TabIndex = 4;
-            this.statusLabel.Text = ResourceStrings.StringTable.JgXpkBBDV0(17460);
+            this.statusLabel.Text = ResourceStrings.StringTable.GetString(17460);
             // 
             // progressBar
             // 
             this.progressBar.Location = new System.Drawing.Point(96, 46);
-            this.progressBar.Name = ResourceStrings.StringTable.JgXpkBBDV0(18470);
+            this.progressBar.Name = ResourceStrings.StringTable.GetString(18470);
             this.progressBar.Size = new System.Drawing.Size(100, 23);
             this.progressBar.TabIndex = 3;
             // 
             // WriteButton
             // 
             this.WriteButton.Location = new System.Drawing.Point(83, 80);
-            this.WriteButton.Name = ResourceStrings.StringTable.JgXpkBBDV0(18526);
+            this.WriteButton.Name = ResourceStrings.StringTable.GetString(18526);
             this.WriteButton.Size = new System.Drawing.Size(65, 23);
             this.WriteButton.TabIndex = 2;
-            this.WriteButton.Text = ResourceStrings.StringTable.JgXpkBBDV0(18562);
+            this.WriteButton.Text = ResourceStrings.StringTable.GetString(18562);
             this.WriteButton.UseVisualStyleBackColor = true;
             this.WriteButton.Click += new System.EventHandler(this.HandleWriteClick);
             // 
             // OpenDialog
             // 
-            this.OpenDialog.DefaultExt = ResourceStrings.StringTable.JgXpkBBDV0(18578);
-            this.OpenDialog.Filter = ResourceStrings.StringTable.JgXpkBBDV0(18588);
+            this.OpenDialog.DefaultExt = ResourceStrings.StringTable.GetString(18578);
+            this.OpenDialog.Filter = ResourceStrings.StringTable.GetString(18588);
             // 
             // ecuComboBox
             // 
@@ -81,57 +81,57 @@ namespace ML2Mini
             this.ecuComboBox.FormattingEnabled = true;
             this.ecuComboBox.ItemHeight = 13;
             this.ecuComboBox.Items.AddRange(new object[] {
-            ResourceStrings.StringTable.JgXpkBBDV0(18720),
-            ResourceStrings.StringTable.JgXpkBBDV0(18752),
-            ResourceStrings.StringTable.JgXpkBBDV0(18788),
-            ResourceStrings.StringTable.JgXpkBBDV0(18826)});
+            ResourceStrings.StringTable.GetString(18720),
+            ResourceStrings.StringTable.GetString(18752),
+            ResourceStrings.StringTable.GetString(18788),
+            ResourceStrings.StringTable.GetString(18826)});
             this.ecuComboBox.Location = new System.Drawing.Point(96, 12);
-            this.ecuComboBox.Name = ResourceStrings.StringTable.JgXpkBBDV0(18868);
+            this.ecuComboBox.Name = ResourceStrings.StringTable.GetString(18868);
             this.ecuComboBox.Size = new System.Drawing.Size(169, 19);
             this.ecuComboBox.TabIndex = 0;
             this.ecuComboBox.DrawItem += new System.Windows.Forms.DrawItemEventHandler(this.HandleDrawItem);
             this.ecuComboBox.SelectedIndexChanged += new System.EventHandler(this.HandleFunctionChanged);
             this.ecuComboBox.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.HandleKeyPress);
-            this.ecuComboBox.SelectionChangeCommitted += new System.EventHandler(this.HandleInvokeAction);
+            this.ecuComboBox.SelectionChangeCommitted += new System.EventHandler(this.HandleSelectionCommitted);
             // 
-            // titleLabel
+            // ecuTypeLabel
             // 
-            this.titleLabel.AutoSize = true;
-            this.titleLabel.Location = new System.Drawing.Point(36, 20);
-            this.titleLabel.Name = ResourceStrings.StringTable.JgXpkBBDV0(18902);
-            this.titleLabel.Size = new System.Drawing.Size(54, 13);
-            this.titleLabel.TabIndex = 5;
-            this.titleLabel.Text = ResourceStrings.StringTable.JgXpkBBDV0(18918);
+            this.ecuTypeLabel.AutoSize = true;
+            this.ecuTypeLabel.Location = new System.Drawing.Point(36, 20);
+            this.ecuTypeLabel.Name = ResourceStrings.StringTable.GetString(18902);
+            this.ecuTypeLabel.Size = new System.Drawing.Size(54, 13);
+            this.ecuTypeLabel.TabIndex = 5;
+            this.ecuTypeLabel.Text = ResourceStrings.StringTable.GetString(18918);
             // 
-            // detailLabel
+            // stepProgressLabel
             // 
-            this.detailLabel.AutoSize = true;
-            this.detailLabel.Location = new System.Drawing.Point(203, 64);
-            this.detailLabel.Name = ResourceStrings.StringTable.JgXpkBBDV0(18938);
-            this.detailLabel.Size = new System.Drawing.Size(0, 13);
-            this.detailLabel.TabIndex = 6;
+            this.stepProgressLabel.AutoSize = true;
+            this.stepProgressLabel.Location = new System.Drawing.Point(203, 64);
+            this.stepProgressLabel.Name = ResourceStrings.StringTable.GetString(18938);
+            this.stepProgressLabel.Size = new System.Drawing.Size(0, 13);
+            this.stepProgressLabel.TabIndex = 6;
             // 
-            // autoDetectCheckBox
+            // topMostCheckBox
             // 
-            this.autoDetectCheckBox.AutoSize = true;
-            this.autoDetectCheckBox.Location = new System.Drawing.Point(12, 113);
-            this.autoDetectCheckBox.Name = ResourceStrings.StringTable.JgXpkBBDV0(18976);
-            this.autoDetectCheckBox.Size = new System.Drawing.Size(89, 17);
-            this.autoDetectCheckBox.TabIndex = 7;
-            this.autoDetectCheckBox.Text = ResourceStrings.StringTable.JgXpkBBDV0(19010);
-            this.autoDetectCheckBox.UseVisualStyleBackColor = true;
-            this.autoDetectCheckBox.CheckedChanged += new System.EventHandler(this.HandleCheckChanged);
+            this.topMostCheckBox.AutoSize = true;
+            this.topMostCheckBox.Location = new System.Drawing.Point(12, 113);
+            this.topMostCheckBox.Name = ResourceStrings.StringTable.GetString(18976);
+            this.topMostCheckBox.Size = new System.Drawing.Size(89, 17);
+            this.topMostCheckBox.TabIndex = 7;
+            this.topMostCheckBox.Text = ResourceStrings.StringTable.GetString(19010);
+            this.topMostCheckBox.UseVisualStyleBackColor = true;
+            this.topMostCheckBox.CheckedChanged += new System.EventHandler(this.HandleTopMostChanged);
             // 
-            // helpLinkLabel
+            // serviceLinkLabel
             // 
-            this.helpLinkLabel.AutoSize = true;
-            this.helpLinkLabel.Location = new System.Drawing.Point(166, 113);
-            this.helpLinkLabel.Name = ResourceStrings.StringTable.JgXpkBBDV0(19036);
-            this.helpLinkLabel.Size = new System.Drawing.Size(44, 13);
-            this.helpLinkLabel.TabIndex = 8;
-            this.helpLinkLabel.TabStop = true;
-            this.helpLinkLabel.Text = ResourceStrings.StringTable.JgXpkBBDV0(19074);
-            this.helpLinkLabel.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.HandleLinkClicked);
+            this.serviceLinkLabel.AutoSize = true;
+            this.serviceLinkLabel.Location = new System.Drawing.Point(166, 113);
+            this.serviceLinkLabel.Name = ResourceStrings.StringTable.GetString(19036);
+            this.serviceLinkLabel.Size = new System.Drawing.Size(44, 13);
+            this.serviceLinkLabel.TabIndex = 8;
+            this.serviceLinkLabel.TabStop = true;
+            this.serviceLinkLabel.Text = ResourceStrings.StringTable.GetString(19074);
+            this.serviceLinkLabel.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.HandleServiceLinkClicked);
             // 
             // HelpBrowser
             // 
@@ -140,57 +140,57 @@ namespace ML2Mini
             | System.Windows.Forms.AnchorStyles.Right)));
             this.HelpBrowser.Location = new System.Drawing.Point(12, 136);
             this.HelpBrowser.MinimumSize = new System.Drawing.Size(20, 20);
-            this.HelpBrowser.Name = ResourceStrings.StringTable.JgXpkBBDV0(19090);
+            this.HelpBrowser.Name = ResourceStrings.StringTable.GetString(19090);
             this.HelpBrowser.Size = new System.Drawing.Size(689, 623);
             this.HelpBrowser.TabIndex = 9;
             this.HelpBrowser.WebBrowserShortcutsEnabled = false;
             // 
-            // siteLinkLabel
+            // helpLinkLabel
             // 
-            this.siteLinkLabel.AutoSize = true;
-            this.siteLinkLabel.Location = new System.Drawing.Point(216, 113);
-            this.siteLinkLabel.Name = ResourceStrings.StringTable.JgXpkBBDV0(19122);
-            this.siteLinkLabel.Size = new System.Drawing.Size(73, 13);
-            this.siteLinkLabel.TabIndex = 10;
-            this.siteLinkLabel.TabStop = true;
-            this.siteLinkLabel.Text = ResourceStrings.StringTable.JgXpkBBDV0(18154);
-            this.siteLinkLabel.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.HandleHelpLinkClicked);
+            this.helpLinkLabel.AutoSize = true;
+            this.helpLinkLabel.Location = new System.Drawing.Point(216, 113);
+            this.helpLinkLabel.Name = ResourceStrings.StringTable.GetString(19122);
+            this.helpLinkLabel.Size = new System.Drawing.Size(73, 13);
+            this.helpLinkLabel.TabIndex = 10;
+            this.helpLinkLabel.TabStop = true;
+            this.helpLinkLabel.Text = ResourceStrings.StringTable.GetString(18154);
+            this.helpLinkLabel.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.HandleHelpLinkClicked);
             // 
             // ReadButton
             // 
             this.ReadButton.Location = new System.Drawing.Point(12, 80);
-            this.ReadButton.Name = ResourceStrings.StringTable.JgXpkBBDV0(19152);
+            this.ReadButton.Name = ResourceStrings.StringTable.GetString(19152);
             this.ReadButton.Size = new System.Drawing.Size(65, 23);
             this.ReadButton.TabIndex = 11;
-            this.ReadButton.Text = ResourceStrings.StringTable.JgXpkBBDV0(19186);
+            this.ReadButton.Text = ResourceStrings.StringTable.GetString(19186);
             this.ReadButton.UseVisualStyleBackColor = true;
             this.ReadButton.Click += new System.EventHandler(this.HandleReadClick);
             // 
             // SaveDialog
             // 
-            this.SaveDialog.DefaultExt = ResourceStrings.StringTable.JgXpkBBDV0(18578);
-            this.SaveDialog.Filter = ResourceStrings.StringTable.JgXpkBBDV0(19202);
+            this.SaveDialog.DefaultExt = ResourceStrings.StringTable.GetString(18578);
+            this.SaveDialog.Filter = ResourceStrings.StringTable.GetString(19202);
             // 
             // elapsedLabel
             // 
             this.elapsedLabel.AutoSize = true;
             this.elapsedLabel.Location = new System.Drawing.Point(234, 85);
-            this.elapsedLabel.Name = ResourceStrings.StringTable.JgXpkBBDV0(19296);
+            this.elapsedLabel.Name = ResourceStrings.StringTable.GetString(19296);
             this.elapsedLabel.Size = new System.Drawing.Size(0, 13);
             this.elapsedLabel.TabIndex = 12;
             // 
-            // pollTimer
+            // elapsedTimer
             // 
-            this.pollTimer.Interval = 10;
-            this.pollTimer.Tick += new System.EventHandler(this.UpdateApplyTime);
+            this.elapsedTimer.Interval = 10;
+            this.elapsedTimer.Tick += new System.EventHandler(this.UpdateElapsedTime);
             // 
             // UtilitiesButton
             // 
             this.UtilitiesButton.Location = new System.Drawing.Point(154, 80);
-            this.UtilitiesButton.Name = ResourceStrings.StringTable.JgXpkBBDV0(19328);
+            this.UtilitiesButton.Name = ResourceStrings.StringTable.GetString(19328);
             this.UtilitiesButton.Size = new System.Drawing.Size(65, 23);
             this.UtilitiesButton.TabIndex = 13;
-            this.UtilitiesButton.Text = ResourceStrings.StringTable.JgXpkBBDV0(19362);
+            this.UtilitiesButton.Text = ResourceStrings.StringTable.GetString(19362);
             this.UtilitiesButton.UseVisualStyleBackColor = true;
             this.UtilitiesButton.Click += new System.EventHandler(this.HandleUtilitiesClick);
             // 
@@ -202,22 +202,22 @@ namespace ML2Mini
             this.Controls.Add(this.UtilitiesButton);
             this.Controls.Add(this.elapsedLabel);
             this.Controls.Add(this.ReadButton);
-            this.Controls.Add(this.siteLinkLabel);
-            this.Controls.Add(this.HelpBrowser);
             this.Controls.Add(this.helpLinkLabel);
-            this.Controls.Add(this.autoDetectCheckBox);
-            this.Controls.Add(this.detailLabel);
-            this.Controls.Add(this.titleLabel);
+            this.Controls.Add(this.HelpBrowser);
+            this.Controls.Add(this.serviceLinkLabel);
+            this.Controls.Add(this.topMostCheckBox);
+            this.Controls.Add(this.stepProgressLabel);
+            this.Controls.Add(this.ecuTypeLabel);
             this.Controls.Add(this.ecuComboBox);
             this.Controls.Add(this.WriteButton);
             this.Controls.Add(this.progressBar);
             this.Controls.Add(this.statusLabel);
-            this.Controls.Add(this.BrowseButton);
+            this.Controls.Add(this.ConnectButton);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
-            this.Name = ResourceStrings.StringTable.JgXpkBBDV0(19380);
-            this.Text = ResourceStrings.StringTable.JgXpkBBDV0(19380);
+            this.Name = ResourceStrings.StringTable.GetString(19380);
+            this.Text = ResourceStrings.StringTable.GetString(19380);
             this.ResumeLayout(false);
             this.PerformLayout();
         }

@@ -17,7 +17,7 @@ namespace ML2Mini
             {
                 case ConnectionState.cnsConnected:
                     this.statusLabel.Text = "Connected to a VEC";
-                    this.BrowseButton.Text = ResourceStrings.StringTable.JgXpkBBDV0(17332);
+                    this.ConnectButton.Text = ResourceStrings.StringTable.GetString(17332);
                     this.ecuComboBox.Enabled = false;
                     if (this.ecuHelper != null && !this.ecuHelper.OnECUConnected(out errorText))
                     {
@@ -40,16 +40,16 @@ namespace ML2Mini
                     break;
                 case ConnectionState.cnsDisaster:
                     this.statusLabel.Text = "Disaster occurred";
-                    this.SyncEntries();
+                    this.ResetEntries();
                     break;
                 case ConnectionState.cnsDisconnected:
                     this.statusLabel.Text = "Disconnected";
-                    this.BrowseButton.Text = ResourceStrings.StringTable.JgXpkBBDV0(18402);
+                    this.ConnectButton.Text = ResourceStrings.StringTable.GetString(18402);
                     this.ecuComboBox.Enabled = true;
                     break;
                 case ConnectionState.cnsFailed:
                     this.statusLabel.Text = "Fail to connect";
-                    this.BrowseButton.Text = "Retry";
+                    this.ConnectButton.Text = "Retry";
                     this.ecuComboBox.Enabled = true;
                     break;
                 case ConnectionState.cnsNotAvailable:
@@ -93,9 +93,9 @@ namespace ML2Mini
                 this.loadStopwatch.Start();
             }
 
-            this.pollTimer.Enabled = true;
+            this.elapsedTimer.Enabled = true;
 
-            exchangeData = (CarExchangeStorageLib.IExchangeData)this.exchangeStorages[this.StepIndex].get_Items(0u);
+            exchangeData = this.exchangeStorages[this.StepIndex].get_Items(0u);
             if (exchangeData.PacketType == CarExchangeStorageLib.Packet_PacketType.ptScript)
             {
                 exchangeData = (CarExchangeStorageLib.IExchangeData)(exchangeData as CarExchangeStorageLib.IScriptableExchangeData).GetExchangeData();
@@ -132,7 +132,7 @@ namespace ML2Mini
 
             if (started)
             {
-                this.detailLabel.Text = String.Concat(this.StepIndex + 1, "/", this.exchangeStorages.Count);
+                this.stepProgressLabel.Text = String.Concat(this.StepIndex + 1, "/", this.exchangeStorages.Count);
                 this.IsBusy = true;
                 return;
             }
@@ -140,7 +140,7 @@ namespace ML2Mini
             errorMessage = (string)oCarAPIUtilities.GetErrorDescription();
 
             debugMessage = new object[5];
-            debugMessage[0] = ResourceStrings.StringTable.JgXpkBBDV0(17506);
+            debugMessage[0] = ResourceStrings.StringTable.GetString(17506);
             debugMessage[1] = this.StepIndex + 1;
             debugMessage[2] = "/";
             debugMessage[3] = this.exchangeStorages.Count;
@@ -159,7 +159,7 @@ namespace ML2Mini
 
             kwp = (IKWP2000)connectionControl;
             kwp2000Exchange = (IKWP2000Exchange)connectionControl.CreateDefaultExchange();
-            if (kwp2000Exchange.SendKWP2000ECUIdentificationRequest((CarExchangeStorageLib.IExchangeStorage)this.exchangeStorages[this.StepIndex], "identifier.ecu", false, kwp.FunctionalExchangeID, kwp.PhysicalExchangeID))
+            if (kwp2000Exchange.SendKWP2000ECUIdentificationRequest(this.exchangeStorages[this.StepIndex], "identifier.ecu", false, kwp.FunctionalExchangeID, kwp.PhysicalExchangeID))
             {
                 return true;
             }
@@ -171,11 +171,11 @@ namespace ML2Mini
         private bool TryStartIso15765()
         {
             IISO15765 iso15765;
-            IISOTP iSOTransportProtocol;
+            IISOTP isoTpExchange;
 
             iso15765 = (IISO15765)connectionControl;
-            iSOTransportProtocol = (IISOTP)connectionControl.CreateDefaultExchange();
-            if (iSOTransportProtocol.SendISO15765DataByIncidentIdentifierRequest((CarExchangeStorageLib.IExchangeStorage)this.exchangeStorages[this.StepIndex], "identifier.ecu", false, iso15765.FunctionalExchangeID, iso15765.PhysicalExchangeID))
+            isoTpExchange = (IISOTP)connectionControl.CreateDefaultExchange();
+            if (isoTpExchange.SendISO15765DataByIncidentIdentifierRequest(this.exchangeStorages[this.StepIndex], "identifier.ecu", false, iso15765.FunctionalExchangeID, iso15765.PhysicalExchangeID))
             {
                 return true;
             }
@@ -190,7 +190,7 @@ namespace ML2Mini
 
             _ = (IScript)connectionControl;
             scriptExc = (IScriptExchange)connectionControl.CreateDefaultExchange();
-            if (scriptExc.SendScriptDataByIdentifier((CarExchangeStorageLib.IExchangeStorage)this.exchangeStorages[this.StepIndex], "identifier.ecu", false))
+            if (scriptExc.SendScriptDataByIdentifier(this.exchangeStorages[this.StepIndex], "identifier.ecu", false))
             {
                 return true;
             }
@@ -251,9 +251,9 @@ namespace ML2Mini
                 if (this.exchangeStorages == null)
                 {
                     this.IsBusy = false;
-                    this.detailLabel.Text = "";
+                    this.stepProgressLabel.Text = "";
                     this.StopPolling();
-                    Console.WriteLine(ResourceStrings.StringTable.JgXpkBBDV0(17732));
+                    Console.WriteLine(ResourceStrings.StringTable.GetString(17732));
                     return;
                 }
 
@@ -266,11 +266,11 @@ namespace ML2Mini
 
                 this.exchangeStorages = null;
                 this.IsBusy = false;
-                this.detailLabel.Text = "";
+                this.stepProgressLabel.Text = "";
                 this.loadStopwatch.Stop();
-                this.pollTimer.Enabled = false;
+                this.elapsedTimer.Enabled = false;
                 this.StopPolling();
-                Console.WriteLine(ResourceStrings.StringTable.JgXpkBBDV0(17732));
+                Console.WriteLine(ResourceStrings.StringTable.GetString(17732));
                 return;
             }
 
@@ -279,19 +279,19 @@ namespace ML2Mini
 
             if (this.exchangeStorages == null)
             {
-                Console.WriteLine(ResourceStrings.StringTable.JgXpkBBDV0(17676) + ("" == errorMessage ? "" : " : " + errorMessage));
+                Console.WriteLine(ResourceStrings.StringTable.GetString(17676) + ("" == errorMessage ? "" : " : " + errorMessage));
             }
             else if (DialogResult.Yes == MessageBox.Show(
                 String.Concat(new object[]
                 {
-                    ResourceStrings.StringTable.JgXpkBBDV0(17506),
+                    ResourceStrings.StringTable.GetString(17506),
                     this.StepIndex + 1,
                     "/",
                     this.exchangeStorages.Count,
                     "" == errorMessage ? "" : " : " + errorMessage,
-                    ResourceStrings.StringTable.JgXpkBBDV0(17616)
+                    ResourceStrings.StringTable.GetString(17616)
                 }),
-                ResourceStrings.StringTable.JgXpkBBDV0(6652),
+                ResourceStrings.StringTable.GetString(6652),
                 MessageBoxButtons.YesNo))
             {
                 service = new Service(true, connectionControl);
@@ -300,14 +300,14 @@ namespace ML2Mini
 
             this.exchangeStorages = null;
             this.IsBusy = false;
-            this.detailLabel.Text = "";
+            this.stepProgressLabel.Text = "";
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void StopPolling()
         {
             this.loadStopwatch.Stop();
-            this.pollTimer.Enabled = false;
+            this.elapsedTimer.Enabled = false;
         }
     }
 }

@@ -15,24 +15,24 @@ namespace ML2Mini
 {
     public partial class ML2Mini : Form
     {
-		private void HandleReadClick(object e, EventArgs o)
+		private void HandleReadClick(object sender, EventArgs e)
 		{
 			List<IExchangeStorage> list = null;
 
 			if (ecuHelper == null)
 			{
-				MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(17788), ResourceStrings.StringTable.JgXpkBBDV0(6652));
+				MessageBox.Show(ResourceStrings.StringTable.GetString(17788), ResourceStrings.StringTable.GetString(6652));
 				return;
 			}
 
-			this.SaveDialog.FileName = this.ecuComboBox.Text + ResourceStrings.StringTable.JgXpkBBDV0(17868) + DateTime.Now.ToString(ResourceStrings.StringTable.JgXpkBBDV0(17874));
+			this.SaveDialog.FileName = this.ecuComboBox.Text + ResourceStrings.StringTable.GetString(17868) + DateTime.Now.ToString(ResourceStrings.StringTable.GetString(17874));
 
 			if (this.SaveDialog.ShowDialog() != DialogResult.OK)
 			{
 				return;
 			}
 
-			this.Logger.Log(ServiceAPILib.LogStringType.lstSeparator, this.ecuComboBox.SelectedItem.ToString() + ResourceStrings.StringTable.JgXpkBBDV0(17908) + this.SaveDialog.FileName);
+			this.Logger.Log(ServiceAPILib.LogStringType.lstSeparator, this.ecuComboBox.SelectedItem.ToString() + ResourceStrings.StringTable.GetString(17908) + this.SaveDialog.FileName);
 
 			list = new List<IExchangeStorage>();
 
@@ -44,17 +44,17 @@ namespace ML2Mini
 				return;
 			}
 
-			MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(17930));
+			MessageBox.Show(ResourceStrings.StringTable.GetString(17930));
 		}
 
-		private void HandleWriteClick(object e, EventArgs o)
+		private void HandleWriteClick(object sender, EventArgs e)
 		{
 			List<IExchangeStorage> list = null;
 			byte [] array = null;
 
 			if (ecuHelper == null)
 			{
-				MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(17788), ResourceStrings.StringTable.JgXpkBBDV0(6652));
+				MessageBox.Show(ResourceStrings.StringTable.GetString(17788), ResourceStrings.StringTable.GetString(6652));
 				return;
 			}
 
@@ -63,7 +63,7 @@ namespace ML2Mini
 				return;
 			}
 
-			this.Logger.Log(ServiceAPILib.LogStringType.lstSeparator, this.ecuComboBox.SelectedItem.ToString() + ResourceStrings.StringTable.JgXpkBBDV0(17978) + this.OpenDialog.FileName);
+			this.Logger.Log(ServiceAPILib.LogStringType.lstSeparator, this.ecuComboBox.SelectedItem.ToString() + ResourceStrings.StringTable.GetString(17978) + this.OpenDialog.FileName);
 
 			BinaryReader binaryReader = new BinaryReader(new FileStream(this.OpenDialog.FileName, FileMode.Open, FileAccess.Read), Encoding.Default);
 			array = binaryReader.ReadBytes(Convert.ToInt32(binaryReader.BaseStream.Length));
@@ -75,13 +75,13 @@ namespace ML2Mini
 			{
 				if (!ecuHelper.GenerateWriteSequence(ref list, array, this.OpenDialog.FileName))
 				{
-					MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(17930));
+					MessageBox.Show(ResourceStrings.StringTable.GetString(17930));
 					return;
 				}
 			}
 			catch (Exception ex)
 			{
-				this.Logger.Log(ServiceAPILib.LogStringType.lstError, ResourceStrings.StringTable.JgXpkBBDV0(18006) + ex.Message);
+				this.Logger.Log(ServiceAPILib.LogStringType.lstError, ResourceStrings.StringTable.GetString(18006) + ex.Message);
 
 				this.Logger.LogFile(this.OpenDialog.FileName, array);
 				return;
@@ -92,17 +92,17 @@ namespace ML2Mini
 			exchangeStorages = list;
 		}
 
-		private void HandleUtilitiesClick(object e, EventArgs o)
+		private void HandleUtilitiesClick(object sender, EventArgs e)
 		{
 			List<IExchangeStorage> list = null;
 
 			if (ecuHelper == null)
 			{
-				MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(17788), ResourceStrings.StringTable.JgXpkBBDV0(6652));
+				MessageBox.Show(ResourceStrings.StringTable.GetString(17788), ResourceStrings.StringTable.GetString(6652));
 				return;
 			}
 
-			this.Logger.Log(ServiceAPILib.LogStringType.lstSeparator, this.ecuComboBox.SelectedItem.ToString() + ResourceStrings.StringTable.JgXpkBBDV0(18072));
+			this.Logger.Log(ServiceAPILib.LogStringType.lstSeparator, this.ecuComboBox.SelectedItem.ToString() + ResourceStrings.StringTable.GetString(18072));
 
 			list = new List<IExchangeStorage>();
 
@@ -114,145 +114,145 @@ namespace ML2Mini
 			}
 			else
 			{
-				MessageBox.Show(ResourceStrings.StringTable.JgXpkBBDV0(17930));
+				MessageBox.Show(ResourceStrings.StringTable.GetString(17930));
 			}
 		}
 
 		private void SaveExchangeXml(ref List<IExchangeStorage> storages, string fileName)
 		{
-			MSXML2.IXMLDOMDocument doMDocument;
+			MSXML2.IXMLDOMDocument document;
 			MSXML2.IXMLDOMNode rootNode;
 
-			doMDocument = new DOMDocumentClass();
+			document = new DOMDocumentClass();
 
-			if (!doMDocument.loadXML(ResourceStrings.StringTable.JgXpkBBDV0(18096)))
+			if (!document.loadXML(ResourceStrings.StringTable.GetString(18096)))
 			{
 				return;
 			}
 
-			rootNode = doMDocument.documentElement;
+			rootNode = document.documentElement;
 
 			foreach (IExchangeStorage exchangeStorage in storages)
 			{
-				CarExchangeStorageLib.IXMLDOMNode xMLDOMNode = exchangeStorage.GetXMLNode();
-				rootNode.appendChild((MSXML2.IXMLDOMNode)(object)xMLDOMNode);
+				CarExchangeStorageLib.IXMLDOMNode storageNode = exchangeStorage.GetXMLNode();
+				rootNode.appendChild((MSXML2.IXMLDOMNode)storageNode);
 			}
 
-			doMDocument.save(fileName);
+			document.save(fileName);
 		}
 
-		private void HandleCheckChanged(object e, EventArgs o)
+		private void HandleTopMostChanged(object sender, EventArgs e)
 		{
-			this.TopMost = ((CheckBox)e).Checked;
+			this.TopMost = ((CheckBox)sender).Checked;
 		}
 
-		private void HandleLinkClicked(object e, LinkLabelLinkClickedEventArgs o)
+		private void HandleServiceLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
 		{
-			bool flag;
+			bool connected;
 			Service service;
 
-			if (o.Button == MouseButtons.Right)
+			if (e.Button == MouseButtons.Right)
 			{
 				service = new Service(true, ML2Mini.connectionControl);
 				service.ShowDialog();
 				return;
 			}
 
-			flag = ML2Mini.oCarAPIUtilities.IsConnected;
+			connected = ML2Mini.oCarAPIUtilities.IsConnected;
 
-			service = new Service(flag, ML2Mini.connectionControl);
+			service = new Service(connected, ML2Mini.connectionControl);
 
 			service.ShowDialog();
 
-			if (!flag)
+			if (!connected)
 			{
 				PopulateEcuList();
-				fSVZHPVFi0();
+				ApplyLicenses();
 			}
 		}
 
-		private void HandleDrawItem(object e, DrawItemEventArgs o)
+		private void HandleDrawItem(object sender, DrawItemEventArgs e)
 		{
 			ComboBoxItem comboBoxItem;
 			ComboBoxItem parentItem;
 			Font font;
-			Font font2;
+			Font itemFont;
 			Brush brush;
-			float num;
+			float indent;
 
-			if (0 > o.Index)
+			if (0 > e.Index)
 			{
 				return;
 			}
 
-			comboBoxItem = (ComboBoxItem)((ComboBox)e).Items[o.Index];
+			comboBoxItem = (ComboBoxItem)((ComboBox)sender).Items[e.Index];
 
-			font = ((ComboBox)e).Font;
+			font = ((ComboBox)sender).Font;
 
 			if (comboBoxItem.IsEcu)
 			{
 				brush = SystemBrushes.ControlText;
-				font2 = new Font(font, FontStyle.Regular);
+				itemFont = new Font(font, FontStyle.Regular);
 			}
 			else if (comboBoxItem.IsSeparator)
 			{
 				brush = SystemBrushes.ControlText;
-				font2 = new Font(font, FontStyle.Bold);
+				itemFont = new Font(font, FontStyle.Bold);
 			}
 			else
 			{
 				brush = SystemBrushes.GrayText;
-				font2 = new Font(font, FontStyle.Regular);
+				itemFont = new Font(font, FontStyle.Regular);
 			}
 
-			o.DrawBackground();
+			e.DrawBackground();
 
-			num = 0f;
+			indent = 0f;
 
 			parentItem = comboBoxItem.Parent;
 
 			while (parentItem != null)
 			{
-				num += 15f;
+				indent += 15f;
 				parentItem = parentItem.Parent;
 			}
 
-			o.Graphics.DrawString(comboBoxItem.ToString(), font2, brush, new RectangleF(o.Bounds.X + num, o.Bounds.Y, o.Bounds.Width - num, (float)o.Bounds.Height));
+			e.Graphics.DrawString(comboBoxItem.ToString(), itemFont, brush, new RectangleF(e.Bounds.X + indent, e.Bounds.Y, e.Bounds.Width - indent, e.Bounds.Height));
 
-			o.DrawFocusRectangle();
+			e.DrawFocusRectangle();
 		}
 
-		private void HandleFunctionChanged(object e, EventArgs o)
+		private void HandleFunctionChanged(object sender, EventArgs e)
 		{
 			ComboBoxItem comboBoxItem;
-			ECUHelper eCUHelper;
+			ECUHelper helper;
 			ECUHelper.ECUFunctions[] array;
-			int num;
+			int index;
 
-			ECUHelper.ECUFunctions eCUFunctions;
+			ECUHelper.ECUFunctions function;
 
-			comboBoxItem = ((ComboBoxItem)((ComboBox)e).SelectedItem);
+			comboBoxItem = ((ComboBoxItem)((ComboBox)sender).SelectedItem);
 
 			if (comboBoxItem != null && comboBoxItem.IsEcu)
 			{
-				BrowseButton.Enabled = true;
+				ConnectButton.Enabled = true;
 
-				eCUHelper = CreateEcuHelper((ECUHelper.ECUType)comboBoxItem.Value);
+				helper = CreateEcuHelper((ECUHelper.ECUType)comboBoxItem.Value);
 
-				if (eCUHelper != null)
+				if (helper != null)
 				{
 					WriteButton.Enabled = false;
 					ReadButton.Enabled = false;
 					UtilitiesButton.Enabled = false;
 
-					array = eCUHelper.AllowedECUFunctions;
-					num = 0;
+					array = helper.AllowedECUFunctions;
+					index = 0;
 
-					while (num < array.Length)
+					while (index < array.Length)
 					{
-						eCUFunctions = array[num];
+						function = array[index];
 
-						switch (eCUFunctions)
+						switch (function)
 						{
 							case ECUHelper.ECUFunctions.Read:
 								ReadButton.Enabled = true;
@@ -265,30 +265,30 @@ namespace ML2Mini
 								break;
 						}
 
-						num++;
+						index++;
 					}
 				}
 			}
 			else
 			{
-				BrowseButton.Enabled = false;
+				ConnectButton.Enabled = false;
 				WriteButton.Enabled = false;
 				ReadButton.Enabled = false;
 				UtilitiesButton.Enabled = false;
 			}
 
 			NavigateToItem(comboBoxItem);
-			OnPageChosen(comboBoxItem);
+			SaveSelectedItem(comboBoxItem);
 		}
 
-		private void HandleInvokeAction(object e, EventArgs o)
+		private void HandleSelectionCommitted(object sender, EventArgs e)
 		{
 			ComboSelectionHandler handler = new ComboSelectionHandler();
-			handler.sender = e;
+			handler.sender = sender;
 			Invoke(new Action(handler.ApplySelection));
 		}
 
-		private void HandleKeyPress(object e, KeyPressEventArgs o)
+		private void HandleKeyPress(object sender, KeyPressEventArgs e)
 		{
 			char keyChar;
 
@@ -297,7 +297,7 @@ namespace ML2Mini
 				return;
 			}
 
-			keyChar = o.KeyChar;
+			keyChar = e.KeyChar;
 
 			switch (keyChar)
 			{
@@ -306,23 +306,23 @@ namespace ML2Mini
 					{
 						ConnectEcu((ECUHelper.ECUType)((ComboBoxItem)this.ecuComboBox.SelectedItem).Value);
 					}
-					this.BrowseButton.Focus();
+					this.ConnectButton.Focus();
 					break;
 				case '\u001b':
 					if (ML2Mini.oCarAPIUtilities.IsConnected)
 					{
 						Disconnect();
 					}
-					this.BrowseButton.Focus();
+					this.ConnectButton.Focus();
 					break;
 			}
 		}
 
-		private void HandleHelpLinkClicked(object e, LinkLabelLinkClickedEventArgs o)
+		private void HandleHelpLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
 		{
 			RefreshView(!this.HelpBrowser.Visible);
 		}
 
-		private void fSVZHPVFi0() { CoSenselockUtilityClass senselock = new CoSenselockUtilityClass(); foreach (ComboBoxItem item in this.ecuComboBox.Items) item.Available = senselock.CheckLicense(item.LicenseIndex); }
+		private void ApplyLicenses() { CoSenselockUtilityClass senselock = new CoSenselockUtilityClass(); foreach (ComboBoxItem item in this.ecuComboBox.Items) item.Available = senselock.CheckLicense(item.LicenseIndex); }
     }
 }
