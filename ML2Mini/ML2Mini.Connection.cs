@@ -3,14 +3,12 @@ using DiscoAPILib;
 using ServiceAPILib;
 using System;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
 namespace ML2Mini
 {
     public partial class ML2Mini : Form
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnConnectClick(object sender, EventArgs args)
         {
             try
@@ -34,7 +32,6 @@ namespace ML2Mini
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool ConnectEcu(ECUHelper.ECUType ecuType)
         {
             DiscoAPILib.IDevice device = new CoDiscoAPIClass();
@@ -97,7 +94,6 @@ namespace ML2Mini
             return true;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private ECUHelper CreateEcuHelper(ECUHelper.ECUType ecuType)
         {
             switch (ecuType)
@@ -150,7 +146,6 @@ namespace ML2Mini
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool Disconnect()
         {
             DisconnectControl(GetConnectionControl(GetPrioritySender(oCarAPIUtilities.protocolManager)));
@@ -166,7 +161,6 @@ namespace ML2Mini
             return true;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void ResetEntries()
         {
             int[] keys = responseEntries.Keys.ToArray();
@@ -181,7 +175,6 @@ namespace ML2Mini
             SetEcuInformation("");
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void ExportEntries()
         {
             string text = ResourceStrings.StringTable.GetString(17134);
@@ -220,7 +213,6 @@ namespace ML2Mini
             SetEcuInformation(text);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void SetEntryValue(int key, object value, double time)
         {
             if (responseEntries[key].data == value)
@@ -233,7 +225,6 @@ namespace ML2Mini
             this.Invoke(new MethodInvoker(RefreshEntries));
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void UpdateProgress(CarAPILib.ConnectionState state, double progress)
         {
             ConnectionProgressHandler handler = new ConnectionProgressHandler();

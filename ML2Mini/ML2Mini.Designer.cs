@@ -5,11 +5,9 @@ namespace ML2Mini
 	using System.Threading;
 	using System.Windows.Forms;
 	using System.Collections.Generic;
-    using System.Runtime.CompilerServices;
 
 	public partial class ML2Mini : System.Windows.Forms.Form
 	{
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();

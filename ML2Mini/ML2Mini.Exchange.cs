@@ -2,14 +2,12 @@ using CarAPILib;
 using CarAPIUtilities;
 using CarExchangeStorageLib;
 using System;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
 namespace ML2Mini
 {
     public partial class ML2Mini : System.Windows.Forms.Form
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnConnectionStateChanged(ConnectionState state, double progress)
         {
             string errorText;
@@ -63,7 +61,6 @@ namespace ML2Mini
             this.progressBar.Value = (int)progress;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void RunExchangeSequence()
         {
             CarExchangeStorageLib.IExchangeData exchangeData;
@@ -151,7 +148,6 @@ namespace ML2Mini
             this.IsBusy = false;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool TryStartKwp2000()
         {
             IKWP2000 kwp;
@@ -167,7 +163,6 @@ namespace ML2Mini
             return false;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool TryStartIso15765()
         {
             IISO15765 iso15765;
@@ -183,7 +178,6 @@ namespace ML2Mini
             return false;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool TryStartScriptExchange()
         {
             IScriptExchange scriptExc;
@@ -198,7 +192,6 @@ namespace ML2Mini
             return false;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void UpdateStepProgress(CarExchangeStorageLib.IExchangeStorage exchange, object state, uint step, uint sequenceSize)
         {
             StepContext context;
@@ -214,7 +207,6 @@ namespace ML2Mini
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void ReportCompletion(CarExchangeStorageLib.IExchangeStorage exchange, object state, bool succeeded)
         {
             ResultContext context;
@@ -231,7 +223,6 @@ namespace ML2Mini
             this.BeginInvoke(new System.Windows.Forms.MethodInvoker(context.ReportResult));
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void UpdateProgressPercent(uint step, uint sequenceSize)
         {
             int val = (int)(step * 100u / sequenceSize);
@@ -240,7 +231,6 @@ namespace ML2Mini
             this.statusLabel.Text = val + "% (Test " + step + "/" + sequenceSize + " executed)";
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void FinishExchange(bool completed)
         {
             string errorMessage;
@@ -303,7 +293,6 @@ namespace ML2Mini
             this.stepProgressLabel.Text = "";
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void StopPolling()
         {
             this.loadStopwatch.Stop();

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using CarAPILib;
@@ -10,7 +9,6 @@ namespace ML2Mini
     {
         private sealed class StepContext
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             public void ReportStep()
             {
                 this.owner.UpdateProgressPercent(this.currentStepIndex, this.sequenceSize);
@@ -25,7 +23,6 @@ namespace ML2Mini
 
         private sealed class ConnectionProgressHandler
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             public void ReportProgress()
             {
                 this.owner.OnConnectionStateChanged(this.connectionState, this.progress);
@@ -40,7 +37,6 @@ namespace ML2Mini
 
         private sealed class ResultContext
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             public void ReportResult()
             {
                 this.owner.FinishExchange(this.succeeded);
@@ -53,7 +49,6 @@ namespace ML2Mini
 
         private sealed class ComboSelectionHandler
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             public void ApplySelection()
             {
                 ((ComboBox)this.sender).Select(0, 0);
@@ -71,7 +66,6 @@ namespace ML2Mini
 
         public partial class ComboBoxItem
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             public ComboBoxItem(string text, object value, ushort licenseIndex, [Optional] [DefaultParameterValue(true)] bool permanentlyAvailable, [Optional] [DefaultParameterValue(null)] string helpPath, ML2Mini.ComboBoxItem parent)
             {
                 this.Text = text;
@@ -86,12 +80,10 @@ namespace ML2Mini
 
             public object Value
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get
                 {
                     return this.value;
                 }
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 set
                 {
                     this.value = value;
@@ -100,12 +92,10 @@ namespace ML2Mini
 
             public string HelpPath
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get
                 {
                     return this.helpPath;
                 }
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 set
                 {
                     this.helpPath = value;
@@ -114,12 +104,10 @@ namespace ML2Mini
 
             public ushort LicenseIndex
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get
                 {
                     return this.licenseIndex;
                 }
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 set
                 {
                     this.licenseIndex = value;
@@ -128,12 +116,10 @@ namespace ML2Mini
 
             public bool Available
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get
                 {
                     return this.available;
                 }
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 set
                 {
                     this.available = value;
@@ -142,12 +128,10 @@ namespace ML2Mini
 
             public bool PermanentlyAvailable
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get
                 {
                     return this.permanentlyAvailable;
                 }
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 set
                 {
                     this.permanentlyAvailable = value;
@@ -156,12 +140,10 @@ namespace ML2Mini
 
             public ML2Mini.ComboBoxItem Parent
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get
                 {
                     return this.parent;
                 }
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 set
                 {
                     this.parent = value;
@@ -170,19 +152,16 @@ namespace ML2Mini
 
             public bool GroupItem
             {
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 get
                 {
                     return this.groupItem;
                 }
-                [MethodImpl(MethodImplOptions.NoInlining)]
                 set
                 {
                     this.groupItem = value;
                 }
             }
 
-            [MethodImpl(MethodImplOptions.NoInlining)]
             public override string ToString()
             {
                 return this.Text;

@@ -5,19 +5,16 @@ using CarAPILib;
 using CarExchangeStorageLib;
 using ECUConfiguratorLib;
 using ScriptAPILib;
-using System.Runtime.CompilerServices;
 
 namespace AddressRanges
 {
 	internal partial class RangeMerger
 	{
 		public List<RangeMerger.RangeSegment> Ranges;
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public RangeMerger()
 		{
             Ranges = new List<RangeMerger.RangeSegment>();
 		}
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void RebuildRanges(RangeMerger other)
 		{
 			foreach(RangeMerger.RangeSegment segment in other.Ranges)
@@ -25,7 +22,6 @@ namespace AddressRanges
 				InsertRange(segment.Start, segment.Length, segment.Value, segment.IsActive);
 			}
 		}
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void InsertRange(uint start, uint length, uint value, bool isActive)
 		{
 			uint end = start + length - 1u;
@@ -91,9 +87,7 @@ namespace AddressRanges
             public uint Value;
             public bool IsActive;
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int GetRangeCount(object ranges) { return ((List<RangeMerger.RangeSegment>)ranges).Count; }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void RemoveRangeAt(object ranges, int index) { ((List<RangeMerger.RangeSegment>)ranges).RemoveAt(index); }
     }
 }

@@ -1,12 +1,10 @@
 using System;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
 namespace ApplicationHost
 {
 	internal static class Startup
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		[STAThread]
 		private static void Main()
 		{

@@ -1,6 +1,5 @@
 using CarAPILib;
 using ServiceAPILib;
-using System.Runtime.CompilerServices;
 
 namespace CarAPIUtilities
 {
@@ -19,7 +18,6 @@ namespace CarAPIUtilities
         private double fPrevBattValue;
 
         #region Attach/Detach
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool DeviceOpened()
         {
             if (diagDevice == null)
@@ -30,7 +28,6 @@ namespace CarAPIUtilities
             return true;
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void CloseDevice()
         {
             DetachDiagnostics();
@@ -43,7 +40,6 @@ namespace CarAPIUtilities
             get { return DeviceOpened(); }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool OpenDevice(DeviceType deviceType, string deviceName, string deviceParameter)
         {
             bool attached;
@@ -67,7 +63,6 @@ namespace CarAPIUtilities
             return true;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void DetachDiagnostics()
         {
             if (powerManager != null)
@@ -79,7 +74,6 @@ namespace CarAPIUtilities
             DetachSecurityDiagnostics(GetSecurityManager(protocolManager));
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public object GetErrorDescription()
         {
             return protocolManager.ErrorDescription;
@@ -87,7 +81,6 @@ namespace CarAPIUtilities
         #endregion
 
         #region power-management
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public string CheckPowerSupply()
         {
             string result = "";
@@ -134,7 +127,6 @@ namespace CarAPIUtilities
         #endregion
         
         #region constructor
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public CarAPIUtilities()
         {
             protocolManager = new CoProtocolManagerClass();
@@ -143,7 +135,6 @@ namespace CarAPIUtilities
         }
         #endregion
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void detachDevice()
         {
             if (diagDevice != null)
@@ -159,7 +150,6 @@ namespace CarAPIUtilities
             }
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool AttachDiagnosticsDeviceToDiagCAN(string deviceName, string deviceParameter)
         {
             try
@@ -194,7 +184,6 @@ namespace CarAPIUtilities
             return true;
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool AttachDiagnosticsDeviceToCOM(string deviceName, string deviceParameter)
         {
             try
@@ -234,7 +223,6 @@ namespace CarAPIUtilities
             return true;
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool AttachDiagnosticsDeviceToELM327(string deviceName, string deviceParameter)
         {
             try
@@ -274,7 +262,6 @@ namespace CarAPIUtilities
             return true;
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool AttachDiagnosticsDeviceToScanMasterCAN(string deviceName, string deviceParameter)
         {
             try
@@ -308,103 +295,86 @@ namespace CarAPIUtilities
             return true;
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool CallAttachDevice(object device, CarAPILib.DeviceType deviceType, object deviceName, object deviceParameter)
         {
             return ((CarAPILib.IDiagnosticsDevice)device).AttachDevice(deviceType, (string)deviceName, (string)deviceParameter);
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object ConcatStrings(object first, object second)
         {
             return string.Concat((string)first, (string)second);
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static System.Windows.Forms.DialogResult ShowMessage(object text)
         {
             return System.Windows.Forms.MessageBox.Show((string)text);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetSecurityManager(object manager)
         {
             return ((CarAPILib.IProtocolManager)manager).SecurityManager;
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool AttachDiagnosticsToSecurityManager(object manager, object device)
         {
             return ((CarAPILib.ISecurityManager)manager).AttachDiagnostics((CarAPILib.IDiagnosticsDevice)device);
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool AttachDiagnosticsToProtocolManager(object manager, object device)
         {
             return ((CarAPILib.IProtocolManager)manager).AttachDiagnostics((CarAPILib.IDiagnosticsDevice)device);
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void DetachDeviceHelper(object device)
         {
             ((CarAPILib.IDiagnosticsDevice)device).DetachDevice();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void ReleaseDevicePointer(object device, CarAPILib.DeviceFunctionality functionality, object pointer)
         {
             ((CarAPILib.IDiagnosticsDevice)device).ReleaseInternalDevicePointer(functionality, pointer);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void DetachProtocolDiagnostics(object manager)
         {
             ((CarAPILib.IProtocolManager)manager).DetachDiagnostics();
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void DetachSecurityDiagnostics(object manager)
         {
             ((CarAPILib.ISecurityManager)manager).DetachDiagnostics();
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool IsFunctionalityAvailable(object device, CarAPILib.DeviceFunctionality functionality)
         {
             return ((CarAPILib.IDiagnosticsDevice)device).IsDeviceFunctionalityAvailableForOpening(functionality);
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void OpenFunctionality(object device, CarAPILib.DeviceFunctionality functionality)
         {
             ((CarAPILib.IDiagnosticsDevice)device).OpenDeviceFunctionality(functionality);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool AreStringsDifferent(object first, object second)
         {
             return (string)first != (string)second;
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object CatchDevicePointer(object device, CarAPILib.DeviceFunctionality functionality)
         {
             return ((CarAPILib.IDiagnosticsDevice)device).CatchInternalDevicePointer(functionality);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetAdcValue(object manager, object channel)
         {
             return ((CarAPILib.IPowerManagment)manager).GetADCValue((string)channel);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static double AbsoluteValue(double value)
         {
             return System.Math.Abs(value);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void PostLogString(object logHelper, ServiceAPILib.LogStringType type, object text)
         {
             ((ServiceAPILib.ILogHelper)logHelper).PostString(type, (string)text);

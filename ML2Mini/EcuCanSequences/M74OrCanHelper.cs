@@ -5,7 +5,6 @@ namespace EcuCanSequences
     /// </summary>
     internal class M74OrCanHelper : ProtocolSequences.ProtocolSequenceHelper
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public M74OrCanHelper(ML2Mini.ECUHelper.ECUType ecuType) : base(ecuType)
         {
         }

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using ML2Mini;
 
 namespace EcuDataWriting
@@ -8,7 +7,6 @@ namespace EcuDataWriting
     /// </summary>
     internal class EcuDataWriter : EcuScriptBridge.EcuReadSequenceHelper
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public EcuDataWriter(ECUHelper.ECUType ecuType) : base(ecuType)
         {
         }

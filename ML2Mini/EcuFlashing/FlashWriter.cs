@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using CarExchangeStorageLib;
 using KwpExchange;
@@ -15,7 +14,6 @@ namespace EcuFlashing
 	{
 		private object exchangeBuilder;
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public FlashWriter(ML2Mini.ECUHelper.ECUType ecuType) : base(ecuType)
 		{
 			exchangeBuilder = new KwpExchangeBuilder(KWP2000Packet_PacketType.KWP2000Packet_PacketType_Request);
@@ -23,20 +21,17 @@ namespace EcuFlashing
 
 		public override ML2Mini.ECUHelper.ECUFunctions[] ecuFunctions
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return new ML2Mini.ECUHelper.ECUFunctions[1] { ML2Mini.ECUHelper.ECUFunctions.Write };
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override string GetProtocolData()
 		{
 			return (string)GetProtocolResource();
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override bool GenerateWriteSequence(ref List<IExchangeStorage> sequences, byte[] image, object options)
 		{
 			if (sequences == null)
@@ -68,7 +63,6 @@ namespace EcuFlashing
 			return true;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private bool EraseRange(IExchangeStorage storage, uint startAddress, uint endAddress, double timeout)
 		{
 			if (!IsValidRange(startAddress, endAddress))
@@ -100,7 +94,6 @@ namespace EcuFlashing
 			return true;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private bool WriteRange(IExchangeStorage storage, uint startAddress, uint endAddress, byte[] data, uint dataOffset, uint blockSize)
 		{
 			uint length = endAddress - startAddress + 1;
@@ -146,7 +139,6 @@ namespace EcuFlashing
 			return ExecuteExchange(exchangeBuilder, storage, 55, new byte[0], new byte[0], false);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private bool VerifyChecksum(IExchangeStorage storage, uint startAddress, uint endAddress, byte[] data, uint dataOffset)
 		{
 			if (!IsValidRange(startAddress, endAddress))
@@ -181,7 +173,6 @@ namespace EcuFlashing
 			return true;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private bool IsValidRange(uint startAddress, uint endAddress)
 		{
 			bool valid = startAddress <= endAddress
@@ -195,7 +186,6 @@ namespace EcuFlashing
 			return valid;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static uint ComputeCrc32(object data, uint offset, uint length)
 		{
 			if (((Array)data).Length < offset + length)
@@ -227,61 +217,51 @@ namespace EcuFlashing
 			return ~crc;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void RaiseError(object helper, object args)
 		{
 			((ML2Mini.ECUHelper)helper).FireOnError((ML2Mini.ErrorEventArgs)args);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object GetProtocolResource()
 		{
 			return ML2Mini.Properties.Resources.GetM7_9_7Protocol();
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static bool ExecuteExchange(object builder, object storage, byte serviceId, object requestData, object responseData, bool scriptable)
 		{
 			return ((KwpExchangeBuilder)builder).BuildExchange((IExchangeStorage)storage, serviceId, (byte[])requestData, (byte[])responseData, scriptable);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static uint GetItemCount(object storage)
 		{
 			return ((IExchangeStorage)storage).count;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object GetItem(object storage, uint index)
 		{
 			return ((IExchangeStorage)storage).get_Items(index);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object ConcatText(object first, object second, object third)
 		{
 			return string.Concat(first, second, third);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void SetScriptEvent(object item, object eventName, object script)
 		{
 			((IScriptableExchangeData)item).SetScriptEventByName((string)eventName, (string)script);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void CopyArray(object source, long sourceIndex, object destination, long destinationIndex, long length)
 		{
 			Array.Copy((Array)source, sourceIndex, (Array)destination, destinationIndex, length);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static uint ComputeCrc(object data, uint offset, uint length)
 		{
 			return ComputeCrc32(data, offset, length);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void WriteTrace(object message)
 		{
 			Trace.WriteLine((string)message);

@@ -11,7 +11,6 @@ using App.Caching;
 using AddressRanges;
 using ScriptEvents;
 using ResourceStrings;
-using System.Runtime.CompilerServices;
 using System.Xml.Linq;
 
 namespace EcuFlashing2
@@ -27,7 +26,6 @@ namespace EcuFlashing2
         uint _secondPartStart;
         uint _secondPartLength;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public EcuFlashHandler(ECUType ecuType) : base(ecuType)
         {
             _storageChecker = new StorageChecker();
@@ -35,17 +33,14 @@ namespace EcuFlashing2
 
         public override ECUFunctions[] ecuFunctions
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return new ECUFunctions[] { ECUFunctions.Read, ECUFunctions.Write }; }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override string GetProtocolData()
         {
             return (string)Resources.GetME17_9_71Protocol();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool OnECUConnected(out string errorMsg)
         {
             errorMsg = null;
@@ -73,7 +68,6 @@ namespace EcuFlashing2
             return true;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool GenerateReadSequence(ref List<IExchangeStorage> container, object param)
         {
             if (container == null)
@@ -98,7 +92,6 @@ namespace EcuFlashing2
             return BuildReadSequence(ref container, _pageCache, (string)param, StringTable.GetString(64), 4096);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         bool BuildReadSequence(ref List<IExchangeStorage> exchangeData, PageCache cache, string filename,
                                     string device, uint maxBlockLen)
         {
@@ -157,7 +150,6 @@ namespace EcuFlashing2
             return _storageChecker.AddScriptEvent(storage, StringTable.GetString(1580));
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool GenerateWriteSequence(ref List<IExchangeStorage> container, byte[] data, object param)
         {
             if (container == null)
@@ -196,7 +188,6 @@ namespace EcuFlashing2
             return BuildWriteSequence(ref container, _pageCache, (string)param, StringTable.GetString(64), 0x8000, 4096);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         bool BuildWriteSequence(ref List<IExchangeStorage> exchangeData, PageCache cache, string filename,
                                     string device, uint primaryBlockLen, uint secondaryBlockLen)
         {
@@ -270,7 +261,6 @@ namespace EcuFlashing2
             return _storageChecker.AddScriptEvent(storage, StringTable.GetString(1580));
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool AppendProtectedRegionSteps(IExchangeStorage storage)
         {
             return _storageChecker.AddScriptEvent(storage, StringTable.GetString(2368))
@@ -283,7 +273,6 @@ namespace EcuFlashing2
                 && _storageChecker.AddScriptEvent(storage, StringTable.GetString(3334));
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool GenerateUtilitiesSequence(ref List<IExchangeStorage> container, object param)
         {
             if (container == null)

@@ -12,7 +12,6 @@ using ML2Mini.Properties;
 
 
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using ScriptEvents;
 using StringTable = ResourceStrings.StringTable;
@@ -32,7 +31,6 @@ namespace EcuScriptBridge
         private uint bootSize;
         private uint reservedValue7;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public EcuReadSequenceHelper(ECUType ecuType) : base(ecuType)
         {
             storageChecker = new StorageChecker();
@@ -40,7 +38,6 @@ namespace EcuScriptBridge
 
         public override ECUFunctions[] ecuFunctions
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 ECUFunctions[] functions = new ECUFunctions[2];
@@ -49,13 +46,11 @@ namespace EcuScriptBridge
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override string GetProtocolData()
         {
             return (string)GetProtocolResource();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool OnECUConnected(out string errorMsg)
         {
             errorMsg = null;
@@ -84,7 +79,6 @@ namespace EcuScriptBridge
             return true;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool GenerateReadSequence(ref List<IExchangeStorage> storages, object target)
         {
             if (storages == null)
@@ -113,7 +107,6 @@ namespace EcuScriptBridge
             return AppendReadStorage(ref storages, (PageCache)pageCache, (string)target, StringTable.GetString(64), 512u);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool GenerateWriteSequence(ref List<IExchangeStorage> storages, byte[] data, object target)
         {
             if (storages == null)
@@ -157,7 +150,6 @@ namespace EcuScriptBridge
             return AppendWriteStorage(ref storages, (PageCache)pageCache, (string)target, StringTable.GetString(64), 512u);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool AppendReadStorage(ref List<IExchangeStorage> storages, PageCache cache, string target, string sequenceName, uint chunkSize)
         {
             RangeMerger addressRanges;
@@ -224,7 +216,6 @@ namespace EcuScriptBridge
             return AddScriptEvent(storageChecker, storage, StringTable.GetString(1580));
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool AppendWriteStorage(ref List<IExchangeStorage> storages, PageCache cache, string target, string sequenceName, uint chunkSize)
         {
             RangeMerger addressRanges;
@@ -275,235 +266,196 @@ namespace EcuScriptBridge
             return AddScriptEvent(storageChecker, storage, StringTable.GetString(9812));
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void RaiseError(object helper, object args)
         {
             ((ECUHelper)helper).FireOnError((ML2Mini.ErrorEventArgs)args);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool AlwaysTrue()
         {
             return true;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool AlwaysFalse()
         {
             return false;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetProtocolResource()
         {
             return Resources.GetDelphiProtocol();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetProtocol(object manager)
         {
             return ((CarAPILib.IProtocolManager)manager).Protocol;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetScript(object protocol)
         {
             return ((ECUConfiguratorLib.IProtocol)protocol).Script;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetScriptHost(object script)
         {
             return ((ECUConfiguratorLib.IScript)script).ScriptHost;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object EvaluateScript(object host, object expression, double value)
         {
             return ((ScriptAPILib.IScriptHost)host).Evaluate((string)expression, value);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object ParseXml(object text)
         {
             return XDocument.Parse((string)text);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetXmlRoot(object document)
         {
             return ((XDocument)document).Root;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object ToXName(object name)
         {
             return (XName)(string)name;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetXmlAttribute(object element, object name)
         {
             return ((XElement)element).Attribute((XName)name);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetAttributeValue(object attribute)
         {
             return ((XAttribute)attribute).Value;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static uint ParseUInt32(object text, int fromBase)
         {
             return Convert.ToUInt32((string)text, fromBase);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object FormatString(object format, object arg)
         {
             return string.Format((string)format, arg);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object ConcatStrings(object first, object second)
         {
             return string.Concat((string)first, (string)second);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void AddPage(object cache, object name)
         {
             ((PageCache)cache).AddPage((string)name);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void Configure(object cache, object page, object entry, object label, bool available, bool selected, object extension)
         {
             ((PageCache)cache).Configure((string)page, (string)entry, (string)label, available, selected, (string)extension);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void ReserveAppend(object cache, object page, object entry, object segment, uint address, uint length, uint fileOffset)
         {
             ((PageCache)cache).ReserveAppend((string)page, (string)entry, (string)segment, address, length, fileOffset);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetOffset(object cache, object entry, object segment, uint fileOffset)
         {
             ((PageCache)cache).SetOffset((string)entry, (string)segment, fileOffset);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetTransferred(object cache, object entry, object segment, bool transfer)
         {
             ((PageCache)cache).SetTransferred((string)entry, (string)segment, transfer);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetFlagsForAll(object cache, bool available, bool selected)
         {
             ((PageCache)cache).SetFlagsForAll(available, selected);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object ShowCheckList(object utilities, object title, object caption, object columnWidths, object items, object checkedStates, bool multiSelect, object separator)
         {
             return ((ScriptAPILib.IScriptUtilities)utilities).ShowCheckList((string)title, (string)caption, columnWidths, items, checkedStates, multiSelect, (string)separator);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool IsNullOrEmptyString(object text)
         {
             return string.IsNullOrEmpty((string)text);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object SplitString(object text, object separators)
         {
             return ((string)text).Split((char[])separators);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void RetainKeys(object cache, object keys)
         {
             ((PageCache)cache).RetainKeys((string[])keys);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int GetRangeCount(object ranges)
         {
             return ((List<RangeMerger.RangeSegment>)ranges).Count;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int GetEntryCount(object packages)
         {
             return ((List<ArchiveIndex.PackageEntry>)packages).Count;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetScriptEventByName(object storage, object name, object handler)
         {
             ((IExchangeStorage)storage).SetScriptEventByName((string)name, (string)handler);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool AddScriptEvent(object checker, object storage, object item)
         {
             return ((StorageChecker)checker).AddScriptEvent((IExchangeStorage)storage, (string)item);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object ConcatThreeStrings(object first, object second, object third)
         {
             return string.Concat((string)first, (string)second, (string)third);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object FormatWithArgs(object format, object arg0, object arg1)
         {
             return string.Format((string)format, arg0, arg1);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object ConcatStringArray(object parts)
         {
             return string.Concat((string[])parts);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object FormatWithArray(object format, object args)
         {
             return string.Format((string)format, (object[])args);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object ReplaceText(object text, object oldValue, object newValue)
         {
             return ((string)text).Replace((string)oldValue, (string)newValue);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object ConcatFourStrings(object first, object second, object third, object fourth)
         {
             return string.Concat((string)first, (string)second, (string)third, (string)fourth);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static long GetFileLength(object file)
         {
             return ((FileInfo)file).Length;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetFlags(object cache, object entry, bool available, bool selected)
         {
             ((PageCache)cache).SetFlags((string)entry, available, selected);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static DialogResult ShowMessage(object text)
         {
             return MessageBox.Show((string)text);

@@ -1,12 +1,10 @@
 #region used namespaces
-using System.Runtime.CompilerServices;
 #endregion
 
 namespace EcuWriteSequences
 {
     internal partial class EcuWriteSequenceHelper
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public EcuWriteSequenceHelper(ML2Mini.ECUHelper.ECUType ecuType) : base(ecuType)
         {
         }
@@ -14,7 +12,6 @@ namespace EcuWriteSequences
         /// <summary>
         /// Проверка записанного блока по CRC-32, как у M7.9.7: 31 [01 s2 s1 s0 e2 e1 e0 crc] и результат 33 [01].
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool VerifyWrittenBlock(CarExchangeStorageLib.IExchangeStorage storage, uint startAddress, uint dataEndAddress, byte[] flash, uint writeStartOffset, bool RequestDownload, double timeout)
         {
             if (!IsInFlashRange(startAddress, dataEndAddress))

@@ -6,7 +6,6 @@ using System.Linq;
 using System.IO;
 
 using CarExchangeStorageLib;
-using System.Runtime.CompilerServices;
 #endregion
 
 namespace EcuWriteSequences
@@ -15,20 +14,17 @@ namespace EcuWriteSequences
     {
         public override ML2Mini.ECUHelper.ECUFunctions[] ecuFunctions
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return new ML2Mini.ECUHelper.ECUFunctions[] { ML2Mini.ECUHelper.ECUFunctions.Write };
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override string GetProtocolData()
         {
             return (string)GetProtocolResource();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool GenerateWriteSequence(ref List<CarExchangeStorageLib.IExchangeStorage> exchange, byte[] flash, object _)
         {
             bool success = false;
@@ -56,7 +52,6 @@ namespace EcuWriteSequences
             return success;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool GenerateWriteSequence_ME_VAZ(ref List<CarExchangeStorageLib.IExchangeStorage> exchange, byte[] flash)
         {
             exchange.Add(new CoExchangeStorage());
@@ -75,7 +70,6 @@ namespace EcuWriteSequences
             return true;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool GenerateWriteSequence_UAZ_M_E3(ref List<CarExchangeStorageLib.IExchangeStorage> exchange, byte[] flash)
         {
             exchange.Add(new CoExchangeStorage());
@@ -94,7 +88,6 @@ namespace EcuWriteSequences
             return true;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool GenerateWriteSequence_UAZ_ME_E3(ref List<CarExchangeStorageLib.IExchangeStorage> exchange, byte[] flash)
         {
             exchange.Add(new CoExchangeStorage());
@@ -116,7 +109,6 @@ namespace EcuWriteSequences
             return true;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool GenerateWriteSequence_UAZ_M_ME_E4(ref List<CarExchangeStorageLib.IExchangeStorage> exchange, byte[] flash)
         {
             exchange.Add(new CoExchangeStorage());
@@ -138,7 +130,6 @@ namespace EcuWriteSequences
             return true;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool WriteBlock(CarExchangeStorageLib.IExchangeStorage storage, byte[] flash, uint startAddress, uint endAddress, uint dataEndAddress, byte[] data, uint writeStartOffset, uint maxPacketSize, bool waitForECUToRespond, bool RequestDownload, double timeout1, double timeout2)
         {
             if (!EraseBlock(storage, startAddress, endAddress, timeout1))
@@ -153,7 +144,6 @@ namespace EcuWriteSequences
             return true;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool EraseBlock(CarExchangeStorageLib.IExchangeStorage storage, uint startAddress, uint endAddress, double timeout)
         {
             if (!IsInFlashRange(startAddress, endAddress))
@@ -177,7 +167,6 @@ namespace EcuWriteSequences
             return true;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool TransferBlock(CarExchangeStorageLib.IExchangeStorage storage, uint startAddress, uint dataEndAddress, byte[] flash, uint writeStartOffset, uint maxPacketSize)
         {
             uint sizeToWrite = dataEndAddress - startAddress + 1;
@@ -224,7 +213,6 @@ namespace EcuWriteSequences
             return true;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool ResetEcu(CarExchangeStorageLib.IExchangeStorage storage)
         {
             byte[] FinishedMessage = { 1 };
@@ -239,7 +227,6 @@ namespace EcuWriteSequences
             return true;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool AddExchange(CarExchangeStorageLib.IExchangeStorage storage, byte messageID, byte[] requestData, byte[] responseData, bool addScriptable)
         {
             if (addScriptable)
@@ -256,7 +243,6 @@ namespace EcuWriteSequences
             return true;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private CarExchangeStorageLib.IExchangeData CreateExchangeData(byte messageID, byte[] requestData, byte[] responseData)
         {
             CarExchangeStorageLib.CoExchangeData exchangeData = new CarExchangeStorageLib.CoExchangeData();
@@ -284,7 +270,6 @@ namespace EcuWriteSequences
             return exchangeData;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool IsInFlashRange(uint startAddress, uint endAddress)
         {
             if (startAddress <= endAddress
@@ -300,7 +285,6 @@ namespace EcuWriteSequences
             return false;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void RaiseErrorEvent(
             Object helper,
             Object args)
@@ -309,54 +293,46 @@ namespace EcuWriteSequences
                 (ML2Mini.ErrorEventArgs)args);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool AlwaysFalse()
         {
             return false;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetProtocolResource()
         {
             return ML2Mini.Properties.Resources.GetProtocolDefinition();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetPrioritySender(
             object protocolManager)
         {
             return ((CarAPILib.IProtocolManager)protocolManager).PrioritySender;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetConnectionControl(
             object prioritySender)
         {
             return ((CarAPILib.IPrioritySender)prioritySender).ConnectionControl;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetExchange(
             object connectionControl)
         {
             return ((CarAPILib.IConnectionControl)connectionControl).Exchange;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetSequenceExecutor(
             object exchange)
         {
             return ((CarAPILib.IExchange)exchange).SequenceExecutor;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetScriptHost(
             object sequenceExecutor)
         {
             return ((CarAPILib.ISequenceExecutor)sequenceExecutor).ScriptHost;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object EvaluateScript(
             object scriptHost,
             object expression,
@@ -365,14 +341,12 @@ namespace EcuWriteSequences
             return ((ScriptAPILib.IScriptHost)scriptHost).Evaluate((string)expression, value);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static uint GetItemCount(
             object storage)
         {
             return ((CarExchangeStorageLib.IExchangeStorage)storage).count;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetExchangeItem(
             object storage,
             uint index)
@@ -380,7 +354,6 @@ namespace EcuWriteSequences
             return ((CarExchangeStorageLib.IExchangeStorage)storage).get_Items(index);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object ConcatStrings(
             object first,
             object second,
@@ -389,7 +362,6 @@ namespace EcuWriteSequences
             return string.Concat(first, second, third);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetScriptEvent(
             object item,
             object eventName,
@@ -398,7 +370,6 @@ namespace EcuWriteSequences
             ((CarExchangeStorageLib.IScriptableExchangeData)item).SetScriptEventByName((string)eventName, (string)script);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void CopyArrayData(
             object source,
             long sourceIndex,
@@ -414,21 +385,18 @@ namespace EcuWriteSequences
                 length);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetExchangeData(
             object scriptable)
         {
             return ((CarExchangeStorageLib.IScriptableExchangeData)scriptable).exchangeData;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetResponse(
             object exchangeData)
         {
             return ((CarExchangeStorageLib.IGeneralExchangeData)exchangeData).Response;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetDataVerificationMask(
             object packet,
             object mask)
@@ -436,7 +404,6 @@ namespace EcuWriteSequences
             ((CarExchangeStorageLib.IKWP2000Packet)packet).IsEqualOption_DataVerificationMask = mask;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void AddExchangeItem(
             object storage,
             object item)
@@ -445,7 +412,6 @@ namespace EcuWriteSequences
                 (CarExchangeStorageLib.IExchangeData)item);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetExchangeData(
             object scriptable,
             object exchangeData)
@@ -454,7 +420,6 @@ namespace EcuWriteSequences
                 (CarExchangeStorageLib.IExchangeData)exchangeData;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetPacketType(
             object packet,
             CarExchangeStorageLib.KWP2000Packet_PacketType packetType)
@@ -462,7 +427,6 @@ namespace EcuWriteSequences
             ((CarExchangeStorageLib.IKWP2000Packet)packet).KWP2000Type = packetType;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetServiceId(
             object packet,
             byte serviceId)
@@ -470,7 +434,6 @@ namespace EcuWriteSequences
             ((CarExchangeStorageLib.IKWP2000Packet)packet).SID = serviceId;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetPacketData(
             object packet,
             object data)
@@ -478,7 +441,6 @@ namespace EcuWriteSequences
             ((CarExchangeStorageLib.IKWP2000Packet)packet).data = data;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetRequest(
             object exchangeData,
             object packet)
@@ -486,14 +448,12 @@ namespace EcuWriteSequences
             ((CarExchangeStorageLib.IGeneralExchangeData)exchangeData).Request = (CarExchangeStorageLib.IPacket)packet;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object CreateEmptyPositiveResponse(
             object packet)
         {
             return ((CarExchangeStorageLib.IKWP2000Packet)packet).CreateEmptyPositiveResponse();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetResponse(
             object exchangeData,
             object packet)
@@ -501,7 +461,6 @@ namespace EcuWriteSequences
             ((CarExchangeStorageLib.IGeneralExchangeData)exchangeData).Response = (CarExchangeStorageLib.IPacket)packet;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void WriteTrace(
             object message)
         {

@@ -3,7 +3,6 @@ using CarAPILib;
 using CarExchangeStorageLib;
 using ECUConfiguratorLib;
 using ScriptAPILib;
-using System.Runtime.CompilerServices;
 
 namespace IsoTpExchange
 {
@@ -17,27 +16,20 @@ namespace IsoTpExchange
 		private bool hasSourceAddress;
         public ushort TargetAddress
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return targetAddress; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { targetAddress = value; hasTargetAddress = true; }
         }
         public ushort SourceAddress
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return sourceAddress; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { sourceAddress = value; hasSourceAddress = true; }
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public IsoTpPacketBuilder(ISOTPPacket_PacketType packetType, ISOTPPacket_TargetAddressType targetAddressType)
         {
             this.packetType = packetType;
             this.targetAddressType = targetAddressType;
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool StoreResponse(IExchangeStorage storage, byte serviceId, byte[] requestData, byte[] responseData, bool asScriptable) { return StoreExchange(storage, serviceId, requestData, responseData, null, asScriptable); }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool StoreExchange(IExchangeStorage storage, byte serviceId, byte[] requestData, byte[] responseData, byte[] verificationMask, bool asScriptable)
         {
             CoScriptableExchangeData scriptableData;
@@ -51,14 +43,12 @@ namespace IsoTpExchange
             return true;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool StoreEmptyExchange(IExchangeStorage storage)
         {
             CoScriptableExchangeData item = new CoScriptableExchangeDataClass();
             AddExchangeItem(storage, item);
             return true;
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public IExchangeData BuildExchangeData(byte serviceId, byte[] requestData, byte[] responseData, byte[] verificationMask)
 		{
 			CoExchangeData exchange;
@@ -94,29 +84,17 @@ namespace IsoTpExchange
 			}
             return exchange;
 		}
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void AddExchangeItem(object storage, object item) { ((IExchangeStorage)storage).AddItem((IExchangeData)item); }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetExchangeData(object scriptable, object data) { ((IScriptableExchangeData)scriptable).exchangeData = (IExchangeData)data; }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetPacketType(object packet, ISOTPPacket_PacketType value) { ((IISOTPPacket)packet).ISOTPPacketType = value; }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetTargetAddressType(object packet, ISOTPPacket_TargetAddressType value) { ((IISOTPPacket)packet).TargetAddressType = value; }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetTargetAddress(object packet, ushort value) { ((IISOTPPacket)packet).TargetAddress = value; }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetSourceAddress(object packet, ushort value) { ((IISOTPPacket)packet).SourceAddress = value; }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetServiceId(object packet, byte value) { ((IISOTPPacket)packet).SID = value; }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetData(object packet, object value) { ((IISOTPPacket)packet).data = value; }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetRequest(object exchange, object packet) { ((IGeneralExchangeData)exchange).Request = (IPacket)packet; }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object CreatePositiveResponse(object packet) { return ((IISOTPPacket)packet).CreateEmptyPositiveResponse(); }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetDataVerificationMask(object packet, object value) { ((IISOTPPacket)packet).IsEqualOption_DataVerificationMask = value; }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetResponse(object exchange, object packet) { ((IGeneralExchangeData)exchange).Response = (IPacket)packet; }
     }
 }

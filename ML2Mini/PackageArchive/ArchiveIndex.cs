@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using AddressRanges;
 
 namespace PackageArchive
@@ -47,61 +46,51 @@ namespace PackageArchive
 
 		private uint revision;
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object ChangeExtension(object path, object extension)
 		{
 			return Path.ChangeExtension((string)path, (string)extension);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void InsertRange(object ranges, uint start, uint length, uint address, bool encrypted)
 		{
 			((RangeMerger)ranges).InsertRange(start, length, address, encrypted);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public Dictionary<string, PackageEntry> GetEntries()
 		{
 			return entries;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void SetEntries(Dictionary<string, PackageEntry> value)
 		{
 			entries = value;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public uint GetVersion()
 		{
 			return version;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void SetVersion(uint value)
 		{
 			version = value;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public uint GetRevision()
 		{
 			return revision;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void SetRevision(uint value)
 		{
 			revision = value;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public ArchiveIndex()
 		{
 			SetEntries(new Dictionary<string, PackageEntry>());
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void AddEntry(string name, string label, bool isAvailable, bool isSelected, string extension)
 		{
 			if (GetEntries().ContainsKey(name))
@@ -120,7 +109,6 @@ namespace PackageArchive
 			GetEntries().Add(name, entry);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool AddSegment(string entryName, string segmentName, uint offset, uint length, uint fileOffset, bool isTransferred, bool isEncrypted)
 		{
 			if (!GetEntries().ContainsKey(entryName))
@@ -141,7 +129,6 @@ namespace PackageArchive
 			return true;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void WriteSegments(string path, out RangeMerger ranges, out List<PackageEntry> selected)
 		{
 			ranges = new RangeMerger();

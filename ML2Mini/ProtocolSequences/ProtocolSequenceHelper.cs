@@ -29,7 +29,6 @@ namespace ProtocolSequences
         private UInt32 partialImageStart;
         private UInt32 partialImageSize;
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public ProtocolSequenceHelper(ML2Mini.ECUHelper.ECUType ecuType) : base(ecuType)
         {
             this.storageChecker = new StorageChecker();
@@ -37,7 +36,6 @@ namespace ProtocolSequences
 
         public override ML2Mini.ECUHelper.ECUFunctions[] ecuFunctions
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
                 return new ML2Mini.ECUHelper.ECUFunctions[]
@@ -48,7 +46,6 @@ namespace ProtocolSequences
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override string GetProtocolData()
         {
             switch (base.ecuType)
@@ -77,7 +74,6 @@ namespace ProtocolSequences
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override bool OnECUConnected(out string errorMsg)
         {
             errorMsg = null;
@@ -115,7 +111,6 @@ namespace ProtocolSequences
             return true;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override bool GenerateReadSequence(ref List<CarExchangeStorageLib.IExchangeStorage> sequences, object filePath)
         {
             if (sequences == null)
@@ -151,7 +146,6 @@ namespace ProtocolSequences
             return true;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private bool BuildReadSequence(ref List<CarExchangeStorageLib.IExchangeStorage> sequences, PageCache cache, String filePath, String pageKey, UInt32 chunkSize)
         {
             RangeMerger ranges = null;
@@ -212,7 +206,6 @@ namespace ProtocolSequences
             return true;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override bool GenerateWriteSequence(ref List<CarExchangeStorageLib.IExchangeStorage> sequences, byte[] data, object filePath)
         {
             if (sequences == null)
@@ -305,7 +298,6 @@ namespace ProtocolSequences
 			return true;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private bool BuildWriteSequence(ref List<CarExchangeStorageLib.IExchangeStorage> sequences, PageCache cache, String filePath, String pageKey, UInt32 firstPassChunkSize, UInt32 secondPassChunkSize)
         {
             RangeMerger ranges = null;
@@ -380,229 +372,191 @@ namespace ProtocolSequences
 			return true;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void RaiseError(object e, object o)
         {
             ((ML2Mini.ECUHelper)(e)).FireOnError(((ML2Mini.ErrorEventArgs)(o)));
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetStandardProtocolData()
         {
             return ML2Mini.Properties.Resources.GetM7xProtocol();
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetCanProtocolData()
         {
             return ML2Mini.Properties.Resources.GetM7xCanProtocol();
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetRepairProtocolData()
         {
             return ML2Mini.Properties.Resources.GetM7xRepairProtocol();
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetManagerProtocol(object e)
         {
             return ((CarAPILib.IProtocolManager)(e)).Protocol;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetProtocolScript(object e)
         {
             return ((ECUConfiguratorLib.IProtocol)(e)).Script;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetScriptHost(object e)
         {
             return ((ECUConfiguratorLib.IScript)(e)).ScriptHost;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object ConcatStrings(object first, object second, object third)
         {
             return (string)first + (string)second + (string)third;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object EvaluateScript(object scriptHost, object expression, double value)
         {
             return ((ScriptAPILib.IScriptHost)scriptHost).Evaluate((string)expression, value);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object ParseXml(object e)
         {
             return System.Xml.Linq.XDocument.Parse(((string)(e)));
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetXmlRoot(object e)
         {
             return ((System.Xml.Linq.XDocument)(e)).Root;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object ToXName(object e)
         {
             return (System.Xml.Linq.XName)((string)(e));
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetXmlAttribute(object e, object o)
         {
             return ((System.Xml.Linq.XElement)(e)).Attribute(((System.Xml.Linq.XName)(o)));
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetAttributeValue(object e)
         {
             return ((System.Xml.Linq.XAttribute)(e)).Value;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static uint ParseUnsignedInt(object e, int o)
         {
             return System.Convert.ToUInt32(((string)(e)), o);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static bool AreStringsEqual(object e, object o)
         {
             return ((string)(e)) == ((string)(o));
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void AddPage(object e, object o)
         {
             ((PageCache)(e)).AddPage(((string)(o)));
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void Configure(object cache, object page, object entry, object label, bool available, bool selected, object extension)
         {
             ((PageCache)cache).Configure((string)page, (string)entry, (string)label, available, selected, (string)extension);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void ReserveAppend(object cache, object page, object entry, object segment, uint address, uint length, uint fileOffset)
         {
             ((PageCache)cache).ReserveAppend((string)page, (string)entry, (string)segment, address, length, fileOffset);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void SetTransferred(object cache, object entry, object segment, bool transfer)
         {
             ((PageCache)cache).SetTransferred((string)entry, (string)segment, transfer);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void SetOffset(object cache, object entry, object segment, uint fileOffset)
         {
             ((PageCache)cache).SetOffset((string)entry, (string)segment, fileOffset);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void SetFlagsForAll(object cache, bool available, bool selected)
         {
             ((PageCache)cache).SetFlagsForAll(available, selected);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void SetFlags(object cache, object entry, bool available, bool selected)
         {
             ((PageCache)cache).SetFlags((string)entry, available, selected);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object ShowCheckList(object utilities, object title, object caption, object columnWidths, object items, object checkedStates, bool multiSelect, object separator)
         {
             return ((ScriptAPILib.IScriptUtilities)utilities).ShowCheckList((string)title, (string)caption, columnWidths, items, checkedStates, multiSelect, (string)separator);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object SplitString(object e, object o)
         {
             return ((string)(e)).Split(((char[])(o)));
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void RetainKeys(object e, object o)
         {
             ((PageCache)(e)).RetainKeys(((string[])(o)));
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static int GetRangeCount(object e)
         {
             return ((System.Collections.Generic.List<RangeMerger.RangeSegment>)(e)).Count;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static int GetEntryCount(object e)
         {
             return ((System.Collections.Generic.List<ArchiveIndex.PackageEntry>)(e)).Count;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static bool AddScriptEvent(object checker, object storage, object scriptEvent)
         {
             return ((StorageChecker)checker).AddScriptEvent((CarExchangeStorageLib.IExchangeStorage)storage, (string)scriptEvent);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object FormatString(object format, object first, object second)
         {
             return string.Format((string)format, first, second);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object FormatWithArray(object e, object o)
         {
             return string.Format((string)e, (object[])o);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object ConcatPair(object e, object o)
         {
             return ((string)(e)) + ((string)(o));
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object ReplaceText(object text, object oldValue, object newValue)
         {
             return ((string)text).Replace((string)oldValue, (string)newValue);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object ConcatFour(object first, object second, object third, object fourth)
         {
             return (string)first + (string)second + (string)third + (string)fourth;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static long GetFileLength(object e)
         {
             return ((System.IO.FileInfo)(e)).Length;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static System.Windows.Forms.DialogResult ShowMessage(object e)
         {
             return System.Windows.Forms.MessageBox.Show(((string)(e)));
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static uint GetEntryLength(object e, object o)
         {
             return ((PageCache)(e)).GetEntryLength(((string)(o)));
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object FormatMessage(object format, object first, object second, object third)
         {
             return string.Format((string)format, first, second, third);
