@@ -372,9 +372,9 @@ namespace ProtocolSequences
 			return true;
         }
 
-        internal static void RaiseError(object e, object o)
+        internal static void RaiseError(object helper, object args)
         {
-            ((ML2Mini.ECUHelper)(e)).FireOnError(((ML2Mini.ErrorEventArgs)(o)));
+            ((ML2Mini.ECUHelper)helper).FireOnError((ML2Mini.ErrorEventArgs)args);
         }
 
         internal static object GetStandardProtocolData()
@@ -392,19 +392,19 @@ namespace ProtocolSequences
             return ML2Mini.Properties.Resources.GetM7xRepairProtocol();
         }
 
-        internal static object GetManagerProtocol(object e)
+        internal static object GetManagerProtocol(object manager)
         {
-            return ((CarAPILib.IProtocolManager)(e)).Protocol;
+            return ((CarAPILib.IProtocolManager)manager).Protocol;
         }
 
-        internal static object GetProtocolScript(object e)
+        internal static object GetProtocolScript(object protocol)
         {
-            return ((ECUConfiguratorLib.IProtocol)(e)).Script;
+            return ((ECUConfiguratorLib.IProtocol)protocol).Script;
         }
 
-        internal static object GetScriptHost(object e)
+        internal static object GetScriptHost(object script)
         {
-            return ((ECUConfiguratorLib.IScript)(e)).ScriptHost;
+            return ((ECUConfiguratorLib.IScript)script).ScriptHost;
         }
 
         internal static object ConcatStrings(object first, object second, object third)
@@ -417,44 +417,44 @@ namespace ProtocolSequences
             return ((ScriptAPILib.IScriptHost)scriptHost).Evaluate((string)expression, value);
         }
 
-        internal static object ParseXml(object e)
+        internal static object ParseXml(object text)
         {
-            return System.Xml.Linq.XDocument.Parse(((string)(e)));
+            return System.Xml.Linq.XDocument.Parse((string)text);
         }
 
-        internal static object GetXmlRoot(object e)
+        internal static object GetXmlRoot(object document)
         {
-            return ((System.Xml.Linq.XDocument)(e)).Root;
+            return ((System.Xml.Linq.XDocument)document).Root;
         }
 
-        internal static object ToXName(object e)
+        internal static object ToXName(object name)
         {
-            return (System.Xml.Linq.XName)((string)(e));
+            return (System.Xml.Linq.XName)((string)name);
         }
 
-        internal static object GetXmlAttribute(object e, object o)
+        internal static object GetXmlAttribute(object element, object name)
         {
-            return ((System.Xml.Linq.XElement)(e)).Attribute(((System.Xml.Linq.XName)(o)));
+            return ((System.Xml.Linq.XElement)element).Attribute((System.Xml.Linq.XName)name);
         }
 
-        internal static object GetAttributeValue(object e)
+        internal static object GetAttributeValue(object attribute)
         {
-            return ((System.Xml.Linq.XAttribute)(e)).Value;
+            return ((System.Xml.Linq.XAttribute)attribute).Value;
         }
 
-        internal static uint ParseUnsignedInt(object e, int o)
+        internal static uint ParseUnsignedInt(object text, int fromBase)
         {
-            return System.Convert.ToUInt32(((string)(e)), o);
+            return System.Convert.ToUInt32((string)text, fromBase);
         }
 
-        internal static bool AreStringsEqual(object e, object o)
+        internal static bool AreStringsEqual(object first, object second)
         {
-            return ((string)(e)) == ((string)(o));
+            return (string)first == (string)second;
         }
 
-        internal static void AddPage(object e, object o)
+        internal static void AddPage(object cache, object page)
         {
-            ((PageCache)(e)).AddPage(((string)(o)));
+            ((PageCache)cache).AddPage((string)page);
         }
 
         internal static void Configure(object cache, object page, object entry, object label, bool available, bool selected, object extension)
@@ -492,24 +492,24 @@ namespace ProtocolSequences
             return ((ScriptAPILib.IScriptUtilities)utilities).ShowCheckList((string)title, (string)caption, columnWidths, items, checkedStates, multiSelect, (string)separator);
         }
 
-        internal static object SplitString(object e, object o)
+        internal static object SplitString(object text, object separators)
         {
-            return ((string)(e)).Split(((char[])(o)));
+            return ((string)text).Split((char[])separators);
         }
 
-        internal static void RetainKeys(object e, object o)
+        internal static void RetainKeys(object cache, object keys)
         {
-            ((PageCache)(e)).RetainKeys(((string[])(o)));
+            ((PageCache)cache).RetainKeys((string[])keys);
         }
 
-        internal static int GetRangeCount(object e)
+        internal static int GetRangeCount(object ranges)
         {
-            return ((System.Collections.Generic.List<RangeMerger.RangeSegment>)(e)).Count;
+            return ((System.Collections.Generic.List<RangeMerger.RangeSegment>)ranges).Count;
         }
 
-        internal static int GetEntryCount(object e)
+        internal static int GetEntryCount(object entries)
         {
-            return ((System.Collections.Generic.List<ArchiveIndex.PackageEntry>)(e)).Count;
+            return ((System.Collections.Generic.List<ArchiveIndex.PackageEntry>)entries).Count;
         }
 
         internal static bool AddScriptEvent(object checker, object storage, object scriptEvent)
@@ -522,14 +522,14 @@ namespace ProtocolSequences
             return string.Format((string)format, first, second);
         }
 
-        internal static object FormatWithArray(object e, object o)
+        internal static object FormatWithArray(object format, object args)
         {
-            return string.Format((string)e, (object[])o);
+            return string.Format((string)format, (object[])args);
         }
 
-        internal static object ConcatPair(object e, object o)
+        internal static object ConcatPair(object first, object second)
         {
-            return ((string)(e)) + ((string)(o));
+            return (string)first + (string)second;
         }
 
         internal static object ReplaceText(object text, object oldValue, object newValue)
@@ -542,19 +542,19 @@ namespace ProtocolSequences
             return (string)first + (string)second + (string)third + (string)fourth;
         }
 
-        internal static long GetFileLength(object e)
+        internal static long GetFileLength(object file)
         {
-            return ((System.IO.FileInfo)(e)).Length;
+            return ((System.IO.FileInfo)file).Length;
         }
 
-        internal static System.Windows.Forms.DialogResult ShowMessage(object e)
+        internal static System.Windows.Forms.DialogResult ShowMessage(object text)
         {
-            return System.Windows.Forms.MessageBox.Show(((string)(e)));
+            return System.Windows.Forms.MessageBox.Show((string)text);
         }
 
-        internal static uint GetEntryLength(object e, object o)
+        internal static uint GetEntryLength(object cache, object entry)
         {
-            return ((PageCache)(e)).GetEntryLength(((string)(o)));
+            return ((PageCache)cache).GetEntryLength((string)entry);
         }
 
         internal static object FormatMessage(object format, object first, object second, object third)
