@@ -12,7 +12,7 @@ namespace ML2Mini {
             {
                 HelpBrowser.Visible = false;
                 Size = new Size(300, 165);
-                helpLinkLabel.Text = ResourceStrings.StringTable.Get(18154);
+                helpLinkLabel.Text = ResourceStrings.StringTable.GetString(18154);
                 return;
             }
             HelpBrowser.Visible = true;
@@ -24,17 +24,17 @@ namespace ML2Mini {
             if (ecuComboBox.SelectedItem != null)
                 NavigateToItem((ComboBoxItem)ecuComboBox.SelectedItem);
             ExportEntries();
-            helpLinkLabel.Text = ResourceStrings.StringTable.Get(18116);
+            helpLinkLabel.Text = ResourceStrings.StringTable.GetString(18116);
         }
 
         private void NavigateToItem(ComboBoxItem item) {
             if (!HelpBrowser.Visible) return;
 
             var path = string.Format(
-                ResourceStrings.StringTable.Get(18178),
+                ResourceStrings.StringTable.GetString(18178),
                 Path.Combine(
                     Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),
-                    ResourceStrings.StringTable.Get(18210)),
+                    ResourceStrings.StringTable.GetString(18210)),
                 item.Text
             );
             if (HelpBrowser.Url == null || HelpBrowser.Url.ToString() != path) {
@@ -47,7 +47,7 @@ namespace ML2Mini {
         private void SetEcuInformation(string value) {
             if (HelpBrowser.Document == null) return;
             var element = HelpBrowser.Document.GetElementById(
-                ResourceStrings.StringTable.Get(18308));
+                ResourceStrings.StringTable.GetString(18308));
             if (element != null) {
                 element.InnerText = value;
             }

@@ -24,12 +24,12 @@ namespace EcuWriteSequences
             if (!AddExchange(storage, 49, verifyRequest, new byte[] { 1 }, true))
                 return false;
 
-            SetScriptEvent(GetExchangeItem(storage, GetItemCount(storage) - 1), ResourceStrings.StringTable.Get(4774), ConcatStrings(ResourceStrings.StringTable.Get(6864), timeout, ResourceStrings.StringTable.Get(5480)));
+            SetScriptEvent(GetExchangeItem(storage, GetItemCount(storage) - 1), ResourceStrings.StringTable.GetString(4774), ConcatStrings(ResourceStrings.StringTable.GetString(6864), timeout, ResourceStrings.StringTable.GetString(5480)));
 
             if (!AddExchange(storage, 51, new byte[] { 1 }, new byte[] { 1 }, true))
                 return false;
 
-            SetScriptEvent(GetExchangeItem(storage, GetItemCount(storage) - 1), ResourceStrings.StringTable.Get(4508), ResourceStrings.StringTable.Get(12226));
+            SetScriptEvent(GetExchangeItem(storage, GetItemCount(storage) - 1), ResourceStrings.StringTable.GetString(4508), ResourceStrings.StringTable.GetString(12226));
 
             return true;
         }

@@ -155,14 +155,14 @@ namespace EcuWriteSequences
                 return false;
 
             CarExchangeStorageLib.IScriptableExchangeData eraseItem = (CarExchangeStorageLib.IScriptableExchangeData)GetExchangeItem(storage, GetItemCount(storage) - 1);
-            SetScriptEvent(eraseItem, ResourceStrings.StringTable.Get(4774), ConcatStrings(ResourceStrings.StringTable.Get(6864), timeout, ResourceStrings.StringTable.Get(5480)));
-            SetScriptEvent(eraseItem, ResourceStrings.StringTable.Get(4426), ResourceStrings.StringTable.Get(12192));
+            SetScriptEvent(eraseItem, ResourceStrings.StringTable.GetString(4774), ConcatStrings(ResourceStrings.StringTable.GetString(6864), timeout, ResourceStrings.StringTable.GetString(5480)));
+            SetScriptEvent(eraseItem, ResourceStrings.StringTable.GetString(4426), ResourceStrings.StringTable.GetString(12192));
 
             if (!AddExchange(storage, 51, new byte[] { 2 }, new byte[] { 2 }, true))
                 return false;
 
             CarExchangeStorageLib.IScriptableExchangeData resultItem = (CarExchangeStorageLib.IScriptableExchangeData)GetExchangeItem(storage, GetItemCount(storage) - 1);
-            SetScriptEvent(resultItem, ResourceStrings.StringTable.Get(4508), ResourceStrings.StringTable.Get(12226));
+            SetScriptEvent(resultItem, ResourceStrings.StringTable.GetString(4508), ResourceStrings.StringTable.GetString(12226));
 
             return true;
         }
@@ -281,7 +281,7 @@ namespace EcuWriteSequences
                 return true;
             }
 
-            WriteTrace(ResourceStrings.StringTable.Get(7344));
+            WriteTrace(ResourceStrings.StringTable.GetString(7344));
             return false;
         }
 

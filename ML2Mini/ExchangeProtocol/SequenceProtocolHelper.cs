@@ -54,13 +54,13 @@ namespace ExchangeProtocol
             bootSize = Convert.ToUInt32((string)layout.Attribute("bootSize"), 16);
 
             pageCache = new PageCache();
-            pageCache.AddPage(StringTable.Get(64));
-            pageCache.Configure(StringTable.Get(64), StringTable.Get(64), StringTable.Get(78), true, true, StringTable.Get(92));
-            pageCache.ReserveAppend(StringTable.Get(64), StringTable.Get(64), StringTable.Get(104), baseAddress, imageSize, 0);
-            pageCache.Configure(StringTable.Get(64), StringTable.Get(116), StringTable.Get(144), true, true, StringTable.Get(170));
-            pageCache.ReserveAppend(StringTable.Get(64), StringTable.Get(116), StringTable.Get(104), partialImageStart, partialImageSize, 0);
-            pageCache.Configure(StringTable.Get(64), StringTable.Get(7504), "Загрузчик", true, true, ".boot.bin");
-            pageCache.ReserveAppend(StringTable.Get(64), StringTable.Get(7504), StringTable.Get(8276), bootStart, bootSize, 0);
+            pageCache.AddPage(StringTable.GetString(64));
+            pageCache.Configure(StringTable.GetString(64), StringTable.GetString(64), StringTable.GetString(78), true, true, StringTable.GetString(92));
+            pageCache.ReserveAppend(StringTable.GetString(64), StringTable.GetString(64), StringTable.GetString(104), baseAddress, imageSize, 0);
+            pageCache.Configure(StringTable.GetString(64), StringTable.GetString(116), StringTable.GetString(144), true, true, StringTable.GetString(170));
+            pageCache.ReserveAppend(StringTable.GetString(64), StringTable.GetString(116), StringTable.GetString(104), partialImageStart, partialImageSize, 0);
+            pageCache.Configure(StringTable.GetString(64), StringTable.GetString(7504), "Загрузчик", true, true, ".boot.bin");
+            pageCache.ReserveAppend(StringTable.GetString(64), StringTable.GetString(7504), StringTable.GetString(8276), bootStart, bootSize, 0);
             return true;
         }
 
@@ -71,9 +71,9 @@ namespace ExchangeProtocol
             if (list == null)
                 return false;
 
-            pageCache.SetOffset(StringTable.Get(116), StringTable.Get(104), 0u);
+            pageCache.SetOffset(StringTable.GetString(116), StringTable.GetString(104), 0u);
             pageCache.SetFlagsForAll(true, true);
-            pageCache.SetFlags(StringTable.Get(7504), true, false);
+            pageCache.SetFlags(StringTable.GetString(7504), true, false);
 
             bool hasDetails = false;
             uint[] selection = null;
@@ -91,14 +91,14 @@ namespace ExchangeProtocol
 
             CoScriptUtilities utilities = new CoScriptUtilitiesClass();
 
-            string selected = (string)utilities.ShowCheckList(StringTable.Get(222), StringTable.Get(268), columnWidths, names, selection, true, StringTable.Get(348));
+            string selected = (string)utilities.ShowCheckList(StringTable.GetString(222), StringTable.GetString(268), columnWidths, names, selection, true, StringTable.GetString(348));
 
             if (string.IsNullOrEmpty(selected))
                 return true;
 
             pageCache.RetainKeys(selected.Split(new char[] { '|' }));
 
-            return ReadPages(ref list, pageCache, (string)filePath, StringTable.Get(64), blockSize);
+            return ReadPages(ref list, pageCache, (string)filePath, StringTable.GetString(64), blockSize);
         }
 
         public override bool GenerateWriteSequence(ref List<IExchangeStorage> list, byte[] image, object filePath)
@@ -115,18 +115,18 @@ namespace ExchangeProtocol
 
             if (fileSize == imageSize)
             {
-                pageCache.SetFlags(StringTable.Get(64), true, true);
-                pageCache.SetFlags(StringTable.Get(116), true, false);
-                pageCache.SetOffset(StringTable.Get(116), StringTable.Get(104), partialImageStart - baseAddress);
+                pageCache.SetFlags(StringTable.GetString(64), true, true);
+                pageCache.SetFlags(StringTable.GetString(116), true, false);
+                pageCache.SetOffset(StringTable.GetString(116), StringTable.GetString(104), partialImageStart - baseAddress);
             }
             else if (fileSize == partialImageSize)
             {
-                pageCache.SetFlags(StringTable.Get(116), true, true);
-                pageCache.SetOffset(StringTable.Get(116), StringTable.Get(104), 0u);
+                pageCache.SetFlags(StringTable.GetString(116), true, true);
+                pageCache.SetOffset(StringTable.GetString(116), StringTable.GetString(104), 0u);
             }
             else
             {
-                MessageBox.Show(string.Format(StringTable.Get(21952), imageSize, partialImageSize, imageSize));
+                MessageBox.Show(string.Format(StringTable.GetString(21952), imageSize, partialImageSize, imageSize));
                 return false;
             }
 
@@ -146,14 +146,14 @@ namespace ExchangeProtocol
 
             CoScriptUtilities utilities = new CoScriptUtilitiesClass();
 
-            string selected = (string)utilities.ShowCheckList(StringTable.Get(1832), StringTable.Get(1878), columnWidths, names, selection, true, StringTable.Get(348));
+            string selected = (string)utilities.ShowCheckList(StringTable.GetString(1832), StringTable.GetString(1878), columnWidths, names, selection, true, StringTable.GetString(348));
 
             if (string.IsNullOrEmpty(selected))
                 return true;
 
             pageCache.RetainKeys(selected.Split(new char[] { '|' }));
 
-            return WritePages(ref list, pageCache, (string)filePath, StringTable.Get(64), eraseBlockSize, blockSize);
+            return WritePages(ref list, pageCache, (string)filePath, StringTable.GetString(64), eraseBlockSize, blockSize);
         }
 
         public override string GetProtocolData()
@@ -186,12 +186,12 @@ namespace ExchangeProtocol
             IExchangeStorage storage = new CoExchangeStorageClass();
             list.Add(storage);
 
-            if (!storageChecker.AddScriptEvent(storage, StringTable.Get(354)))
+            if (!storageChecker.AddScriptEvent(storage, StringTable.GetString(354)))
                 return false;
 
             if (blocks.Ranges.Count > 0)
             {
-                if (!storageChecker.AddScriptEvent(storage, StringTable.Get(414) + pageName + StringTable.Get(450)))
+                if (!storageChecker.AddScriptEvent(storage, StringTable.GetString(414) + pageName + StringTable.GetString(450)))
                     return false;
 
                 foreach (RangeMerger.RangeSegment range in blocks.Ranges)
@@ -203,7 +203,7 @@ namespace ExchangeProtocol
                         uint address = range.Start + offset;
                         uint length = range.Length - offset >= blockSize ? blockSize : range.Length - offset;
 
-                        if (!storageChecker.AddScriptEvent(storage, string.Format(StringTable.Get(476) + pageName + StringTable.Get(508), address, length)))
+                        if (!storageChecker.AddScriptEvent(storage, string.Format(StringTable.GetString(476) + pageName + StringTable.GetString(508), address, length)))
                             return false;
 
                         offset += length;
@@ -215,26 +215,26 @@ namespace ExchangeProtocol
             {
                 foreach (ArchiveIndex.PackageEntry file in packages)
                 {
-                    string segments = StringTable.Get(598);
+                    string segments = StringTable.GetString(598);
                     int index = 0;
 
                     foreach (ArchiveIndex.Segment segment in file.Segments.Values)
                     {
-                        segments += string.Format(StringTable.Get(7648), index, segment.Offset, segment.Length, segment.FileOffset);
+                        segments += string.Format(StringTable.GetString(7648), index, segment.Offset, segment.Length, segment.FileOffset);
                         index++;
                     }
 
                     string command = segments
-                        + string.Format(StringTable.Get(414) + pageName + StringTable.Get(1182), new object[0])
-                        + file.OutputPath.Replace(StringTable.Get(1512), StringTable.Get(1518))
-                        + StringTable.Get(1526);
+                        + string.Format(StringTable.GetString(414) + pageName + StringTable.GetString(1182), new object[0])
+                        + file.OutputPath.Replace(StringTable.GetString(1512), StringTable.GetString(1518))
+                        + StringTable.GetString(1526);
 
                     if (!storageChecker.AddScriptEvent(storage, command))
                         return false;
                 }
             }
 
-            return storageChecker.AddScriptEvent(storage, StringTable.Get(1580));
+            return storageChecker.AddScriptEvent(storage, StringTable.GetString(1580));
         }
 
         private bool WritePages(ref List<IExchangeStorage> list, PageCache cache, string path, string pageName, uint eraseBlockSize, uint blockSize)
@@ -250,21 +250,21 @@ namespace ExchangeProtocol
             IExchangeStorage storage = new CoExchangeStorageClass();
             list.Add(storage);
 
-            if (!storageChecker.AddScriptEvent(storage, StringTable.Get(354)))
+            if (!storageChecker.AddScriptEvent(storage, StringTable.GetString(354)))
                 return false;
 
             if (packages.Count > 0)
             {
-                if (!storageChecker.AddScriptEvent(storage, StringTable.Get(414) + pageName + StringTable.Get(450)))
+                if (!storageChecker.AddScriptEvent(storage, StringTable.GetString(414) + pageName + StringTable.GetString(450)))
                     return false;
 
                 foreach (ArchiveIndex.PackageEntry file in packages)
                 {
                     foreach (ArchiveIndex.Segment segment in file.Segments.Values)
                     {
-                        string command = string.Format(StringTable.Get(414) + pageName + StringTable.Get(1960), new object[]
+                        string command = string.Format(StringTable.GetString(414) + pageName + StringTable.GetString(1960), new object[]
                         {
-                            file.SourcePath.Replace(StringTable.Get(1512), StringTable.Get(1518)),
+                            file.SourcePath.Replace(StringTable.GetString(1512), StringTable.GetString(1518)),
                             segment.FileOffset,
                             segment.Length,
                             segment.Offset
@@ -276,7 +276,7 @@ namespace ExchangeProtocol
                 }
             }
 
-            if (!storageChecker.AddScriptEvent(storage, StringTable.Get(22176)))
+            if (!storageChecker.AddScriptEvent(storage, StringTable.GetString(22176)))
                 return false;
 
             if (blocks.Ranges.Count > 0)
@@ -293,7 +293,7 @@ namespace ExchangeProtocol
                             uint address = range.Start + eraseOffset;
                             uint length = range.Length - eraseOffset >= eraseBlockSize ? eraseBlockSize : range.Length - eraseOffset;
 
-                            if (!storageChecker.AddScriptEvent(storage, string.Format(StringTable.Get(2300) + pageName + StringTable.Get(508), address, length)))
+                            if (!storageChecker.AddScriptEvent(storage, string.Format(StringTable.GetString(2300) + pageName + StringTable.GetString(508), address, length)))
                                 return false;
 
                             eraseOffset += length;
@@ -308,7 +308,7 @@ namespace ExchangeProtocol
                         uint address = range.Start + offset;
                         uint length = range.Length - offset >= blockSize ? blockSize : range.Length - offset;
 
-                        if (!storageChecker.AddScriptEvent(storage, string.Format(StringTable.Get(2334) + pageName + StringTable.Get(508), address, length)))
+                        if (!storageChecker.AddScriptEvent(storage, string.Format(StringTable.GetString(2334) + pageName + StringTable.GetString(508), address, length)))
                             return false;
 
                         offset += length;
@@ -316,7 +316,7 @@ namespace ExchangeProtocol
                 }
             }
 
-            return storageChecker.AddScriptEvent(storage, StringTable.Get(1580));
+            return storageChecker.AddScriptEvent(storage, StringTable.GetString(1580));
         }
     }
 }

@@ -258,10 +258,5 @@ namespace ResourceStrings
         {
             return strings[id];
         }
-
-        internal static string Get(int id)
-        {
-            return GetString(id);
-        }
     }
 }
