@@ -216,166 +216,166 @@ namespace TaltaLia
 
             switch (wValue)
             {
-                case 0x0000:
+                case DeviceConst.E_NONE:
                     retVString = "Нет ошибок обмена" + Environment.NewLine;
                     break;
-                case 0x0010:
+                case DeviceConst.E_CMD_UNKNOWN:
                     retVString = "Unknown command byte" + Environment.NewLine;
                     break;
-                case 0x0011:
+                case DeviceConst.E_EEPROM_UNKNOWN:
                     retVString = "Unknown EEPROM type" + Environment.NewLine;
                     break;
-                case 0x0012:
+                case DeviceConst.E_BUS_UNKNOWN:
                     retVString = "Unknown bus type" + Environment.NewLine;
                     break;
-                case 0x0030:
+                case DeviceConst.E_MW_INIT_LINELEVEL:
                     retVString = "Microware line level error" + Environment.NewLine;
                     break;
-                case 0x0031:
+                case DeviceConst.E_MWWRITE_TIMEOUT:
                     retVString = "Microware write timeout" + Environment.NewLine;
                     break;
-                case 0x0032:
+                case DeviceConst.E_MWPRE_WRNOTPOSSIBLE:
                     retVString = "OTP microware EEPROM" + Environment.NewLine;
                     break;
-                case 0x0033:
+                case DeviceConst.E_MWPRE_PRCLEAR_TIMEOUT:
                     retVString = "Microware PRCLEAR timeout" + Environment.NewLine;
                     break;
-                case 0x0034:
+                case DeviceConst.E_MWPRE_PRWRITE_TIMEOUT:
                     retVString = "Microware PRWRITE timeout" + Environment.NewLine;
                     break;
-                case 0x0035:
+                case DeviceConst.E_MWERASE_TIMEOUT:
                     retVString = "Microware erase timeout" + Environment.NewLine;
                     break;
-                case 0x0036:
+                case DeviceConst.E_MWS_CMD_ERROR:
                     retVString = "Microware series S not support erase" + Environment.NewLine;
                     break;
-                case 0x0037:
+                case DeviceConst.E_MW_DATA16ONLY:
                     retVString = "MW IC dont't support 8 bit data mode" + Environment.NewLine;
                     break;
-                case 0x0038:
+                case DeviceConst.E_MW_DATA8ONLY:
                     retVString = "MW IC dont't support 16 bit data mode" + Environment.NewLine;
                     break;
-                case 0x0039:
+                case DeviceConst.E_MW_WRONGLEN16:
                     retVString = "Microware 16-bit mode length wrong" + Environment.NewLine;
                     break;
-                case 0x003A:
+                case DeviceConst.E_MW_SPEC_WRONGLEN:
                     retVString = "MW series S special register error len" + Environment.NewLine;
                     break;
-                case 0x0040:
+                case DeviceConst.E_I2C_INIT_LINELEVEL:
                     retVString = "I2C initialization line level error" + Environment.NewLine;
                     break;
-                case 0x0041:
+                case DeviceConst.E_I2C_CMD_NOACK:
                     retVString = "I2C no ACK after send command" + Environment.NewLine;
                     break;
-                case 0x0042:
+                case DeviceConst.E_I2C_ADDR_NOACK:
                     retVString = "I2C no ACK after send address" + Environment.NewLine;
                     break;
-                case 0x0043:
+                case DeviceConst.E_I2C_DATA_NOACK:
                     retVString = "I2C no ACK after send data" + Environment.NewLine;
                     break;
-                case 0x0044:
+                case DeviceConst.E_I2C_CMD_ACKTIMEOUT:
                     retVString = "I2C timeout ack wait" + Environment.NewLine;
                     break;
-                case 0x0045:
+                case DeviceConst.E_I2C_CMD_WRTIMEOUT:
                     retVString = "I2C timeout write wait" + Environment.NewLine;
                     break;
-                case 0x0046:
+                case DeviceConst.E_I2C_CMD_ERASE:
                     retVString = "I2C don't support hardware erase" + Environment.NewLine;
                     break;
-                case 0x0047:
+                case DeviceConst.E_I2C_SLAVE_NOTRELEASE:
                     retVString = "Slave not release bus" + Environment.NewLine;
                     break;
-                case 0x0048:
+                case DeviceConst.E_I2C_SPECIAL_WRONGLEN:
                     retVString = "Special register data len wrong" + Environment.NewLine;
                     break;
-                case 0x0050:
+                case DeviceConst.E_SPI_INIT_LINELEVEL:
                     retVString = "SPI initialization line level error" + Environment.NewLine;
                     break;
-                case 0x0051:
+                case DeviceConst.E_SPI_WRITE_TIMEOUT:
                     retVString = "SPI timeout write ready" + Environment.NewLine;
                     break;
-                case 0x0052:
+                case DeviceConst.E_SPI_STATUS_BUSY:
                     retVString = "SPI timeout wait ready" + Environment.NewLine;
                     break;
-                case 0x0053:
+                case DeviceConst.E_SPI_MODE3_WRONGADDR:
                     retVString = "SPI mode 3 address wrong" + Environment.NewLine;
                     break;
-                case 0x0054:
+                case DeviceConst.E_SPI_MODE3_WRONGLEN:
                     retVString = "SPI mode 3 length wrong" + Environment.NewLine;
                     break;
-                case 0x0055:
+                case DeviceConst.E_SPI_WRSR_TIMEOUT:
                     retVString = "SPI timeout write ready" + Environment.NewLine;
                     break;
-                case 0x0056:
+                case DeviceConst.E_SPI_WRITE_HWPROTECT:
                     retVString = "SPI timeout write ready" + Environment.NewLine;
                     break;
-                case 0x0057:
+                case DeviceConst.E_SPI_CMD_ERASE:
                     retVString = "SPI don't support hardware erase" + Environment.NewLine;
                     break;
-                case 0x0058:
+                case DeviceConst.E_SPI_MODE5_WRONGLEN:
                     retVString = "SPI status register length wrong" + Environment.NewLine;
                     break;
-                case 0x0060:
+                case DeviceConst.E_UART_RECEIVE:
                     retVString = "Soft UART receive error" + Environment.NewLine;
                     break;
-                case 0x0061:
+                case DeviceConst.E_UART_RXTIMEOUT:
                     retVString = "Soft UART RX timeout error" + Environment.NewLine;
                     break;
-                case 0x0070:
+                case DeviceConst.E_PWR_MANAGER:
                     retVString = "Major POWERMANAGER error" + Environment.NewLine;
                     break;
-                case 0x0071:
+                case DeviceConst.E_PWR_NIL:
                     retVString = "Power lost" + Environment.NewLine;
                     break;
-                case 0x0072:
+                case DeviceConst.E_PWR_GENERROR:
                     retVString = "General POWERMANAGER logic error" + Environment.NewLine;
                     break;
-                case 0x0073:
+                case DeviceConst.E_PWR_EQUVOLTAGE:
                     retVString = "Set voltage don't equ config voltage" + Environment.NewLine;
                     break;
-                case 0x0074:
+                case DeviceConst.E_PWR_WRONGLEVEL:
                     retVString = "Wrong level" + Environment.NewLine;
                     break;
-                case 0x0075:
+                case DeviceConst.E_PWR_RXTIMEOUT:
                     retVString = "RXTIMEOUT" + Environment.NewLine;
                     break;
-                case 0x0076:
+                case DeviceConst.E_PWR_ERRALIGN:
                     retVString = "Command or data wrong align" + Environment.NewLine;
                     break;
-                case 0x0077:
+                case DeviceConst.E_PWR_EQUON:
                     retVString = "Target already power on" + Environment.NewLine;
                     break;
-                case 0x0078:
+                case DeviceConst.E_PWR_LOWSETVOLT:
                     retVString = "Set voltage is too low" + Environment.NewLine;
                     break;
-                case 0x0079:
+                case DeviceConst.E_PWR_WRONGCMD:
                     retVString = "Wrong command" + Environment.NewLine;
                     break;
-                case 0x007A:
+                case DeviceConst.E_PWR_SETORG:
                     retVString = "Error set ORG pin" + Environment.NewLine;
                     break;
-                case 0x0080:
+                case DeviceConst.E_SEL_WRONGCRC:
                     retVString = "USB data wrong CRC" + Environment.NewLine;
                     break;
-                case 0x0081:
+                case DeviceConst.E_SEL_SESSION:
                     retVString = "USB wrong session" + Environment.NewLine;
                     break;
-                case 0x0082:
+                case DeviceConst.E_SEL_CONFIGNOTSET:
                     retVString = "EEPROM don't configured" + Environment.NewLine;
                     break;
-                case 0x0083:
+                case DeviceConst.E_SEL_ZEROHIGHADDR:
                     retVString = "Error hihg address" + Environment.NewLine;
                     break;
-                case 0x0084:
+                case DeviceConst.E_SEL_ZEROPAGESIZE:
                     retVString = "Error page size" + Environment.NewLine;
                     break;
-                case 0x0085:
+                case DeviceConst.E_SEL_ZEROWRDELAY:
                     retVString = "Error write delay" + Environment.NewLine;
                     break;
-                case 0x0086:
+                case DeviceConst.E_SEL_WRONGCLOCK:
                     retVString = "Error clock value" + Environment.NewLine;
                     break;
-                case 0x0087:
+                case DeviceConst.E_SEL_WRONGWRDELAY:
                     retVString = "Error max write delay" + Environment.NewLine;
                     break;
                 default:
