@@ -167,7 +167,7 @@ namespace ML2Mini
 			if (!connected)
 			{
 				PopulateEcuList();
-				ApplyLicenses();
+				fSVZHPVFi0();
 			}
 		}
 
@@ -323,6 +323,6 @@ namespace ML2Mini
 			RefreshView(!this.HelpBrowser.Visible);
 		}
 
-		private void ApplyLicenses() { CoSenselockUtilityClass senselock = new CoSenselockUtilityClass(); foreach (ComboBoxItem item in this.ecuComboBox.Items) item.Available = senselock.CheckLicense(item.LicenseIndex); }
+		private void fSVZHPVFi0() { CoSenselockUtilityClass senselock = new CoSenselockUtilityClass(); foreach (ComboBoxItem item in this.ecuComboBox.Items) item.Available = senselock.CheckLicense(item.LicenseIndex); }
     }
 }
