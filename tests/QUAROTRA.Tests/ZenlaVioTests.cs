@@ -10,7 +10,7 @@ using ZenlaVio.Properties;
 
 namespace QUAROTRA.Tests
 {
-    // ZenlaVio (007) over the shipped chip database and the USB adapter stand-in.
+    // ZenlaVio over the shipped chip database and the USB adapter stand-in.
     public class ZenlaVioTests : IDisposable
     {
         readonly string dir = Path.Combine(Path.GetTempPath(), "quarotra-" + Guid.NewGuid().ToString("N"));
