@@ -76,7 +76,7 @@ namespace MMHexCL
             int upperAddress = 0x0000;
             foreach (string line in lines)
             {
-                if(Convert.ToChar(line.Substring(START_CODE_OFFSET, START_CODE_LENGTH)) != ':' || line.Length > 255)
+                if(Convert.ToChar(line.Substring(START_CODE_OFFSET, START_CODE_LENGTH)) != ':' || line.Length > DATA_OFFSET + 2 * byte.MaxValue + CHECKSUM_LENGTH)
                 {
                     throw new IntelHexParserException(IntelHexParserException.Kind.MISSING_START_CODE);
                 }
@@ -136,7 +136,7 @@ namespace MMHexCL
                 {
                     currentBlock.endAdress();
 
-                    if (address > currentBlock.endAdress())
+                    if (address != currentBlock.endAdress())
                     {
                         if (currentBlock.data != null)
                             dataBlockList.Add(currentBlock);
@@ -199,7 +199,9 @@ namespace MMHexCL
 
             if (rest > 0)
             {
-                address = (UInt16) db.endAdress() - rest;
+                address = db.endAdress() - rest;
+                if (upperAddress < ((address & 0xFFFF0000) >> 16))
+                    ihex.Add(new Record((byte)types.LOFFSET, 0, new byte[] { (byte)(address >> 24), (byte)(address >> 16) }));
                 data = new byte[rest];
                 Array.Copy(db.data, db.data.Length - rest, data, 0, rest);
                 r = new Record((byte)types.LINE, address, data);
@@ -248,11 +250,11 @@ namespace MMHexCL
                         allBlocks.AddBlock(currentBlock.id, currentBlock);
                         return allBlocks;
                     case types.LINE:
-                        if(currentAddress > currentBlock.endAdress())
+                        if(currentAddress + r.Address() != currentBlock.endAdress())
                         {
                             throw new IntelHexParserException(IntelHexParserException.Kind.INVALID_ADDRESS);
                         }
-                        r.SetAddress(currentAddress);
+                        r.SetAddress(currentAddress + r.Address());
                         currentBlock.AppendData(r.Data);
                         break;
                     case types.LOFFSET:
@@ -281,7 +283,7 @@ namespace MMHexCL
         public static Record LineToRecord(string line)
         {
             // Check StartCode
-            if (Convert.ToChar(line.Substring(START_CODE_OFFSET, START_CODE_LENGTH)) != ':' || line.Length > 255)
+            if (Convert.ToChar(line.Substring(START_CODE_OFFSET, START_CODE_LENGTH)) != ':' || line.Length > DATA_OFFSET + 2 * byte.MaxValue + CHECKSUM_LENGTH)
             {
                 throw new IntelHexParserException(IntelHexParserException.Kind.MISSING_START_CODE);
             }
