@@ -49,8 +49,8 @@ namespace TaltaLia
                 return;
             }
             this.cmd = cmd[0];
-            wValue = (UInt16)((cmd[1] << 8) | cmd[2]);
-            wIndex = (UInt16)((cmd[3] << 8) | cmd[4]);
+            wValue = (UInt16)((cmd[2] << 8) | cmd[1]);
+            wIndex = (UInt16)((cmd[4] << 8) | cmd[3]);
         }
 
         public override string ToString()
@@ -206,6 +206,9 @@ namespace TaltaLia
                     if (responseBytes.Length > 8 && (responseBytes[7] != 0 || responseBytes[8] != 0)) {
                         cmdString = cmdString + "ошибка записи! " + ((responseBytes[8] << 8) | responseBytes[7]) + "байт не записано" + Environment.NewLine;
                     }
+                    break;
+                case DeviceConst.CMD_CHECKSE:
+                    cmdString = "Проверка состояния защиты EEPROM" + Environment.NewLine;
                     break;
                 case DeviceConst.CMD_SWITCH_CTRL:
                     cmdString = "Управляет выходными ключами ScanMaster" + Environment.NewLine;
