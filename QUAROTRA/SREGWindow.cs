@@ -281,9 +281,15 @@ namespace QUAROTRA
             if (locker)
                 return;
             locker = true;
-            SetSPIS();
-            doEvent();
-            locker = false;
+            try
+            {
+                SetSPIS();
+                doEvent();
+            }
+            finally
+            {
+                locker = false;
+            }
         }
 
         private void radioButtonSPIS025up_CheckedChanged(object sender, EventArgs e)
@@ -291,9 +297,15 @@ namespace QUAROTRA
             if (locker)
                 return;
             locker = true;
-            SetSPIS();
-            doEvent();
-            locker = false;
+            try
+            {
+                SetSPIS();
+                doEvent();
+            }
+            finally
+            {
+                locker = false;
+            }
 
         }
 
@@ -302,9 +314,15 @@ namespace QUAROTRA
             if (locker)
                 return;
             locker = true;
-            SetSPIS();
-            doEvent();
-            locker = false;
+            try
+            {
+                SetSPIS();
+                doEvent();
+            }
+            finally
+            {
+                locker = false;
+            }
         }
 
         private void radioButtonSPISAll_CheckedChanged(object sender, EventArgs e)
@@ -312,9 +330,15 @@ namespace QUAROTRA
             if (locker)
                 return;
             locker = true;
-            SetSPIS();
-            doEvent();
-            locker = false;
+            try
+            {
+                SetSPIS();
+                doEvent();
+            }
+            finally
+            {
+                locker = false;
+            }
         }
 
         private void SetSPIS()

@@ -25,7 +25,7 @@ namespace QUAROTRA
             }
             public output(string msg, otputType type)
             {
-                this.oTime = DateTime.Now.ToString("dd-MM-yyyy hh:mm:ss");
+                this.oTime = DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss");
                 
 
                 this.msg = msg;
