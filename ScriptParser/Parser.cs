@@ -162,7 +162,14 @@ namespace ScriptParser
         private int Int(Lexem start, List<Lexem> args, int i)
         {
             Lexem a = Arg(start, args, i, LexemType.number, LexemType.hexNumber);
-            return a.Type == LexemType.hexNumber ? Convert.ToInt32(a.Value.Substring(2), 16) : int.Parse(a.Value);
+            try
+            {
+                return a.Type == LexemType.hexNumber ? Convert.ToInt32(a.Value.Substring(2), 16) : int.Parse(a.Value);
+            }
+            catch (OverflowException)
+            {
+                throw Lexer.Error(src, a.Offset, string.Format("неверный аргумент {0} у '{1}': {2}", i + 1, start.Value, a.Value));
+            }
         }
 
         /// <summary>
