@@ -286,7 +286,7 @@ namespace ZenlaVio
                 case DeviceConst.CMD_EEPROM_WRITEVER:
                     str2 = Resources.ermsg66 + Environment.NewLine;
 
-                    if (response[7] != 0 || response[8] != 0)
+                    if (response.Length > 8 && (response[7] != 0 || response[8] != 0))
                         str4 = string.Concat(new object[] { str4, Resources.ermsg67, response[8] << 8 | response[7], Resources.ermsg68, Environment.NewLine });
                     break;
 
@@ -735,7 +735,10 @@ namespace ZenlaVio
                 resp = uartrecv(l_SID);
 
                 if (resp.hasError)
+                {
                     DeinitDevice(l_SID);
+                    return 0xFF;
+                }
             }
 
             DeinitDevice(l_SID);
@@ -751,7 +754,10 @@ namespace ZenlaVio
             {
                 resp = uartex(l_SID, sByte);
                 if (resp.hasError)
+                {
                     DeinitDevice(l_SID);
+                    return 0xFF;
+                }
             }
             DeinitDevice(l_SID);
             return resp == null ? (byte)0xFF : resp.SerialRecv();

@@ -86,6 +86,7 @@ namespace ZenlaVio
                     result = new CalcStruct(Convert.ToInt32(reader["ParentID"]),
                                                               Convert.ToInt32(reader["Kn"]), reader["Name"].ToString(), Convert.ToInt32(reader["Type"])) { id = Convert.ToInt32(reader["ID"]) };
                 }
+                reader.Close();
                 return result;
             }
             catch (SQLiteException)
@@ -205,6 +206,7 @@ namespace ZenlaVio
                 {
                     result = (byte[])reader[0];
                 }
+                reader.Close();
             }
             catch (SQLiteException)
             {
@@ -227,6 +229,7 @@ namespace ZenlaVio
                 {
                     ret.Add((string)reader[0], (byte[])reader[1]);
                 }
+                reader.Close();
                 return ret;
             }
             catch (SQLiteException)
@@ -297,7 +300,7 @@ namespace ZenlaVio
                 c.CommandText = "SELECT rowid FROM EEPROMs WHERE (name = @name)";
                 c.Parameters.AddWithValue("@name", eeprom);
 
-                return Convert.ToInt32(c.ExecuteScalar());
+                return Convert.ToInt32(c.ExecuteScalar() ?? -1);
             }
             catch (Exception)
             {
@@ -397,7 +400,7 @@ namespace ZenlaVio
                     var c = connection.CreateCommand();
                     c.CommandText = "SELECT name FROM Manufacturers WHERE (rowid = " + id.ToString() + ")";
 
-                    return c.ExecuteScalar().ToString();
+                    return c.ExecuteScalar()?.ToString();
             }
             catch (SQLiteException)
             {
@@ -441,7 +444,7 @@ namespace ZenlaVio
                     var c = connection.CreateCommand();
                     c.CommandText = "SELECT text FROM Clocks WHERE (rowid = " + id.ToString() + ")";
 
-                    return c.ExecuteScalar().ToString();
+                    return c.ExecuteScalar()?.ToString();
             }
             catch (SQLiteException)
             {
@@ -514,7 +517,8 @@ namespace ZenlaVio
                 var c2 = connection.CreateCommand();
                 c2.CommandText = "SELECT text FROM BusTypes WHERE (rowid = " + id.ToString() + ")";
 
-                return new BusType(c1.ExecuteScalar().ToString(), c2.ExecuteScalar().ToString());
+                object name = c1.ExecuteScalar();
+                return name == null ? null : new BusType(name.ToString(), c2.ExecuteScalar().ToString());
             }
             catch (SQLiteException)
             {
@@ -533,7 +537,8 @@ namespace ZenlaVio
                 c2.CommandText = "SELECT text FROM BusTypes WHERE (name = @name)";
                 c2.Parameters.AddWithValue("@name", name);
 
-                return new BusType(name, c2.ExecuteScalar().ToString());
+                object text = c2.ExecuteScalar();
+                return text == null ? null : new BusType(name, text.ToString());
             }
             catch (SQLiteException)
             {
@@ -781,7 +786,7 @@ namespace ZenlaVio
             {
                 var command = connection.CreateCommand();
                 command.CommandText = "SELECT text FROM ViewProperties WHERE (propName = 'DefaultView')";
-                return command.ExecuteScalar().ToString();
+                return command.ExecuteScalar()?.ToString();
             }
             catch (SQLiteException)
             {
@@ -798,7 +803,7 @@ namespace ZenlaVio
             {
                 var command = connection.CreateCommand();
                 command.CommandText = "SELECT [text] FROM viewproperties WHERE ([propName] = 'AutoSave')";
-                if (command.ExecuteScalar().ToString() != string.Empty)
+                if (Convert.ToString(command.ExecuteScalar()) != string.Empty)
                     ret = true;
                 else
                     ret = false;

@@ -58,7 +58,7 @@ namespace ZenlaVio
 
         public Dictionary<string, BusTypeConfig> GetRegions()
         {
-            if (MainAreaCount == 1)
+            if (MainAreaCount <= 1)
             {
                 return region;
             }
