@@ -27,8 +27,9 @@ namespace ML2Mini
                     Disconnect();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -82,6 +83,9 @@ namespace ML2Mini
                 SubscribeResponseValues();
                 if (!ConnectControl(connectionControl))
                 {
+                    UnsubscribeConnectionEvents();
+                    UnsubscribeResponseValues();
+                    CloseDevice(oCarAPIUtilities);
                     return false;
                 }
             }

@@ -144,6 +144,7 @@ namespace ML2Mini
             debugMessage[4] = "" == errorMessage ? "" : " : " + errorMessage;
             Console.WriteLine(String.Concat(debugMessage));
 
+            this.StopPolling();
             this.exchangeStorages = null;
             this.IsBusy = false;
         }

@@ -66,8 +66,14 @@ namespace ML2Mini
 			this.Logger.Log(ServiceAPILib.LogStringType.lstSeparator, this.ecuComboBox.SelectedItem.ToString() + ResourceStrings.StringTable.GetString(17978) + this.OpenDialog.FileName);
 
 			BinaryReader binaryReader = new BinaryReader(new FileStream(this.OpenDialog.FileName, FileMode.Open, FileAccess.Read), Encoding.Default);
-			array = binaryReader.ReadBytes(Convert.ToInt32(binaryReader.BaseStream.Length));
-			binaryReader.Close();
+			try
+			{
+				array = binaryReader.ReadBytes(Convert.ToInt32(binaryReader.BaseStream.Length));
+			}
+			finally
+			{
+				binaryReader.Close();
+			}
 
 			list = new List<IExchangeStorage>();
 
@@ -155,6 +161,7 @@ namespace ML2Mini
 			{
 				service = new Service(true, ML2Mini.connectionControl);
 				service.ShowDialog();
+				service.Dispose();
 				return;
 			}
 
@@ -163,6 +170,7 @@ namespace ML2Mini
 			service = new Service(connected, ML2Mini.connectionControl);
 
 			service.ShowDialog();
+			service.Dispose();
 
 			if (!connected)
 			{
@@ -218,6 +226,7 @@ namespace ML2Mini
 			}
 
 			e.Graphics.DrawString(comboBoxItem.ToString(), itemFont, brush, new RectangleF(e.Bounds.X + indent, e.Bounds.Y, e.Bounds.Width - indent, e.Bounds.Height));
+			itemFont.Dispose();
 
 			e.DrawFocusRectangle();
 		}

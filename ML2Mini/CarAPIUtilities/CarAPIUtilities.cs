@@ -100,6 +100,11 @@ namespace CarAPIUtilities
             double _fBattValue = (double)_adcValue;
             result = (string)ConcatStrings(_fBattValue.ToString(ResourceStrings.StringTable.GetString(25706)), ResourceStrings.StringTable.GetString(25714));
 
+            if ((fPrevBattValue < 0))
+            {
+                fPrevBattValue = _fBattValue;
+            }
+
             if ((0.2 < AbsoluteValue(_fBattValue - fPrevBattValue)))
             {
                 PostLogString(logger, LogStringType.lstLogTimeStamp, ConcatStrings("Power Supply Behavior Abnormal. Either an insufficient battery capacity or bad chassis ground.", result));

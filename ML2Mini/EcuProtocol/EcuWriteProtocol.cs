@@ -65,7 +65,7 @@ namespace EcuProtocol
 			}
 
 			bool bootUsed = false;
-			for (int i = 0; i < 0x7FFF; i++)
+			for (int i = 0; i <= 0x7FFF; i++)
 			{
 				if (message[i] != 0xFF)
 				{
