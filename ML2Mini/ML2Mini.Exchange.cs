@@ -287,6 +287,7 @@ namespace ML2Mini
             {
                 service = new Service(true, connectionControl);
                 service.ShowDialog();
+                service.Dispose();
             }
 
             this.exchangeStorages = null;
