@@ -199,11 +199,11 @@ namespace ML2Mini.Tests
 
                 // a failing step is reported; "Yes" opens the Service dialog on its log page
                 List<string> messages = new List<string>();
-                TabControl tabs = null;
+                string page = null;
                 Run(() => { Call(w, "HandleReadClick", null, EventArgs.Empty); Until(() => Idle(w)); }, File(Path.Combine(dir, "gone", "x.bin")), Answer(DialogResult.OK),
-                    Answer(DialogResult.Yes, messages), f => { tabs = Ctl<TabControl>(f, "tabControl1"); f.Close(); });
+                    Answer(DialogResult.Yes, messages), f => { page = Ctl<TabControl>(f, "tabControl1").SelectedTab.Name; f.Close(); });
                 Assert.StartsWith(ST.GetString(17506) + "1/1 : item 387: ", messages.Single());
-                Assert.Equal(ST.GetString(20104), tabs.SelectedTab.Name);
+                Assert.Equal(ST.GetString(20104), page);
 
                 // a file the helper cannot take (ME17.9.7, too short): the error is logged and nothing runs
                 Set(w, "ecuHelper", Call(w, "CreateEcuHelper", T.ME17_9_7_VAZ));
