@@ -51,6 +51,7 @@ namespace MMHexCL
         private const int RECORD_TYPE_LENGTH = 2;
         private const int DATA_OFFSET = RECORD_TYPE_OFFSET + RECORD_TYPE_LENGTH;
         private const int CHECKSUM_LENGTH = 2;
+        private const int MAX_LINE_LENGTH = DATA_OFFSET + 2 * byte.MaxValue + CHECKSUM_LENGTH;
 
         public static byte[] FileToBytes(string fileName)
         {
@@ -76,7 +77,7 @@ namespace MMHexCL
             int upperAddress = 0x0000;
             foreach (string line in lines)
             {
-                if(Convert.ToChar(line.Substring(START_CODE_OFFSET, START_CODE_LENGTH)) != ':' || line.Length > DATA_OFFSET + 2 * byte.MaxValue + CHECKSUM_LENGTH)
+                if(Convert.ToChar(line.Substring(START_CODE_OFFSET, START_CODE_LENGTH)) != ':' || line.Length > MAX_LINE_LENGTH)
                 {
                     throw new IntelHexParserException(IntelHexParserException.Kind.MISSING_START_CODE);
                 }
@@ -283,7 +284,7 @@ namespace MMHexCL
         public static Record LineToRecord(string line)
         {
             // Check StartCode
-            if (Convert.ToChar(line.Substring(START_CODE_OFFSET, START_CODE_LENGTH)) != ':' || line.Length > DATA_OFFSET + 2 * byte.MaxValue + CHECKSUM_LENGTH)
+            if (Convert.ToChar(line.Substring(START_CODE_OFFSET, START_CODE_LENGTH)) != ':' || line.Length > MAX_LINE_LENGTH)
             {
                 throw new IntelHexParserException(IntelHexParserException.Kind.MISSING_START_CODE);
             }
